@@ -1,0 +1,26 @@
+using TELTATRO.CoreKit;
+
+namespace TELTATRO.MimicMovieEditorKit
+{
+	/// <summary>
+	/// Looks up interface strings for this assembly, keyed by this type. The given text is the
+	/// fallback.
+	/// </summary>
+	internal abstract class S : StringManager
+	{
+		public static string Get(int id, string s) {
+			return StringManager.Get(typeof(S), id, s);
+		}
+
+		public static string Get(StringList langs, int id, string s) {
+			return StringManager.Get(langs, typeof(S), id, s);
+		}
+
+		public static string GetSL(int id, string s) {
+			return StringManager.GetSL(typeof(S), id, s);
+		}
+
+		protected S() {
+		}
+	}
+}

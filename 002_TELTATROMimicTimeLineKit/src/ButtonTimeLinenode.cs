@@ -1,0 +1,27 @@
+using System.Drawing;
+using System.Drawing.Design;
+using System.Windows.Forms;
+using TELTATRO.AppKit;
+using TELTATRO.CaptureEditorApi;
+using TELTATRO.CoreKit;
+using TELTATRO.MoviePlayerKit;
+
+namespace TELTATRO.MimicTimeLineKit
+{
+	/// <summary>
+	/// Timeline node for button shapes. Its icon is taken from the matching creation command.
+	/// </summary>
+	public class ButtonTimeLineNode : TimeLineNode
+	{
+		public ButtonTimeLineNode(Shape s) : base(s)
+		{
+		}
+
+		public override void Init1()
+		{
+			base.Init1();
+			Image = new EditNewButtonCommand().Image;
+		}
+
+   }
+}

@@ -1,0 +1,11 @@
+using TELTATRO.CoreKit;
+
+namespace TELTATRO.MimicProjectKit {
+	/// <summary>
+	/// Has no members.
+	/// </summary>
+	public class Resources {
+		public Resources() {
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using TELTATRO.CoreKit;
+
+namespace TELTATRO.MimicProjectKit {
+	/// <summary>
+	/// String lookups keyed by this type, so ids resolve within this kit's own table.
+	/// </summary>
+	internal abstract class S : StringManager {
+		public static string Get( int id, string s ){
+			return StringManager.Get( typeof( S ), id, s );
+		}
+		public static string Get( StringList langs, int id, string s ){
+			return StringManager.Get( langs, typeof( S ), id, s );
+		}
+		public static string GetSL( int id, string s ){
+			return StringManager.GetSL( typeof( S ), id, s );
+		}
+		protected S(){
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace TELTATRO.MovieSyncHelp
+{
+    public class Resources
+    {
+        public Resources()
+        {
+ 
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TELTATRO.MimicMdiEditorApi
+{
+    /// <summary>
+    /// Type used to locate the embedded image resources.
+    /// </summary>
+    public class Resources
+    {
+    }
+}

@@ -1,0 +1,31 @@
+using System.Windows.Forms;
+using TELTATRO.AppKit;
+
+namespace TELTATRO.MimicMdiEditorApi
+{
+    /// <summary>
+    /// Show all master frames
+    /// </summary>
+    [ViewCommandGroup]
+    public class ViewShowAllMasterFrameCommand : Command
+    {
+        /// <summary>
+        /// User-friendly name of the menu item,
+        /// button, or whatever.
+        /// </summary>
+        /// 
+        public override string MenuTitle
+        {
+            get { return "Show All Master Frames"; }
+        }
+
+        /// <summary>
+        /// Description of the item for contextual help.
+        /// </summary>
+        /// 
+        public override string ToolTipText
+        {
+            get { return "Show All Master Frames"; }
+        }
+    }
+}

@@ -1,0 +1,510 @@
+using System;
+using System.Xml;
+using TELTATRO.CoreKit;
+using TELTATRO.XmlKit;
+
+namespace TELTATRO.FlexSdkKit
+{
+    /// <summary>
+    /// Encapsulates an XML 'flex-config' file, which can be passed to mxmlc to specifying options
+    /// </summary>
+    public class FlexConfigFile : IPropertyHolder
+    {
+        #region Private members
+
+        /// <summary>
+        /// Backing XML; its root element is always flex-config, and every property below reads or
+        /// writes an element path beneath it.
+        /// </summary>
+        private readonly XmlDocument mDocument;
+
+        private XmlNode Root
+        {
+            get { return mDocument.DocumentElement; }
+        }
+
+        #endregion
+
+        public string TargetPlayer
+        {
+            // Getters return the element's raw inner XML, or null when the element is absent.
+            get { return (string)TryGetProperty(new PropertyPath("target-player"), null); }
+            set { SetProperty(new PropertyPath("target-player"), value); }
+        }
+
+        public bool UseNetwork
+        {
+            // The stored text is a string, so this cast to bool throws even when the element
+            // exists; an absent element gives null, which also throws on unboxing.
+            get { return (bool)TryGetProperty(new PropertyPath("use-network"), null); }
+            set { SetProperty(new PropertyPath("use-network"), value); }
+        }
+
+        public bool StaticLinkRuntimeSharedLibraries
+        {
+            // Same unboxing as UseNetwork: a string or null value cannot be cast to bool.
+            get { return (bool)TryGetProperty(new PropertyPath("static-link-runtime-shared-libraries"), null); }
+            set { SetProperty(new PropertyPath("static-link-runtime-shared-libraries"), value); }
+        }
+
+        public string Title
+        {
+            // Metadata entries sit under a shared metadata element; setting one creates that
+            // parent if needed and leaves sibling entries alone.
+            get { return (string)TryGetProperty(new PropertyPath("metadata", "title"), null); }
+            set { SetProperty(new PropertyPath("metadata", "title"), value); }
+        }
+
+        public string Description
+        {
+            get { return (string)TryGetProperty(new PropertyPath("metadata", "description"), null); }
+            set { SetProperty(new PropertyPath("metadata", "description"), value); }
+        }
+
+        public string Publisher
+        {
+            get { return (string)TryGetProperty(new PropertyPath("metadata", "publisher"), null); }
+            set { SetProperty(new PropertyPath("metadata", "publisher"), value); }
+        }
+
+        public string Creator
+        {
+            get { return (string)TryGetProperty(new PropertyPath("metadata", "creator"), null); }
+            set { SetProperty(new PropertyPath("metadata", "creator"), value); }
+        }
+
+        public string Language
+        {
+            get { return (string)TryGetProperty(new PropertyPath("metadata", "language"), null); }
+            set { SetProperty(new PropertyPath("metadata", "language"), value); }
+        }
+
+        public string RuntimeSharedLibraryPathElement
+        {
+            // Only a single path-element can be held; setting it again overwrites the same node
+            // instead of adding another.
+            get { return (string)TryGetProperty(new PropertyPath("runtime-shared-library-path", "path-element"), null); }
+            set { SetProperty(new PropertyPath("runtime-shared-library-path", "path-element"), value); }
+        }
+
+        public string RuntimeSharedLibraryRslUrl
+        {
+            get { return (string)TryGetProperty(new PropertyPath("runtime-shared-library-path", "rsl-url"), null); }
+            set { SetProperty(new PropertyPath("runtime-shared-library-path", "rsl-url"), value); }
+        }
+
+        public bool Accessible
+        {
+            // Every bool getter under compiler has this same cast from string or null and cannot
+            // yield a value.
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "accessible"), null); }
+            set { SetProperty(new PropertyPath("compiler", "accessible"), value); }
+        }
+
+        public string LocaleElement
+        {
+            // A three-level path; missing intermediate elements are created on set.
+            get { return (string)TryGetProperty(new PropertyPath("compiler", "locale", "locale-element"), null); }
+            set { SetProperty(new PropertyPath("compiler", "locale", "locale-element"), value); }
+        }
+
+        public bool AllowSourcePathOverlap
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "allow-source-path-overlap"), null); }
+            set { SetProperty(new PropertyPath("compiler", "allow-source-path-overlap"), value); }
+        }
+
+        public bool ShowActionscriptWarnings
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "show-actionscript-warnings"), null); }
+            set { SetProperty(new PropertyPath("compiler", "show-actionscript-warnings"), value); }
+        }
+
+        public string ExternalLibraryPathElement
+        {
+            // Holds only one external library entry, as with the runtime shared library path
+            // above.
+            get { return (string)TryGetProperty(new PropertyPath("compiler", "external-library-path", "path-element"), null); }
+            set { SetProperty(new PropertyPath("compiler", "external-library-path", "path-element"), value); }
+        }
+
+        public bool KeepGeneratedActionscript
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "keep-generated-actionscript"), null); }
+            set { SetProperty(new PropertyPath("compiler", "keep-generated-actionscript"), value); }
+        }
+
+        public string LibraryPath
+        {
+            // Written as plain inner text directly under library-path, with no path-element child.
+            get { return (string)TryGetProperty(new PropertyPath("compiler", "library-path"), null); }
+            set { SetProperty(new PropertyPath("compiler", "library-path"), value); }
+        }
+
+        public string NamespaceUri
+        {
+            // Uri and manifest share one namespace element, so only one namespace mapping can be
+            // expressed.
+            get { return (string)TryGetProperty(new PropertyPath("compiler", "namespaces", "namespace", "uri"), null); }
+            set { SetProperty(new PropertyPath("compiler", "namespaces", "namespace", "uri"), value); }
+        }
+
+        public string NamespaceManifest
+        {
+            get { return (string)TryGetProperty(new PropertyPath("compiler", "namespaces", "namespace", "manifest"), null); }
+            set { SetProperty(new PropertyPath("compiler", "namespaces", "namespace", "manifest"), value); }
+        }
+
+        public bool Optimize
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "optimize"), null); }
+            set { SetProperty(new PropertyPath("compiler", "optimize"), value); }
+        }
+
+        public bool ShowBindingWarnings
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "show-binding-warnings"), null); }
+            set { SetProperty(new PropertyPath("compiler", "show-binding-warnings"), value); }
+        }
+
+        public bool ShowUnusedTypeSelectorWarnings
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "show-unused-type-selector-warnings"), null); }
+            set { SetProperty(new PropertyPath("compiler", "show-unused-type-selector-warnings"), value); }
+        }
+
+        public bool Strict
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "strict"), null); }
+            set { SetProperty(new PropertyPath("compiler", "strict"), value); }
+        }
+
+        public bool As3
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "as3"), null); }
+            set { SetProperty(new PropertyPath("compiler", "as3"), value); }
+        }
+
+        public bool Es
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "es"), null); }
+            set { SetProperty(new PropertyPath("compiler", "es"), value); }
+        }
+
+        public bool VerboseStacktraces
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "verbose-stacktraces"), null); }
+            set { SetProperty(new PropertyPath("compiler", "verbose-stacktraces"), value); }
+        }
+
+        public bool AdvancedAntiAliasing
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "fonts", "advanced-anti-aliasing"), null); }
+            set { SetProperty(new PropertyPath("compiler", "fonts", "advanced-anti-aliasing"), value); }
+        }
+
+        public int MaxCachedFonts
+        {
+            // Int getters unbox the stored string as well, so they throw the same way as the bool
+            // getters.
+            get { return (int)TryGetProperty(new PropertyPath("compiler", "fonts", "max-cached-fonts"), null); }
+            set { SetProperty(new PropertyPath("compiler", "fonts", "max-cached-fonts"), value); }
+        }
+
+        public int MaxGlyphsPerFace
+        {
+            get { return (int)TryGetProperty(new PropertyPath("compiler", "fonts", "max-glyphs-per-face"), null); }
+            set { SetProperty(new PropertyPath("compiler", "fonts", "max-glyphs-per-face"), value); }
+        }
+
+        /// <summary>
+        /// Stored as one string; a list of managers would have to be pre-formatted by the caller.
+        /// </summary>
+        public string FontsManagers
+        {
+            get { return (string)TryGetProperty(new PropertyPath("compiler", "fonts", "managers"), null); }
+            set { SetProperty(new PropertyPath("compiler", "fonts", "managers"), value); }
+        }
+
+        /// <summary>
+        /// The warn-* flags all follow the same pattern: each setter writes "True" or "False" via
+        /// ToString under compiler.
+        /// </summary>
+        public bool WarnArrayTostringChanges
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-array-tostring-changes"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-array-tostring-changes"), value); }
+        }
+
+        public bool WarnAssignmentWithinConditional
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-assignment-within-conditional"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-assignment-within-conditional"), value); }
+        }
+
+        public bool WarnBadArrayCast
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-array-cast"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-bad-array-cast"), value); }
+        }
+
+        public bool WarnBadBoolAssignment
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-bool-assignment"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-bad-bool-assignment"), value); }
+        }
+
+        public bool WarnBadDateCast
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-date-cast"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-bad-date-cast"), value); }
+        }
+
+        public bool WarnBadEs3TypeMethod
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-es3-type-method"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-bad-es3-type-method"), value); }
+        }
+
+        public bool WarnBadEs3TypeProp
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-es3-type-prop"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-bad-es3-type-prop"), value); }
+        }
+
+        public bool WarnBadNanComparison
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-nan-comparison"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-bad-nan-comparison"), value); }
+        }
+
+        public bool WarnBadNullAssignment
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-null-assignment"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-bad-null-assignment"), value); }
+        }
+
+        public bool WarnBadNullComparison
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-null-comparison"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-bad-null-comparison"), value); }
+        }
+
+        public bool WarnBadUndefinedComparison
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-undefined-comparison"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-bad-undefined-comparison"), value); }
+        }
+
+        public bool WarnBooleanConstructorWithNoArgs
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-boolean-constructor-with-no-args"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-boolean-constructor-with-no-args"), value); }
+        }
+
+        public bool WarnChangesInResolve
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-changes-in-resolve"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-changes-in-resolve"), value); }
+        }
+
+        public bool WarnClassIsSealed
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-class-is-sealed"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-class-is-sealed"), value); }
+        }
+
+        public bool WarnConstNotInitialized
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-const-not-initialized"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-const-not-initialized"), value); }
+        }
+
+        public bool WarnConstructorReturnsValue
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-constructor-returns-value"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-constructor-returns-value"), value); }
+        }
+
+        public bool WarnDeprecatedEventHandlerError
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-deprecated-event-handler-error"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-deprecated-event-handler-error"), value); }
+        }
+
+        public bool WarnDeprecatedFunctionError
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-deprecated-function-error"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-deprecated-function-error"), value); }
+        }
+
+        public bool WarnDeprecatedPropertyError
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-deprecated-property-error"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-deprecated-property-error"), value); }
+        }
+
+        public bool WarnDuplicateArgumentNames
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-duplicate-argument-names"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-duplicate-argument-names"), value); }
+        }
+
+        public bool WarnDuplicateVariableDef
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-duplicate-variable-def"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-duplicate-variable-def"), value); }
+        }
+
+        public bool WarnForVarInChanges
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-for-var-in-changes"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-for-var-in-changes"), value); }
+        }
+
+        public bool WarnImportHidesClass
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-import-hides-class"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-import-hides-class"), value); }
+        }
+
+        public bool WarnInstanceOfChanges
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-instance-of-changes"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-instance-of-changes"), value); }
+        }
+
+        public bool WarnInternalError
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-internal-error"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-internal-error"), value); }
+        }
+
+        public bool WarnLevelNotSupported
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-level-not-supported"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-level-not-supported"), value); }
+        }
+
+        public bool WarnMissingNamespaceDecl
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-missing-namespace-decl"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-missing-namespace-decl"), value); }
+        }
+
+        public bool WarnNegativeUintLiteral
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-negative-uint-literal"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-negative-uint-literal"), value); }
+        }
+
+        public bool WarnNoConstructor
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-no-constructor"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-no-constructor"), value); }
+        }
+
+        public bool WarnNoExplicitSuperCallInConstructor
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-no-explicit-super-call-in-constructor"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-no-explicit-super-call-in-constructor"), value); }
+        }
+
+        public bool WarnNoTypeDecl
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-no-type-decl"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-no-type-decl"), value); }
+        }
+
+        public bool WarnNumberFromStringChanges
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-number-from-string-changes"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-number-from-string-changes"), value); }
+        }
+
+        public bool WarnScopingChangeInThis
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-scoping-change-in-this"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-scoping-change-in-this"), value); }
+        }
+
+        public bool WarnSlowTextFieldAddition
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-slow-text-field-addition"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-slow-text-field-addition"), value); }
+        }
+
+        public bool WarnUnlikelyFunctionValue
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-unlikely-function-value"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-unlikely-function-value"), value); }
+        }
+
+        public bool WarnXmlClassHasChanged
+        {
+            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-xml-class-has-changed"), null); }
+            set { SetProperty(new PropertyPath("compiler", "warn-xml-class-has-changed"), value); }
+        }
+
+        #region Construction
+
+        public FlexConfigFile()
+        {
+            // The document starts with an empty root so that Root is never null and paths can be
+            // created at once.
+            mDocument = new XmlDocument();
+            mDocument.InnerXml = "<flex-config />";
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Saves this flex config file to disk
+        /// </summary>
+        public void SaveTo(IUrl path)
+        {
+            XmlDocumentWrapper.Save(mDocument, path);
+        }
+
+        private void SetProperty(PropertyPath path, object value)
+        {
+            var propNode = XmlNodeWrapper.CreateSimplePath(Root, path);
+            // Assigning InnerXml parses the value as markup, so text containing < or & is read as
+            // XML rather than escaped; a null value throws here.
+            propNode.InnerXml = value.ToString();
+        }
+
+        private object TryGetProperty(PropertyPath path, object defValue)
+        {
+            XmlNode propNode = XmlNodeWrapper.LookupSimplePath(Root, path);
+
+            if( propNode != null )
+                return propNode.InnerXml;
+
+            return defValue;
+        }
+
+        void IPropertyHolder.SetProperty(PropertyPath path, object value)
+        {
+            // External callers must prefix paths with "prop"; the prefix is stripped before the
+            // lookup.
+            string prefix = path.TryGetAt(0);
+            
+            if( prefix != "prop" )
+                throw new ArgumentException(Strings.Get(2, "SetProperty:Unsupported property path type ") + path);
+
+            // Drops the first segment, so ("prop", "compiler", "strict") maps to compiler/strict.
+            SetProperty(path.Subpath(1, path.Count-1), value);
+        }
+
+        object IPropertyHolder.TryGetProperty(PropertyPath path, object defValue)
+        {
+            string prefix = path.TryGetAt(0);
+
+            if (prefix != "prop")
+                throw new ArgumentException(Strings.Get(3, "TryGetProperty: Unsupported property path type ") + path);
+
+            return TryGetProperty(path.Subpath(1, path.Count - 1), defValue);
+        }
+    }
+}

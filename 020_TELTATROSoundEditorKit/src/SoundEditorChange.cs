@@ -1,0 +1,45 @@
+using TELTATRO.SoundKit;
+using TELTATRO.AppKit;
+using TELTATRO.CoreKit;
+
+namespace TELTATRO.SoundEditorKit
+{
+    public class SoundEditorChange : Change
+    {
+        #region Constructors
+
+        public SoundEditorChange()
+        {
+        }
+
+        /// <summary>
+        /// The selection is kept by reference; subclasses may change it.
+        /// </summary>
+        public SoundEditorChange(Selection sel)
+        {
+            mSelection = sel;
+        }
+
+        #endregion Constructors
+
+        #region Fields
+
+        protected Selection mSelection;
+
+        #endregion Fields
+
+        #region Properties
+        public SoundView SoundView
+        {
+            get
+            {
+                // The view is taken from the operation's originator and is null when the
+                // originator is not a SoundView.
+                SoundView view = Operation.Originator as SoundView;
+                return view;
+            }
+        }
+
+        #endregion Properties
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using TELTATRO.AppKit;
+using TELTATRO.XmlKit;
+
+namespace TELTATRO.MimicMovieSyncExplorerKit
+{
+	public class InsertMimicMovieSyncExplorerChange : MimicMovieSyncExplorerChange
+	{
+		List<FrameNode> mFragment;
+		FrameNode mTargetNode;
+		InsertWhere mWhere;
+
+		public InsertMimicMovieSyncExplorerChange(List<FrameNode> fragment, FrameNode target, InsertWhere where)
+		{
+			mFragment = fragment;
+			mTargetNode = target;
+			mWhere = where;
+		}
+
+		public override void Do()
+		{
+			var frameListView = FrameListView;
+			// The selection before the insert is kept for Undo; after Do, only the last fragment
+			// node stays selected.
+			Operation.SelectionAfterUndo = frameListView.Selection.Duplicate();
+			foreach (var n in mFragment)
+				Operation.SelectionAfterDo = new Selection(n);
+		}
+
+		public override void Undo()
+		{
+			// Undo removes the nodes from the view but never restores the selection.
+			foreach (var n in mFragment)
+				n.Remove();
+		}
+	}
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using TELTATRO.XmlKit;
+
+namespace TELTATRO.MimicProjectExplorerKit
+{
+    public class InsertMimicProjectExplorerChange : MimicProjectExplorerChange
+    {
+        private List<MovieNode> mFragment;
+        private MovieNode mTargetNode;
+        private InsertWhere mWhere;
+
+        public InsertMimicProjectExplorerChange( List<MovieNode> fragment, MovieNode target, InsertWhere where )
+        {
+            mFragment = fragment;
+            mTargetNode = target;
+            mWhere = where;
+        }
+
+        public override void Do()
+        {
+            MovieListView view = MovieListView;
+
+            // Keeps a separate copy, so later changes to the view's live selection do not alter
+            // what undo restores.
+            Operation.SelectionAfterUndo = view.Selection.Duplicate();
+
+            // Each pass overwrites the previous one, so after Do only the last node of the
+            // fragment is selected; an empty fragment leaves the selection after Do unchanged.
+            foreach ( MovieNode n in mFragment )
+            {
+                Operation.SelectionAfterDo = new Selection( n );
+            }
+        }
+
+        public override void Undo()
+        {
+            // Undo only removes the inserted nodes; the target and position stored in the
+            // constructor are not used here.
+            foreach ( MovieNode n in mFragment )
+            {
+                n.Remove();
+            }
+        }
+    }
+}
