@@ -1,0 +1,15 @@
+#!/bin/bash
+# Installs what is missing (Debian's mono-devel, xvfb, ffmpeg and sox; the NuGet packages),
+# builds every project of Mimic.slnx and runs every test under Mono. Run as root from the checkout.
+set -e
+cd "$(dirname "$0")"
+PACKAGES="mono-devel xvfb xauth ffmpeg sox"
+if ! dpkg -s $PACKAGES >/dev/null 2>&1; then
+	apt-get update -q
+	DEBIAN_FRONTEND=noninteractive apt-get install -y -q $PACKAGES
+fi
+dotnet restore Mimic.slnx -nologo -v q
+dotnet build Mimic.slnx --no-restore -nologo -v q -clp:NoSummary
+RUNNER=$(find ~/.nuget/packages/xunit.runner.console -path '*/tools/net48/xunit.console.exe' | head -1)
+cd tests/bin/Debug
+MONO_IOMAP=all xvfb-run -a mono "$RUNNER" Tests.dll -noshadow -parallel none -xml ../../TestResults.xml
