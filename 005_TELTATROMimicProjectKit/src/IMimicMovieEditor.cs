@@ -18,11 +18,13 @@ namespace TELTATRO.MimicProjectKit {
 		None=0,
 		Bottom=1 << 0,
 		Top=1 << 1,
-		All=short.MaxValue
+		All=short.MaxValue,
+		ShowAll=All, BottomMaster=Bottom, TopMaster=Top, HideMasterFrames=None
 	}
 	public enum MimicFrameFileType {
 		Normal,
 		Master,
+		NormalFrame=Normal, MasterFrame=Master, Frame=Normal, Movie=Normal, MasterMovie=Master
 	}
 	/// <summary>
 	/// The contract for the movie editor window, which other tools call to change frames.
@@ -55,5 +57,7 @@ namespace TELTATRO.MimicProjectKit {
         void RunRemoveFramesOperation( IList<MimicFrameFile> files, bool realign );
 
 		void CopyFrames( IList<MimicFrameFile> frames, Pasteboard pboard );
+		bool OnCommand( CommandContext cc );
+		void BringEditorToFront();
 	}
 }

@@ -367,7 +367,7 @@ namespace TELTATRO.MimicProjectKit
         }
 
         /// <summary>
-        /// "Project" looks up the project's own tag set. Any other set name is matched against
+        /// "Collection" looks up the project's own tag set. Any other set name is matched against
         /// linked sets by their Name. An unknown set leaves color null, which is handed to
         /// ParseColor with White as its fallback. A long name with no tag part gives White.
         /// </summary>
@@ -380,7 +380,7 @@ namespace TELTATRO.MimicProjectKit
             ConditionTagSetFile.SplitLongConditionTag(longname, ref set, ref name);
             if (name == null)
                 color = defColor;
-            else if (set == "Project")
+            else if (set == "Collection")
                 color = ConditionTagSetFile.LookupBackgroundColor(name, defColor);
             else
             {

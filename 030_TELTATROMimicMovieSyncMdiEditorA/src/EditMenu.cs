@@ -32,6 +32,7 @@ namespace TELTATRO.MimicMovieSyncMdiEditorApi
 		public override string ToolTipText { get { return "Copy properties to the new frame/movie"; } }
 	}
 
+#if MOVIESYNC_OWN_FRAME_MARKS // repeats of 015's commands, which the callers use
 	/// <summary>
 	/// Command to mark a frame as 'removed'.
 	/// </summary>
@@ -55,4 +56,5 @@ namespace TELTATRO.MimicMovieSyncMdiEditorApi
 		public override string MenuTitle { get { return "Mark As New Frame"; } }
 		public override string ToolTipText { get { return "Mark this frame as 'new'"; } }
 	}
+#endif
 }

@@ -49,6 +49,15 @@ namespace TELTATRO.CoreKit
 					Add(s);
 		}
 
+		/// <summary>Like Load(text), with the parts separated by the separator text.</summary>
+		public void Load(string text, string separator)
+		{
+			if (string.IsNullOrEmpty(text))
+				return;
+			foreach (string s in text.Split(new string[] { separator }, StringSplitOptions.RemoveEmptyEntries))
+				Add(s);
+		}
+
 		public string Save(string separator)
 		{
 			return string.Join(separator, ToArray());

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace Dalretro.Audio
 {
-    internal class WinApi
+    internal partial class WinApi
     {
         #region struct
         public delegate void HeaderEventHandler(object sender, IntPtr headerPtr);

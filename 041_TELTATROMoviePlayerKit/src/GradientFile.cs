@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Windows.Forms;
+using System.Xml;
+using TELTATRO.AppKit;
+using TELTATRO.CoreKit;
+
+namespace TELTATRO.MoviePlayerKit
+{
+	/// <summary>
+	/// A gradient (.mcgrad): a &lt;Gradient&gt; element whose attributes are the fill attributes a
+	/// shape takes over (BackgroundType, colours, Gradient*). GradientBlend lists the stops as
+	/// "position:color:factor;…".
+	/// </summary>
+	public class GradientFile : IPropertyHolder
+	{
+		XmlDocument mDocument;
+		XmlNode mRoot;
+
+		/// <summary>The shape attributes a gradient sets, besides the Gradient* ones.</summary>
+		public static readonly string[] ShapeProperties = { "BackgroundType", "BackgroundColor", "BackgroundColorAlt" };
+
+		static readonly Dictionary<string, string> sDefaults = new Dictionary<string, string>
+		{
+			{ "BackgroundType", "GradientNS" }, { "BackgroundColor", "#ffffff" }, { "BackgroundColorAlt", "#4169e1" },
+			{ "GradientAngle", "90" }, { "GradientCenterX", "0.5" }, { "GradientCenterY", "0.5" }, { "GradientWrapMode", "Clamp" },
+			{ "GradientFocusScaleH", "0" }, { "GradientFocusScaleV", "0" }, { "GradientScaleTransformX", "1" }, { "GradientScaleTransformY", "1" },
+			{ "GradientTranslateTransformX", "0" }, { "GradientTranslateTransformY", "0" }, { "GradientShapeFocus", "1" }, { "GradientShapeScale", "1" }
+		};
+
+		public GradientFile()
+		{
+			mDocument = new XmlDocument();
+			mDocument.LoadXml("<Gradient/>");
+			mRoot = mDocument.DocumentElement;
+		}
+
+		public GradientFile(XmlNode node)
+		{
+			mRoot = node;
+			mDocument = node.OwnerDocument;
+		}
+
+		public XmlDocument XmlDocument { get { return mDocument; } }
+		public XmlNode Root { get { return mRoot; } }
+
+		public void LoadDocument(XmlDocument doc)
+		{
+			mDocument = doc;
+			mRoot = doc.DocumentElement;
+		}
+
+		public GradientFile CloneFile()
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.AppendChild(doc.ImportNode(mRoot, true));
+			GradientFile f = new GradientFile();
+			f.LoadDocument(doc);
+			return f;
+		}
+
+		public string GetSourceAttribute(string name, string def)
+		{
+			return Shape.GetAttr(mRoot, name, def);
+		}
+
+		public float SourceCenterX { get { return Shape.GetFloat(mRoot, "GradientCenterX", 0.5f); } }
+		public float SourceCenterY { get { return Shape.GetFloat(mRoot, "GradientCenterY", 0.5f); } }
+
+		public object GetDefaultValue(string name)
+		{
+			string v;
+			return sDefaults.TryGetValue(name, out v) ? v : null;
+		}
+
+		public object GetDefaultValue(PropertyPath path, object defValue)
+		{
+			return path.TryGetAt(0) == "attribute" ? GetDefaultValue(path.Last) ?? defValue : defValue;
+		}
+
+		/// <summary>Takes the attribute paths (the gradient's own); false for anything else.</summary>
+		public bool OnSetProperty(PropertyPath path, object value)
+		{
+			if (path.TryGetAt(0) != "attribute")
+				return false;
+			Shape.SetAttr(mRoot, path.Last, value == null ? null : Value.GetStringValue(value));
+			return true;
+		}
+
+		public bool OnGetProperty(PropertyPath path, object defValue, out object result)
+		{
+			result = null;
+			if (path.TryGetAt(0) == "prop" && path.Last == "ComputedGradientColors")
+			{
+				result = Shape.GetAttr(mRoot, "GradientBlend", null) ?? defValue;
+				return true;
+			}
+			if (path.TryGetAt(0) != "attribute")
+				return false;
+			result = Shape.GetAttr(mRoot, path.Last, null) ?? defValue;
+			return true;
+		}
+
+		public void SetProperty(PropertyPath path, object value)
+		{
+			OnSetProperty(path, value);
+		}
+
+		public object TryGetProperty(PropertyPath path, object defaultValue)
+		{
+			object r;
+			return OnGetProperty(path, defaultValue, out r) ? r : defaultValue;
+		}
+
+		/// <summary>The gradient's brush for the path's bounds.</summary>
+		public Brush CreateBrush(ShapePaintEventArgs se, GraphicsPath path)
+		{
+			RectangleF r = path.GetBounds();
+			BackgroundType type = Style.ParseBackgroundType(GetSourceAttribute("BackgroundType", null), BackgroundType.TopToBottom);
+			Color c1 = Style.ParseColor(GetSourceAttribute("BackgroundColor", null), Color.White);
+			Color c2 = Style.ParseColor(GetSourceAttribute("BackgroundColorAlt", null), Color.RoyalBlue);
+			return CreateBrush(mRoot, r, type, c1, c2);
+		}
+
+		/// <summary>A gradient brush from Gradient* attributes of a node (a gradient or a shape), or null when the type is no gradient.</summary>
+		internal static Brush CreateBrush(XmlNode attrs, RectangleF r, BackgroundType type, Color c1, Color c2)
+		{
+			if (r.Width < 1) r.Width = 1;
+			if (r.Height < 1) r.Height = 1;
+			Brush brush;
+			if (type == BackgroundType.Path || type == BackgroundType.RadialULtoLR || type == BackgroundType.RadialLRtoUL)
+			{
+				GraphicsPath p = new GraphicsPath();
+				p.AddEllipse(r);
+				PathGradientBrush pb = new PathGradientBrush(p);
+				pb.CenterPoint = new PointF(r.X + r.Width * Shape.GetFloat(attrs, "GradientCenterX", 0.5f), r.Y + r.Height * Shape.GetFloat(attrs, "GradientCenterY", 0.5f));
+				pb.CenterColor = type == BackgroundType.RadialLRtoUL ? c2 : c1;
+				pb.SurroundColors = new[] { type == BackgroundType.RadialLRtoUL ? c1 : c2 };
+				float fh = Shape.GetFloat(attrs, "GradientFocusScaleH", 0), fv = Shape.GetFloat(attrs, "GradientFocusScaleV", 0);
+				if (fh > 0 || fv > 0)
+					pb.FocusScales = new PointF(fh, fv);
+				ColorBlend cb = ParseBlend(Shape.GetAttr(attrs, "GradientBlend", null), true);
+				if (cb != null)
+					pb.InterpolationColors = cb;
+				brush = pb;
+			}
+			else
+			{
+				float angle;
+				switch (type)
+				{
+					case BackgroundType.LeftToRight: case BackgroundType.Horizontal: case BackgroundType.HorizontalLRtoRL: angle = 0; break;
+					case BackgroundType.RightToLeft: case BackgroundType.Horizontal2: case BackgroundType.HorizontalRLtoLR: angle = 180; break;
+					case BackgroundType.BottomToTop: case BackgroundType.Vertical2: case BackgroundType.VerticalBTtoTB: angle = 270; break;
+					case BackgroundType.TopLeftToBottomRight: case BackgroundType.Diagonal: angle = 45; break;
+					case BackgroundType.BottomLeftToTopRight: case BackgroundType.Diagonal2: angle = 315; break;
+					case BackgroundType.TopToBottom: case BackgroundType.Vertical: case BackgroundType.VerticalTBtoBT: angle = 90; break;
+					default: return null;
+				}
+				angle = Shape.GetFloat(attrs, "GradientAngle", angle);
+				LinearGradientBrush lb = new LinearGradientBrush(r, c1, c2, angle, Value.GetBooleanValue(Shape.GetAttr(attrs, "GradientAngleIsScalable", null), false));
+				ColorBlend cb = ParseBlend(Shape.GetAttr(attrs, "GradientBlend", null), false);
+				if (cb != null)
+					lb.InterpolationColors = cb;
+				if (Value.GetBooleanValue(Shape.GetAttr(attrs, "GradientEnableSigmaBellShape", null), false))
+					lb.SetSigmaBellShape(Shape.GetFloat(attrs, "GradientShapeFocus", 1), Shape.GetFloat(attrs, "GradientShapeScale", 1));
+				else if (Value.GetBooleanValue(Shape.GetAttr(attrs, "GradientEnableTriangularShape", null), false))
+					lb.SetBlendTriangularShape(Shape.GetFloat(attrs, "GradientShapeFocus", 1), Shape.GetFloat(attrs, "GradientShapeScale", 1));
+				WrapMode wm;
+				if (Enum.TryParse(Shape.GetAttr(attrs, "GradientWrapMode", "Tile"), true, out wm) && wm != WrapMode.Clamp)
+					lb.WrapMode = wm;
+				brush = lb;
+			}
+			return brush;
+		}
+
+		/// <summary>"position:color[:factor];…" stops, positions 0..1; null when fewer than two.</summary>
+		static ColorBlend ParseBlend(string s, bool reverse)
+		{
+			if (string.IsNullOrEmpty(s))
+				return null;
+			List<float> pos = new List<float>();
+			List<Color> colors = new List<Color>();
+			foreach (string stop in s.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] p = stop.Split(':');
+				if (p.Length < 2)
+					continue;
+				pos.Add(Math.Min(Math.Max((float)Value.GetDoubleValue(p[0], 0), 0), 1));
+				colors.Add(Style.ParseColor(p[1], Color.Black));
+			}
+			if (pos.Count < 2)
+				return null;
+			if (reverse)
+			{
+				pos.Reverse();
+				colors.Reverse();
+				for (int i = 0; i < pos.Count; i++)
+					pos[i] = 1 - pos[i];
+			}
+			pos[0] = 0;
+			pos[pos.Count - 1] = 1;
+			return new ColorBlend(pos.Count) { Positions = pos.ToArray(), Colors = colors.ToArray() };
+		}
+	}
+
+	/// <summary>Shows a gradient filling an oval or a rectangle (ShapeTypeSource), for the gradient editor.</summary>
+	public class GradientPreviewControl : Panel
+	{
+		GradientFile mGradient;
+
+		public GradientPreviewControl()
+		{
+			DoubleBuffered = true;
+		}
+
+		public GradientFile GradientFile { get { return mGradient; } set { mGradient = value; Invalidate(); } }
+		public string ShapeTypeSource { get; set; }
+		public Color PreviewColor { get; set; }
+		public bool UseAltHotState { get; set; }
+		public bool AlwaysUseAltHotState { get; set; }
+		public object Value { get; set; }
+
+		public void LoadPreview(GradientFile gradient)
+		{
+			GradientFile = gradient;
+		}
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			base.OnPaint(e);
+			if (mGradient == null)
+				return;
+			Rectangle r = ClientRectangle;
+			r.Inflate(-8, -8);
+			if (r.Width < 2 || r.Height < 2)
+				return;
+			using (GraphicsPath p = new GraphicsPath())
+			{
+				if (ShapeTypeSource == "Oval")
+					p.AddEllipse(r);
+				else
+					p.AddRectangle(r);
+				ShapePaintEventArgs se = new ShapePaintEventArgs(e, this);
+				using (Brush b = mGradient.CreateBrush(se, p))
+				{
+					if (b != null)
+						e.Graphics.FillPath(b, p);
+				}
+				using (Pen pen = new Pen(PreviewColor.IsEmpty ? Color.Gray : PreviewColor))
+					e.Graphics.DrawPath(pen, p);
+			}
+		}
+	}
+}

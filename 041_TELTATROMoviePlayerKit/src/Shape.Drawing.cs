@@ -1,0 +1,513 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.Drawing.Text;
+using System.Text;
+using System.Xml;
+using TELTATRO.AppKit;
+using TELTATRO.CoreKit;
+using TELTATRO.XmlKit;
+
+namespace TELTATRO.MoviePlayerKit
+{
+	public enum CellState { Normal, Hover, Pressed }
+
+	public partial class Shape
+	{
+		#region Drawing
+
+		public Style Style
+		{
+			get
+			{
+				if (mStyle == null)
+					mStyle = CreateStyle();
+				return mStyle;
+			}
+		}
+
+		/// <summary>Paints the shape in a view: skipped when hidden, unless the view shows invisible elements.</summary>
+		public virtual void OnPaint(ShapePaintEventArgs se)
+		{
+			if ((Hidden || ConditionallyHidden) && !se.ShowInvisibleElements)
+				return;
+			string state = se.HotShape == this && se.Selection == null ? "Hover" : "";
+			Paint(se.InnerContext.InnerGraphics, se.Image, state, se.ImagePosition);
+			if (se.DrawTrajectories && TrajectoryCurve != null && se.Selection != null && se.Selection.Contains(this))
+				TrajectoryCurve.Draw(se.InnerContext.InnerGraphics, false);
+			if (se.DrawActionIndicators && ShapeState != ShapeState.Normal)
+				PaintStateIndicator(se.InnerContext.InnerGraphics);
+		}
+
+		/// <summary>The selection frame and the knobbies of a selected shape.</summary>
+		public virtual void OnPaintSelected(ShapePaintEventArgs se)
+		{
+			if (se.Selection == null || !se.Selection.Contains(this))
+				return;
+			Graphics g = se.InnerContext.InnerGraphics;
+			using (Pen pen = new Pen(SystemColors.Highlight, 1))
+			{
+				pen.DashStyle = DashStyle.Dot;
+				g.DrawPath(pen, GraphicsPath);
+			}
+			for (int i = 0; i < mKnobbies.Count; i++)
+				mKnobbies[i].Draw(g, i == mSelectedKnobbie || mKnobbies[i] == se.HotKnobbie);
+			foreach (Knobbie k in mInsertKnobbies)
+				k.Draw(g, k == se.HotKnobbie);
+		}
+
+		void PaintStateIndicator(Graphics g)
+		{
+			RectangleF r = GetPathBounds();
+			Color c = ShapeState == ShapeState.Error ? Color.Red : Color.Orange;
+			using (Brush b = new SolidBrush(c))
+				g.FillEllipse(b, r.Right - 6, r.Top - 6, 12, 12);
+		}
+
+		/// <summary>Draws the shape on a context; the image is the picture under the shapes, for effects.</summary>
+		public void Draw(DrawContext dc, Image image)
+		{
+			if (Hidden)
+				return;
+			Paint(dc.InnerGraphics, image, "", Point.Empty);
+		}
+
+		/// <summary>Shadow, effects on the picture under the shape, fill, outline, then text.</summary>
+		protected internal virtual void Paint(Graphics g, Image image, string state, Point imagePosition)
+		{
+			GraphicsPath path = GraphicsPath;
+			if (path.PointCount == 0)
+				return;
+			Style st = Style;
+			if (st.EnableShadow)
+			{
+				GraphicsState gs = g.Save();
+				g.TranslateTransform(st.ShadowDX, st.ShadowDY);
+				Color sc = Color.FromArgb((int)(255 * (1 - Math.Min(Math.Max(st.ShadowTransparency, 0), 1))), st.ShadowColor);
+				using (Brush b = new SolidBrush(sc))
+				{
+					if (FillsPath)
+						g.FillPath(b, path);
+					else
+						using (Pen p = new Pen(b, Math.Max(st.LineWidth, 1)))
+							g.DrawPath(p, path);
+				}
+				g.Restore(gs);
+			}
+			if (image != null && FillsPath)
+				PaintEffects(g, image);
+			if (FillsPath && st.PaintsBackground)
+			{
+				using (Brush b = st.CreateBrush(path.GetBounds(), state))
+					g.FillPath(b, path);
+			}
+			if (st.LineWidth > 0)
+			{
+				using (Pen pen = st.CreatePen(state))
+					g.DrawPath(pen, path);
+			}
+			PaintText(g, state);
+		}
+
+		/// <summary>
+		/// The picture inside the outline: magnified (zoom), blurred (blur inside), or plain where
+		/// the effect (blur, shade, gray scale) is on the picture outside the shape.
+		/// </summary>
+		protected void PaintEffects(Graphics g, Image image)
+		{
+			Style st = Style;
+			bool outside = st.EnableBlurEffect || st.EnableShadeEffect || st.EnableGrayScaleEffect;
+			if (!outside && !st.EnableBlurInsideEffect && !st.EnableZoomEffect)
+				return;
+			RectangleF r = GetPathBounds();
+			if (r.Width < 1 || r.Height < 1)
+				return;
+			GraphicsState gs = g.Save();
+			g.SetClip(GraphicsPath, CombineMode.Intersect);
+			if (st.EnableZoomEffect)
+			{
+				float f = Math.Max(st.ZoomEffectFactor, 1);
+				float w = r.Width / f, h = r.Height / f;
+				g.DrawImage(image, r, new RectangleF(r.X + (r.Width - w) / 2, r.Y + (r.Height - h) / 2, w, h), GraphicsUnit.Pixel);
+			}
+			else if (st.EnableBlurInsideEffect)
+			{
+				using (Bitmap part = ImageEffects.Crop(image, Rectangle.Round(r)))
+				using (Bitmap fx = ImageEffects.Blur(part, Math.Max(st.ImageBlurFactor, 1)))
+					g.DrawImage(fx, Rectangle.Round(r));
+			}
+			else
+				g.DrawImage(image, r, r, GraphicsUnit.Pixel);
+			g.Restore(gs);
+		}
+
+		/// <summary>The text, with variables resolved, in the text bounds, rotated with the shape.</summary>
+		protected virtual void PaintText(Graphics g, string state)
+		{
+			string text = DisplayText;
+			if (string.IsNullOrEmpty(text) || !SupportsText)
+				return;
+			Style st = Style;
+			GraphicsState gs = g.Save();
+			RectangleF r = DefiningRectangle;
+			if (Rotation != 0)
+			{
+				g.TranslateTransform(r.X + r.Width / 2, r.Y + r.Height / 2);
+				g.RotateTransform(Rotation);
+				g.TranslateTransform(-(r.X + r.Width / 2), -(r.Y + r.Height / 2));
+			}
+			Color color = state == "Hover" ? st.HoverColor : state == "Pressed" ? st.PressedColor : st.Color;
+			using (Brush b = new SolidBrush(color))
+			using (StringFormat sf = st.CreateStringFormat())
+				g.DrawString(text, st.Font, b, TextBounds, sf);
+			g.Restore(gs);
+		}
+
+		/// <summary>The plain text with the collection's variables filled in.</summary>
+		public string DisplayText
+		{
+			get
+			{
+				string text = Text;
+				if (!string.IsNullOrEmpty(text) && mShapes != null && mShapes.VariableFormatter != null && text.Contains(VariableFormatter.Start))
+					text = mShapes.VariableFormatter.Format(text);
+				return text;
+			}
+		}
+
+		/// <summary>The background shape of a canvas paints the page background in a rectangle.</summary>
+		public void PaintCanvas(DrawContext dc, Rectangle r)
+		{
+			Style.DrawBackground(dc, r, 0);
+		}
+
+		/// <summary>The shape alone on a transparent bitmap of its display rectangle.</summary>
+		public Bitmap CreateAsBitmap()
+		{
+			Rectangle r = GetDisplayRect();
+			Bitmap bm = new Bitmap(Math.Max(r.Width, 1), Math.Max(r.Height, 1), PixelFormat.Format32bppArgb);
+			using (Graphics g = Graphics.FromImage(bm))
+			{
+				g.SmoothingMode = SmoothingMode.AntiAlias;
+				g.TranslateTransform(-r.X, -r.Y);
+				Paint(g, null, "", Point.Empty);
+			}
+			return bm;
+		}
+
+		/// <summary>A 32×32 preview for menus.</summary>
+		public Bitmap AquirePreviewBitmap()
+		{
+			using (Bitmap full = CreateAsBitmap())
+			{
+				Bitmap bm = new Bitmap(32, 32);
+				using (Graphics g = Graphics.FromImage(bm))
+				{
+					float f = Math.Min(32f / full.Width, 32f / full.Height);
+					g.DrawImage(full, (32 - full.Width * f) / 2, (32 - full.Height * f) / 2, full.Width * f, full.Height * f);
+				}
+				return bm;
+			}
+		}
+
+		/// <summary>The shape's image as a texture sample (the picture of an image shape, else the drawn shape).</summary>
+		public virtual Bitmap AsTextureBitmap
+		{
+			get { return CreateAsBitmap(); }
+		}
+
+		/// <summary>The text alone on a bitmap of the text bounds, in the state's font and colour.</summary>
+		public Bitmap CreateTextBitmap(Color background, CellState state, bool enableAutoScale, TextRenderingHint hint)
+		{
+			RectangleF tb = TextBounds;
+			Bitmap bm = new Bitmap(Math.Max((int)Math.Ceiling(tb.Width), 1), Math.Max((int)Math.Ceiling(tb.Height), 1));
+			Style st = Style;
+			using (Graphics g = Graphics.FromImage(bm))
+			using (StringFormat sf = st.CreateStringFormat())
+			{
+				g.Clear(background);
+				g.TextRenderingHint = hint;
+				Font font = st.Font;
+				bool own = false;
+				if (state != CellState.Normal)
+				{
+					string p = state.ToString();
+					font = Style.CreateFont(st.FontFamily, p == "Hover" ? st.HoverFontSize : st.PressedFontSize,
+						p == "Hover" ? st.HoverFontWeight : st.PressedFontWeight, p == "Hover" ? st.HoverFontStyle : st.PressedFontStyle, st.Underline);
+					own = true;
+				}
+				Color c = state == CellState.Hover ? st.HoverColor : state == CellState.Pressed ? st.PressedColor : st.Color;
+				using (Brush b = new SolidBrush(c))
+					g.DrawString(DisplayText ?? "", font, b, new RectangleF(0, 0, bm.Width, bm.Height), sf);
+				if (own)
+					font.Dispose();
+			}
+			return bm;
+		}
+
+		/// <summary>Rich text rendered through XAML needs WPF, which this build does not run: null, so callers use GDI+.</summary>
+		public Bitmap TryCreateXamlRenderedTextBitmap(CellState state)
+		{
+			return null;
+		}
+
+		#endregion
+
+		#region Timing and animation
+
+		/// <summary>The frame's length in milliseconds, from TimeSpan (ms) on the frame (or movie) above the shape.</summary>
+		public int FrameTimeLength
+		{
+			get
+			{
+				for (XmlNode n = mSource == null ? null : mSource.ParentNode; n != null && n.NodeType == XmlNodeType.Element; n = n.ParentNode)
+				{
+					string s = GetAttr(n, "TimeSpan", null);
+					if (s != null)
+						return (int)Math.Round(Value.GetDoubleValue(s, 3000));
+				}
+				return 3000;
+			}
+		}
+
+		/// <summary>StartTime and EndTime are fractions of the frame length.</summary>
+		public float StartTimePercent
+		{
+			get
+			{
+				float f = GetFloat(mSource, "StartTime", 0);
+				return float.IsNaN(f) ? 0 : Math.Min(Math.Max(f, 0), 1);
+			}
+		}
+
+		public float EndTimePercent
+		{
+			get { return Math.Min(Math.Max(GetFloat(mSource, "EndTime", 1), StartTimePercent), 1); }
+		}
+
+		public int ComputedStartTime { get { return (int)Math.Round(FrameTimeLength * StartTimePercent); } }
+		public int ComputedEndTime { get { return (int)Math.Round(FrameTimeLength * EndTimePercent); } }
+		public bool TimeSpanned { get { return GetSourceAttributeBool("TimeSpanned", true); } }
+
+		/// <summary>Milliseconds a shape with its own duration (typing box, cursor) takes.</summary>
+		public int ShapeTimeSpan
+		{
+			get { return (int)Math.Round(GetSourceAttributeDouble("ShapeTimeSpanSeconds", ComputedEndTime / 1000.0 - ComputedStartTime / 1000.0) * 1000); }
+		}
+
+		Animation mAnimation, mInAnimation, mOutAnimation;
+
+		/// <summary>Reads the Animation, InAnimation and OutAnimation function calls and the trajectory.</summary>
+		public void LoadAnimation()
+		{
+			mAnimation = Animation.Create(GetAttr(mSource, "Animation", null));
+			mInAnimation = Animation.Create(GetAttr(mSource, "InAnimation", null));
+			mOutAnimation = Animation.Create(GetAttr(mSource, "OutAnimation", null));
+			mTrajectory = null;
+		}
+
+		public Animation Animation { get { if (mAnimation == null) LoadAnimation(); return mAnimation; } }
+		public Animation InAnimation { get { if (mInAnimation == null) mInAnimation = Animation.Create(GetAttr(mSource, "InAnimation", null)); return mInAnimation; } }
+		public Animation OutAnimation { get { if (mOutAnimation == null) mOutAnimation = Animation.Create(GetAttr(mSource, "OutAnimation", null)); return mOutAnimation; } }
+
+		/// <summary>The path a moving shape follows: from its place to AnimationEndX/Y, through AnimationCoordinates.</summary>
+		public BezierCurve TrajectoryCurve
+		{
+			get
+			{
+				if (mTrajectory == null)
+				{
+					string endX = GetAttr(mSource, "AnimationEndX", null);
+					if (endX == null)
+						return null;
+					RectangleF r = DefiningRectangle;
+					List<PointF> pts = new List<PointF>();
+					pts.Add(new PointF(r.X, r.Y));
+					float[] c = ParseFloats(GetAttr(mSource, "AnimationCoordinates", null));
+					for (int i = 0; i + 1 < c.Length; i += 2)
+						pts.Add(new PointF(c[i], c[i + 1]));
+					pts.Add(new PointF(GetFloat(mSource, "AnimationEndX", r.X), GetFloat(mSource, "AnimationEndY", r.Y)));
+					mTrajectory = new BezierCurve(pts);
+				}
+				return mTrajectory;
+			}
+		}
+
+		public bool ContinuesFromLastFrame { get { return GetSourceAttributeBool("ContinueFromLastFrame", false); } }
+		public bool ContinuesToNextFrame { get { return ShapeToContinueTo != null; } }
+
+		/// <summary>The cursor of the previous frame this cursor continues from.</summary>
+		public Shape ShapeToContinueFrom
+		{
+			get { return ContinuesFromLastFrame ? FindInNeighbourFrame(false) : null; }
+		}
+
+		/// <summary>The cursor of the next frame that continues from this one.</summary>
+		public Shape ShapeToContinueTo
+		{
+			get
+			{
+				Shape s = FindInNeighbourFrame(true);
+				return s != null && s.ContinuesFromLastFrame ? s : null;
+			}
+		}
+
+		Shape FindInNeighbourFrame(bool next)
+		{
+			// shape -> layer <Shapes> -> frame <Shapes> -> frame element -> sibling frame
+			XmlNode frame = mSource == null || mSource.ParentNode == null || mSource.ParentNode.ParentNode == null ? null : mSource.ParentNode.ParentNode.ParentNode;
+			if (frame == null)
+				return null;
+			XmlNode other = next ? frame.NextSibling : frame.PreviousSibling;
+			while (other != null && other.Name != frame.Name)
+				other = next ? other.NextSibling : other.PreviousSibling;
+			if (other == null)
+				return null;
+			string type = GetAttr(mSource, "Type", null);
+			foreach (XmlNode n in other.SelectNodes("Shapes/Shapes/Shape"))
+			{
+				if (GetAttr(n, "Type", null) == type)
+					return CreateShape(n);
+			}
+			return null;
+		}
+
+		/// <summary>The rollover captions whose Target is this shape.</summary>
+		public IList<Shape> GetRolloverShapes()
+		{
+			return CollectTargeting("RolloverCaption");
+		}
+
+		protected IList<Shape> CollectTargeting(string type)
+		{
+			List<Shape> list = new List<Shape>();
+			string name = GetAttr(mSource, "Name", null);
+			if (string.IsNullOrEmpty(name) || mShapes == null)
+				return list;
+			foreach (Shape s in mShapes)
+			{
+				if (GetAttr(s.XmlSource, "Type", null) == type && GetAttr(s.XmlSource, "Target", null) == name)
+					list.Add(s);
+			}
+			return list;
+		}
+
+		/// <summary>Effects that need the picture under the shape can't be output as vectors: the frame is prerendered.</summary>
+		public bool NeedsPrecompile()
+		{
+			Style st = Style;
+			return st.EnableBlurEffect || st.EnableBlurInsideEffect || st.EnableShadeEffect || st.EnableGrayScaleEffect || st.EnableZoomEffect;
+		}
+
+		public bool NeedsPrecompiledFrame()
+		{
+			return NeedsPrecompile() && !TimeSpanned;
+		}
+
+		public bool HasSoundEnabled { get { return GetStylePropertyBool("EnableSoundEffect", false); } }
+
+		public string SoundSource { get { return GetStyleProperty("SoundEffect", null); } }
+
+		#endregion
+
+		#region Vector output (MXML, XAML)
+
+		/// <summary>The outline as path data, relative to the location (M, L, C, Z).</summary>
+		public string GetPathData(PointF origin)
+		{
+			StringBuilder sb = new StringBuilder();
+			GraphicsPath path = GraphicsPath;
+			if (path.PointCount == 0)
+				return "";
+			PointF[] pts = path.PathPoints;
+			byte[] types = path.PathTypes;
+			for (int i = 0; i < pts.Length; i++)
+			{
+				int t = types[i] & 0x7;
+				string xy = Fmt(Math.Round(pts[i].X - origin.X, 2)) + "," + Fmt(Math.Round(pts[i].Y - origin.Y, 2));
+				if (t == 0)
+					sb.Append("M " + xy + " ");
+				else if (t == 3 && i + 2 < pts.Length)
+				{
+					sb.Append("C " + xy + " " + Fmt(Math.Round(pts[i + 1].X - origin.X, 2)) + "," + Fmt(Math.Round(pts[i + 1].Y - origin.Y, 2)) + " "
+						+ Fmt(Math.Round(pts[i + 2].X - origin.X, 2)) + "," + Fmt(Math.Round(pts[i + 2].Y - origin.Y, 2)) + " ");
+					i += 2;
+				}
+				else
+					sb.Append("L " + xy + " ");
+				if ((types[i] & 0x80) != 0)
+					sb.Append("Z ");
+			}
+			return sb.ToString().Trim();
+		}
+
+		/// <summary>A spark Path in the group with the outline's data.</summary>
+		public XmlNode AddMxmlPath(XmlNode group, Point location)
+		{
+			XmlElement path = group.OwnerDocument.CreateElement("s", "Path", "library://ns.adobe.com/flex/spark");
+			path.SetAttribute("data", GetPathData(location));
+			group.AppendChild(path);
+			return path;
+		}
+
+		/// <summary>A XAML Path in the canvas with the outline's data.</summary>
+		public XamlXmlNodeWrapper AddXamlPath(XamlXmlNodeWrapper canvas, Point location)
+		{
+			XamlXmlNodeWrapper path = canvas.AddChild("Path");
+			((XmlElement)path.Node).SetAttribute("Data", GetPathData(location));
+			return path;
+		}
+
+		/// <summary>A second XAML Path on top, for the line drawn over effects.</summary>
+		public XamlXmlNodeWrapper AddXamlOverlayPath(XamlXmlNodeWrapper canvas, Point location)
+		{
+			return AddXamlPath(canvas, location);
+		}
+
+		/// <summary>Rich text goes to XAML as text runs of a TextBlock; null when the shape has no rich text.</summary>
+		public XamlXmlNodeWrapper TryAddRtfToXaml(XamlXmlNodeWrapper canvas)
+		{
+			if (!HasRtf)
+				return null;
+			XamlXmlNodeWrapper block = canvas.AddChild("TextBlock");
+			XmlElement el = (XmlElement)block.Node;
+			el.SetAttribute("TextWrapping", "Wrap");
+			foreach (RtfText.Run run in RtfText.Parse(Rtf))
+			{
+				XmlElement r = el.OwnerDocument.CreateElement("Run", el.NamespaceURI);
+				r.SetAttribute("Text", run.Text);
+				if (run.Bold) r.SetAttribute("FontWeight", "Bold");
+				if (run.Italic) r.SetAttribute("FontStyle", "Italic");
+				if (run.Underline) r.SetAttribute("TextDecorations", "Underline");
+				if (run.Size > 0) r.SetAttribute("FontSize", Fmt(run.Size * 96 / 72.0));
+				el.AppendChild(r);
+			}
+			return block;
+		}
+
+		/// <summary>Plain text as a XAML TextBlock in the state's font.</summary>
+		public XamlXmlNodeWrapper TryAddTextToXaml(XamlXmlNodeWrapper canvas, CellState state)
+		{
+			string text = DisplayText;
+			if (string.IsNullOrEmpty(text))
+				return null;
+			Style st = Style;
+			XamlXmlNodeWrapper block = canvas.AddChild("TextBlock");
+			XmlElement el = (XmlElement)block.Node;
+			el.SetAttribute("Text", text);
+			el.SetAttribute("TextWrapping", "Wrap");
+			el.SetAttribute("FontFamily", st.FontFamily);
+			el.SetAttribute("FontSize", Fmt((state == CellState.Hover ? st.HoverFontSize : state == CellState.Pressed ? st.PressedFontSize : st.FontSize) * 96 / 72.0));
+			el.SetAttribute("FontWeight", state == CellState.Hover ? st.HoverFontWeight : state == CellState.Pressed ? st.PressedFontWeight : st.FontWeight);
+			el.SetAttribute("FontStyle", state == CellState.Hover ? st.HoverFontStyle : state == CellState.Pressed ? st.PressedFontStyle : st.FontStyle);
+			Color c = state == CellState.Hover ? st.HoverColor : state == CellState.Pressed ? st.PressedColor : st.Color;
+			el.SetAttribute("Foreground", "#" + c.A.ToString("X2") + c.R.ToString("X2") + c.G.ToString("X2") + c.B.ToString("X2"));
+			el.SetAttribute("TextAlignment", st.TextAlign == StringAlignment.Near ? "Left" : st.TextAlign == StringAlignment.Far ? "Right" : "Center");
+			return block;
+		}
+
+		#endregion
+	}
+}
