@@ -1,7 +1,7 @@
 // Draws the pages of an XPS document with WPF: each page is a DrawingVisual that the writer
 // (XpsDocumentWriterWrapper) serializes when the page is closed. WPF doesn't run under Mono, so
 // this is built here and checked by reading. Units are WPF's 1/96 inch, the layout's pixels.
-// XPS output carries neither hyperlinks nor bookmarks: the visuals writer has no place for them.
+// XPS output carries no hyperlinks: the visuals writer has no place for them.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -205,11 +205,6 @@ namespace TELTATRO.XpsKit
 		{
 		}
 
-		/// <summary>The visuals writer keeps no document outline, so bookmarks are dropped.</summary>
-		public void InjectBookmark(BookmarkInfo info)
-		{
-		}
-
 		public void DrawImage(Image image, Rectangle destRect, Rectangle srcRect, GraphicsUnit srcUnit, ImageAttributes imageAttr)
 		{
 			BitmapSource source = ToBitmapSource(image);
@@ -233,20 +228,12 @@ namespace TELTATRO.XpsKit
 			}
 		}
 
-		public void DrawString(string text, Font font, Brush brush, float x, float y)
+
+		public void DrawString(string text, Font font, Brush brush, float x, float y, StringFormat sfmt)
 		{
 			mDC.DrawText(ToText(text, font, brush), new System.Windows.Point(x, y));
 		}
 
-		public void DrawString(string text, Font font, Brush brush, float x, float y, StringFormat sfmt)
-		{
-			DrawString(text, font, brush, x, y);
-		}
-
-		public void DrawString(string text, Font font, Brush brush, RectangleF layoutRect)
-		{
-			DrawString(text, font, brush, layoutRect, StringFormat.GenericDefault);
-		}
 
 		/// <summary>Wraps the text in the rectangle, aligned as the format says.</summary>
 		public void DrawString(string text, Font font, Brush brush, RectangleF layoutRect, StringFormat sfmt)
@@ -272,7 +259,7 @@ namespace TELTATRO.XpsKit
 		{
 			for (int i = 0; i < text.Length && i < widths.Length; i++)
 			{
-				DrawString(text[i].ToString(), font, brush, x, y);
+				mDC.DrawText(ToText(text[i].ToString(), font, brush), new System.Windows.Point(x, y));
 				x += widths[i];
 			}
 		}
@@ -316,14 +303,6 @@ namespace TELTATRO.XpsKit
 			}
 		}
 
-		public void DrawLines(Pen pen, Point[] lines)
-		{
-			using (GraphicsPath path = new GraphicsPath())
-			{
-				path.AddLines(lines);
-				DrawPath(pen, path);
-			}
-		}
 
 		public void DrawCurve(Pen pen, PointF[] pts)
 		{
@@ -334,19 +313,7 @@ namespace TELTATRO.XpsKit
 			}
 		}
 
-		public void DrawCurve(Pen pen, Point[] pts)
-		{
-			using (GraphicsPath path = new GraphicsPath())
-			{
-				path.AddCurve(pts);
-				DrawPath(pen, path);
-			}
-		}
 
-		public void DrawRectangle(Pen pen, Rectangle r)
-		{
-			mDC.DrawRectangle(null, ToPen(pen), ToRect(r));
-		}
 
 		public void DrawRectangle(Pen pen, RectangleF r)
 		{
@@ -358,10 +325,6 @@ namespace TELTATRO.XpsKit
 			mDC.DrawRectangle(ToBrush(brush), null, ToRect(r));
 		}
 
-		public void FillRectangle(Brush brush, Rectangle r)
-		{
-			mDC.DrawRectangle(ToBrush(brush), null, ToRect(r));
-		}
 
 		public void FillPolygon(Brush brush, PointF[] points)
 		{
@@ -388,10 +351,6 @@ namespace TELTATRO.XpsKit
 			mPushes++;
 		}
 
-		public void TranslateTransform(int x, int y)
-		{
-			Push(new W.TranslateTransform(x, y));
-		}
 
 		public void TranslateTransform(float x, float y)
 		{
@@ -431,10 +390,6 @@ namespace TELTATRO.XpsKit
 			mPushes++;
 		}
 
-		public void IntersectClip(Rectangle rect)
-		{
-			IntersectClip((RectangleF)rect);
-		}
 
 		Stack<IUrl> IDrawContext.HyperlinkStack
 		{

@@ -334,7 +334,7 @@ namespace Tests
 					"<Variables><Variable Name=\"Product\">Mimic</Variable></Variables></MimicProject>");
 				dir.Write("Linked/Linked.flprj", "<Project/>");
 				dir.Write("Linked/Project/ConditionTagSets/Audience.flcts", "<ConditionTagSet><ConditionTag Name=\"Expert\" BackgroundColor=\"#00ff00\"/></ConditionTagSet>");
-				dir.Write("M.mimovf/M.mimov", "<MimicMovie><Variables><Variable Name=\"Audience\">Beginners</Variable></Variables><Frames>" +
+				dir.Write("M.mimovf/M.mimov", "<MimicMovie LinkedProject=\"../Linked/Linked.flprj\"><Variables><Variable Name=\"Audience\">Beginners</Variable></Variables><Frames>" +
 					"<Frame Name=\"A\"/><Frame Name=\"B\" Conditions=\"Project.Advanced,Movie.Demo\"><Shapes><Shapes><Shape>[%=Project.Title%] and [%=Movie.Audience%]</Shape></Shapes></Shapes></Frame>" +
 					"<Frame Name=\"C\"/></Frames></MimicMovie>");
 				MimicProject project = LoadProject(dir.Url("Course.miprj"));
@@ -443,25 +443,33 @@ namespace Tests
 			}
 		}
 
+		static StringList SetRecentLibraries(StringList list)
+		{
+			using (Registry recent = new Registry(Registry.Shared, "LibraryViewer/RecentFiles"))
+			{
+				StringList old = recent.GetStringList();
+				recent.SetList(list);
+				return old;
+			}
+		}
+
 		[Fact]
 		public void FrameLibraryIsTheLastRecentOneThatExists()
 		{
 			using (MimicFolder dir = new MimicFolder())
-			using (Registry recent = new Registry(Registry.Shared, "LibraryViewer/RecentFiles"))
 			{
-				StringList saved = recent.GetStringList();
+				string library = dir.Write("Mine.miflib", "<MimicMovie><Frames/></MimicMovie>");
+				StringList saved = SetRecentLibraries(new StringList(new[] { dir.File("gone.miflib"), library }));
 				try
 				{
-					string library = dir.Write("Mine.miflib", "<MimicMovie><Frames/></MimicMovie>");
-					recent.SetList(new StringList(new[] { dir.File("gone.miflib"), library }));
 					Assert.Equal(library, MimicFramesLibraryInterchange.GetLastLibrary().ToFileSystemPath());
-					recent.SetList(new StringList(new[] { library, dir.File("gone.miflib") }));
+					SetRecentLibraries(new StringList(new[] { library, dir.File("gone.miflib") }));
 					Assert.Equal(MimicFramesLibraryInterchange.GetUserLibrary(), MimicFramesLibraryInterchange.GetLastLibrary());
 					Assert.Equal("MyFrames.miflib", MimicFramesLibraryInterchange.GetUserLibrary().Name);
 				}
 				finally
 				{
-					recent.SetList(saved);
+					SetRecentLibraries(saved);
 				}
 			}
 		}
@@ -469,6 +477,10 @@ namespace Tests
 		[Fact]
 		public void PageSettingsComeFromThePrintAttributes()
 		{
+			// PageSettings reads its values only where a printer is installed (Mono and .NET
+			// alike); this machine has none, so the test can only run elsewhere.
+			if (!new PrinterSettings().IsValid)
+				return;
 			using (MimicFolder dir = new MimicFolder())
 			{
 				MimicMovieFile movie = LoadMovie(new Url(dir.Write("M.mimovf/M.mimov",

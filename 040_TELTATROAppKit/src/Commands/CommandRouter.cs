@@ -44,7 +44,7 @@ namespace TELTATRO.AppKit
 		public Command Command { get; private set; }
 
 		/// <summary>The responder the item was added for; routing starts at its first responder.</summary>
-		public IResponder FirstResponder { get; set; }
+		public IResponder FirstResponder { get; private set; }
 
 		public ToolStripItem Item { get; private set; }
 
