@@ -3,6 +3,7 @@
 using System.IO;
 using System.IO.Packaging;
 using System.Printing;
+using System.Windows.Documents.Serialization;
 using System.Windows.Media;
 using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
@@ -20,7 +21,7 @@ namespace TELTATRO.XpsKit
 		private readonly IUrl mPackageName;
 		private XpsDocument mDocument;
 		private XpsDocumentWriter mWriter;
-		private SerializingVisualsCollator mCollator;
+		private SerializerWriterCollator mCollator;
 
 		public XpsDocumentWriterWrapper(IUrl package)
 		{
@@ -45,7 +46,7 @@ namespace TELTATRO.XpsKit
 
 		public void OpenFixedDocument()
 		{
-			mCollator = (SerializingVisualsCollator)mWriter.CreateVisualsCollator();
+			mCollator = mWriter.CreateVisualsCollator();
 			mCollator.BeginBatchWrite();
 		}
 

@@ -16,13 +16,13 @@ using System.Windows.Media.Imaging;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
 using Brush = System.Drawing.Brush;
+using Brushes = System.Drawing.Brushes;
+using DashStyle = System.Drawing.Drawing2D.DashStyle;
 using Color = System.Drawing.Color;
 using Font = System.Drawing.Font;
 using Image = System.Drawing.Image;
 using Pen = System.Drawing.Pen;
-using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
-using Size = System.Drawing.Size;
 using W = System.Windows.Media;
 
 namespace TELTATRO.XpsKit
@@ -388,19 +388,6 @@ namespace TELTATRO.XpsKit
 		{
 			mDC.PushClip(new RectangleGeometry(ToRect(rect)));
 			mPushes++;
-		}
-
-
-		Stack<IUrl> IDrawContext.HyperlinkStack
-		{
-			get { return base.HyperlinkStack; }
-			set { base.HyperlinkStack = value; }
-		}
-
-		DrawContext IDrawContext.OuterContext
-		{
-			get { return base.OuterContext; }
-			set { base.OuterContext = value; }
 		}
 
 		#endregion

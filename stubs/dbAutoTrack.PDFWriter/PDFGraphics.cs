@@ -115,10 +115,10 @@ namespace dbAutoTrack.PDFWriter.Graphics
 			G.TranslateTransform(x, y);
 		}
 
-		/// <summary>Turns by the angle in degrees about (x, y), clockwise as on the screen.</summary>
+		/// <summary>Turns by the angle in degrees about (x, y), counterclockwise as angles go in PDF.</summary>
 		public void SetRotateTransform(float x, float y, float angle)
 		{
-			G.RotateAtTransform(angle, new XPoint(x, y));
+			G.RotateAtTransform(-angle, new XPoint(x, y));
 		}
 
 		public void SaveState()

@@ -289,6 +289,31 @@ namespace Tests
 		}
 
 		[Fact]
+		public void FramePreviewLaysTheMastersOverTheFrameAndOnlyShrinks()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				using (Bitmap red = Filled(Color.Red))
+					red.Save(dir.File("red.png"));
+				using (Bitmap blue = Filled(Color.Blue))
+					blue.Save(dir.File("blue.png"));
+				MimicMovieFile movie = LoadMovie(new Url(dir.Write("M.mimov",
+					"<MimicMovie Width=\"40\" Height=\"30\"><MasterFrames><Frame Name=\"Top\" Bitmap=\"blue.png\"/></MasterFrames>" +
+					"<Frames><Frame Bitmap=\"red.png\"/><Frame Bitmap=\"red.png\" TopMasterFrame=\"Top\"/></Frames></MimicMovie>")));
+				using (Bitmap small = movie.NormalFrames[0].CreatePreviewBitmap(new Rectangle(0, 0, 20, 20)))
+				{
+					Assert.Equal(new Size(20, 15), small.Size);
+					Assert.Equal(Color.Red.ToArgb(), small.GetPixel(10, 7).ToArgb());
+				}
+				using (Bitmap large = movie.NormalFrames[1].CreatePreviewBitmap(new Rectangle(0, 0, 400, 300)))
+				{
+					Assert.Equal(new Size(40, 30), large.Size);
+					Assert.Equal(Color.Blue.ToArgb(), large.GetPixel(20, 15).ToArgb());
+				}
+			}
+		}
+
+		[Fact]
 		public void NewVersionAlignsWithTheOldOneThroughPseudoFrames()
 		{
 			using (MimicFolder dir = new MimicFolder())

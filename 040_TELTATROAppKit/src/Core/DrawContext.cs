@@ -411,6 +411,11 @@ namespace TELTATRO.AppKit
 			mInner.DrawImage(image, destRect, srcRect, srcUnit, imageAttr);
 		}
 
+		public void DrawImage(Image image, Rectangle destRect, int srcX, int srcY, int srcWidth, int srcHeight, GraphicsUnit srcUnit, ImageAttributes imageAttr)
+		{
+			mInner.DrawImage(image, destRect, new Rectangle(srcX, srcY, srcWidth, srcHeight), srcUnit, imageAttr);
+		}
+
 		public void DrawImage(Image image, Rectangle destRect, Rectangle srcRect, GraphicsUnit srcUnit)
 		{
 			mInner.DrawImage(image, destRect, srcRect, srcUnit, null);

@@ -72,14 +72,14 @@ namespace TELTATRO.AppKit
 			return false;
 		}
 
-		// An entry of the recent files (its DefaultArgument is the file).
+		// The recent files: the menu item lists them (Items), an entry opens its file (Argument).
 		protected bool OnFileOpenRecentFileCommand(CommandContext cc)
 		{
 			if (cc.InUpdate)
 			{
 				UrlList urls = RootEditor.GetRecentFiles();
 				cc.Enabled = CanOpenFiles && (cc.Argument is IUrl || urls.Count > 0);
-				if (cc.LoadNewItems)
+				if (cc.LoadNewItems && !(cc.Argument is IUrl))
 				{
 					cc.Items = NewUrlItems(urls);
 				}
@@ -104,48 +104,14 @@ namespace TELTATRO.AppKit
 			return items;
 		}
 
-		// The Recent Files submenu: one entry per file after its last separator.
 		protected bool OnMenuRecentFilesCommand(CommandContext cc)
 		{
 			if (cc.InUpdate)
 			{
 				cc.Enabled = CanOpenFiles;
-				ToolStripDropDownItem menu = cc.SenderItem as ToolStripDropDownItem;
-				if (menu != null)
-				{
-					FillRecentMenu(menu, RootEditor.GetRecentFiles(), delegate { return new FileOpenRecentFileCommand(); });
-				}
 				return true;
 			}
 			return true;
-		}
-
-		internal void FillRecentMenu(ToolStripDropDownItem menu, UrlList urls, Func<Command> newCommand)
-		{
-			ToolStripItemCollection items = menu.DropDownItems;
-			int start = 0;
-			for (int n = 0; n < items.Count; ++n)
-			{
-				if (items[n] is ToolStripSeparator)
-				{
-					start = n + 1;
-				}
-			}
-			while (items.Count > start)
-			{
-				items.RemoveAt(items.Count - 1);
-			}
-			for (int n = 0; n < urls.Count; ++n)
-			{
-				Command command = newCommand();
-				command.DefaultArgument = urls[n];
-				command.Caption = string.Format("&{0} {1}", (n + 1) % 10, urls[n].ToUIString());
-				command.AddTo(this, menu);
-			}
-			if (urls.Count == 0)
-			{
-				newCommand().AddTo(this, menu);
-			}
 		}
 
 		// Shows or hides the tool strip named by the argument.

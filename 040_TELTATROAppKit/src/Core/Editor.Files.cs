@@ -143,7 +143,7 @@ namespace TELTATRO.AppKit
 			return true;
 		}
 
-		public bool SaveAs()
+		internal bool SaveAs()
 		{
 			IUrl url = AskSaveUrl();
 			if (url == null || !ValidateInput() || !SaveTo(TaggedUrl(url)))
@@ -160,7 +160,7 @@ namespace TELTATRO.AppKit
 		}
 
 		// Writes a copy to another file; the editor keeps its own.
-		public bool SaveToCopy()
+		internal bool SaveToCopy()
 		{
 			IUrl url = AskSaveUrl();
 			return url != null && ValidateInput() && SaveTo(TaggedUrl(url));
@@ -269,7 +269,7 @@ namespace TELTATRO.AppKit
 		}
 
 		// Renames the file of the document.
-		public bool Rename(IUrl url)
+		internal bool Rename(IUrl url)
 		{
 			try
 			{
@@ -290,7 +290,7 @@ namespace TELTATRO.AppKit
 		}
 
 		// Reads the document again from its file.
-		public bool Reload()
+		internal bool Reload()
 		{
 			if (mCurrentUrl == null)
 			{
@@ -393,7 +393,7 @@ namespace TELTATRO.AppKit
 			return list;
 		}
 
-		public UrlList GetRecentFiles()
+		internal UrlList GetRecentFiles()
 		{
 			using (Registry registry = GetRecentFilesRegistry())
 			{
@@ -401,7 +401,7 @@ namespace TELTATRO.AppKit
 			}
 		}
 
-		public void SetRecentFiles(UrlList urls)
+		internal void SetRecentFiles(UrlList urls)
 		{
 			using (Registry registry = GetRecentFilesRegistry())
 			{

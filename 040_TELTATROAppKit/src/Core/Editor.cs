@@ -910,7 +910,7 @@ namespace TELTATRO.AppKit
 		#region Closing
 
 		// Closes the editor, asking to save changes; false when the user kept it open.
-		public bool TryClose()
+		internal bool TryClose()
 		{
 			if (IsDisposed)
 			{

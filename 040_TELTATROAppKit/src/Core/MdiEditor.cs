@@ -212,7 +212,7 @@ namespace TELTATRO.AppKit
 		#region Contained editors
 
 		// The document editor in the front tab.
-		public Editor ActiveContainedEditor
+		internal Editor ActiveContainedEditor
 		{
 			get
 			{
@@ -462,17 +462,11 @@ namespace TELTATRO.AppKit
 			UpdateStartPage();
 		}
 
-		// The recent projects submenu: one entry per project after its last separator.
 		protected bool OnMenuRecentProjectsCommand(CommandContext cc)
 		{
 			if (cc.InUpdate)
 			{
 				cc.Enabled = CanOpenFiles;
-				ToolStripDropDownItem menu = cc.SenderItem as ToolStripDropDownItem;
-				if (menu != null)
-				{
-					FillRecentMenu(menu, GetRecentProjects(), delegate { return new FileOpenRecentProjectCommand(); });
-				}
 				return true;
 			}
 			return true;
@@ -484,7 +478,7 @@ namespace TELTATRO.AppKit
 			{
 				UrlList urls = GetRecentProjects();
 				cc.Enabled = CanOpenFiles && (cc.Argument is IUrl || urls.Count > 0);
-				if (cc.LoadNewItems)
+				if (cc.LoadNewItems && !(cc.Argument is IUrl))
 				{
 					cc.Items = NewUrlItems(urls);
 				}

@@ -6,9 +6,19 @@ using TELTATRO.CoreKit;
 
 namespace TELTATRO.AppKit
 {
+	// What code that asks the user needs of a UserAssistent.
+	public interface IUserAssistant
+	{
+		void Format(string format, params object[] args);
+		void ConfirmOK(string message);
+		bool ConfirmOKCancel(string message);
+		bool ConfirmYesNo();
+		bool TrySendFile(string verb, IUrl url);
+	}
+
 	// Talks to the user: a message is formatted first (Format), then shown as an error, a warning
 	// or a question. The Try* file helpers report their own failures and return false.
-	public class UserAssistent
+	public class UserAssistent : IUserAssistant
 	{
 		private string mMessage;
 		private IWin32Window mOwner;

@@ -165,8 +165,11 @@ namespace TELTATRO.AppKit
 				SetControl(partner, GetControl(c));
 				MarkModified(partner);
 			}
-			switch (change)
+			RootDialog.InValueChanged++;
+			try
 			{
+				switch (change)
+				{
 				case Change.Value:
 					OnValueChanged(c);
 					if (c is NumericUpDown)
@@ -181,6 +184,11 @@ namespace TELTATRO.AppKit
 				case Change.TextEnded:
 					OnTextEditingEnded(c);
 					break;
+				}
+			}
+			finally
+			{
+				RootDialog.InValueChanged--;
 			}
 			if (c.Name.StartsWith("registry_") && change != Change.TextEnded)
 				Registry.Set(c.Name.Substring(9), GetControlString(c));
@@ -204,6 +212,9 @@ namespace TELTATRO.AppKit
 		{
 			return mModified.Contains(c);
 		}
+
+		/// <summary>Above zero while a page handles a user's change (OnValueChanged, OnSelectedIndexChanged …).</summary>
+		public int InValueChanged { get; set; }
 
 		/// <summary>Set by an editor that shows the dialog as its body: every change applies at once.</summary>
 		internal bool LiveApply { get; set; }

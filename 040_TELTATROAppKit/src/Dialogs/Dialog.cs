@@ -225,6 +225,12 @@ namespace TELTATRO.AppKit
 			}
 		}
 
+		/// <summary>What a sub-dialog that inherits the shown values starts from (see CombinedNewAndPropertyBag).</summary>
+		public PropertyBag NewInheritedPropertyBag
+		{
+			get { return CombinedNewAndPropertyBag; }
+		}
+
 		public string GetStringFromPropertyBag(PropertyPath path)
 		{
 			return GetStringFromPropertyBag(path, null);
@@ -596,6 +602,22 @@ namespace TELTATRO.AppKit
 			Control ok = root.AcceptButton as Control;
 			if (ok != null && ok != c)
 				ok.Visible = false;
+		}
+
+		/// <summary>A file changed on disk under the editor: the pages hear of it.</summary>
+		public virtual void OnFileSystemChangedOutside(System.IO.FileSystemEventArgs e)
+		{
+			foreach (Dialog page in ChildPages)
+				if (page.mHasInit)
+					page.OnFileSystemChangedOutside(e);
+		}
+
+		/// <summary>Writes a small page that shows the message (a preview that can't be made) and gives its url.</summary>
+		public static IUrl GetPreviewUrl(string message, IUrl url)
+		{
+			System.IO.File.WriteAllText(url.ToFileSystemPath(), "<html><head><meta charset=\"utf-8\"></head><body style=\"font-family:sans-serif\"><p>"
+				+ System.Net.WebUtility.HtmlEncode(message ?? "") + "</p></body></html>");
+			return url;
 		}
 
 		/// <summary>Runs a command on the caller's responder chain (the page's command buttons).</summary>

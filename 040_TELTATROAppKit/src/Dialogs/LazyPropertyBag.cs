@@ -11,6 +11,7 @@ namespace TELTATRO.AppKit
 	public class LazyPropertyBag : PropertyBag
 	{
 		private IPropertyHolder mHolder;
+		private PropertyBag mInherited;
 
 		public LazyPropertyBag(IPropertyHolder holder)
 		{
@@ -23,6 +24,14 @@ namespace TELTATRO.AppKit
 			mHolder = holder;
 		}
 
+		/// <summary>Values the holder doesn't have come from the inherited bag (a target's from its collection's).</summary>
+		public LazyPropertyBag(PropertyBag inherited, IPropertyHolder holder)
+			: base(inherited != null ? inherited.Delimiter : '/')
+		{
+			mInherited = inherited;
+			mHolder = holder;
+		}
+
 		public IPropertyHolder Holder
 		{
 			get { return mHolder; }
@@ -32,8 +41,11 @@ namespace TELTATRO.AppKit
 		{
 			get
 			{
-				if (!Contains(path) && mHolder != null)
-					base[path] = mHolder.TryGetProperty(path, null);
+				if (!Contains(path) && (mHolder != null || mInherited != null))
+				{
+					object v = mHolder != null ? mHolder.TryGetProperty(path, null) : null;
+					base[path] = v ?? (mInherited != null ? mInherited[path] : null);
+				}
 				return base[path];
 			}
 			set { base[path] = value; }

@@ -124,6 +124,13 @@ namespace TELTATRO.AppKit
 				mTabs.SelectedTab = tab;
 		}
 
+		/// <summary>Shows the named page.</summary>
+		public void SelectPage(string name)
+		{
+			if (name != null && mTabs.TabPages.ContainsKey(name))
+				mTabs.SelectedTab = mTabs.TabPages[name];
+		}
+
 		private void FitToPages()
 		{
 			int bottom = mBottomPage != null ? mBottomPage.ClientSize.Height + 6 : 0;
