@@ -3,7 +3,7 @@
 # builds every project of Mimic.slnx and runs every test under Mono. Run as root from the checkout.
 set -e
 cd "$(dirname "$0")"
-PACKAGES="mono-devel xvfb xauth ffmpeg sox hunspell-en-us"
+PACKAGES="mono-devel xvfb xauth ffmpeg sox hunspell-en-us fontconfig fonts-dejavu-core"
 if ! dpkg -s $PACKAGES >/dev/null 2>&1; then
 	apt-get update -q
 	DEBIAN_FRONTEND=noninteractive apt-get install -y -q $PACKAGES

@@ -447,6 +447,10 @@ static long ima_encode(const FMT *s, const FMT *d, const uint8_t *src, long fram
 	float *f = to_float(src, have, s);
 	from_float(f, have, &p16, (uint8_t *)pcm16);
 	free(f);
+	/* The first block starts with a step near the first change, not the smallest one. */
+	for (int c = 0; c < ch && blocks > 0; c++)
+		while (index[c] < 88 && ima_step[index[c]] < abs(pcm16[ch + c] - pcm16[c]))
+			index[c]++;
 	for (long b = 0; b < blocks; b++) {
 		const int16_t *in = pcm16 + b * d->spb * ch;
 		uint8_t *out = dst + b * d->align;

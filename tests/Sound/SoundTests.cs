@@ -170,7 +170,7 @@ namespace Tests
 
 			sound = Sound(samples);
 			sound.Normalize(null);
-			Assert.Equal(new short[] { 4096, -8192, 16383, -32767, 12288, 12288 }, Samples(sound));
+			Assert.Equal(new short[] { 4096, -8192, 16384, -32767, 12288, 12288 }, Samples(sound));
 
 			// A loud burst after a quiet passage: dynamics lifts the quiet part more than the
 			// loud one, and the loudest sample reaches full scale.

@@ -28,7 +28,8 @@ namespace TELTATRO.AppKit
 		// What changed a control: a click, a value, a list selection, a text, the end of a text edit.
 		private enum Change { Click, Value, Selection, Text, TextEnded }
 
-		private HashSet<Control> mModified = new HashSet<Control>();
+		// The values the controls showed when they were loaded: a control whose value differs was changed.
+		private Dictionary<Control, object> mLoaded = new Dictionary<Control, object>();
 		private Dictionary<Control, Dictionary<string, object>> mControlProperties = new Dictionary<Control, Dictionary<string, object>>();
 
 		/// <summary>The value a default list entry stands for: the property is removed.</summary>
@@ -157,13 +158,10 @@ namespace TELTATRO.AppKit
 				OnControlClicked(c);
 				return;
 			}
-			if (change != Change.TextEnded)
-				MarkModified(c);
 			Control partner = GetControlProperty(c, "autosync") as Control;
 			if (partner != null && change != Change.TextEnded)
 			{
 				SetControl(partner, GetControl(c));
-				MarkModified(partner);
 			}
 			RootDialog.InValueChanged++;
 			try
@@ -192,25 +190,39 @@ namespace TELTATRO.AppKit
 			}
 			if (c.Name.StartsWith("registry_") && change != Change.TextEnded)
 				Registry.Set(c.Name.Substring(9), GetControlString(c));
+			// In an editor every change is applied at once (a text when its editing ends).
 			if (RootDialog.LiveApply && !(change == Change.Text && c is TextBoxBase))
-			{
-				if (mModified.Contains(c) && GetSyncName(c) != null)
-					RunOperation(c);
-				if (partner != null && mModified.Contains(partner) && GetSyncName(partner) != null)
-					RunOperation(partner);
-			}
+				RunOperation();
 			RootDialog.UpdateUITree(c);
 		}
 
-		private void MarkModified(Control c)
+		/// <summary>A value control (CustomControlBase) tells its page that the user changed it.</summary>
+		internal void NotifyValueChanged(Control c)
 		{
-			mModified.Add(c);
+			ControlChanged(c, Change.Value);
 		}
 
-		/// <summary>True when the user changed the control since it was loaded.</summary>
+		/// <summary>Remembers what every control shows now, as the unchanged state.</summary>
+		internal void Snapshot()
+		{
+			mLoaded.Clear();
+			foreach (Control c in AllControls())
+				Snapshot(c);
+		}
+
+		private void Snapshot(Control c)
+		{
+			if (!(c is ButtonBase) || c is CheckBox || c is RadioButton)
+				mLoaded[c] = GetControl(c);
+		}
+
+		/// <summary>True when the control's value differs from the one it was loaded with.</summary>
 		public bool IsModified(Control c)
 		{
-			return mModified.Contains(c);
+			object loaded;
+			if (!mLoaded.TryGetValue(c, out loaded))
+				return false;
+			return !SameValue(loaded, GetControl(c));
 		}
 
 		/// <summary>Above zero while a page handles a user's change (OnValueChanged, OnSelectedIndexChanged …).</summary>
@@ -364,7 +376,6 @@ namespace TELTATRO.AppKit
 			{
 				mInSetControl--;
 			}
-			mModified.Clear();
 		}
 
 		/// <summary>Writes the bound controls the user changed (or marked alwaysSync) into the bag.</summary>
@@ -383,7 +394,7 @@ namespace TELTATRO.AppKit
 		{
 			foreach (Control c in AllControls())
 			{
-				if (!all && !mModified.Contains(c) && !GetControlFlag(c, "alwaysSync"))
+				if (!all && !IsModified(c) && !GetControlFlag(c, "alwaysSync"))
 					continue;
 				DialogPropertyPath path = MapSaveSyncName(GetSyncName(c));
 				if (path == null)
@@ -398,7 +409,7 @@ namespace TELTATRO.AppKit
 		/// <summary>Saves a value the page computes for a control, when the control was changed.</summary>
 		protected void SaveToBag(Control c, PropertyBag bag, PropertyPath path, object value)
 		{
-			if (mModified.Contains(c) || GetControlFlag(c, "alwaysSync"))
+			if (IsModified(c) || GetControlFlag(c, "alwaysSync"))
 				bag[path] = NormalizeBagValue(path, value);
 		}
 
@@ -415,6 +426,7 @@ namespace TELTATRO.AppKit
 		private void ReloadTree(PropertyBag bag)
 		{
 			LoadFromPropertyBag(bag);
+			Snapshot();
 			foreach (Dialog page in ChildPages)
 				if (page.mHasInit)
 					page.ReloadTree(bag);
@@ -432,7 +444,10 @@ namespace TELTATRO.AppKit
 		private void SetPathTree(PropertyPath path, object value)
 		{
 			if (mHasInit)
+			{
 				OnSetPath(path, value);
+				Snapshot();
+			}
 			foreach (Dialog page in ChildPages)
 				page.SetPathTree(path, value);
 		}
@@ -444,10 +459,7 @@ namespace TELTATRO.AppKit
 			{
 				DialogPropertyPath p = MapSyncName(GetSyncName(c));
 				if (p != null && p.Equals(path))
-				{
 					SetControl(c, val);
-					mModified.Remove(c);
-				}
 			}
 		}
 
@@ -471,6 +483,8 @@ namespace TELTATRO.AppKit
 				return ((CustomNumericUpDown)c).ControlValue;
 			if (c is NumericUpDown)
 				return ((NumericUpDown)c).Value / 1.000000000000000000000000000000000m;
+			if (c is CustomTrackBar)
+				return ((CustomTrackBar)c).ControlValue;
 			if (c is TrackBar)
 				return ((TrackBar)c).Value;
 			if (c is DateTimePicker)
@@ -569,6 +583,8 @@ namespace TELTATRO.AppKit
 				decimal d = (decimal)Value.GetDoubleValue(value, (double)n.Value);
 				n.Value = Math.Max(n.Minimum, Math.Min(n.Maximum, d));
 			}
+			else if (c is CustomTrackBar)
+				((CustomTrackBar)c).ControlValue = value;
 			else if (c is TrackBar)
 			{
 				TrackBar t = (TrackBar)c;

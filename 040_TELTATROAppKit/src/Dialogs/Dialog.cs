@@ -326,7 +326,7 @@ namespace TELTATRO.AppKit
 			{
 				mInSetControl--;
 			}
-			mModified.Clear();
+			Snapshot();
 			if (mParentDialog == null)
 				UpdateUITree(null);
 		}
@@ -642,8 +642,8 @@ namespace TELTATRO.AppKit
 			DialogPropertyPath path = MapSaveSyncName(GetSyncName(c));
 			if (path == null)
 				return;
-			mModified.Remove(c);
 			RunOperation(path, value, LabelOf(c));
+			mLoaded[c] = GetControl(c);
 		}
 
 		public void RunOperation(string path, object value, string pretty)
@@ -663,7 +663,7 @@ namespace TELTATRO.AppKit
 		{
 			PropertyBag bag = new PropertyBag(DialogPropertyPath.Delimiter);
 			SaveToPropertyBag(bag);
-			mModified.Clear();
+			Snapshot();
 			if (bag.Count > 0)
 				RunOperation(bag, Text);
 		}

@@ -18,7 +18,7 @@ namespace TELTATRO.CaptureEditorApi
 
 		public static IUrl GetPalettesFolder()
 		{
-			return Url.UserDocumentsPath.AddFolder("My Capture Palettes");
+			return Url.UserDocumentsPath.AddFolder("My Palettes");	// where NewPaletteDialog makes new palettes
 		}
 
 		public static IUrl GetUserPalette()

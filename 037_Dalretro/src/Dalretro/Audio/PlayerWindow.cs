@@ -14,7 +14,9 @@ namespace Dalretro.Audio
 
 		internal PlayerWindow()
 		{
-			CreateHandle(new System.Windows.Forms.CreateParams());
+			System.Windows.Forms.CreateParams cp = new System.Windows.Forms.CreateParams();
+			cp.Caption = "";
+			CreateHandle(cp);
 		}
 
 		protected override void WndProc(ref System.Windows.Forms.Message m)

@@ -110,22 +110,18 @@ namespace Dalretro.Audio
 				_state = DeviceState.InProgress;
 				return;
 			}
-			rw = new RecorderWindow();
-			rw.Open += new EventHandler(rw_Open);
-			rw.Data += new WinApi.HeaderEventHandler(rw_Data);
-			rw.Close += new EventHandler(rw_Close);
+			// The window receives the device's messages; it is kept for the next start when opening
+			// fails, and closed with the device.
+			if (rw == null)
+			{
+				rw = new RecorderWindow();
+				rw.Open += new EventHandler(rw_Open);
+				rw.Data += new WinApi.HeaderEventHandler(rw_Data);
+				rw.Close += new EventHandler(rw_Close);
+			}
 			// 0x10000 is CALLBACK_WINDOW; 0x4 adds WAVE_MAPPED for a specific device id.
 			int fdwOpen = _RecorderID == -1 ? 0x10000 : 0x10004;
-			try
-			{
-				CheckInError(WinApi.waveInOpen(ref hwi, (uint)_RecorderID, _Format, rw.Handle, IntPtr.Zero, fdwOpen));
-			}
-			catch
-			{
-				rw.Dispose();
-				rw = null;
-				throw;
-			}
+			CheckInError(WinApi.waveInOpen(ref hwi, (uint)_RecorderID, _Format, rw.Handle, IntPtr.Zero, fdwOpen));
 			_state = DeviceState.Opened;
 			_BufferSize = Helper.GetBufferSize(_Format, true, Helper.MinBuffer);
 			hdrHandle = GCHandle.Alloc(hdrArr, GCHandleType.Pinned);

@@ -34,6 +34,7 @@ namespace Dalretro.Audio
         internal RecorderWindow()
         {
             System.Windows.Forms.CreateParams CP = new System.Windows.Forms.CreateParams();
+            CP.Caption = ""; // Mono's window driver needs a caption
             CreateHandle(CP);
         }
         [System.Security.Permissions.PermissionSet(System.Security.Permissions.SecurityAction.Demand, Name = "FullTrust")]

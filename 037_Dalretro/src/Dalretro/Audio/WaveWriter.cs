@@ -54,7 +54,7 @@ namespace Dalretro.Audio
         private void UpdateHeader(int dataSize)
         {
             int formatSize      = _FormatHeader.Length;
-            int totalSize       = dataSize + formatSize + 12;
+            int totalSize       = dataSize + formatSize + 20;
             Seek(4, SeekOrigin.Begin);
             Write(totalSize);
 
