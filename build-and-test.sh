@@ -1,9 +1,10 @@
 #!/bin/bash
-# Installs what is missing (Debian's mono-devel, xvfb, ffmpeg and sox; the NuGet packages),
+# Installs what is missing (Debian's mono-devel, xvfb, ffmpeg and sox; gcc and the libraries the
+# native sound stand-ins build on; the NuGet packages),
 # builds every project of Mimic.slnx and runs every test under Mono. Run as root from the checkout.
 set -e
 cd "$(dirname "$0")"
-PACKAGES="mono-devel xvfb xauth ffmpeg sox hunspell-en-us fontconfig fonts-dejavu-core"
+PACKAGES="mono-devel xvfb xauth ffmpeg sox hunspell-en-us fontconfig fonts-dejavu-core gcc libc6-dev libsoxr0 libmp3lame0 libmpg123-0"
 if ! dpkg -s $PACKAGES >/dev/null 2>&1; then
 	apt-get update -q
 	DEBIAN_FRONTEND=noninteractive apt-get install -y -q $PACKAGES

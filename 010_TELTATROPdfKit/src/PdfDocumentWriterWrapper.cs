@@ -21,7 +21,8 @@ namespace TELTATRO.PdfKit
         {
             DEFLATE,
             Automatic,            
-            ConvertToJPEG
+            ConvertToJPEG,
+            ConvertAll
         }
 
         /// <summary>

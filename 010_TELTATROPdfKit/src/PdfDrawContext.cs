@@ -382,7 +382,7 @@ namespace TELTATRO.PdfKit
 			{
 				lastFont = newFont;
 				newFont = null;
-				if (mAsianFontBehavior != PdfAsianFontBehavior.DefaultFont)
+				if (mAsianFontBehavior != PdfAsianFontBehavior.DontOverride)
 				{
 					LanguageSet lang = GetLanguage(c);
 					if (lang == LanguageSet.TraditionalChinese || lang == LanguageSet.SimplifiedChinese

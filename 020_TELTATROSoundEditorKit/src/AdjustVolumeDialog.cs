@@ -330,10 +330,8 @@ namespace TELTATRO.SoundEditorKit
         {
             get
             {
-                // Divides by 100, while the ratio label divides the same track bar value by 10 (20
-                // shows "2.0" here but yields 0.2); Play passes the raw value to ApplyDynamics
-                // instead.
-                return mRatio.Value / 100.0f;
+                // The track bar counts tenths, as the ratio label shows them: 20 is 2.0.
+                return mRatio.Value / 10.0f;
             }
         }
 
@@ -431,7 +429,7 @@ namespace TELTATRO.SoundEditorKit
             SoundFile tmpSoundFile = mOriginalSoundFile.Clone();
             if ( mDynamics.Checked )
             {
-                tmpSoundFile.ApplyDynamics( null, mRatio.Value, mThreshold.Value );
+                tmpSoundFile.ApplyDynamics( null, Ratio, mThreshold.Value );
             }
             else if ( mNormalize.Checked )
             {

@@ -195,6 +195,7 @@ namespace TELTATRO.SoundEditorKit
             }
             set
             {
+                mDuration.Maximum = Math.Max(mDuration.Maximum, value);
                 mDuration.Value = value;
             }
         }

@@ -555,9 +555,9 @@ namespace TELTATRO.SoundEditorKit
 
 			// While the recorder is in the Recording state, the duration of the audio appended so
 			// far replaces the device position as the displayed time.
-			time = mRecorder.GetPosition(TimeFormat.ms);
+			time = mRecorder.GetPosition(TimeFormat.Milliseconds);
 
-			if ((mRecorder != null) && (mRecorder.State == DeviceState.Recording))
+			if ((mRecorder != null) && (mRecorder.State == DeviceState.InProgress))
 			{
 				time = mSoundFile.DurationInMS;
 			}

@@ -383,7 +383,7 @@ namespace TELTATRO.SoundEditorKit
 		{
 			// Pause and Stop do nothing while the device is inactive, so calling Stop from
 			// OnClosing with no recording is harmless.
-			if (mRecorder.State != A.DeviceState.Inactive)
+			if (mRecorder.State != A.DeviceState.Stopped)
 			{
 				mRecordButton.Enabled = true;
 				mPauseButton.Enabled = false;
@@ -396,7 +396,7 @@ namespace TELTATRO.SoundEditorKit
 
 		private void Stop()
 		{
-			if (mRecorder.State != A.DeviceState.Inactive)
+			if (mRecorder.State != A.DeviceState.Stopped)
 			{
 				mRecordButton.Enabled = true;
 				mPauseButton.Enabled = false;
@@ -431,7 +431,7 @@ namespace TELTATRO.SoundEditorKit
 			
 			// While the device is running the accumulated sound duration is shown instead of the
 			// device position; both are in milliseconds, so 2500 shows as 2.5 seconds.
-			if(mRecorder.State == A.DeviceState.Running)
+			if(mRecorder.State == A.DeviceState.InProgress)
 				lengthInFrames = mSoundFile.DurationInMS;
 			mTime.Text = String.Format(mTimeFormat, (decimal)lengthInFrames / 1000);
 

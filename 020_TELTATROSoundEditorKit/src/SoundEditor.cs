@@ -4,7 +4,6 @@ namespace TELTATRO.SoundEditorKit
     using TELTATRO.CoreKit;
     using TELTATRO.SoundKit;
     using TELTATRO.SoundEditorApi;
-    using S = TELTATRO.Win.B3StringTable;
     using System.Drawing;
     using System.Windows.Forms;
     using System.IO;
@@ -16,6 +15,7 @@ namespace TELTATRO.SoundEditorKit
     public class SoundEditor : Editor
     {
         private SoundEditorPaneView mSoundView;
+        private bool mImaAdpcm;
 
         protected override void InitOpenFileDialog(OpenFileDialog dlg)
         {
@@ -174,6 +174,7 @@ namespace TELTATRO.SoundEditorKit
             // FilterIndex is 1-based, so 1 selects the plain WAV entry.
             dlg.FilterIndex = 1;
             dlg.RestoreDirectory = true;
+            dlg.FileOk += delegate { mImaAdpcm = dlg.FilterIndex == 2; };
         }
 
         public override MemoryStream SaveToMemory(IUrl url)
@@ -187,6 +188,8 @@ namespace TELTATRO.SoundEditorKit
                 // owned by this window.
                 return controller.ConvertToMemory(this);
             }
+            if (mImaAdpcm)
+                return SoundView.SoundFile.SaveToMemory(SoundFile.SoundFileType.ImaAdpcm);
             return SoundView.SoundFile.SaveToMemory(url);
         }
 

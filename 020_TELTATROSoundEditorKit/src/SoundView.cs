@@ -48,8 +48,8 @@ namespace TELTATRO.SoundEditorKit
         {
             if (format == "audio")
             {
-                // Supplies the audio lazily. CopyTo only declares the format, and the data is
-                // built from the selection at the moment the pasteboard asks for it.
+                // Built from the selection when the pasteboard asks for it; CopyTo has it asked at
+                // once, before clicks and edits change the selection.
                 return SoundFile.WaveFile.ExtractSelection(mSelection).SaveToMemory();
             }
             return "<nothing to copy>";
@@ -68,6 +68,7 @@ namespace TELTATRO.SoundEditorKit
             // Clears the pasteboard before declaring this view as its owner.
             pboard.Clear();
             pboard.Declare(this, "audio");
+            pboard.PasteboardOwnerWillChange(this);
         }
 
         protected virtual void Cut()
@@ -712,9 +713,8 @@ namespace TELTATRO.SoundEditorKit
             SetSelection(null);
             SuspendLayout();
             mSoundFile = doc;
-            // A client width of 0 throws DivideByZeroException in the next line.
             int viewWidth = ClientRectangle.Width;
-            int numsamples = mSoundFile.WaveFile.NumFrames / viewWidth;
+            int numsamples = mSoundFile.WaveFile.NumFrames / Math.Max(1, viewWidth);
             // Opening a file resets the zoom. The layout resumed here then computes frames per
             // pixel for the new file.
             mZoomFactor = 1;
@@ -1292,7 +1292,7 @@ namespace TELTATRO.SoundEditorKit
                 return true;
             }
 
-            using (AdjustVolumeDialog dialog = new AdjustVolumeDialog(mSoundFile.ExtractSelection(mSelection)))
+            using (AdjustVolumeDialog dialog = new AdjustVolumeDialog(mSelection.HasPlayableRange ? mSoundFile.ExtractSelection(mSelection) : mSoundFile))
             {
                 DialogResult rc = dialog.Run(this);
                 if (rc == DialogResult.OK)

@@ -8,7 +8,6 @@ namespace TELTATRO.MimicCompilerKit
     using TELTATRO.AppKit;
     using TELTATRO.CompressionKit;
     using TELTATRO.CoreKit;
-    using TELTATRO.CoreKit.FileSystem;
     using TELTATRO.MimicProjectKit;
     using TELTATRO.MoviePlayerKit;
     using TELTATRO.WindowsMediaFormatKit;

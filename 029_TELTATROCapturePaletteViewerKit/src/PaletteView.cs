@@ -1650,6 +1650,7 @@ namespace TELTATRO.CapturePaletteViewerKit
 
 		public virtual void OnBeforeDoOperation(Operation op)
 		{
+			BroadcastWillChange();	// a cut or copy keeps the shapes as they were
 		}
 
 		public virtual void OnBeforeUndoOperation(Operation op)

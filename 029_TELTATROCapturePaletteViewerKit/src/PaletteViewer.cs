@@ -674,6 +674,7 @@ namespace TELTATRO.CapturePaletteViewerKit
 		// Runs before the palette lists are read, so a user palette created for the first time is
 		// on disk when they are queried.
 		TryInstallUserPalette();
+		TryInstallFactoryPalettes();
 
 		// Reopens the last palette only when the caller gave no explicit start-up URL.
 		if (StartUpUrl == null)

@@ -93,9 +93,7 @@ namespace TELTATRO.CapturePaletteViewerKit
             if (IndexOf(node) >= 0)
                 throw new Exception("Insert: Node already in sequence");
 
-            // The XML position is index+1 while the list position is index, so the two differ by
-            // one slot here.
-            mView.PaletteFile.Shapes.InsertChildAt(index+1, node.XmlSource);
+            mView.PaletteFile.Shapes.InsertChildAt(index, node.XmlSource);
             mNodes.Insert(index, node);
             node.PaletteView = mView;
             node.Init();

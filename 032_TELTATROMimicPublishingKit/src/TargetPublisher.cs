@@ -58,7 +58,7 @@ namespace TELTATRO.MimicPublishingKit
 		/// <summary>
 		/// With no target type, the project's or movie's current-type folder is used. Otherwise the
 		/// target type selects the folder: a subfolder of the movie output for a temporary project,
-		/// or an extension added to the project output folder.
+		/// or of the project output folder.
 		/// </summary>
 		public IUrl CurrentTypeOutputFolder
 		{
@@ -78,7 +78,7 @@ namespace TELTATRO.MimicPublishingKit
 					{
 						return Project.CurrentTypeOutputFolder;
 					}
-					return Project.OutputFolder.AddExtension(mTargetType);
+					return Project.OutputFolder.AddFolder(mTargetType);
 				}
 			}
 		}

@@ -291,6 +291,11 @@ namespace TELTATRO.CoreKit
 			ExecContext.IncProgress(step);
 		}
 
+		public void IncProgress2(long step)
+		{
+			ExecContext.IncProgress2(step);
+		}
+
 		public virtual object DoThreadedJob(object arg)
 		{
 			return null;

@@ -40,6 +40,14 @@ namespace TELTATRO.CoreKit
 			mUnit = unit;
 		}
 
+		/// <summary>Parses the value's text; a plain number takes the default unit ("10" → 10%).</summary>
+		public Value(object value, Unit defaultUnit)
+		{
+			Parse(GetStringValue(value));
+			if (mUnit == Unit.Number)
+				mUnit = defaultUnit;
+		}
+
 		void Parse(string text)
 		{
 			mUnit = Unit.None;

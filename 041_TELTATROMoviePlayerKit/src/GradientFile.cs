@@ -11,10 +11,11 @@ namespace TELTATRO.MoviePlayerKit
 {
 	/// <summary>
 	/// A gradient (.mcgrad): a &lt;Gradient&gt; element whose attributes are the fill attributes a
-	/// shape takes over (BackgroundType, colours, Gradient*). GradientBlend lists the stops as
-	/// "position:color:factor;…".
+	/// shape takes over (BackgroundType, colours, Gradient*). GradientColors lists the stops as
+	/// "position%:color:factor;…" (first and last are BackgroundColor and BackgroundColorAlt);
+	/// GradientBlend says how they blend: None, Color (the stop colours) or Blend (the factors).
 	/// </summary>
-	public class GradientFile : IPropertyHolder
+	public class GradientFile : IPropertyHolder, TELTATRO.ControlsKit.IGradient
 	{
 		XmlDocument mDocument;
 		XmlNode mRoot;
@@ -83,10 +84,45 @@ namespace TELTATRO.MoviePlayerKit
 		/// <summary>Takes the attribute paths (the gradient's own); false for anything else.</summary>
 		public bool OnSetProperty(PropertyPath path, object value)
 		{
+			if (path.TryGetAt(0) == "prop" && path.Last == "ComputedGradientColors")
+			{
+				SetComputedColors(mRoot, Value.GetStringValue(value));
+				return true;
+			}
 			if (path.TryGetAt(0) != "attribute")
 				return false;
 			Shape.SetAttr(mRoot, path.Last, value == null ? null : Value.GetStringValue(value));
 			return true;
+		}
+
+		/// <summary>The stops of a gradient or shape node; at least the two end colours.</summary>
+		public static string GetComputedColors(XmlNode node)
+		{
+			StringList stops = new StringList(Shape.GetAttr(node, "GradientColors", null), ';');
+			string c1 = Shape.GetAttr(node, "BackgroundColor", null) ?? (string)sDefaults["BackgroundColor"];
+			string c2 = Shape.GetAttr(node, "BackgroundColorAlt", null) ?? (string)sDefaults["BackgroundColorAlt"];
+			if (stops.Count < 2)
+				return "0%:" + c1 + ":0;100%:" + c2 + ":1";
+			stops[0] = SetStopColor(stops[0], c1);
+			stops[stops.Count - 1] = SetStopColor(stops[stops.Count - 1], c2);
+			return stops.ToString();
+		}
+
+		/// <summary>Keeps the stops, and the end colours as BackgroundColor and BackgroundColorAlt.</summary>
+		public static void SetComputedColors(XmlNode node, string stops)
+		{
+			StringList list = new StringList(stops, ';');
+			Shape.SetAttr(node, "GradientColors", string.IsNullOrEmpty(stops) ? null : stops);
+			if (list.Count < 2)
+				return;
+			Shape.SetAttr(node, "BackgroundColor", new StringList(list[0], ':').TryGetAt(1, null));
+			Shape.SetAttr(node, "BackgroundColorAlt", new StringList(list[list.Count - 1], ':').TryGetAt(1, null));
+		}
+
+		static string SetStopColor(string stop, string color)
+		{
+			StringList parts = new StringList(stop, ':');
+			return parts.TryGetAt(0, "0") + ":" + color + ":" + parts.TryGetAt(2, "0");
 		}
 
 		public bool OnGetProperty(PropertyPath path, object defValue, out object result)
@@ -94,7 +130,7 @@ namespace TELTATRO.MoviePlayerKit
 			result = null;
 			if (path.TryGetAt(0) == "prop" && path.Last == "ComputedGradientColors")
 			{
-				result = Shape.GetAttr(mRoot, "GradientBlend", null) ?? defValue;
+				result = GetComputedColors(mRoot);
 				return true;
 			}
 			if (path.TryGetAt(0) != "attribute")
@@ -141,8 +177,10 @@ namespace TELTATRO.MoviePlayerKit
 				float fh = Shape.GetFloat(attrs, "GradientFocusScaleH", 0), fv = Shape.GetFloat(attrs, "GradientFocusScaleV", 0);
 				if (fh > 0 || fv > 0)
 					pb.FocusScales = new PointF(fh, fv);
-				ColorBlend cb = ParseBlend(Shape.GetAttr(attrs, "GradientBlend", null), true);
-				if (cb != null)
+				ColorBlend cb = ParseBlend(attrs, c1, c2, true);
+				if (cb != null && Shape.GetAttr(attrs, "GradientBlend", null) == "Blend")
+					pb.Blend = new Blend(cb.Positions.Length) { Positions = cb.Positions, Factors = ParseFactors(attrs, true) };
+				else if (cb != null)
 					pb.InterpolationColors = cb;
 				brush = pb;
 			}
@@ -156,13 +194,15 @@ namespace TELTATRO.MoviePlayerKit
 					case BackgroundType.BottomToTop: case BackgroundType.Vertical2: case BackgroundType.VerticalBTtoTB: angle = 270; break;
 					case BackgroundType.TopLeftToBottomRight: case BackgroundType.Diagonal: angle = 45; break;
 					case BackgroundType.BottomLeftToTopRight: case BackgroundType.Diagonal2: angle = 315; break;
-					case BackgroundType.TopToBottom: case BackgroundType.Vertical: case BackgroundType.VerticalTBtoBT: angle = 90; break;
+					case BackgroundType.TopToBottom: case BackgroundType.Vertical: case BackgroundType.VerticalTBtoBT: case BackgroundType.Linear: angle = 90; break;
 					default: return null;
 				}
 				angle = Shape.GetFloat(attrs, "GradientAngle", angle);
 				LinearGradientBrush lb = new LinearGradientBrush(r, c1, c2, angle, Value.GetBooleanValue(Shape.GetAttr(attrs, "GradientAngleIsScalable", null), false));
-				ColorBlend cb = ParseBlend(Shape.GetAttr(attrs, "GradientBlend", null), false);
-				if (cb != null)
+				ColorBlend cb = ParseBlend(attrs, c1, c2, false);
+				if (cb != null && Shape.GetAttr(attrs, "GradientBlend", null) == "Blend")
+					lb.Blend = new Blend(cb.Positions.Length) { Positions = cb.Positions, Factors = ParseFactors(attrs, false) };
+				else if (cb != null)
 					lb.InterpolationColors = cb;
 				if (Value.GetBooleanValue(Shape.GetAttr(attrs, "GradientEnableSigmaBellShape", null), false))
 					lb.SetSigmaBellShape(Shape.GetFloat(attrs, "GradientShapeFocus", 1), Shape.GetFloat(attrs, "GradientShapeScale", 1));
@@ -176,23 +216,27 @@ namespace TELTATRO.MoviePlayerKit
 			return brush;
 		}
 
-		/// <summary>"position:color[:factor];…" stops, positions 0..1; null when fewer than two.</summary>
-		static ColorBlend ParseBlend(string s, bool reverse)
+		/// <summary>The GradientColors stops (positions 0..1, end colours c1 and c2) when GradientBlend is Color or Blend; else null.</summary>
+		static ColorBlend ParseBlend(XmlNode attrs, Color c1, Color c2, bool reverse)
 		{
-			if (string.IsNullOrEmpty(s))
+			string mode = Shape.GetAttr(attrs, "GradientBlend", null);
+			StringList stops = new StringList(Shape.GetAttr(attrs, "GradientColors", null), ';');
+			if (mode != "Color" && mode != "Blend" || stops.Count < 2)
 				return null;
 			List<float> pos = new List<float>();
 			List<Color> colors = new List<Color>();
-			foreach (string stop in s.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			foreach (string stop in stops)
 			{
-				string[] p = stop.Split(':');
-				if (p.Length < 2)
-					continue;
-				pos.Add(Math.Min(Math.Max((float)Value.GetDoubleValue(p[0], 0), 0), 1));
-				colors.Add(Style.ParseColor(p[1], Color.Black));
+				StringList p = new StringList(stop, ':');
+				pos.Add(Math.Min(Math.Max(new Value(p.TryGetAt(0, "0"), Unit.Percentage).NumberValue / 100, 0), 1));
+				colors.Add(Style.ParseColor(p.TryGetAt(1, null), Color.Black));
 			}
-			if (pos.Count < 2)
-				return null;
+			pos[0] = 0;
+			pos[pos.Count - 1] = 1;
+			colors[0] = c1;
+			colors[colors.Count - 1] = c2;
+			for (int i = 1; i < pos.Count; i++)
+				pos[i] = Math.Max(pos[i], pos[i - 1]);
 			if (reverse)
 			{
 				pos.Reverse();
@@ -200,9 +244,22 @@ namespace TELTATRO.MoviePlayerKit
 				for (int i = 0; i < pos.Count; i++)
 					pos[i] = 1 - pos[i];
 			}
-			pos[0] = 0;
-			pos[pos.Count - 1] = 1;
 			return new ColorBlend(pos.Count) { Positions = pos.ToArray(), Colors = colors.ToArray() };
+		}
+
+		/// <summary>The stop factors (0..1, the share of the end colour), in ParseBlend's order.</summary>
+		static float[] ParseFactors(XmlNode attrs, bool reverse)
+		{
+			List<float> factors = new List<float>();
+			foreach (string stop in new StringList(Shape.GetAttr(attrs, "GradientColors", null), ';'))
+				factors.Add(Math.Min(Math.Max(Value.GetFloatValue(new StringList(stop, ':').TryGetAt(2, "0"), 0), 0), 1));
+			if (reverse)
+			{
+				factors.Reverse();
+				for (int i = 0; i < factors.Count; i++)
+					factors[i] = 1 - factors[i];
+			}
+			return factors.ToArray();
 		}
 	}
 

@@ -13,7 +13,8 @@ namespace TELTATRO.MoviePlayerKit
 	{
 		None, Solid, SolidColor, TopToBottom, BottomToTop, LeftToRight, RightToLeft, TopLeftToBottomRight, BottomLeftToTopRight,
 		Diagonal, Diagonal2, Horizontal, Horizontal2, HorizontalLRtoRL, HorizontalRLtoLR, Vertical, Vertical2,
-		VerticalBTtoTB, VerticalTBtoBT, RadialLRtoUL, RadialULtoLR, Path, Hatch, Texture, SystemTexture
+		VerticalBTtoTB, VerticalTBtoBT, RadialLRtoUL, RadialULtoLR, Path, Hatch, Texture, SystemTexture,
+		Linear	// a linear gradient along GradientAngle (the gradient editor's type)
 	}
 
 	/// <summary>

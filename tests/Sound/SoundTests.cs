@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using Audio.WindowsMediaEncoderKit;
 using Dalretro.Audio;
 using TELTATRO.CoreKit;
 using TELTATRO.LibB3WaveUtilitiesKit;
@@ -200,10 +201,14 @@ namespace Tests
 		}
 
 		[Fact]
-		public void ResampleKeepsTheDurationAndTheTone()
+		public void ExportToWavResamplesKeepingTheDurationAndTheTone()
 		{
 			SoundFile sound = Sound(Sine(44100, 2, 44100, 1000, 10000), 2, 44100);
-			WaveFile half = sound.WaveFile.Resample(22050);
+			Url url = new Url(Path.Combine(mFolder, "half.wav"));
+			sound.Export(url, 22050);
+			SoundFile exported = new SoundFile();
+			exported.Load(url);
+			WaveFile half = exported.WaveFile;
 			Assert.Equal(22050u, half.FormatBlock.SamplesPerSec);
 			Assert.Equal(2, (int)half.FormatBlock.Channels);
 			Assert.InRange(half.NumFrames, 22040, 22060);
@@ -294,6 +299,15 @@ namespace Tests
 			{
 				Assert.Null(converter.ConvertToBytes(Write("not.mp3", new byte[] { 1, 2, 3 })));
 			}
+		}
+
+		[Fact]
+		public void WmaEncodingWithoutTheEncoderLeavesNoFile()
+		{
+			Url wav = Write("in.wav", MakeWav(8000, 1, new short[800]));
+			Url wma = Write("out.wma", new byte[] { 1, 2, 3 });
+			WindowsMediaEncoderWrapper.SaveSoundAsWma(wav, wma, new ExecContext());
+			Assert.False(File.Exists(wma.ToFileSystemPath()));
 		}
 
 		[Fact]

@@ -13,6 +13,7 @@ namespace TELTATRO.XmlKit
 		private XmlDocument mXmlDocument;
 		private XmlNode mRoot;
 		private string mLastExceptionString;
+		private IUrl mSourceUrl;
 
 		public XmlFile()
 		{
@@ -37,6 +38,13 @@ namespace TELTATRO.XmlKit
 		public XmlNode Root
 		{
 			get { return mRoot; }
+		}
+
+		/// <summary>The file the document was loaded from, and where Save writes it.</summary>
+		public IUrl SourceUrl
+		{
+			get { return mSourceUrl; }
+			set { mSourceUrl = value; }
 		}
 
 		public string LastExceptionString
@@ -85,7 +93,18 @@ namespace TELTATRO.XmlKit
 		{
 			XmlDocument doc = new XmlDocument();
 			XmlDocumentWrapper.Load(doc, url);
+			mSourceUrl = url;
 			XmlDocument = doc;
+		}
+
+		public void Save()
+		{
+			XmlDocumentWrapper.Save(mXmlDocument, mSourceUrl);
+		}
+
+		public System.IO.MemoryStream SaveToMemory()
+		{
+			return XmlDocumentWrapper.SaveToMemory(mXmlDocument);
 		}
 
 		/// <summary>Load that reports failure through LastExceptionString instead of throwing.</summary>

@@ -11,11 +11,14 @@ namespace TELTATRO.AppKit
 	{
 		public ResponderController(IResponder owner)
 		{
+			Responder = owner;
 			Editor = CommandRouter.FindEditor(owner);
 			if (Editor != null)
 				ExecContext = Editor.ExecContext;
 		}
 
+		// The owner given at construction (e.g. the window a dialog is shown over).
+		public IResponder Responder { get; private set; }
 		public Editor Editor { get; private set; }
 		public ExecContext ExecContext { get; set; }
 		public UserAssistent UA => Editor != null ? Editor.UA : null;

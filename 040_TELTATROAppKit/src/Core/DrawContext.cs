@@ -87,6 +87,38 @@ namespace TELTATRO.AppKit
 			get { return mExecContext; }
 			set { mExecContext = value; }
 		}
+
+		// The script a character is written in, for the CJK fonts of a PDF page (Han ideographs
+		// count as Simplified Chinese unless xml:lang says otherwise).
+		protected static LanguageSet GetLanguageSet(char c)
+		{
+			if ((c >= 0x3040 && c <= 0x30FF) || (c >= 0x31F0 && c <= 0x31FF) || (c >= 0xFF66 && c <= 0xFF9F))
+				return LanguageSet.Japanese;
+			if ((c >= 0x1100 && c <= 0x11FF) || (c >= 0x3130 && c <= 0x318F) || (c >= 0xAC00 && c <= 0xD7AF))
+				return LanguageSet.Korean;
+			if ((c >= 0x3400 && c <= 0x4DBF) || (c >= 0x4E00 && c <= 0x9FFF) || (c >= 0xF900 && c <= 0xFAFF))
+				return LanguageSet.SimplifiedChinese;
+			return LanguageSet.Default;
+		}
+	}
+
+	public enum LanguageSet
+	{
+		Default,
+		Japanese,
+		Korean,
+		SimplifiedChinese,
+		TraditionalChinese
+	}
+
+	public static class CustomFont
+	{
+		// The height above the baseline, in pixels (96 per inch).
+		public static float GetAscender(Font font)
+		{
+			FontFamily f = font.FontFamily;
+			return font.SizeInPoints * 96f / 72f * f.GetCellAscent(font.Style) / f.GetEmHeight(font.Style);
+		}
 	}
 
 	// An image given as a bitmap or drawn by a vector renderer.

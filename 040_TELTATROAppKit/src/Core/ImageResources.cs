@@ -177,6 +177,12 @@ namespace TELTATRO.AppKit
 			get { return ExternalImageManager.Shared; }
 		}
 
+		// Where backgrounds and other drawing load their images from.
+		public ExternalImageManager ResourcesManager
+		{
+			get { return ExternalImageManager.Shared; }
+		}
+
 		public ColorTable ColorTable
 		{
 			get { return mColorTable; }

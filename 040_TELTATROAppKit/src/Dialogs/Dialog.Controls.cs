@@ -30,6 +30,8 @@ namespace TELTATRO.AppKit
 
 		// The values the controls showed when they were loaded: a control whose value differs was changed.
 		private Dictionary<Control, object> mLoaded = new Dictionary<Control, object>();
+		// The controls the user changed since then (a list whose items changed, not its value).
+		private HashSet<Control> mTouched = new HashSet<Control>();
 		private Dictionary<Control, Dictionary<string, object>> mControlProperties = new Dictionary<Control, Dictionary<string, object>>();
 
 		/// <summary>The value a default list entry stands for: the property is removed.</summary>
@@ -158,6 +160,8 @@ namespace TELTATRO.AppKit
 				OnControlClicked(c);
 				return;
 			}
+			if (change != Change.TextEnded)
+				mTouched.Add(c);
 			Control partner = GetControlProperty(c, "autosync") as Control;
 			if (partner != null && change != Change.TextEnded)
 			{
@@ -206,6 +210,7 @@ namespace TELTATRO.AppKit
 		internal void Snapshot()
 		{
 			mLoaded.Clear();
+			mTouched.Clear();
 			foreach (Control c in AllControls())
 				Snapshot(c);
 		}
@@ -216,9 +221,11 @@ namespace TELTATRO.AppKit
 				mLoaded[c] = GetControl(c);
 		}
 
-		/// <summary>True when the control's value differs from the one it was loaded with.</summary>
+		/// <summary>True when the user changed the control, or its value differs from the one it was loaded with.</summary>
 		public bool IsModified(Control c)
 		{
+			if (mTouched.Contains(c))
+				return true;
 			object loaded;
 			if (!mLoaded.TryGetValue(c, out loaded))
 				return false;
@@ -270,7 +277,10 @@ namespace TELTATRO.AppKit
 			parent.Controls.Add(replacement);
 			parent.Controls.SetChildIndex(replacement, index);
 			if (mHasInit)
+			{
 				Hook(replacement);
+				Snapshot(replacement);
+			}
 		}
 
 		#endregion

@@ -299,6 +299,9 @@ namespace TELTATRO.AppKit
 		protected override void OnShown(EventArgs e)
 		{
 			base.OnShown(e);
+			// A page is told by its dialog when it is shown (ActivatePage).
+			if (mParentDialog != null)
+				return;
 			OnDialogVisible(EventArgs.Empty);
 			OnDialogActivated(EventArgs.Empty);
 			if (mEnableBackgroundThread)
@@ -479,6 +482,9 @@ namespace TELTATRO.AppKit
 		/// <summary>Validates this dialog and its pages, then saves them into the accept bag.</summary>
 		public bool TryAcceptInput()
 		{
+			// The changes are in the bag while the dialog validates (it may check them there).
+			if (AcceptPropertyBag != null)
+				SaveTree(AcceptPropertyBag);
 			CancelEventArgs ce = new CancelEventArgs();
 			ValidateTree(ce);
 			if (ce.Cancel)
@@ -644,6 +650,7 @@ namespace TELTATRO.AppKit
 				return;
 			RunOperation(path, value, LabelOf(c));
 			mLoaded[c] = GetControl(c);
+			mTouched.Remove(c);
 		}
 
 		public void RunOperation(string path, object value, string pretty)

@@ -28,7 +28,7 @@ namespace TELTATRO.CaptureEditorApi
 			ShapeDialogItems.Fill(this, includeDefault, includeAsIs,
 				"None", "None", "Solid", "Solid", "GradientNS", "Gradient top to bottom", "GradientSN", "Gradient bottom to top",
 				"GradientWE", "Gradient left to right", "GradientEW", "Gradient right to left", "GradientNWSE", "Gradient diagonal down",
-				"GradientSWNE", "Gradient diagonal up", "Path", "Radial gradient", "Hatch", "Hatch", "Texture", "Texture",
+				"GradientSWNE", "Gradient diagonal up", "Linear", "Linear gradient at an angle", "Path", "Radial gradient", "Hatch", "Hatch", "Texture", "Texture",
 				"SystemTexture", "Texture from gallery");
 		}
 	}

@@ -22,8 +22,6 @@ namespace Dalretro.Audio
 		[Description("String that describes the format tag.")]
 		public string FormatTagName;
 
-		public int Driver;
-
 		public override string ToString()
 		{
 			return FormatTagName;

@@ -98,7 +98,6 @@ namespace Dalretro.Audio
 				FormatTagDetails ftd = new FormatTagDetails();
 				ftd.FormatTag = dwFormatTag;
 				ftd.FormatTagName = szFormatTag;
-				ftd.Driver = driver;
 				return ftd;
 			}
 		}

@@ -12,7 +12,7 @@ namespace TELTATRO.AppKit
 	{
 		private bool mAsIs;
 		private bool mSetting;
-		private decimal mMultiPropertyValue;
+		private object mMultiPropertyValue;
 
 		/// <summary>The number, kept within Minimum and Maximum.</summary>
 		public decimal DecimalValue
@@ -22,7 +22,7 @@ namespace TELTATRO.AppKit
 		}
 
 		/// <summary>The number the box holds (blank) while it shows "as is".</summary>
-		public decimal MultiPropertyValue
+		public object MultiPropertyValue
 		{
 			get { return mMultiPropertyValue; }
 			set { mMultiPropertyValue = value; }
@@ -44,7 +44,7 @@ namespace TELTATRO.AppKit
 				{
 					if (value is TELTATRO.CoreKit.MultiplePropertyValue)
 					{
-						Value = Clamp(mMultiPropertyValue);
+						Value = Clamp((decimal)TELTATRO.CoreKit.Value.GetDoubleValue(mMultiPropertyValue, (double)Value));
 						mAsIs = true;
 					}
 					else

@@ -1,0 +1,291 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using TELTATRO.AppKit;
+using TELTATRO.CapturePaletteViewerKit;
+using TELTATRO.CaptureEditorApi;
+using TELTATRO.CoreKit;
+using TELTATRO.MoviePlayerKit;
+using TELTATRO.XmlKit;
+using Xunit;
+using PaletteFile = TELTATRO.CapturePaletteViewerKit.PaletteFile;
+using PaletteView = TELTATRO.CapturePaletteViewerKit.PaletteView;
+using GradientPalette = TELTATRO.GradientEditorKit.PaletteFile;
+
+namespace Tests
+{
+	// Shape palettes (.capal, 029) and gradients (.mcgrad, .mcgradpal, 025).
+	public class PaletteGradientTests
+	{
+		static string NewFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "palette-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			return folder;
+		}
+
+		static string WritePalette(string folder, params string[] names)
+		{
+			string path = Path.Combine(folder, "Test.capal");
+			string shapes = string.Concat(names.Select(n => "\n  <Shape Type=\"Rectangle\" Name=\"" + n + "\" Width=\"40\" Height=\"20\"/>"));
+			File.WriteAllText(path, "<CapturePalette>\n <Shapes>" + shapes + "\n </Shapes>\n</CapturePalette>");
+			return path;
+		}
+
+		static string Names(PaletteView view)
+		{
+			List<string> list = new List<string>();
+			foreach (ShapeNode node in view.Nodes)
+				list.Add(node.XmlSource.Attributes["Name"].Value);
+			return string.Join(",", list);
+		}
+
+		static string XmlNames(PaletteFile file)
+		{
+			List<string> list = new List<string>();
+			foreach (XmlNode node in file.Shapes.ChildNodes)
+				if (node.NodeType == XmlNodeType.Element)
+					list.Add(node.Attributes["Name"].Value);
+			return string.Join(",", list);
+		}
+
+		// A palette file loads its shapes into a shape collection (the cache, rebuilt on each
+		// load), remembers where it came from, and saves to it; a new palette is an empty
+		// CapturePalette that saves into a folder not there yet.
+		[Fact]
+		public void PaletteFileLoadSaveAndCache()
+		{
+			string folder = NewFolder();
+			try
+			{
+				string path = WritePalette(folder, "A", "B");
+				PaletteFile file = new PaletteFile();
+				file.Load(new Url(path));
+				Assert.Equal(path, file.SourceUrl.ToFileSystemPath());
+				Assert.Equal(2, file.ShapesCollection.Count);
+				Assert.Equal("B", file.ShapesCollection[1].GetSourceAttributeString("Name", null));
+
+				XmlElement added = file.Document.CreateElement("Shape");
+				added.SetAttribute("Type", "Bubble");
+				added.SetAttribute("Name", "C");
+				file.Shapes.AppendChild(added);
+				file.Save();
+
+				PaletteFile again = new PaletteFile();
+				again.Load(new Url(path));
+				Assert.Equal(3, again.ShapesCollection.Count);
+				Assert.IsType<BubbleShape>(again.ShapesCollection[2]);
+				Assert.Equal("A,B,C", XmlNames(again));
+				using (StreamReader r = new StreamReader(again.SaveToMemory(null)))
+					Assert.Contains("<CapturePalette>", r.ReadToEnd());
+
+				PaletteFile fresh = new PaletteFile();
+				fresh.SourceUrl = new Url(Path.Combine(folder, "New", "Empty.capal"));
+				fresh.Save();
+				fresh.Dispose();
+				fresh.Dispose();
+				PaletteFile empty = new PaletteFile();
+				empty.Load(new Url(Path.Combine(folder, "New", "Empty.capal")));
+				Assert.Equal("CapturePalette", empty.Root.Name);
+				Assert.Equal(0, empty.ShapesCollection.Count);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		// The palette view's changes: delete, move and insert, each undone back to the same order
+		// in the view and in the file; the data of a copy survives the view's later operations.
+		[Fact]
+		public void PaletteChangesDoAndUndo()
+		{
+			string folder = NewFolder();
+			try
+			{
+				PaletteFile file = new PaletteFile();
+				file.Load(new Url(WritePalette(folder, "A", "B", "C")));
+				TestPaletteView view = new TestPaletteView();
+				view.Open(file);
+				Assert.Equal("A,B,C", Names(view));
+				OperationManager om = new OperationManager();
+
+				view.SetSelection(new TELTATRO.CapturePaletteViewerKit.Selection(view.Nodes[1]));
+				view.Copy();
+				Run(om, view, new RemovePaletteViewerChange(view.Nodes[1]));
+				Assert.Equal("A,C", Names(view));
+				Assert.Equal("A,C", XmlNames(file));
+				Assert.Equal("C", view.SelectedNode.XmlSource.Attributes["Name"].Value);
+				Assert.Contains("Name=\"B\"", (string)Pasteboard.Shared.GetData("CapturePalette"));
+				om.Undo();
+				Assert.Equal("A,B,C", Names(view));
+				Assert.Equal("A,B,C", XmlNames(file));
+
+				Run(om, view, new MovePaletteViewerChange(view.Nodes[0], view.Nodes[2], InsertWhere.After));
+				Assert.Equal("B,C,A", Names(view));
+				Assert.Equal("B,C,A", XmlNames(file));
+				om.Undo();
+				Assert.Equal("A,B,C", XmlNames(file));
+				Assert.Equal("A,B,C", Names(view));
+
+				List<ShapeNode> pasted = view.Parse("<Shape Type=\"Oval\" Name=\"X\"/><Shape Type=\"Oval\" Name=\"Y\"/>");
+				Run(om, view, new InsertPaletteViewerChange(pasted, view.Nodes[1], InsertWhere.Before));
+				Assert.Equal("A,X,Y,B,C", Names(view));
+				Assert.Equal("A,X,Y,B,C", XmlNames(file));
+				om.Undo();
+				Assert.Equal("A,B,C", XmlNames(file));
+				om.Redo();
+				Assert.Equal("A,X,Y,B,C", Names(view));
+
+				Run(om, view, new InsertPaletteViewerChange(view.Parse("<Shape Type=\"Oval\" Name=\"Z\"/>"), null, InsertWhere.Before));
+				Assert.Equal("A,X,Y,B,C,Z", XmlNames(file));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		static void Run(OperationManager om, PaletteView view, Change change)
+		{
+			Operation op = om.StartOperation("Test");
+			op.Originator = view;
+			op.AddChange(change);
+			op.Run();
+		}
+
+		class TestPaletteView : PaletteView
+		{
+			public void Copy()
+			{
+				CopyTo(Pasteboard.Shared);
+			}
+		}
+
+		// The palette viewer writes the user palette and the three factory palettes from its own
+		// XML when they are missing, and leaves them be when they are there.
+		[Fact]
+		public void UserAndFactoryPalettesWritten()
+		{
+			IUrl folder = CapturePaletteInterchange.GetPalettesFolder();
+			string[] names = { "MyPalette.capal", "MyArrows.capal", "MyBubbles.capal", "MyRectangles.capal" };
+			int[] counts = { 1, 18, 8, 13 };
+			List<string> made = new List<string>();
+			foreach (string name in names)
+				if (!folder.AddFile(name).DoesFileExist())
+					made.Add(folder.AddFile(name).ToFileSystemPath());
+			try
+			{
+				PaletteViewer viewer = new PaletteViewer();
+				viewer.Init();
+				for (int i = 0; i < names.Length; i++)
+				{
+					PaletteFile file = new PaletteFile();
+					file.Load(folder.AddFile(names[i]));
+					if (made.Contains(folder.AddFile(names[i]).ToFileSystemPath()))
+						Assert.Equal(counts[i], file.ShapesCollection.Count);
+				}
+				PaletteFile user = new PaletteFile();
+				user.Load(CapturePaletteInterchange.GetUserPalette());
+				if (made.Count > 0)
+				{
+					File.WriteAllText(made[0], "<CapturePalette><Shapes/></CapturePalette>");
+					viewer.TryInstallUserPalette();
+					Assert.Equal("<CapturePalette><Shapes/></CapturePalette>", File.ReadAllText(made[0]));
+				}
+			}
+			finally
+			{
+				foreach (string path in made)
+					File.Delete(path);
+			}
+		}
+
+		// A gradient's settings and stops go in as properties and come back out of its saved
+		// file; the ends of the stops are the gradient's two colours, and the stops shape the
+		// brush when the blend is by colour.
+		[Fact]
+		public void GradientFilePropertiesRoundTrip()
+		{
+			string folder = NewFolder();
+			try
+			{
+				GradientFile g = new GradientFile();
+				Assert.Equal("0%:#ffffff:0;100%:#4169e1:1", g.TryGetProperty(new PropertyPath("prop", "ComputedGradientColors"), null));
+				g.SetProperty(new PropertyPath("attribute", "BackgroundType"), "Linear");
+				g.SetProperty(new PropertyPath("attribute", "GradientAngle"), 30);
+				g.SetProperty(new PropertyPath("attribute", "GradientBlend"), "Color");
+				g.SetProperty(new PropertyPath("prop", "ComputedGradientColors"), "0%:Red:0;40%:#00ff00:0.5;100%:Blue:1");
+				IUrl url = new Url(Path.Combine(folder, "Test.mcgrad"));
+				g.XmlDocument.Save(url);
+
+				XmlDocument doc = new XmlDocument();
+				doc.Load(url);
+				GradientFile loaded = new GradientFile();
+				loaded.LoadDocument(doc);
+				Assert.Equal("0%:Red:0;40%:#00ff00:0.5;100%:Blue:1", loaded.TryGetProperty(new PropertyPath("prop", "ComputedGradientColors"), null));
+				Assert.Equal("Red", loaded.TryGetProperty(new PropertyPath("attribute", "BackgroundColor"), null));
+				Assert.Equal("30", loaded.TryGetProperty(new PropertyPath("attribute", "GradientAngle"), null));
+				Assert.Equal("Clamp", loaded.GetDefaultValue(new PropertyPath("attribute", "GradientWrapMode"), null));
+				Assert.False(loaded.OnSetProperty(new PropertyPath("prop", "Other"), "x"));
+
+				loaded.SetProperty(new PropertyPath("attribute", "BackgroundColorAlt"), "Black");
+				Assert.Equal("0%:Red:0;40%:#00ff00:0.5;100%:Black:1", loaded.TryGetProperty(new PropertyPath("prop", "ComputedGradientColors"), null));
+
+				using (GraphicsPath path = new GraphicsPath())
+				{
+					path.AddRectangle(new Rectangle(0, 0, 100, 10));
+					using (LinearGradientBrush brush = (LinearGradientBrush)loaded.CreateBrush(null, path))
+					{
+						ColorBlend blend = brush.InterpolationColors;
+						Assert.Equal(new[] { 0f, 0.4f, 1f }, blend.Positions);
+						Assert.Equal(Color.FromArgb(0, 255, 0).ToArgb(), blend.Colors[1].ToArgb());
+						Assert.Equal(Color.Black.ToArgb(), blend.Colors[2].ToArgb());
+					}
+				}
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		// A gradient palette keeps its entries in step with its XML: a new entry is inserted,
+		// saved and loaded back with its creator, and removed again.
+		[Fact]
+		public void GradientPaletteEntriesSavedAndLoaded()
+		{
+			string folder = NewFolder();
+			try
+			{
+				GradientPalette palette = new GradientPalette();
+				palette.SourceUrl = new Url(Path.Combine(folder, "Test.mcgradpal"));
+				TELTATRO.GradientEditorKit.PaletteFileEntry entry = palette.GenerateNew();
+				palette.Insert(-1, entry);
+				palette.Insert(0, palette.GenerateNew());
+				entry.Gradient.SetProperty(new PropertyPath("attribute", "GradientMetaName"), "Second");
+				palette.Save();
+
+				GradientPalette loaded = new GradientPalette();
+				loaded.Load(palette.SourceUrl);
+				Assert.Equal(2, loaded.Gradients.Count);
+				Assert.Equal("Second", loaded.Gradients[1].Name);
+				Assert.Equal("Path", loaded.Gradients[1].Gradient.GetSourceAttribute("BackgroundType", null));
+				Assert.Contains("@", loaded.Gradients[0].Gradient.GetSourceAttribute("GradientMetaCreator", null));
+				Assert.NotNull(loaded.Gradients[1].GetPreview(PreviewShapeType.Oval));
+
+				loaded.Remove(loaded.Gradients[0]);
+				Assert.Single(loaded.Gradients);
+				Assert.Single(loaded.Root.ChildNodes);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+	}
+}
