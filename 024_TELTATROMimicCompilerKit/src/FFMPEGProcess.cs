@@ -89,7 +89,7 @@ namespace TELTATRO.MimicCompilerKit
         public static String GetFFmpegPath()
         {
             String path = null;
-            using (RegistryKey subKey = Registry.CurrentUser.OpenSubKey(@"Software\TorbeTra Software\Mimic\UI"))
+            using (RegistryKey subKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\TorbeTra Software\Mimic\UI"))
             {
                 if (subKey != null)
                 {

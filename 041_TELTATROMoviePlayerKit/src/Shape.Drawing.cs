@@ -234,7 +234,7 @@ namespace TELTATRO.MoviePlayerKit
 				if (state != CellState.Normal)
 				{
 					string p = state.ToString();
-					font = Style.CreateFont(st.FontFamily, p == "Hover" ? st.HoverFontSize : st.PressedFontSize,
+					font = Style.CreateFont(st.FontFamily, Style.ToSize(p == "Hover" ? st.HoverFontSize : st.PressedFontSize),
 						p == "Hover" ? st.HoverFontWeight : st.PressedFontWeight, p == "Hover" ? st.HoverFontStyle : st.PressedFontStyle, st.Underline);
 					own = true;
 				}
@@ -444,7 +444,7 @@ namespace TELTATRO.MoviePlayerKit
 		}
 
 		/// <summary>A spark Path in the group with the outline's data.</summary>
-		public XmlNode AddMxmlPath(XmlNode group, Point location)
+		public XmlNode AddMxmlPath(XmlNode group, PointF location)
 		{
 			XmlElement path = group.OwnerDocument.CreateElement("s", "Path", "library://ns.adobe.com/flex/spark");
 			path.SetAttribute("data", GetPathData(location));
@@ -453,7 +453,7 @@ namespace TELTATRO.MoviePlayerKit
 		}
 
 		/// <summary>A XAML Path in the canvas with the outline's data.</summary>
-		public XamlXmlNodeWrapper AddXamlPath(XamlXmlNodeWrapper canvas, Point location)
+		public XamlXmlNodeWrapper AddXamlPath(XamlXmlNodeWrapper canvas, PointF location)
 		{
 			XamlXmlNodeWrapper path = canvas.AddChild("Path");
 			((XmlElement)path.Node).SetAttribute("Data", GetPathData(location));
@@ -461,7 +461,7 @@ namespace TELTATRO.MoviePlayerKit
 		}
 
 		/// <summary>A second XAML Path on top, for the line drawn over effects.</summary>
-		public XamlXmlNodeWrapper AddXamlOverlayPath(XamlXmlNodeWrapper canvas, Point location)
+		public XamlXmlNodeWrapper AddXamlOverlayPath(XamlXmlNodeWrapper canvas, PointF location)
 		{
 			return AddXamlPath(canvas, location);
 		}
@@ -499,7 +499,7 @@ namespace TELTATRO.MoviePlayerKit
 			el.SetAttribute("Text", text);
 			el.SetAttribute("TextWrapping", "Wrap");
 			el.SetAttribute("FontFamily", st.FontFamily);
-			el.SetAttribute("FontSize", Fmt((state == CellState.Hover ? st.HoverFontSize : state == CellState.Pressed ? st.PressedFontSize : st.FontSize) * 96 / 72.0));
+			el.SetAttribute("FontSize", Fmt(Style.ToSize(state == CellState.Hover ? st.HoverFontSize : state == CellState.Pressed ? st.PressedFontSize : st.FontSize) * 96 / 72.0));
 			el.SetAttribute("FontWeight", state == CellState.Hover ? st.HoverFontWeight : state == CellState.Pressed ? st.PressedFontWeight : st.FontWeight);
 			el.SetAttribute("FontStyle", state == CellState.Hover ? st.HoverFontStyle : state == CellState.Pressed ? st.PressedFontStyle : st.FontStyle);
 			Color c = state == CellState.Hover ? st.HoverColor : state == CellState.Pressed ? st.PressedColor : st.Color;

@@ -184,16 +184,18 @@ namespace TELTATRO.MoviePlayerKit
 		#region Text
 
 		public string FontFamily { get { return Get("FontFamily") ?? "Arial"; } }
-		public float FontSize { get { return GetF("FontSize", 10); } }
+		public string FontSize { get { return Get("FontSize") ?? "10"; } }
 		public string FontWeight { get { return Get("FontWeight") ?? (GetB("FontBold", false) ? "Bold" : "Normal"); } }
 		public string FontStyle { get { return Get("FontStyle") ?? (GetB("FontItalic", false) ? "Italic" : "Normal"); } }
 		public bool Underline { get { return GetB("Underline", false); } }
 		public Color Color { get { return Alpha(GetC("Color", Color.Black)); } }
-		public float HoverFontSize { get { return GetF(State("Hover", "FontSize"), FontSize); } }
+		public string HoverFontSize { get { return Get(State("Hover", "FontSize")) ?? FontSize; } }
 		public string HoverFontWeight { get { return Get(State("Hover", "FontWeight")) ?? FontWeight; } }
 		public string HoverFontStyle { get { return Get(State("Hover", "FontStyle")) ?? FontStyle; } }
 		public Color HoverColor { get { return GetC(State("Hover", "Color"), Color); } }
-		public float PressedFontSize { get { return GetF(State("Pressed", "FontSize"), FontSize); } }
+		public string PressedFontSize { get { return Get(State("Pressed", "FontSize")) ?? FontSize; } }
+		// The number of a font size as written ("12", "12pt").
+		public static float ToSize(string size) { return (float)Value.GetDoubleValue(size, 10); }
 		public string PressedFontWeight { get { return Get(State("Pressed", "FontWeight")) ?? FontWeight; } }
 		public string PressedFontStyle { get { return Get(State("Pressed", "FontStyle")) ?? FontStyle; } }
 		public Color PressedColor { get { return GetC(State("Pressed", "Color"), Color); } }
@@ -203,7 +205,7 @@ namespace TELTATRO.MoviePlayerKit
 			get
 			{
 				if (mFont == null)
-					mFont = CreateFont(FontFamily, FontSize, FontWeight, FontStyle, Underline);
+					mFont = CreateFont(FontFamily, ToSize(FontSize), FontWeight, FontStyle, Underline);
 				return mFont;
 			}
 		}

@@ -90,6 +90,18 @@ namespace TELTATRO.AppKit
 			return false;
 		}
 
+		/// <summary>Changes the name in the box, when folder/name.extension exists, to one that doesn't.</summary>
+		public void GenerateAndSetUniqueFolder(Control c, IUrl folder, string extension)
+		{
+			string name = GetControlString(c);
+			if (string.IsNullOrEmpty(name) || folder == null)
+				return;
+			IUrl url = folder.AddFolder(string.IsNullOrEmpty(extension) ? name : name + "." + extension);
+			IUrl unique = FileSystem.Shared.GenerateUniqueUrl(url);
+			if (!unique.Equals(url))
+				SetControl(c, string.IsNullOrEmpty(extension) ? unique.Name : unique.NameWithoutExtension);
+		}
+
 		#endregion
 
 		#region File dialogs

@@ -90,6 +90,12 @@ namespace TELTATRO.AppKit
 			get { return RootDialog as WizardDialog; }
 		}
 
+		/// <summary>The properties dialog the page sits in (its bottom page and pages), or null.</summary>
+		public PropertiesDialog PropertiesDialog
+		{
+			get { return RootDialog as PropertiesDialog; }
+		}
+
 		public Editor FindCallerEditor()
 		{
 			return CommandRouter.FindEditor(TopCaller);

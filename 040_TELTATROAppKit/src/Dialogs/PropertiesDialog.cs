@@ -124,6 +124,15 @@ namespace TELTATRO.AppKit
 				mTabs.SelectedTab = tab;
 		}
 
+		/// <summary>The first page (or the bottom page) of the type, or null.</summary>
+		public Dialog FindPageOfType(Type type)
+		{
+			foreach (Dialog page in ChildPages)
+				if (type.IsInstanceOfType(page))
+					return page;
+			return null;
+		}
+
 		/// <summary>Shows the named page.</summary>
 		public void SelectPage(string name)
 		{
