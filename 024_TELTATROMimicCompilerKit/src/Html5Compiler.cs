@@ -1101,7 +1101,7 @@ namespace TELTATRO.MimicCompilerKit
                 renderArgs += "-i \"" + overlayFile.ToFileSystemPath() + "\" -filter_complex \"[1:0][0:0]overlay\" ";
 
             renderArgs += "-b:v 4000k -y \"" + outputFile.ToFileSystemPath() + "\"";
-            var process = ffmpeg.Run(renderArgs, true);
+            var process = ffmpeg.Run(renderArgs, true, false);
 
             try
             {
