@@ -230,6 +230,8 @@ namespace TELTATRO.PowerPointConverterKit
                     mSelectAll.Enabled = false;
                     mDeselectAll.Enabled = false;
 
+                    // The rows go first: the load disposes the thumbnails that they show.
+                    mTable.Rows.Clear();
                     StartItemProgress(mTable, "Loading slides...");
                     StartBackgroundThread();
                 }

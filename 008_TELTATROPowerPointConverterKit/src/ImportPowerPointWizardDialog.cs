@@ -45,14 +45,14 @@ namespace TELTATRO.PowerPointConverterKit
 
 		public int MovieWidth
 		{
-			set	{ Args.InsertIndex = value; }
-			get { return Args.InsertIndex; }
+			set	{ Args.Width = value; }
+			get { return Args.Width; }
 		}
 
 		public int MovieHeight
 		{
-			set	{ Args.InsertIndex = value; }
-			get { return Args.InsertIndex; }
+			set	{ Args.Height = value; }
+			get { return Args.Height; }
 		}
 
 		/// <summary>

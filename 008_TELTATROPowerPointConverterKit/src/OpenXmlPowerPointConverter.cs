@@ -187,7 +187,7 @@ namespace TELTATRO.PowerPointConverterKit
 			{
 				var presentation = GetDocumentElement(presentationPath);
 
-				var sldIdList = XmlNodeWrapper.LookupChild(presentation, "sldIdLst");
+				var sldIdList = XmlNodeWrapper.LookupChild(presentation, "p:sldIdLst");
 				foreach(XmlNode sldId in sldIdList)
 				{
 					var key = XmlNodeWrapper.GetAttributeInt(sldId, "id", int.MinValue);
@@ -322,7 +322,7 @@ namespace TELTATRO.PowerPointConverterKit
 						{
 							using(var image = System.Drawing.Image.FromFile(sourceUrl.ToFileSystemPath()))
 							{
-								image.Save(temporaryTargetUrl.ToFileSystemPath());
+								image.Save(temporaryTargetUrl.ToFileSystemPath(), System.Drawing.Imaging.ImageFormat.Png);
 							}
 							return FileSystem.Shared.ReadBytesFromDisk(temporaryTargetUrl);
 						}

@@ -698,7 +698,7 @@ public class PowerPointConverter : Controller, IPowerPointConverter
             {
                 ExecContext.LastException = ex;
                 // The exception is recorded in ExecContext before it is passed on.
-                throw ex;
+                throw;
             }
 
             OnPresentationOpened();

@@ -25,7 +25,7 @@ namespace TELTATRO.CaptureEditorKit {
       // Remove errors from the shapes; could rescan but at extra processing cost.
       foreach (Shape shape in view.Shapes) {
         if (shape.SpellErrors != null) {
-          SpellErrorList errorList = shape.SpellErrors;
+          SpellErrorList errorList = (SpellErrorList)shape.SpellErrors;
 
           errorList.Remove(mWord);
         }

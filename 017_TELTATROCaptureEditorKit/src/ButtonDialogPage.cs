@@ -260,7 +260,7 @@ namespace TELTATRO.CaptureEditorKit
 					// The current cell value may hold "Action(arg)"; the text between the
 					// parentheses becomes the box's starting value.
 					string rest = GetControlString(mTable);
-					StringHelpers.ExtractFunction(rest, ref initialValue);
+					StringHelpers.ExtractFunction(rest, out initialValue);
 					SetControl(mArgument, initialValue);
 					LoadValueTypeList(mArgument, valueType);
 					mArgumentLabel.Text = String.Format("{0}:", blurb);

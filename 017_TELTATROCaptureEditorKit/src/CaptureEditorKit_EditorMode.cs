@@ -1,3 +1,6 @@
+// 017 means the shape selection wherever it says Selection; 029's palette Selection is imported beside it.
+global using Selection = TELTATRO.MoviePlayerKit.Selection;
+
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -5,7 +8,6 @@ using System.Windows.Forms;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
 using TELTATRO.MoviePlayerKit;
-using Selection = TELTATRO.MoviePlayerKit.Selection;
 
 namespace TELTATRO.CaptureEditorKit {
 
@@ -26,8 +28,8 @@ namespace TELTATRO.CaptureEditorKit {
 
 		// Select: align, rotate and cursor pieces
 		Standard = Select, Selection = Select, PointerTool = Select,
-		// Hand: the space bar's scrolling, cursor and paste pieces, OnMouseDown, the movie editor
-		HandScroll = Hand, HandTool = Hand, Pan = Hand, HandDrag = Hand,
+		// Hand: the space bar's scrolling, cursor and paste pieces, OnMouseDown and OnMouseUp, the movie editor
+		HandScroll = Hand, HandTool = Hand, Pan = Hand, HandDrag = Hand, Screenshot = Hand,
 		// Crop: OnCommand's gating
 		HandMode = Crop,
 		// Trajectory: cursor piece
@@ -55,7 +57,7 @@ namespace TELTATRO.CaptureEditorKit {
 		LinePathAnchor, LinePathCorner, LinePathStart, ListOfText, Multiline, NewArc, NewDropshadowRectangle,
 		NewFilledRectangle, NewFlagRectangle, NewGradientRectangle, NewHighlighterBlue, NewHighlighterYellow,
 		NewTrajectory, Paste, Polyline, QuestionImage, QuestionText, Radiobutton, RectanglePathStart,
-		RolloverCallout, RowsOfText, Screenshot, Scribble, Spotlight, Stamp, Stamp1PathStart, Stamp2PathStart,
+		RolloverCallout, RowsOfText, Scribble, Spotlight, Stamp, Stamp1PathStart, Stamp2PathStart,
 		StampPathAnchor, StampPathCorner, StampPathStart, StaticText, SteeringMap, TimeLimit, Type, Video
 	}
 

@@ -43,7 +43,7 @@ namespace TELTATRO.CaptureEditorKit {
 		
 		private Timer mPendingInlineTimer = new Timer();
 
-		private MouseMode mRestoreMode = MouseMode.Arrow;
+		private MouseMode mRestoreMode = MouseMode.HandScroll;
 
 		private List<Change> mAutoChanges = new List<Change>();
 
@@ -308,6 +308,7 @@ namespace TELTATRO.CaptureEditorKit {
 
 			get {
 				return
+					InMultiLineSegmentMode || InSingleLineSegmentMode ||
 					Mode == MouseMode.LinePathStart ||
 					Mode == MouseMode.LinePathCorner ||
 					Mode == MouseMode.LinePathAnchor ||
@@ -331,6 +332,8 @@ namespace TELTATRO.CaptureEditorKit {
 		public bool InMultiLineSegmentMode {
 			get {
 				return
+					mMode == MouseMode.NewPolyline || mMode == MouseMode.NewPolylineCurved || mMode == MouseMode.NewPolylineWithSymbol || mMode == MouseMode.NewPolylineWithDashPattern ||
+					mMode == MouseMode.NewPolylineZigZag || mMode == MouseMode.NewPolylineWave || mMode == MouseMode.NewPolylineSpiral || mMode == MouseMode.NewPolylineRightAngle ||
 					mMode == MouseMode.LinePathStart ||
 					mMode == MouseMode.LinePathCorner ||
 					mMode == MouseMode.LinePathAnchor;
@@ -340,6 +343,7 @@ namespace TELTATRO.CaptureEditorKit {
 		public bool InSingleLineSegmentMode {
 			get {
 				return
+					Mode == MouseMode.NewLine ||
 					Mode == MouseMode.EllipsePathStart ||
 					Mode == MouseMode.RectanglePathStart ||
 					Mode == MouseMode.StampPathStart ||
@@ -756,6 +760,10 @@ namespace TELTATRO.CaptureEditorKit {
 			
 			
 			ComputeDrawingSize();
+			// The first load leaves the no-mode state, in which OnPaint draws only the page.
+			if (mMode == MouseMode.None) {
+				mMode = MouseMode.Select;
+			}
 
 			ResumeLayout(true);
 

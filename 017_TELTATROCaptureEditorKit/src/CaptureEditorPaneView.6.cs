@@ -393,7 +393,7 @@ IResponder, IPasteboardOwner, IOperationOriginator, IDrawContextRenderable, IVar
 				return;
 			
 
-			if(mMode == MouseMode.Text && mMouseIsDown)
+			if(InNewRectangleMode && mMouseIsDown)
 			{
 				if(!mNewRectangle.IsEmpty)
 				{
@@ -603,7 +603,7 @@ IResponder, IPasteboardOwner, IOperationOriginator, IDrawContextRenderable, IVar
 				}
 			}
 
-			else if(mMode == MouseMode.Polyline && mNewPoints.Count > 0)
+			else if((mMode == MouseMode.Polyline || mMode == MouseMode.NewPolygon || mMode == MouseMode.NewArrow || mMode == MouseMode.NewSplitArrow) && mNewPoints.Count > 0)
 			{
 				// The live mouse point is appended only for this draw and removed right after, so
 				// mNewPoints holds just the clicked points.

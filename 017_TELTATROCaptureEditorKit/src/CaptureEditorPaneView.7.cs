@@ -50,7 +50,7 @@ namespace TELTATRO.CaptureEditorKit {
             string defcol = "White";
             string fname = null;
             string query = null;
-            XmlKit.ConditionTagSetFile.SplitLongConditionTag (longname, out fname, out query);
+            XmlKit.ConditionTagSetFile.SplitLongConditionTag (longname, ref fname, ref query);
             if (query == null)
                 colname = defcol;
             else if (fname == "File") {
@@ -458,7 +458,7 @@ namespace TELTATRO.CaptureEditorKit {
             // selection look is kept out of the rendered image while the user's selection
             // survives.
             Selection sel = mSelection;
-            SetSelection (null);
+            SetSelection ((Selection)null);
             Pasteboard.Shared.Clear ( );
             Pasteboard.Shared.Declare (this, "image");
             SetSelection (sel);

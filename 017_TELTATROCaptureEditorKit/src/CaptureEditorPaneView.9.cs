@@ -207,7 +207,7 @@ namespace TELTATRO.CaptureEditorKit
             this.CancelModes();
 
             CaptureController captur = new CaptureController(this.CaptureEditor);
-            Capture capture = null;
+            CaptureControllerKit.Capture capture = null;
             IUrl tempFile = null;
             try
             {
@@ -406,7 +406,7 @@ namespace TELTATRO.CaptureEditorKit
             if (psel == null)
                 this.SetSelection((Selection)null);
             else
-                this.SetSelection(new Selection(this.Shapes,psel));
+                this.SetSelection(System.Linq.Enumerable.Select(psel.Items, i => this.Shapes[i]));
         }
 
         public void SetSelection(Shape shape)

@@ -185,7 +185,7 @@ namespace TELTATRO.CaptureEditorKit {
 			if (ReadOnly) {
 				return;
 			}
-			if (mMode != MouseMode.Arrow) {
+			if (mMode != MouseMode.Select) {
 				return;
 			}
 			base.OnDoubleClick(e);
@@ -304,7 +304,7 @@ Int32 firstKnobbieIndex, newIndex;
 			mMouseDownShapePoint = clickedPoint;
 			mGriddifiedMouseDownShapePoint = griddifiedClickedPoint;
 
-			if (mMode == MouseMode.Rectangle || mMode == MouseMode.Ellipse || mMode == MouseMode.FixedCursorOval || mMode == MouseMode.Polygon || mMode == MouseMode.Box || mMode == MouseMode.Polyline || mMode == MouseMode.Multiline)
+			if (InNewRectangleMode || mMode == MouseMode.Ellipse || mMode == MouseMode.FixedCursorOval || mMode == MouseMode.Polygon || mMode == MouseMode.Box || mMode == MouseMode.Polyline || mMode == MouseMode.Multiline)
 			{
 				mMouseIsDown = true;
 				mNewRectangle = new System.Drawing.Rectangle(griddifiedClickedPoint.X, griddifiedClickedPoint.Y, 10, 10);
@@ -442,7 +442,7 @@ Int32 firstKnobbieIndex, newIndex;
 				Invalidate();
 			}
 
-			else if (mMode == MouseMode.Circle) {
+			else if (mMode == MouseMode.Circle || mMode == MouseMode.NewArrow || mMode == MouseMode.NewSplitArrow) {
 				SetLastMouseDownKnobbie(p, selectedShape);
 				mMouseIsDown = true;
 				Invalidate();

@@ -84,7 +84,7 @@ namespace TELTATRO.CaptureEditorKit
 				Invalidate();
 				SetCursor();
 			}
-			else if (mMode == MouseMode.Animation)
+			else if (mMode == MouseMode.Trajectory)
 			{
 				if (SelectedShape != null)
 				{
@@ -107,6 +107,7 @@ namespace TELTATRO.CaptureEditorKit
 					RunSetShapePropertyOperation(SelectedShape, "Animation", "Move", null);
 					RunSetShapePropertyOperation(SelectedShape, "AnimationEndX", point.X.ToString(), null);
 					RunSetShapePropertyOperation(SelectedShape, "AnimationEndY", point.Y.ToString(), null);
+					RunSetShapePropertyOperation(SelectedShape, "AnimationCoordinates", mTrajectoryShape.GetSourceAttributeString("Coordinates", null), null);
 
 					op.TryRunWithUI();
 				}

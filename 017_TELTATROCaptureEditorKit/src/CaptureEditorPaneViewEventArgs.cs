@@ -2,7 +2,6 @@ using System;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using TELTATRO;
-using TELTATRO.IO;
 using TELTATRO.Xml;
 using TELTATRO.Xml.Text;
 using TELTATRO.CoreKit;

@@ -7,7 +7,6 @@ using TELTATRO;
 using TELTATRO.Text;
 using TELTATRO.Editing;
 using TELTATRO.Xml;
-using TELTATRO.IO;
 using TELTATRO.Xml.Text;
 using TELTATRO.Formats;
 using TELTATRO.Formats.Video;

@@ -10,7 +10,6 @@ using TELTATRO.CssKit.Api;
 using TELTATRO.ImageViewerKit;
 using TELTATRO.MoviePlayerKit;
 using TELTATRO.X.Drawing;
-using L=TELTATRO.MoviePlayerKit.ShapeLayering.For;
 using TELTATRO.ControlsKit;
 using TELTATRO.ControlsKit.Structure;
 using TELTATRO.ControlsKit.Structure.Viewport;

@@ -29,7 +29,7 @@ namespace TELTATRO.CaptureEditorKit {
         // Only shapes that already have an error list are touched; the ignored word is removed
         // from that list instead of rescanning the shape.
         if (shape.SpellErrors != null) {
-          SpellErrorList errorList = shape.SpellErrors;
+          SpellErrorList errorList = (SpellErrorList)shape.SpellErrors;
 
           errorList.Remove(mWord);
         }

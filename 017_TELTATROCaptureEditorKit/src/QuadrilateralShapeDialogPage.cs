@@ -5,13 +5,10 @@ namespace TELTATRO.CaptureEditorKit
 	using System.ComponentModel;
 	using TELTATRO;
 	using TELTATRO.Xml;
-	using TELTATRO.IO;
 	using TELTATRO.Graphs;
 	using TELTATRO.Caching;
 	using TELTATRO.AppKit;
 	using TELTATRO.Geometry;
-	using TELTATRO.Graphics;
-	using TELTATRO.ImageViewer;
 	using TELTATRO.CoreKit.Graphics;
 	using TELTATRO.CoreKit.Graphics.GDI;
 	using TELTATRO.CaptureEditor;

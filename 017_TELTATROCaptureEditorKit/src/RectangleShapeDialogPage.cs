@@ -6,13 +6,10 @@ using System.Windows.Forms;
 using TELTATRO;
 using TELTATRO.Xml;
 using TELTATRO.Types;
-using TELTATRO.Formatting;
 using TELTATRO.AppKit;
 using TELTATRO.CommonInterfaces;
 using TELTATRO.CommonDialogs;
 using TELTATRO.ControlsKit;
-using TELTATRO.CaptureCompiler;
-using TELTATRO.CapturePaletteViewer;
 
 namespace TELTATRO.CaptureEditorKit
 {

@@ -1875,7 +1875,7 @@ namespace TELTATRO.MimicCompilerKit
 				FileSystem.Shared.CreateDirectory(outputSoundDir);
 			}
 
-			IUrl src = SoundPlayer.ResolveSoundUrl(source);
+			IUrl src = MoviePlayerKit.SoundPlayer.ResolveSoundUrl(source);
 			// A sound that cannot be resolved yields null, and every caller then leaves out the
 			// soundClass attribute.
 			if (src == null)

@@ -1747,7 +1747,7 @@ $(document).ready(function(){
 			// Int64.MinValue signals "duration unknown" when the method returns early; nothing in
 			// this method ever sets a real duration.
 			soundDuration = Int64.MinValue;
-			IUrl url = SoundPlayer.ResolveSoundUrl(source);
+			IUrl url = MoviePlayerKit.SoundPlayer.ResolveSoundUrl(source);
 			
 			if(url == null)
 				return null;

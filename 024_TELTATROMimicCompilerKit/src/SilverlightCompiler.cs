@@ -1461,7 +1461,7 @@ namespace TELTATRO.MimicCompilerKit
 
         protected IUrl AddSound(string source)
         {
-            IUrl resolvedSource = SoundPlayer.ResolveSoundUrl(source);
+            IUrl resolvedSource = MoviePlayerKit.SoundPlayer.ResolveSoundUrl(source);
 
             if (resolvedSource == null)
             {

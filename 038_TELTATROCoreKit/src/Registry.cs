@@ -129,11 +129,20 @@ namespace TELTATRO.CoreKit
 
 		#region Windows shell
 
+		static string smApplicationExecutable;
+
+		/// <summary>The program that registered files open with; the running one when not set (an installer sets it).</summary>
+		public static string ApplicationExecutable
+		{
+			get { return smApplicationExecutable; }
+			set { smApplicationExecutable = value; }
+		}
+
 		/// <summary>Makes this program open files with the extension (for the current user).</summary>
 		public static void RegisterFileExtension(string extension, string progId, string description)
 		{
 			Assembly entry = Assembly.GetEntryAssembly();
-			string exe = entry != null ? entry.Location : Process.GetCurrentProcess().MainModule.FileName;
+			string exe = smApplicationExecutable ?? (entry != null ? entry.Location : Process.GetCurrentProcess().MainModule.FileName);
 			using (Win32.RegistryKey classes = Win32.Registry.CurrentUser.CreateSubKey(@"Software\Classes"))
 			{
 				using (Win32.RegistryKey ext = classes.CreateSubKey("." + extension.TrimStart('.')))

@@ -65,7 +65,7 @@ namespace TELTATRO.MoviePlayerKit
 	}
 
 	/// <summary>Just enough of RTF for shapes: its plain text, its runs, and whether it formats inside.</summary>
-	internal static class RtfText
+	public class RtfParser
 	{
 		public class Run
 		{
@@ -87,6 +87,8 @@ namespace TELTATRO.MoviePlayerKit
 			Run cur = new Run();
 			StringBuilder text = new StringBuilder();
 			int depth = 0, skipDepth = -1;
+			// A group's formatting ends with the group.
+			Stack<Run> saved = new Stack<Run>();
 			Action flush = () =>
 			{
 				if (text.Length > 0)
@@ -98,8 +100,8 @@ namespace TELTATRO.MoviePlayerKit
 			for (int i = 0; i < rtf.Length; i++)
 			{
 				char c = rtf[i];
-				if (c == '{') { depth++; continue; }
-				if (c == '}') { if (depth == skipDepth) skipDepth = -1; depth--; continue; }
+				if (c == '{') { depth++; saved.Push(new Run { Bold = cur.Bold, Italic = cur.Italic, Underline = cur.Underline, Size = cur.Size }); continue; }
+				if (c == '}') { if (depth == skipDepth) skipDepth = -1; depth--; if (saved.Count > 0) { flush(); cur = saved.Pop(); } continue; }
 				if (c == '\r' || c == '\n') continue;
 				if (c != '\\')
 				{
@@ -137,6 +139,7 @@ namespace TELTATRO.MoviePlayerKit
 					continue;
 				if (word == "par" || word == "line") { text.Append('\n'); continue; }
 				if (word == "tab") { text.Append('\t'); continue; }
+				if (word == "u" && arg.Length > 0) { text.Append((char)(short)int.Parse(arg)); if (i + 1 < rtf.Length && rtf[i + 1] == '?') i++; continue; }
 				bool on = arg != "0";
 				if (word == "b" || word == "i" || word == "ul" || word == "ulnone" || word == "fs" || word == "plain")
 				{
@@ -162,7 +165,7 @@ namespace TELTATRO.MoviePlayerKit
 		}
 
 		/// <summary>True when runs differ in bold, italic, underline or size.</summary>
-		public static bool HasLocalFormatting(string rtf)
+		public bool HasLocalFormatting(string rtf)
 		{
 			List<Run> runs = Parse(rtf);
 			for (int i = 1; i < runs.Count; i++)

@@ -70,12 +70,13 @@ namespace TELTATRO.MoviePlayerKit
 
 		public bool SoundEnabled { get { return Value.GetBooleanValue(Shape.GetAttr(Root, "EnableSoundEffect", null), false); } }
 
-		public IUrl SoundUrl
+		// The movie's sound as written ("system:…", "movie:…" or a path); null when none.
+		public string SoundUrl
 		{
 			get
 			{
 				string s = Shape.GetAttr(Root, "SoundEffect", null);
-				return string.IsNullOrEmpty(s) ? null : new Url(s);
+				return string.IsNullOrEmpty(s) ? null : s;
 			}
 		}
 
@@ -266,12 +267,12 @@ namespace TELTATRO.MoviePlayerKit
 		public bool EnableSoundEffect { get { return Value.GetBooleanValue(Shape.GetAttr(mRoot, "EnableSoundEffect", null), false); } }
 		public string Video { get { return Shape.GetAttr(mRoot, "Video", null); } }
 
-		public IUrl SoundEffect
+		public string SoundEffect
 		{
 			get
 			{
 				string s = Shape.GetAttr(mRoot, "SoundEffect", null);
-				return string.IsNullOrEmpty(s) ? null : new Url(s);
+				return string.IsNullOrEmpty(s) ? null : s;
 			}
 		}
 

@@ -474,7 +474,7 @@ namespace TELTATRO.MoviePlayerKit
 			XamlXmlNodeWrapper block = canvas.AddChild("TextBlock");
 			XmlElement el = (XmlElement)block.Node;
 			el.SetAttribute("TextWrapping", "Wrap");
-			foreach (RtfText.Run run in RtfText.Parse(Rtf))
+			foreach (RtfParser.Run run in RtfParser.Parse(Rtf))
 			{
 				XmlElement r = el.OwnerDocument.CreateElement("Run", el.NamespaceURI);
 				r.SetAttribute("Text", run.Text);

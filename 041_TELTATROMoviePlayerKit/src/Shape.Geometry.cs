@@ -19,9 +19,9 @@ namespace TELTATRO.MoviePlayerKit
 		}
 
 		/// <summary>Degrees, clockwise around the centre of the defining rectangle.</summary>
-		public float Rotation
+		public int Rotation
 		{
-			get { return SupportsRotation ? GetFloat(mSource, "Rotate", 0) : 0; }
+			get { return SupportsRotation ? (int)Math.Round(GetFloat(mSource, "Rotate", 0)) : 0; }
 		}
 
 		/// <summary>Adds the kind's outline, unrotated, to the path.</summary>

@@ -756,9 +756,9 @@ namespace TELTATRO.MoviePlayerKit
 				foreach (XmlNode n in mSource.ChildNodes)
 				{
 					if (n.NodeType == XmlNodeType.Text || n.NodeType == XmlNodeType.CDATA)
-						return n.Value;
+						return IsRtf(n.Value) ? RtfParser.ToPlain(n.Value) : n.Value;
 				}
-				return rtf != null ? RtfText.ToPlain(rtf.InnerText) : "";
+				return rtf != null ? RtfParser.ToPlain(rtf.InnerText) : "";
 			}
 			set
 			{
@@ -789,13 +789,25 @@ namespace TELTATRO.MoviePlayerKit
 			return null;
 		}
 
-		/// <summary>The rich text, kept in an &lt;Rtf&gt; child.</summary>
+		static bool IsRtf(string s)
+		{
+			return s.TrimStart().StartsWith("{\\rtf");
+		}
+
+		/// <summary>The rich text, kept in an &lt;Rtf&gt; child, or as the node's own text (as the PowerPoint import writes it).</summary>
 		public string Rtf
 		{
 			get
 			{
 				XmlNode n = FindChild("Rtf");
-				return n == null ? null : n.InnerText;
+				if (n != null || mSource == null)
+					return n == null ? null : n.InnerText;
+				foreach (XmlNode t in mSource.ChildNodes)
+				{
+					if ((t.NodeType == XmlNodeType.Text || t.NodeType == XmlNodeType.CDATA) && IsRtf(t.Value))
+						return t.Value;
+				}
+				return null;
 			}
 			set
 			{
@@ -809,7 +821,7 @@ namespace TELTATRO.MoviePlayerKit
 				if (n == null)
 					n = mSource.AppendChild(mSource.OwnerDocument.CreateElement("Rtf"));
 				n.InnerText = value;
-				Text = RtfText.ToPlain(value);
+				Text = RtfParser.ToPlain(value);
 			}
 		}
 
@@ -818,7 +830,7 @@ namespace TELTATRO.MoviePlayerKit
 		/// <summary>True when the rich text changes font, size, colour or style inside the text.</summary>
 		public bool RtfHasLocalFormatting
 		{
-			get { return HasRtf && RtfText.HasLocalFormatting(Rtf); }
+			get { return HasRtf && new RtfParser().HasLocalFormatting(Rtf); }
 		}
 
 		#endregion

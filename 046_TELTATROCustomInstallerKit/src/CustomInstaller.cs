@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Configuration.Install;
+using System.IO;
+using TELTATRO.CoreKit;
 
 namespace TELTATRO.CustomInstallerKit
 {
@@ -22,7 +24,7 @@ namespace TELTATRO.CustomInstallerKit
 		/// <summary>The name the log lines start with.</summary>
 		public abstract string Title { get; }
 
-		/// <summary>The file name of the installed program.</summary>
+		/// <summary>The file name of the installed program, which sits beside this assembly.</summary>
 		public abstract string ApplicationExecutable { get; }
 
 		/// <summary>When set, the start and end of every step are logged as well.</summary>
@@ -46,6 +48,8 @@ namespace TELTATRO.CustomInstallerKit
 		public override void Commit(IDictionary savedState)
 		{
 			base.Commit(savedState);
+			// The product's program is installed beside this assembly; the file types it registers open with it.
+			Registry.ApplicationExecutable = Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), ApplicationExecutable);
 			RunStep("Commit", DoCommit, savedState);
 		}
 

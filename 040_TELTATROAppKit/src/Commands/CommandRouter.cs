@@ -534,12 +534,12 @@ namespace TELTATRO.AppKit
 			CommandRouter[] routers;
 			lock (sStripRouters)
 			{
-				sStripRouters.RemoveAll(r => r.Item.IsDisposed || r.Item.Owner == null);
+				sStripRouters.RemoveAll(r => r.Item.IsDisposed);
 				routers = sStripRouters.ToArray();
 			}
 			foreach (CommandRouter router in routers)
 			{
-				if (router.Item.Owner.Visible)
+				if (router.Item.Owner != null && router.Item.Owner.Visible)
 					router.UpdateItem(false);
 			}
 		}

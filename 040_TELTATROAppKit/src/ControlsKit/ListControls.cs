@@ -218,6 +218,9 @@ namespace TELTATRO.ControlsKit
 	public class RichTextControl : UserControl, IValueControl
 	{
 		private RtfBox mBox;
+
+		/// <summary>Above zero while the owner changes the text from code: no change events then.</summary>
+		public int DisableUpdateUI;
 		private Font mLastFont;
 		private Color mLastColor;
 
@@ -233,7 +236,7 @@ namespace TELTATRO.ControlsKit
 			Controls.Add(mBox);
 			mBox.TextChanged += delegate
 			{
-				if (ValueChanged != null)
+				if (DisableUpdateUI == 0 && ValueChanged != null)
 					ValueChanged(this, EventArgs.Empty);
 			};
 			mBox.SelectionChanged += delegate { CheckFont(); };
@@ -270,7 +273,7 @@ namespace TELTATRO.ControlsKit
 			bool changed = !Equals(f, mLastFont) || c != mLastColor;
 			mLastFont = f;
 			mLastColor = c;
-			if (changed && mBox.Focused && FontChanged != null)
+			if (changed && DisableUpdateUI == 0 && mBox.Focused && FontChanged != null)
 				FontChanged(this, EventArgs.Empty);
 		}
 
@@ -280,7 +283,7 @@ namespace TELTATRO.ControlsKit
 			return false;
 		}
 
-		private class RtfBox : RichTextBox
+		private class RtfBox : CustomRichTextBox
 		{
 			private RichTextControl mOwner;
 

@@ -44,8 +44,8 @@ namespace TELTATRO.ControlsKit
 	{
 		public const string ClipboardFormat = "TorbeTra.Gradient";
 
-		/// <summary>The file extension of gradient palettes.</summary>
-		public const string PaletteExtension = "migradients";
+		// Gradient palette files (025's PaletteFile and NewPaletteDialog use the same).
+		private const string Extension = "mcgradpal";
 
 		public static IGradientConsumerView CurrentEditorView { get; set; }
 
@@ -56,51 +56,44 @@ namespace TELTATRO.ControlsKit
 			get { return CurrentPaletteView == null ? null : CurrentPaletteView.SelectedGradient; }
 		}
 
-		private static Registry Settings
+		private static IUrl UserFolder
 		{
-			get { return new Registry(Registry.Shared, "GradientPalettes"); }
+			get { return Url.UserDocumentsPath.AddFolder("My Palettes"); }
 		}
 
-		/// <summary>The palette the user adds to, in the user's application data.</summary>
+		/// <summary>The palette the user adds to: My Palettes/MyGradients.mcgradpal in the documents.</summary>
 		public static IUrl GetUserPalette()
 		{
-			return Url.UserApplicationDataPath.AddFolder("Palettes").AddFile("User Gradients", PaletteExtension);
+			return UserFolder.AddFile("MyGradients", Extension);
 		}
 
-		/// <summary>The palette open last time, else the user's.</summary>
+		/// <summary>The palette opened last (the viewer's newest recent file), else the user's.</summary>
 		public static IUrl GetLastPalette()
 		{
-			using (Registry r = Settings)
-			{
-				string last = r.GetString("Last", null);
-				return last != null && new Url(last).DoesFileExist() ? new Url(last) : GetUserPalette();
-			}
-		}
-
-		public static void SetLastPalette(IUrl url)
-		{
-			using (Registry r = Settings)
-				r.Set("Last", url.ToString());
+			using (Registry r = new Registry(Registry.Shared, "GradientPaletteViewer/RecentFiles"))
+				foreach (string s in r.GetStringList())
+					if (new Url(s).DoesFileExist())
+						return new Url(s);
+			return GetUserPalette();
 		}
 
 		/// <summary>The palettes that come with the program.</summary>
 		public static UrlList GetFactoryPalettes()
 		{
-			IUrl folder = new Url("resources:Gallery/Gradients");
-			if (!folder.DoesDirectoryExist())
-				return new UrlList();
-			return FileSystem.Shared.CollectFiles(folder, "*." + PaletteExtension, FileTreeOperation.Files);
+			return Collect(new Url("resources:Gallery/Gradients"));
 		}
 
-		/// <summary>The palettes the user opened before (that still exist).</summary>
+		/// <summary>The user's palettes (those in My Palettes).</summary>
 		public static UrlList GetUserPalettes()
 		{
-			UrlList list = new UrlList();
-			using (Registry r = Settings)
-				foreach (string s in new Registry(r, "Opened").GetStringList())
-					if (new Url(s).DoesFileExist())
-						list.Add(new Url(s));
-			return list;
+			return Collect(UserFolder);
+		}
+
+		private static UrlList Collect(IUrl folder)
+		{
+			if (!folder.DoesDirectoryExist())
+				return new UrlList();
+			return FileSystem.Shared.CollectFiles(folder, "*." + Extension, FileTreeOperation.Files);
 		}
 	}
 

@@ -590,6 +590,15 @@ namespace TELTATRO.AppKit
 				root.OnControlClicked(accept);
 		}
 
+		/// <summary>Accepts the dialog when a view is double-clicked (hook it to DoubleClick).</summary>
+		protected void AcceptOnDoubleClick(object sender, EventArgs e)
+		{
+			Dialog root = RootDialog;
+			Control accept = root.AcceptButton as Control;
+			if (accept != null && accept.Enabled)
+				root.OnControlClicked(accept);
+		}
+
 		public void EnableOkButton(bool enable)
 		{
 			Control c = RootDialog.AcceptButton as Control;

@@ -25,6 +25,7 @@ namespace TELTATRO.AppKit
 		private string mStartupPage;
 		private IOperationOriginator mOnAcceptOperationOriginator;
 		private Size mPageSize = new Size(360, 240);
+		private int mBottomHeight;
 
 		public PropertiesDialog()
 		{
@@ -142,7 +143,7 @@ namespace TELTATRO.AppKit
 
 		private void FitToPages()
 		{
-			int bottom = mBottomPage != null ? mBottomPage.ClientSize.Height + 6 : 0;
+			int bottom = mBottomPage != null ? mBottomHeight + 6 : 0;
 			ClientSize = new Size(mPageSize.Width + 8, mPageSize.Height + 30 + bottom + mButtonBar.Height);
 		}
 
@@ -163,9 +164,8 @@ namespace TELTATRO.AppKit
 			set
 			{
 				mBottomPage = value;
-				Size size = value.ClientSize;
+				mBottomHeight = value.ClientSize.Height;
 				EmbedPage(value, Splitter.Panel2);
-				Splitter.SplitterDistance = Math.Max(Splitter.Panel1MinSize, Splitter.Height - size.Height);
 				if (!HasInit)
 					FitToPages();
 			}
@@ -206,6 +206,19 @@ namespace TELTATRO.AppKit
 			foreach (TabPage tab in mTabs.TabPages)
 				if (PageOf(tab) == page)
 					mTabs.SelectedTab = tab;
+		}
+
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			// The bottom page gets its own height, the tabs the rest.
+			if (mSplitter != null && mBottomPage != null)
+			{
+				int distance = mSplitter.Height - mBottomHeight - mSplitter.SplitterWidth;
+				int max = mSplitter.Height - mSplitter.Panel2MinSize - mSplitter.SplitterWidth;
+				if (max > mSplitter.Panel1MinSize)
+					mSplitter.SplitterDistance = Math.Max(mSplitter.Panel1MinSize, Math.Min(distance, max));
+			}
 		}
 
 		protected override void OnShown(EventArgs e)

@@ -261,9 +261,29 @@ namespace TELTATRO.AppKit
 
 		#region Look and settings
 
+		private string mEmptyNote;
+
+		/// <summary>A note drawn in the grid while it has no rows ("The palette is empty").</summary>
+		public void SetEmptyNote(string note)
+		{
+			mEmptyNote = note;
+			Invalidate();
+		}
+
+		public void ResetEmptyNote()
+		{
+			SetEmptyNote(null);
+		}
+
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
+			if (mEmptyNote != null && Rows.Count == 0)
+			{
+				Rectangle r = DisplayRectangle;
+				r.Y += ColumnHeadersVisible ? ColumnHeadersHeight : 0;
+				TextRenderer.DrawText(e.Graphics, mEmptyNote, Font, r, SystemColors.GrayText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.WordBreak);
+			}
 			if (!mBorderColor.IsEmpty && BorderStyle == BorderStyle.None)
 				using (Pen pen = new Pen(mBorderColor))
 					e.Graphics.DrawRectangle(pen, 0, 0, Width - 1, Height - 1);
