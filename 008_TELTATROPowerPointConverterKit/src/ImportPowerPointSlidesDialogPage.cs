@@ -263,7 +263,8 @@ namespace TELTATRO.PowerPointConverterKit
             DataGridViewTextBoxColumn dummyColumn = mTable.AddStandardTextColumn("Dummy", "", true);
             dummyColumn.SortMode = DataGridViewColumnSortMode.NotSortable;
             dummyColumn.Resizable = DataGridViewTriState.False;
-            dummyColumn.Width = 0;
+            // As narrow as it goes: .NET takes 0 as MinimumWidth, Mono refuses it.
+            dummyColumn.Width = dummyColumn.MinimumWidth;
 
             DataGridViewCheckBoxColumn importCheckBoxColumn = mTable.AddStandardCheckboxColumn("Import", "Import", false);
             importCheckBoxColumn.SortMode = DataGridViewColumnSortMode.NotSortable;

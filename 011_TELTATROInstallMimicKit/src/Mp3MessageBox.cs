@@ -16,17 +16,17 @@ namespace TELTATRO.InstallMimicKit {
       MaximizeBox = false;
       MinimizeBox = false;
       StartPosition = FormStartPosition.CenterScreen;
-      ClientSize = new Size( 420 , 112 );
+      ClientSize = new Size( 420 , 127 );
 
       Label message = new Label();
-      message.Text = "Mimic needs an MP3 codec to record and publish MP3 sound, and none is installed.\n\n"
+      message.Text = "Mimic needs an MP3 codec to save sound as MP3, and none is installed.\n\n"
         + "When you close this message, the codec's download page opens in your web browser.";
-      message.SetBounds( 12 , 12 , 396 , 56 );
+      message.SetBounds( 12 , 12 , 396 , 72 );
 
       Button ok = new Button();
       ok.Text = "OK";
       ok.DialogResult = DialogResult.OK;
-      ok.SetBounds( 333 , 78 , 75 , 23 );
+      ok.SetBounds( 333 , 92 , 75 , 23 );
 
       Controls.Add( message );
       Controls.Add( ok );

@@ -61,6 +61,15 @@ namespace TELTATRO.CaptureEditorKit {
 		StampPathAnchor, StampPathCorner, StampPathStart, StaticText, SteeringMap, TimeLimit, Type, Video
 	}
 
+	/// <summary>
+	/// How the pane scales the picture: Custom keeps the zoom the user set; the fit modes (set by
+	/// the View commands) are the ones OnLayout computes as Shrinking (width) and Cropping (height).
+	/// </summary>
+	public enum ScaleMode {
+		Custom, ScaleToFitWidth, ScaleToFitHeight,
+		Shrinking = ScaleToFitWidth, Cropping = ScaleToFitHeight
+	}
+
 	// The mode pieces the other files name: the core of SetSelection and the mouse moves.
 	public partial class CaptureEditorPaneView {
 

@@ -1787,11 +1787,11 @@ $(document).ready(function(){
 			Process process = new Process();
 			ProcessStartInfo pInfo = new ProcessStartInfo();
 			pInfo.WindowStyle = ProcessWindowStyle.Hidden;
-			// With UseShellExecute on, WorkingDirectory is where sox.exe is found; no output is
-			// captured, and a failing SoX run is not detected here.
+			// sox.exe is named by its full path in the working directory; no output is captured,
+			// and a failing SoX run is not detected here.
 			pInfo.UseShellExecute = true;
 			pInfo.WorkingDirectory = new Url("resources:SkinCompiler").ToFileSystemPath();
-			pInfo.FileName = "sox.exe";
+			pInfo.FileName = new Url("resources:SkinCompiler/sox.exe").ToFileSystemPath();
 			pInfo.Arguments = arguments;
 
 			try

@@ -67,7 +67,7 @@ namespace TELTATRO.MimicProjectExplorerKit
 			return base.NewPaneView (pod);
 		}
 
-		protected override void InitOpenFileDialog (OpenFileDialog dlg) 
+		protected override void InitOpenFileDialog (System.Windows.Forms.OpenFileDialog dlg) 
 		{
 			dlg.Filter = "";
 			dlg.Filter += "Mimic Project files (*.miprj)|*.miprj";
@@ -118,7 +118,7 @@ namespace TELTATRO.MimicProjectExplorerKit
 			}
 		}
 		// -----------------------------------------------------------------
-		protected override void InitSaveFileDialog (SaveFileDialog dlg) 
+		protected override void InitSaveFileDialog (System.Windows.Forms.SaveFileDialog dlg) 
 		{
 			dlg.Filter = "";
 			dlg.Filter += "Mimic Project files (*.miprj)|*.miprj";

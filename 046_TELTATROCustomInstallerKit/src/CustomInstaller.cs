@@ -24,7 +24,7 @@ namespace TELTATRO.CustomInstallerKit
 		/// <summary>The name the log lines start with.</summary>
 		public abstract string Title { get; }
 
-		/// <summary>The file name of the installed program, which sits beside this assembly.</summary>
+		/// <summary>The file name of the installed program, which sits beside the product's installer assembly.</summary>
 		public abstract string ApplicationExecutable { get; }
 
 		/// <summary>When set, the start and end of every step are logged as well.</summary>
@@ -48,7 +48,7 @@ namespace TELTATRO.CustomInstallerKit
 		public override void Commit(IDictionary savedState)
 		{
 			base.Commit(savedState);
-			// The product's program is installed beside this assembly; the file types it registers open with it.
+			// The product's program is installed beside its installer assembly; the file types it registers open with it.
 			Registry.ApplicationExecutable = Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), ApplicationExecutable);
 			RunStep("Commit", DoCommit, savedState);
 		}

@@ -2,7 +2,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Xml.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using TELTATRO.CoreKit;
 using P = DocumentFormat.OpenXml.Presentation;
@@ -78,11 +80,42 @@ namespace TELTATRO.MsPowerPointInteropKit
 
 		/// <summary>
 		/// Saves a copy in the given format. The file read is already Open XML, so the copy is that
-		/// file; fonts can't be embedded without PowerPoint, so embedTrueTypeFonts changes nothing.
+		/// file, with its relationships' targets written as PowerPoint writes them: relative to the
+		/// part that holds them (other writers may name parts from the package root, such as
+		/// "/ppt/slides/slide1.xml"). Fonts can't be embedded without PowerPoint, so
+		/// embedTrueTypeFonts changes nothing.
 		/// </summary>
 		public void SaveCopyAs(IUrl target, PptFileType format, bool embedTrueTypeFonts)
 		{
 			File.Copy(mPath, target.ToFileSystemPath(), true);
+			using (ZipArchive zip = ZipFile.Open(target.ToFileSystemPath(), ZipArchiveMode.Update))
+			{
+				foreach (ZipArchiveEntry entry in zip.Entries.Where(e => e.FullName.EndsWith(".rels")).ToList())
+				{
+					// "x/_rels/part.xml.rels" holds the relationships of "x/part.xml".
+					int rels = entry.FullName.LastIndexOf("_rels/");
+					Uri source = new Uri("http://package/" + entry.FullName.Substring(0, rels) + entry.FullName.Substring(rels + 6, entry.FullName.Length - rels - 11));
+					XDocument document;
+					using (Stream stream = entry.Open())
+					{
+						document = XDocument.Load(stream);
+					}
+					foreach (XElement relationship in document.Root.Elements())
+					{
+						XAttribute to = relationship.Attribute("Target");
+						if (to != null && to.Value.StartsWith("/") && (string)relationship.Attribute("TargetMode") != "External")
+						{
+							to.Value = Uri.UnescapeDataString(source.MakeRelativeUri(new Uri("http://package" + to.Value)).ToString());
+						}
+					}
+					string name = entry.FullName;
+					entry.Delete();
+					using (Stream stream = zip.CreateEntry(name).Open())
+					{
+						document.Save(stream);
+					}
+				}
+			}
 		}
 	}
 }

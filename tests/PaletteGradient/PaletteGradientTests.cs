@@ -205,6 +205,43 @@ namespace Tests
 			}
 		}
 
+		// The style picker lists the user's palettes, opens the one last chosen for the shape
+		// type and offers only shapes of that type; a style set as a value shows in the preview.
+		[Fact]
+		public void PickAStyleFromAPalette()
+		{
+			IUrl url = CapturePaletteInterchange.GetPalettesFolder().AddFile("Pick" + Guid.NewGuid().ToString("N") + ".capal");
+			Directory.CreateDirectory(url.ToFolder().ToFileSystemPath());
+			File.WriteAllText(url.ToFileSystemPath(), "<CapturePalette><Shapes><Shape Type=\"Bubble\" Name=\"B\" Width=\"60\" Height=\"30\"/>"
+				+ "<Shape Type=\"Rectangle\" Name=\"R\" Width=\"60\" Height=\"30\"/></Shapes></CapturePalette>");
+			string old;
+			using (Registry r = new Registry(Registry.Shared, "ShapeCollections/Rectangle"))
+			{
+				old = r.GetString("SelectedFolder", null);
+				r.Set("SelectedFolder", url.ToString());
+			}
+			try
+			{
+				CollectionsBrowserControl browser = new CollectionsBrowserControl();
+				browser.ShapeType = "Rectangle";
+				browser.LoadCollections();
+				Assert.Equal(url.ToFileSystemPath(), browser.PaletteView.PaletteFile.SourceUrl.ToFileSystemPath());
+				Assert.Equal("R", browser.SelectedShape.GetSourceAttributeString("Name", null));
+				Assert.False(browser.PaletteView.ReadOnly);
+
+				ShapePickStyleControl pick = new ShapePickStyleControl();
+				pick.Value = browser.SelectedShape.XmlSource.OuterXml;
+				Assert.IsType<RectangleShape>(pick.Shape);
+				Assert.Contains("Name=\"R\"", (string)pick.Value);
+			}
+			finally
+			{
+				using (Registry r = new Registry(Registry.Shared, "ShapeCollections/Rectangle"))
+					r.Set("SelectedFolder", old);
+				File.Delete(url.ToFileSystemPath());
+			}
+		}
+
 		// A gradient's settings and stops go in as properties and come back out of its saved
 		// file; the ends of the stops are the gradient's two colours, and the stops shape the
 		// brush when the blend is by colour.
@@ -254,20 +291,86 @@ namespace Tests
 			}
 		}
 
-		// A gradient palette keeps its entries in step with its XML: a new entry is inserted,
-		// saved and loaded back with its creator, and removed again.
+		static System.Windows.Forms.Control Find(System.Windows.Forms.Control c, string name)
+		{
+			if (c.Name == name)
+				return c;
+			foreach (System.Windows.Forms.Control child in c.Controls)
+			{
+				System.Windows.Forms.Control found = Find(child, name);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		// The gradient editor shows a .mcgrad file's stops in its grid; a setting and a stop's
+		// colour edited in the pages go into the file at once (undoably), show in the preview,
+		// and are saved.
 		[Fact]
-		public void GradientPaletteEntriesSavedAndLoaded()
+		public void GradientEditorEditsStopsAndSettings()
+		{
+			string folder = NewFolder();
+			try
+			{
+				string path = Path.Combine(folder, "Test.mcgrad");
+				File.WriteAllText(path, "<Gradient BackgroundType=\"Linear\" GradientBlend=\"Color\" BackgroundColor=\"Red\" BackgroundColorAlt=\"Blue\" GradientColors=\"0%:Red:0;40%:Lime:0.5;100%:Blue:1\"/>");
+				TELTATRO.GradientEditorKit.GradientEditor editor = new TELTATRO.GradientEditorKit.GradientEditor();
+				editor.PreInitAsComponent();
+				editor.Init();
+				editor.StartUpUrl = new Url(path);
+				editor.Run();
+				Dialog page = editor.PropertiesDialog.FindPageOfType(typeof(TELTATRO.GradientEditorKit.GradientBasicDialogPage));
+				System.Windows.Forms.DataGridView stops = (System.Windows.Forms.DataGridView)Find(page, "mColors");
+				Assert.Equal(3, stops.Rows.Count);
+				Assert.Equal("40%", stops.Rows[1].Cells["Position"].Value);
+
+				((System.Windows.Forms.NumericUpDown)Find(page, "sync_attribute_GradientAngle")).Value = 45;
+				Assert.Equal("45", editor.GradientFile.GetSourceAttribute("GradientAngle", null));
+				GradientFile shown = ((TELTATRO.GradientEditorKit.GradientPreviewDialogPage)editor.PropertiesDialog.BottomPage).Preview.GradientFile;
+				Assert.Equal("45", shown.GetSourceAttribute("GradientAngle", null));
+
+				stops.ClearSelection();
+				stops.Rows[1].Selected = true;
+				((System.Windows.Forms.TrackBar)Find(page, "mRed")).Value = 200;
+				((System.Windows.Forms.TrackBar)Find(page, "mBlue")).Value = 100;
+				Assert.Equal("0%:Red:0;40%:#C8FF64:0.5;100%:Blue:1", editor.GradientFile.GetSourceAttribute("GradientColors", null));
+				Assert.True(editor.Save());
+				Assert.Contains("40%:#C8FF64:0.5", File.ReadAllText(path));
+				Assert.Contains("GradientAngle=\"45\"", File.ReadAllText(path));
+
+				editor.OperationManager.Undo();
+				Assert.Equal("0%:Red:0;40%:#C8FF00:0.5;100%:Blue:1", editor.GradientFile.GetSourceAttribute("GradientColors", null));
+				Assert.Equal("#C8FF00", stops.Rows[1].Cells["Color"].Value);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		// A gradient palette keeps its entries in step with its XML: entries added through the
+		// viewer's operations are saved and loaded back with their creator, and a removal is
+		// undone to the same place.
+		[Fact]
+		public void GradientPaletteChangesSavedAndLoaded()
 		{
 			string folder = NewFolder();
 			try
 			{
 				GradientPalette palette = new GradientPalette();
 				palette.SourceUrl = new Url(Path.Combine(folder, "Test.mcgradpal"));
-				TELTATRO.GradientEditorKit.PaletteFileEntry entry = palette.GenerateNew();
-				palette.Insert(-1, entry);
-				palette.Insert(0, palette.GenerateNew());
-				entry.Gradient.SetProperty(new PropertyPath("attribute", "GradientMetaName"), "Second");
+				TELTATRO.GradientEditorKit.PaletteViewer viewer = new TELTATRO.GradientEditorKit.PaletteViewer();
+				viewer.InitPaletteView();
+				viewer.PaletteView.Open(palette);
+				TELTATRO.GradientEditorKit.PaletteFileEntry first = palette.GenerateNew();
+				TELTATRO.GradientEditorKit.PaletteFileEntry second = palette.GenerateNew();
+				Operation op = viewer.StartOperation("Add");
+				op.AddChange(new TELTATRO.GradientEditorKit.InsertGradientPaletteChange(first));
+				op.AddChange(new TELTATRO.GradientEditorKit.InsertGradientPaletteChange(second));
+				op.Run();
+				Assert.Equal(2, viewer.PaletteView.Table.Rows.Count);
+				second.Gradient.SetProperty(new PropertyPath("attribute", "GradientMetaName"), "Second");
 				palette.Save();
 
 				GradientPalette loaded = new GradientPalette();
@@ -276,11 +379,18 @@ namespace Tests
 				Assert.Equal("Second", loaded.Gradients[1].Name);
 				Assert.Equal("Path", loaded.Gradients[1].Gradient.GetSourceAttribute("BackgroundType", null));
 				Assert.Contains("@", loaded.Gradients[0].Gradient.GetSourceAttribute("GradientMetaCreator", null));
-				Assert.NotNull(loaded.Gradients[1].GetPreview(PreviewShapeType.Oval));
 
-				loaded.Remove(loaded.Gradients[0]);
-				Assert.Single(loaded.Gradients);
-				Assert.Single(loaded.Root.ChildNodes);
+				op = viewer.StartOperation("Delete");
+				op.AddChange(new TELTATRO.GradientEditorKit.RemoveGradientPaletteChange(first));
+				op.Run();
+				Assert.Same(second, palette.Gradients[0]);
+				Assert.Single(palette.Root.ChildNodes);
+				viewer.OperationManager.Undo();
+				Assert.Same(first, palette.Gradients[0]);
+				Assert.Same(first.Gradient.Root, palette.Root.FirstChild);
+				viewer.OperationManager.Undo();
+				Assert.Empty(palette.Gradients);
+				Assert.Equal(0, viewer.PaletteView.Table.Rows.Count);
 			}
 			finally
 			{

@@ -155,6 +155,8 @@ namespace TELTATRO.AppKit
 		{
 			if (!mHasInit || mInSetControl > 0 || RootDialog.mInSetControl > 0)
 				return;
+			if (c is CustomDataGridView && ((CustomDataGridView)c).InLoad)
+				return;
 			if (change == Change.Click)
 			{
 				OnControlClicked(c);
@@ -367,11 +369,6 @@ namespace TELTATRO.AppKit
 			{
 				foreach (Control c in AllControls())
 				{
-					if (c.Name != null && c.Name.StartsWith("registry_"))
-					{
-						SetControl(c, Registry.GetString(c.Name.Substring(9), null) ?? GetDefaultValue(c));
-						continue;
-					}
 					DialogPropertyPath path = MapSyncName(GetSyncName(c));
 					if (path == null)
 						continue;
@@ -740,6 +737,12 @@ namespace TELTATRO.AppKit
 			for (int i = 0; i < values.Length && i < row.Cells.Count; i++)
 				row.Cells[i].Value = values[i];
 			return row;
+		}
+
+		/// <summary>A grid cell's value (null for an empty cell).</summary>
+		public object GetCellValue(DataGridViewCell cell)
+		{
+			return cell == null || cell.Value is DBNull ? null : cell.Value;
 		}
 
 		/// <summary>The values of a list's rows or items, in order.</summary>

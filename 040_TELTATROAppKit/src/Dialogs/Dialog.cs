@@ -298,7 +298,8 @@ namespace TELTATRO.AppKit
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad(e);
-			if (!mHasInit && TopLevel)
+			// A page is initialized by its dialog; a dialog (also one shown in an editor's body) here.
+			if (!mHasInit && mParentDialog == null)
 				InitDialog();
 		}
 
@@ -377,11 +378,13 @@ namespace TELTATRO.AppKit
 				mSuspendUpdateUI--;
 		}
 
-		/// <summary>Reads this dialog's own settings (controls marked savevalue or saveitems).</summary>
+		/// <summary>Reads this dialog's own settings: registry_X controls, and controls marked savevalue or saveitems.</summary>
 		protected virtual void LoadSettings()
 		{
 			foreach (Control c in AllControls())
 			{
+				if (c.Name != null && c.Name.StartsWith("registry_"))
+					SetControl(c, Registry.GetString(c.Name.Substring(9), null) ?? GetDefaultValue(c));
 				if (GetControlFlag(c, "saveitems"))
 				{
 					StringList items = new Registry(Registry, c.Name + "Items").GetStringList();
@@ -407,6 +410,8 @@ namespace TELTATRO.AppKit
 		{
 			foreach (Control c in AllControls())
 			{
+				if (c.Name != null && c.Name.StartsWith("registry_"))
+					Registry.Set(c.Name.Substring(9), GetControlString(c));
 				if (GetControlFlag(c, "savevalue"))
 					Registry.Set(c.Name, GetControlString(c));
 				if (GetControlFlag(c, "saveitems"))
@@ -544,7 +549,7 @@ namespace TELTATRO.AppKit
 		{
 			if (mParentDialog != null)
 				return false;
-			if (c != null && c == AcceptButton as Control)
+			if (c != null && c == OkControl)
 			{
 				if (TryAcceptInput())
 					CloseDialog(DialogResult.OK);
@@ -552,7 +557,7 @@ namespace TELTATRO.AppKit
 					DialogResult = DialogResult.None;
 				return true;
 			}
-			if (c != null && c == CancelButton as Control)
+			if (c != null && c == CancelControl)
 			{
 				if (mThread != null)
 				{
@@ -566,6 +571,17 @@ namespace TELTATRO.AppKit
 				return true;
 			}
 			return false;
+		}
+
+		// The OK and Cancel buttons: the form's accept and cancel buttons, else the ones named mOK and mCancel.
+		private Control OkControl
+		{
+			get { return AcceptButton as Control ?? FindControl("mOK"); }
+		}
+
+		private Control CancelControl
+		{
+			get { return CancelButton as Control ?? FindControl("mCancel"); }
 		}
 
 		protected override void OnFormClosing(FormClosingEventArgs e)
@@ -585,7 +601,7 @@ namespace TELTATRO.AppKit
 			if (e.RowIndex < 0)
 				return;
 			Dialog root = RootDialog;
-			Control accept = root.AcceptButton as Control;
+			Control accept = root.OkControl;
 			if (accept != null && accept.Enabled)
 				root.OnControlClicked(accept);
 		}
@@ -594,21 +610,21 @@ namespace TELTATRO.AppKit
 		protected void AcceptOnDoubleClick(object sender, EventArgs e)
 		{
 			Dialog root = RootDialog;
-			Control accept = root.AcceptButton as Control;
+			Control accept = root.OkControl;
 			if (accept != null && accept.Enabled)
 				root.OnControlClicked(accept);
 		}
 
 		public void EnableOkButton(bool enable)
 		{
-			Control c = RootDialog.AcceptButton as Control;
+			Control c = RootDialog.OkControl;
 			if (c != null)
 				c.Enabled = enable;
 		}
 
 		public void EnableCancelButton(bool enable)
 		{
-			Control c = RootDialog.CancelButton as Control;
+			Control c = RootDialog.CancelControl;
 			if (c != null)
 				c.Enabled = enable;
 		}
@@ -617,10 +633,10 @@ namespace TELTATRO.AppKit
 		public void MakeCancelButtonCloseButton()
 		{
 			Dialog root = RootDialog;
-			Control c = root.CancelButton as Control;
+			Control c = root.CancelControl;
 			if (c != null)
 				c.Text = "Close";
-			Control ok = root.AcceptButton as Control;
+			Control ok = root.OkControl;
 			if (ok != null && ok != c)
 				ok.Visible = false;
 		}

@@ -1,0 +1,106 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using TELTATRO.CoreKit;
+using TELTATRO.InstallMimicKit;
+using Xunit;
+using Win32 = Microsoft.Win32;
+
+namespace Tests
+{
+	// 011's installer custom action, driven as installutil drives it (no install context: the log
+	// goes to the console). The registry is the user's (Mono keeps it under ~/.mono/registry), so
+	// the keys the commit makes are deleted again.
+	public class InstallerTests
+	{
+		const string Classes = @"Software\Classes";
+
+		static readonly string[,] Types =
+		{
+			{ "mcmv", "TELTATRO.MadCapMovie", "MadCapMovie" },
+			{ "mcmovie", "TELTATRO.MadCapMovie", "MadCapMovie" },
+			{ "mcmoviesys", "TELTATRO.MadCapMovieSystem", "MadCapMovie" },
+			{ "miprj", "TELTATRO.Mimic.ProjectFile", "MimicProjectFile" },
+			{ "mimov", "TELTATRO.Mimic.MovieFile", "MimicMovieFile" },
+			{ "capal", "TELTATRO.CapturePalette", "CapturePalette" },
+			{ "mcdic", "TELTATRO.SpellDictionary", "SpellDictionary" },
+			{ "miflib", "TELTATRO.Mimic.FrameLibrary", "MimicFrameLibrary" },
+		};
+
+		static string Default(string key)
+		{
+			using (Win32.RegistryKey k = Win32.Registry.CurrentUser.OpenSubKey(Classes + "\\" + key))
+				return k == null ? null : k.GetValue("") as string;
+		}
+
+		[Fact]
+		public void CommitRegistersTheFileTypesToOpenWithTheInstalledProgram()
+		{
+			List<string> keys = new List<string>();
+			for (int i = 0; i < Types.GetLength(0); i++)
+			{
+				keys.Add("." + Types[i, 0]);
+				keys.Add(Types[i, 1]);
+			}
+			List<string> made = new List<string>();
+			Win32.RegistryKey before = Win32.Registry.CurrentUser.OpenSubKey(Classes);
+			foreach (string key in keys)
+				if (!made.Contains(key) && (before == null || before.OpenSubKey(key) == null))
+					made.Add(key);
+			try
+			{
+				MimicCustomInstaller installer = new MimicCustomInstaller();
+				Hashtable state = new Hashtable();
+				installer.Install(state);
+				installer.Commit(state);
+
+				string exe = Path.Combine(Path.GetDirectoryName(typeof(MimicCustomInstaller).Assembly.Location), "Mimic.exe");
+				for (int i = 0; i < Types.GetLength(0); i++)
+				{
+					Assert.Equal(Types[i, 1], Default("." + Types[i, 0]));
+					Assert.Equal(Types[i, 2], Default(Types[i, 1]));
+					Assert.Equal("\"" + exe + "\" \"%1\"", Default(Types[i, 1] + @"\shell\open\command"));
+					Assert.Equal(exe + ",0", Default(Types[i, 1] + @"\DefaultIcon"));
+				}
+			}
+			finally
+			{
+				Registry.ApplicationExecutable = null;
+				if (before == null)
+					Win32.Registry.CurrentUser.DeleteSubKeyTree(Classes, false);
+				else
+				{
+					before.Close();
+					using (Win32.RegistryKey classes = Win32.Registry.CurrentUser.OpenSubKey(Classes, true))
+						foreach (string key in made)
+							classes.DeleteSubKeyTree(key, false);
+				}
+			}
+		}
+
+		[Fact]
+		public void UninstallLogsTheRefusedReleaseAndPutsTheTitleBack()
+		{
+			string title = GlobalVariables.ProgramTitle;
+			string version = GlobalVariables.ProgramVersion;
+			TextWriter console = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				new MimicCustomInstaller().Uninstall(new Hashtable());
+			}
+			finally
+			{
+				Console.SetOut(console);
+				GlobalVariables.ProgramVersion = version;
+			}
+			Assert.Equal(title, GlobalVariables.ProgramTitle);
+			string text = log.ToString();
+			Assert.Contains("Mimic Installer: Deactivating product", text);
+			Assert.Contains("Mimic Installer: System.InvalidOperationException: The licence server refused to release the activation", text);
+			Assert.Contains("(key version 7)", text);
+		}
+	}
+}
