@@ -516,35 +516,22 @@ namespace TELTATRO.CaptureEditorKit
         #region Formatting command handlers
 
         /// <summary>
-        /// Yields TopLayer (-2), then this view (-1), then every layer in LayersCollection. Each
-        /// visible layer comes first, followed by its shapes. Null and hidden layers are skipped.
+        /// The shapes OnPaint draws itself, bottom first: those of a visible bottom layer (a master
+        /// frame), of the current layer unless it is hidden, then of a visible top layer. The other
+        /// layers of the collection are drawn behind and above them by the collection.
         /// </summary>
         private IEnumerable<Shape> VisibleShapes
         {
             get
             {
-                for (int layeri = -2; layeri < LayersCollection.Count; ++layeri)
+                for (int i = 0; i < 3; i++)
                 {
-                    Layer layer;
-                    if (layeri == -2)
-                        layer = TopLayer;
-                    else if (layeri == -1)
-                        layer = this;
-                    else
-                        layer = LayersCollection[layeri];
-
-                    if (layer == null)
+                    ICaptureEditorPaneViewLayer layer = i == 0 ? BottomLayer : i == 2 ? TopLayer : null;
+                    ShapeCollection shapes = i == 1 ? (Shapes != null && !Shapes.IsHidden ? Shapes : null) : layer != null && layer.Visible ? layer.ShapesCollection : null;
+                    if (shapes == null)
                         continue;
-
-                    if (!layer.Visible)
-                        continue;
-
-                    yield return layer;
-
-                    foreach (Shape shape in layer.ShapesCollection.ShapesIn)
-                    {
+                    foreach (Shape shape in shapes)
                         yield return shape;
-                    }
                 }
             }
         }

@@ -144,6 +144,12 @@ namespace TELTATRO.XmlKit
 
 		static void WriteHtmlNode(XmlWriter writer, XmlNode node)
 		{
+			if (node.NodeType == XmlNodeType.CDATA)
+			{
+				// An HTML parser reads a script's CDATA markers as script: they go behind comments.
+				writer.WriteRaw("/*<![CDATA[*/" + node.Value + "/*]]>*/");
+				return;
+			}
 			if (node.NodeType != XmlNodeType.Element)
 			{
 				if (node.NodeType != XmlNodeType.XmlDeclaration && node.NodeType != XmlNodeType.DocumentType)
