@@ -182,9 +182,7 @@ namespace TELTATRO.MimicMovieEditorKit
                 for (int i = mMovie.Root.Attributes.Count - 1; i >= 0; i--)
                 {
                     string attrName = mMovie.Root.Attributes[i].Name;
-                    // This checks MimicFrameFile.UnsyncableAttributes, while Do checks
-                    // MimicMovieFile.UnsyncableAttributes.
-                    if (MimicFrameFile.UnsyncableAttributes.Contains(attrName) == false)
+                    if (MimicMovieFile.UnsyncableAttributes.Contains(attrName) == false)
                     {
                         nodeWrapper.RemoveAttribute(attrName);
                     }

@@ -22,6 +22,8 @@ using TELTATRO.CommonDialogsKit;
 using TELTATRO.MimicRecorderKit;
 using TELTATRO.CaptureControllerKit;
 using Application = TELTATRO.AppKit.Application;
+using Selection = TELTATRO.MoviePlayerKit.Selection;
+using SelectConditionTagsDialogPage = TELTATRO.XmlFormatKit.SelectConditionTagsDialogPage;
 
 namespace TELTATRO.MimicMovieEditorKit
 {
@@ -579,7 +581,7 @@ namespace TELTATRO.MimicMovieEditorKit
 				editor.PlayFrameCount = count;
 				Application.Shared.RunModalEditor(editor, url);
 			}
-			return false;
+			return true;
 		}
 
 		protected bool OnInsertCaptureRegionCommand(CommandContext cc)

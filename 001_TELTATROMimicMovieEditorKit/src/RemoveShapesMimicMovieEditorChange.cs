@@ -7,6 +7,7 @@ using TELTATRO.XmlKit;
 using TELTATRO.SoundKit;
 using TELTATRO.MoviePlayerKit;
 using TELTATRO.MimicProjectKit;
+using Selection = TELTATRO.MoviePlayerKit.Selection;
 
 namespace TELTATRO.MimicMovieEditorKit
 {

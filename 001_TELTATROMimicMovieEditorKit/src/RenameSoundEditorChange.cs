@@ -40,9 +40,9 @@ namespace TELTATRO.MimicMovieEditorKit
 
 		private void SaveUsers(XmlNode root)
 		{
-			// Only movie, frame and shape elements carry a SoundEffect, but the whole tree is
-			// still walked recursively.
-			if (root.Name == "MimicMovie" || root.Name == "Frame" || root.Name == "Shape")
+			// Movie, frame, shape and frame sound elements carry a SoundEffect; the whole tree is
+			// walked recursively.
+			if (root.Name == "MimicMovie" || root.Name == "Frame" || root.Name == "Shape" || root.Name == "Sound")
 			{
 				string url = XmlNodeWrapper.GetAttributeString(root, "SoundEffect", null);
 				if (url != null)

@@ -12,6 +12,8 @@ using TELTATRO.MimicProjectKit;
 using TELTATRO.SoundEditorApi;
 using TELTATRO.SoundEditorKit;
 using TELTATRO.SoundKit;
+using SoundPlayer = TELTATRO.MoviePlayerKit.SoundPlayer;
+using Application = TELTATRO.AppKit.Application;
 
 namespace TELTATRO.MimicMovieEditorKit
 {

@@ -1810,7 +1810,7 @@ namespace TELTATRO.MimicTimeLineKit
                         foreach (ToolStripItem tsi in ts.Items) {
                             if (tsi.Tag is Command) {
                                 Command c = tsi.Tag as Command;
-                                if (c is ViewScaleIncreaseCommand || c is ViewScaleDecreaseCommand) {
+                                if (c is ViewTimeLineScaleIncreaseCommand || c is ViewTimeLineScaleDecreaseCommand) {
                                    c.InitiateUpdate(false);
                                 }
                             }

@@ -12,6 +12,7 @@ using TELTATRO.MimicMdiEditorApi;
 using TELTATRO.MimicMovieSyncMdiEditorApi;
 using TELTATRO.MimicMovieEditorKit;
 using TELTATRO.MimicMovieSyncExplorerKit;
+using Application = TELTATRO.AppKit.Application;
 
 #region class MimicMovieSyncMdiEditor
 namespace TELTATRO.MimicMovieSyncMdiEditorKit
@@ -347,6 +348,7 @@ namespace TELTATRO.MimicMovieSyncMdiEditorKit
             new EditCopyCommand().AddTo(this, menu);
             new EditPasteCommand().AddTo(this, menu);
             new EditDeleteCommand().AddTo(this, menu);
+            new TELTATRO.MimicMovieSyncMdiEditorApi.EditCopyShapesToNewCommand().AddTo(this, menu);
             Command.AddSeparatorTo(menu);
             new EditTextCommand().AddTo(this, menu);
             Command.AddSeparatorTo(menu);
@@ -580,7 +582,7 @@ namespace TELTATRO.MimicMovieSyncMdiEditorKit
         /// </summary>
         public MimicMovieSyncMdiEditor()
         {
-            Win32Identifier = "b3-is-madcap-mimic-sync";
+            Win32Identifier = "b3-is-torbetra-mimic-sync";
             AutoHideMainTabs = false;
             CanUseRibbons = true;
 

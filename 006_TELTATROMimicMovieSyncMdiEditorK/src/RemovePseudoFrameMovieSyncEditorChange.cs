@@ -45,12 +45,15 @@ namespace TELTATRO.MimicMovieSyncMdiEditorKit
         public override void Undo()
         {
             MimicFrameFile frame = null;
+            MimicFrameFile target = mTargetNode;
             foreach (MimicFrameFile child in mFrames)
             {
-                // Each frame is inserted next to the same anchor with the same position, in list
-                // order.
-                mTargetNode.Movie.InsertFrame(mTargetNode, mWhere, child);
+                // Each frame goes in before the anchor, or after the frame put back before it, so
+                // the run keeps its list order.
+                mTargetNode.Movie.InsertFrame(target, mWhere, child);
                 frame = child;
+                if (mWhere == InsertWhere.After)
+                    target = child;
             }
             mTargetNode.Movie.CurrentFrameElement = frame;
         }

@@ -91,7 +91,8 @@ namespace TELTATRO.MimicFramesLibraryViewerKit
             // text or xml, which leaves them for other editors.
             if (url.HasExtensionIn("miflib") && url.OpenAs != "text" && url.OpenAs != "xml")
             {
-                CommandRouter.TryInvoke(mEditor, mEditor, new ViewOpenLibraryViewerCommand(url));
+                // Run here, not through the editor, whose own handler of this command ignores the url.
+                this.OnViewOpenLibraryViewerCommand(new CommandContext(new ViewOpenLibraryViewerCommand(url), mEditor, url, false));
                 return true;
             }
             return false;

@@ -129,7 +129,8 @@ namespace TELTATRO.PdfKit
 				bmp = new Bitmap(tempImage.Width, tempImage.Height);
 				// The source resolution is copied so the redrawn bitmap keeps the same physical
 				// size.
-				bmp.SetResolution(tempImage.HorizontalResolution, tempImage.VerticalResolution);
+				if (tempImage.HorizontalResolution > 0)	// a bitmap made in memory by libgdiplus has none
+					bmp.SetResolution(tempImage.HorizontalResolution, tempImage.VerticalResolution);
 				using(Graphics g = Graphics.FromImage(bmp))
 				{
 					// Redrawing onto a white-filled bitmap flattens transparency onto white.

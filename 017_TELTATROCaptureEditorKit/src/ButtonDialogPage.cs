@@ -280,6 +280,18 @@ namespace TELTATRO.CaptureEditorKit
 			}
 		}
 		
+		// The argument box offers the values of the parameter's ValueType (ButtonActions.xml):
+		// true and false for a Boolean; other types are typed in.
+		private void LoadValueTypeList(ComboBox box, string valueType)
+		{
+			box.Items.Clear();
+			if (valueType == "Boolean")
+			{
+				box.Items.Add("true");
+				box.Items.Add("false");
+			}
+		}
+
 		protected override void OnDialogVisible(EventArgs e)
 		{
 			base.OnDialogVisible(e);

@@ -436,7 +436,7 @@ namespace TELTATRO.CaptureEditorKit {
 				return mOwnsImage;
 			}
 			set {
-				mOwnsImage = false;
+				mOwnsImage = value;
 			}
 		}
 		

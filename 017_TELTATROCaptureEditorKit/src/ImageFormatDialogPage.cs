@@ -25,6 +25,8 @@ namespace TELTATRO.CaptureEditorKit
 
 		System.Drawing.Image mSourceImage;
 		IUrl mSourceUrl;
+		IUrl TempUrl { get; set; }
+		IUrl TempUrl2 { get; set; }
 		/// <summary>
 		/// The default scale of 1 applies the source image as it is. An empty Crop means no crop is
 		/// applied to either preview.
@@ -503,7 +505,7 @@ namespace TELTATRO.CaptureEditorKit
 
 					using (Bitmap image = CompositeImageManager.AssureMemoryImage(imageShape.ProcessedImage))
 					{
-						Capture.SaveBitmap(imageShape, image, TempUrl);
+						CaptureControllerKit.Capture.SaveBitmap(imageShape, image, TempUrl);
 					}
 
 					mSourceSizeTextBox.Text = StringHelpers.FileSizeUIString(TempUrl.GetByteSize());
@@ -592,7 +594,7 @@ namespace TELTATRO.CaptureEditorKit
 
 						using (Bitmap image = CompositeImageManager.AssureMemoryImage(outputShape.ProcessedImage))
 						{
-							Capture.SaveBitmap(outputShape, image, TempUrl2);
+							CaptureControllerKit.Capture.SaveBitmap(outputShape, image, TempUrl2);
 						}
 
 						mOutputSizeTextBox.Text = StringHelpers.FileSizeUIString(TempUrl2.GetByteSize());

@@ -17,7 +17,7 @@ namespace TELTATRO.CaptureEditorKit
 		public override void Do()
 		{
 			CaptureEditorPaneView view = this.CaptureEditorPaneView;
-			ICaptureEditor editor = view.CaptureEditor;
+			CaptureEditor editor = view.CaptureEditor;
 
 			// The selection before the insert is captured first so undo can restore it; the
 			// duplicate keeps later selection changes from altering it.
@@ -25,6 +25,7 @@ namespace TELTATRO.CaptureEditorKit
 
 			// Index -1 is passed to InsertAt; the returned collection is kept so Undo can remove
 			// and dispose that same instance.
+			view.Collections.XmlSource.AppendChild(mLayer);
 			mNewCollection = view.Collections.InsertAt(-1, mLayer);
 
 			this.Operation.SelectionAfterDo = mNewCollection;
@@ -36,6 +37,7 @@ namespace TELTATRO.CaptureEditorKit
 			CaptureEditorPaneView view = this.Operation.Originator as CaptureEditorPaneView;
 
 			((List<ShapeCollection>)view.Collections).Remove(mNewCollection);
+			mLayer.ParentNode.RemoveChild(mLayer);
 
 			// Undo disposes the inserted collection and clears the field, so Do has to run again
 			// before any later Undo.

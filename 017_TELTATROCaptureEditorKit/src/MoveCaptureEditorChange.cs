@@ -78,8 +78,8 @@ namespace TELTATRO.CaptureEditorKit
       mNode.Remove();
       view.Shapes.Insert( mInsertIndex, mNode );
       mNode.XmlSource.ParentNode.RemoveChild( mNode.XmlSource );
-      // The XML node is reinserted under the document element at its saved index.
-      XmlNodeWrapper.InsertChildAt( editor.Document.DocumentElement, mInsertSourceIndex, mNode.XmlSource );
+      // The XML node is reinserted under the layer's Shapes element at its saved index.
+      XmlNodeWrapper.InsertChildAt( view.Shapes.XmlSource, mInsertSourceIndex, mNode.XmlSource );
       Operation.SelectionAfterUndo = new Selection( mNode );
     }
 

@@ -2,6 +2,7 @@ using TELTATRO.AppKit;
 using TELTATRO.CaptureEditorApi;
 using TELTATRO.CoreKit;
 using System;
+using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace TELTATRO.CaptureEditorKit

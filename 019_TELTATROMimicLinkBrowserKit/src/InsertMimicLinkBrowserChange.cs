@@ -11,8 +11,7 @@ namespace TELTATRO.MimicLinkBrowserKit
 	using XmlKit = TELTATRO.XmlKit;
 
 	/// <summary>
-	/// Undoable insertion of frame nodes; Do only records selections, and Undo removes the inserted
-	/// nodes.
+	/// Undoable insertion of frame nodes next to a target; Undo removes the inserted nodes.
 	/// </summary>
 	public class InsertMimicLinkBrowserChange : MimicLinkBrowserChange
 	{
@@ -35,10 +34,15 @@ namespace TELTATRO.MimicLinkBrowserKit
             // The selection is copied before the insert so undo restores it unchanged.
             Operation.SelectionAfterUndo = linkView.Selection.Duplicate();
 
-            // Each pass overwrites the previous value, so only the last node in the fragment ends
-            // up selected.
+            // The fragment goes in at the target in its own order. Each pass overwrites the
+            // previous value, so only the last node in the fragment ends up selected.
+            FrameNode target = mTargetNode;
+            XmlKit.InsertWhere where = mWhere;
             foreach (FrameNode node in mFragment)
             {
+                linkView.Nodes.Insert(target, where, node);
+                target = node;
+                where = XmlKit.InsertWhere.After;
                 Operation.SelectionAfterDo = new Selection(node);
             }
 		}

@@ -97,7 +97,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
   public virtual object ProvideData(string format)
   {
     // The url formats return the primary node's url as text, or "" when it has none. Every other
-    // format returns the node's Tag.
+    // format returns the node's Tag, else its frame's XML.
     if (format == "urls" || format == "url" ||
       format.StartsWith("urls:") || format.StartsWith("url:"))
     {
@@ -115,7 +115,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
     }
     else
     {
-      return "<nothing to copy>";
+      return SelectedNode.Source.Root.OuterXml;
     }
   }
 
@@ -301,7 +301,18 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
 
   public List<FrameNode> Parse(string xml)
   {
-    return null;
+    // One new node for each copied <Frame>, on a frame of this movie.
+    List<FrameNode> list = new List<FrameNode>();
+    foreach (System.Xml.XmlNode node in XmlDocumentWrapper.Parse(mMovie.Document, xml).ChildNodes)
+    {
+      if (node.Name == "Frame")
+      {
+        MimicFrameFile frame = new MimicFrameFile(mMovie);
+        frame.LoadNode(node);
+        list.Add(CreateFrameNode(frame));
+      }
+    }
+    return list;
   }
 
   private Control mScrollControl;
@@ -530,10 +541,12 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
   {
     try
     {
-      MoveNode(
-        mDraggedSelection,
-        mDroppedNode,
-        mDropWhere);
+      // The frame moves in the movie, through its editor, to the place it takes once out of the
+      // list; the view then reopens on the movie's order.
+      FrameNode node = mDraggedSelection.PrimaryNode;
+      int index = mDroppedNode.ChildIndex + (mDropWhere == InsertWhere.After ? 1 : 0);
+      mMovie.Editor.RunMoveFrameOperation(node.Source, index > node.ChildIndex ? index - 1 : index, false);
+      Open(mMovie);
 
       CommandRouter.UpdateUI(this);
 
@@ -582,12 +595,9 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
       throw new OperationAppKitException("No drop data in clipboard");
     }
 
-    List<FrameNode> list = Parse(xml);
-
-    Operation op = StartOperation("Drop");
-    op.AddChange(new InsertMimicLinkBrowserChange(
-      list, mDroppedNode, mDropWhere));
-    op.Run();
+    // The copy is added to the movie through its editor; the view then reopens on the movie.
+    mMovie.Editor.RunAddFrameOperation(xml, MimicFrameFileType.Normal);
+    Open(mMovie);
   }
 
   protected void PasteFromDraggedPasteboardWithUI(IDataObject data)
@@ -784,7 +794,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
   protected bool mAltHotState;
   protected bool mUseAltHotState = true;
   private int mArrowLength = 30;
-  private bool mCanDrag;
+  private bool mCanDrag = true;
   private bool mEnableArrow;
   private bool mForceOneColumn;
   private bool mNoEditor;
@@ -855,7 +865,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
 
     // cmd receives the argument of the action call, for example the frame number or name in
     // GotoFrame(...). The branch itself is chosen from the raw string s.
-    StringHelpers.ExtractFunction(s, ref cmd);
+    StringHelpers.ExtractFunction(s, out cmd);
 
     // Order matters because the tests are prefix matches. The longer Section names must be tested
     // before GotoFirst, GotoNext and GotoPrevious, and GotoFrame before GotoFirst, or

@@ -31,7 +31,9 @@ namespace TELTATRO.MimicLinkBrowserKit
 		public override void Do()
 		{
             LinkView linkView = LinkView;
+            // Insert refuses a node still in the list, so it is taken out after its index is kept.
             mInsertIndex = mNode.ChildIndex;
+            mNode.Remove();
 			linkView.Nodes.Insert(mTargetNode, mWhere, mNode);
 
 			Operation.SelectionAfterDo = new Selection(mNode);

@@ -96,9 +96,8 @@ namespace TELTATRO.MimicSkinEditorKit
 			{
 			base.OnDialogInit (e);
 
-			// This checks the dialog's Name property, not mToolbarName, so only a page whose Name
-			// is set to "ToolbarBottom" gets the bottom caption.
-			if (Name == "ToolbarBottom")
+			// The page made for the bottom toolbar gets the bottom caption.
+			if (mToolbarName == "ToolbarBottom")
 			{
 				groupBox2.Text = "Bottom Toolbar Buttons:";
 			}
@@ -237,11 +236,11 @@ namespace TELTATRO.MimicSkinEditorKit
 
 		protected override void OnSetPath(PropertyPath path, object val)
 			{
-			// An outside change to either toolbar's Buttons reloads this grid from the new string
-			// instead of going through the default sync.
+			// An outside change to this page's toolbar's Buttons reloads this grid from the new
+			// string instead of going through the default sync.
 			if (path.TryGetAt(0) == "attribute")
 				{
-				if (path.TryGetAt(1) == "ToolbarTop" || path.TryGetAt(1) == "ToolbarBottom")
+				if (path.TryGetAt(1) == mToolbarName)
 					{
 					if (path.TryGetAt(2) == "Buttons")
 						{

@@ -976,7 +976,16 @@ namespace TELTATRO.MimicMovieExplorerKit
 
 		public List<FrameNode> Parse(string xml)
 		{
-			return null;
+			// One new node for each copied <Frame>, on a frame of this movie.
+			List<FrameNode> nodes = new List<FrameNode>();
+			foreach (XmlNode node in XmlDocumentWrapper.Parse(this.mMovie.Document, xml).ChildNodes)
+				if (node.Name == "Frame")
+				{
+					MimicFrameFile frame = new MimicFrameFile(this.mMovie);
+					frame.LoadNode(node);
+					nodes.Add(this.CreateFrameNode(frame));
+				}
+			return nodes;
 		}
 		#endregion
 

@@ -31,11 +31,16 @@ namespace TELTATRO.MimicMovieExplorerKit
 		public override void Do()
 		{
 			FrameListView view = FrameListView;
-			// The selection is saved before Do so that Undo can restore it. The loop leaves the
-			// last fragment node selected.
+			// The selection is saved before Do so that Undo can restore it. The fragment goes in at
+			// the target in its own order, and the loop leaves the last fragment node selected.
 			Operation.SelectionAfterUndo = view.Selection.Duplicate();
+			FrameNode target = mTargetNode;
+			InsertWhere where = mWhere;
 			foreach (FrameNode node in mFragment)
 			{
+				view.Nodes.Insert(target, where, node);
+				target = node;
+				where = InsertWhere.After;
 				Operation.SelectionAfterDo = new Selection(node);
 			}
 		}
@@ -66,9 +71,10 @@ namespace TELTATRO.MimicMovieExplorerKit
 		public override void Do()
 		{
 			FrameListView view = FrameListView;
-			// The old index is saved before Insert moves the node, because Undo puts the node back
-			// there.
+			// The old index is saved and the node taken out before Insert (which refuses a node
+			// still in the list), because Undo puts the node back there.
 			mInsertIndex = mNode.ChildIndex;
+			mNode.Remove();
 			view.Nodes.Insert(mTargetNode, mWhere, mNode);
 			Operation.SelectionAfterDo = new Selection(mNode);
 		}

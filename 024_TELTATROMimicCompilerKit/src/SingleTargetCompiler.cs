@@ -688,6 +688,9 @@ namespace TELTATRO.MimicCompilerKit {
             if (mExternalVariables != null) {
                 file.VariableSet = mExternalVariables.Root;
             }
+            if (ExternalConditionTagExpression != null) {
+                XmlNodeWrapper.SetAttribute(file.Root, "ConditionTagExpression", ExternalConditionTagExpression);
+            }
             file.Files = mOutputMovies;
             file.GeneratedTarget = mFinalUrl;
             file.Save();

@@ -555,9 +555,8 @@ namespace TELTATRO.GradientEditorKit
 				}
 				else
 				{
-					// The pasteboard is declared before the rows are removed, but its data is
-					// produced lazily by ProvideData from the selection; if that is requested
-					// after the delete the removed entries are gone.
+					// The pasteboard is declared before the rows are removed; the delete's
+					// operation makes it take their data first (PaletteViewer.OnBeforeDoOperation).
 					CopyTo(TELTATRO.AppKit.Pasteboard.Shared);
 					Delete(cc.OperationName);
 				}

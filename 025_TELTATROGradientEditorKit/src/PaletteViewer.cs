@@ -229,6 +229,7 @@ namespace TELTATRO.GradientEditorKit
 		
 		public override void OnBeforeDoOperation (Operation op)
 		{
+			this.PaletteView.BroadcastWillChange ();	// a cut or copy keeps the gradients as they were
 		}
 		
 		public override void OnBeforeUndoOperation (Operation op)

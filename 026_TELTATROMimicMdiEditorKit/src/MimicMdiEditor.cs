@@ -109,14 +109,14 @@ namespace TELTATRO.MimicMdiEditorKit
     #region Notify Icon Menu
 
     /// <summary>
-    /// While a recording is paused or done, the tray menu shows only the recording controls and
+    /// While a recording runs or is paused, the tray menu shows only the recording controls and
     /// returns early, so none of the normal entries appear.
     /// </summary>
     public override void BuildNotifyIconMenu(ContextMenuStrip strip)
       {
       if (mRecorderController != null)
         {
-        if (mRecorderController.State == RecorderControllerState.RecordingDone || mRecorderController.State == RecorderControllerState.RecordingPaused)
+        if (mRecorderController.State == RecorderControllerState.Recording || mRecorderController.State == RecorderControllerState.Paused)
           {
           new MimicMdiEditorApi.RecordStartCommand().AddTo(this,strip);
           new MimicMdiEditorApi.RecordPauseCommand().AddTo(this,strip);

@@ -5,7 +5,7 @@ using System.Text;
 using System.Diagnostics;
 using System.Windows.Forms;
 using TELTATRO;
-using WmeWrapper = TELTATRO.WindowsMediaEncoderKit.WindowsMediaEncoderWrapper;
+using WmeWrapper = Audio.WindowsMediaEncoderKit.WindowsMediaEncoderWrapper;
 using TELTATRO.CaptureControllerKit;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
@@ -32,6 +32,15 @@ namespace TELTATRO.MimicRecorderKit
 			skin.SetAttribute("BackgroundColor", "#f7f7f7");
 			skin.SetAttribute("BackgroundColorAlt", "#c2c2c2");
 			skin.SetAttribute("Buttons", @"Progress|Pause|First|Back|Forward|Volume");
+		}
+
+		/// <summary>
+		/// Gives the target, movie or project its Skin element when it has none; the skin's own
+		/// defaults (toolbar at the top, centred progress bar) then apply.
+		/// </summary>
+		private static void AddDefaultSkin(System.Xml.XmlNode node)
+		{
+			XmlNodeWrapper.AquireChild(node, "Skin");
 		}
 
 		/// <summary>
@@ -239,8 +248,8 @@ namespace TELTATRO.MimicRecorderKit
 
 			// The handler stored by RecordMoreFrames is called with this controller as sender and
 			// null event args, after RecordedMovie is set so it can read the new movie.
-			if(this.f!=null)
-				f.DynamicInvoke(new object[] { this, null });
+			if(this.RecordingDone!=null)
+				RecordingDone.DynamicInvoke(new object[] { this, null });
 			// Recording more frames for an existing movie ends here; the empty check, the save
 			// prompt and adding to a project are only for new movies.
 			if(mRecordingNewFrames)
@@ -254,9 +263,9 @@ namespace TELTATRO.MimicRecorderKit
 			}
 			if(movie.Project.IsTemporaryProject)
 			{
-				this.SetFramesTimeSpan(movie);
-				this.AddTargetsAndConditions(movie.Root);
-				this.AddDefaultSkin(movie.Root);
+				SetFramesTimeSpan(movie);
+				AddTargetsAndConditions(movie.Root);
+				AddDefaultSkin(movie.Root);
 
 				AddDefaultEmbeddedSkin(movie.Root);
 				XmlNodeWrapper.SetAttribute(movie.Root,"OutputType","html5");
@@ -338,11 +347,11 @@ namespace TELTATRO.MimicRecorderKit
 					{
 						Url newMovieUrl = movie.SourceUrl.ToUrl();
 						newMovieUrl.Tag = movie;
-						this.SetFramesTimeSpan(movie);
+						SetFramesTimeSpan(movie);
 						// In this branch, targets, conditions and skins are set on the project
 						// root; a temporary project gets them on the movie root instead.
-						this.AddTargetsAndConditions(movie.Project.Root);
-						this.AddDefaultSkin(movie.Project.Root);
+						AddTargetsAndConditions(movie.Project.Root);
+						AddDefaultSkin(movie.Project.Root);
 						AddDefaultEmbeddedSkin(movie.Project.Root);
 						movie.Project.AddMovie(movie);
 						movie.Project.Save();
@@ -462,7 +471,7 @@ namespace TELTATRO.MimicRecorderKit
 			// Full-screen recording clears the more-frames flag and callback itself because it
 			// calls the three-argument RecordRegion and does not store the rectangle.
 			this.mRecordingNewFrames = false;
-			this.f = null;
+			this.RecordingDone = null;
 			bool recorded = this.RecordRegion(null,rect,false);
 			cc.Aborted = !recorded;
 			return true;
@@ -571,7 +580,7 @@ namespace TELTATRO.MimicRecorderKit
 		public bool RecordMoreFrames(Rectangle rect,EventHandler recordingDone)
 		{
 			this.mRecordingNewFrames = true;
-			this.f = recordingDone;
+			this.RecordingDone = recordingDone;
 			return this.RecordRegion(null,rect,false);
 		}
 
@@ -579,7 +588,7 @@ namespace TELTATRO.MimicRecorderKit
 		protected bool RecordRegion(WindowProxy proxy,Rectangle rect)
 		{
 			this.mRecordingNewFrames = false;
-			this.f = null;
+			this.RecordingDone = null;
 			return this.RecordRegion(proxy,rect,true);
 		}
 
@@ -614,7 +623,7 @@ namespace TELTATRO.MimicRecorderKit
 				// A pick form left from an earlier run is disposed before a new one is made.
 				if(mScreenRegionForm!=null)
 					mScreenRegionForm.Dispose();
-				mScreenRegionForm = this.CreateScreenRegionForm(true);
+				mScreenRegionForm = CreateScreenRegionForm(true);
 				mScreenRegionForm.HideButtonOnOk = true;
 				mScreenRegionForm.OptionsClicked += delegate() { this.OpenOptionsDialog(); };
 				
@@ -723,6 +732,7 @@ namespace TELTATRO.MimicRecorderKit
 				// The state is set to Idle before committing so the command UI stops offering
 				// record actions while the save dialogs are open.
 				this.State = RecorderControllerState.Idle;
+				mTimerWindow.StopAndHide();
 				if(mRecorder!=null)
 				{
 					mRecorder.Stop();
@@ -789,6 +799,7 @@ namespace TELTATRO.MimicRecorderKit
 				mRecorder.Dispose();
 				mRecorder=null;
 			}
+			mTimerWindow.StopAndHide();
 			mRecordingActionsWindow.Hide();
 			this.UnhideAfterRecord();
 			this.State = RecorderControllerState.Idle;

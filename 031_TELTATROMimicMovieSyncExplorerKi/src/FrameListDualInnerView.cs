@@ -146,6 +146,11 @@ namespace TELTATRO.MimicMovieSyncExplorerKit {
 			base.UpdateUI( );
 			mToolStrip.UpdateUI( );
 		}
+
+		// The toolbar's frame commands are the movie editor's, as they are for the list below it.
+		public override bool OnCommand( CommandContext cc ) {
+			return base.OnCommand( cc ) || (mMovie != null && mMovie.Editor != null && mMovie.Editor.OnCommand( cc ));
+		}
 	}
 
 	public class FrameListViewCancelEventArgs : System.ComponentModel.CancelEventArgs {

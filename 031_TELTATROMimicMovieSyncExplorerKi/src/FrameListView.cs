@@ -514,7 +514,7 @@ namespace TELTATRO.MimicMovieSyncExplorerKit {
                 return;
             }
 
-            MimicMovieEditor movieEditor = mMovie.Project.CurrentMovieEditor;
+            IMimicMovieEditor movieEditor = mMovie.Project.CurrentMovieEditor;
 
             // Double-click opens a frame view only in the old-version panel and only when a movie
             // editor is current.

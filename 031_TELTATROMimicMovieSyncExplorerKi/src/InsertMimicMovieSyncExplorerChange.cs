@@ -20,11 +20,18 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 		public override void Do()
 		{
 			var frameListView = FrameListView;
-			// The selection before the insert is kept for Undo; after Do, only the last fragment
-			// node stays selected.
+			// The selection before the insert is kept for Undo; the fragment goes in at the target
+			// in its own order, and after Do only the last fragment node stays selected.
 			Operation.SelectionAfterUndo = frameListView.Selection.Duplicate();
+			var target = mTargetNode;
+			var where = mWhere;
 			foreach (var n in mFragment)
+			{
+				frameListView.Nodes.Insert(target, where, n);
+				target = n;
+				where = InsertWhere.After;
 				Operation.SelectionAfterDo = new Selection(n);
+			}
 		}
 
 		public override void Undo()

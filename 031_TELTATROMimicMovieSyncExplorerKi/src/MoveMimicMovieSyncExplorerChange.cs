@@ -21,9 +21,14 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 		public override void Do()
 		{
 			var frameListView = FrameListView;
-			// This Insert throws if the node is still in the collection, so the node must already
-			// have been removed.
-			frameListView.Nodes.Insert(mTargetNode, mWhere, mNode);
+			// Insert throws if the node is still in the collection, so it is taken out first; its
+			// place is kept for Undo, and a node moved next to itself goes back there.
+			mInsertIndex = mNode.ChildIndex;
+			mNode.Remove();
+			if (mTargetNode == mNode)
+				frameListView.Nodes.Insert(mInsertIndex, mNode);
+			else
+				frameListView.Nodes.Insert(mTargetNode, mWhere, mNode);
 			Operation.SelectionAfterDo = new Selection(mNode);
 			
 		}
@@ -33,8 +38,6 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 			var frameListView = Operation.Originator as FrameListView;
 			var tool = frameListView.MimicMovieSyncExplorer as MimicMovieSyncExplorer;
 			mNode.Remove();
-			// Undo reinserts at mInsertIndex, which Do never sets, so the node returns to position
-			// 0.
 			frameListView.Nodes.Insert(mInsertIndex, mNode);
 			Operation.SelectionAfterUndo = new Selection(mNode);
 		}

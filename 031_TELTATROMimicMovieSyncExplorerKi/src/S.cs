@@ -10,5 +10,6 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
     public static string Get(int id, string s) { return StringManager.Get(typeof(S), id, s); }
     public static string Get(StringList langs, int id, string s) { return StringManager.Get(langs, typeof(S), id, s); }
     public static string GetSL(int id, string s) { return StringManager.GetSL(typeof(S), id, s); }
+    public static string _(string s) { return s; } // a text without a number: nothing to look up
   }
 }

@@ -24,10 +24,15 @@ namespace TELTATRO.MimicProjectExplorerKit
             // what undo restores.
             Operation.SelectionAfterUndo = view.Selection.Duplicate();
 
-            // Each pass overwrites the previous one, so after Do only the last node of the
-            // fragment is selected; an empty fragment leaves the selection after Do unchanged.
+            // The fragment goes in at the target in its own order, each node after the one before;
+            // after Do only the last node of the fragment is selected.
+            MovieNode target = mTargetNode;
+            InsertWhere where = mWhere;
             foreach ( MovieNode n in mFragment )
             {
+                view.Nodes.Insert( target, where, n );
+                target = n;
+                where = InsertWhere.After;
                 Operation.SelectionAfterDo = new Selection( n );
             }
         }

@@ -23,9 +23,18 @@ namespace TELTATRO.MimicProjectExplorerKit
 		public override void Do()
 		{
 			MovieListView me = MovieListView;
-			// Insert throws if the node is still in the list, so it must already have been
-			// removed.
-			me.Nodes.Insert(mTargetNode, mWhere, mNode);
+			// Insert throws if the node is still in the list, so it is removed first; its old
+			// place is kept for Undo, and a node moved next to itself goes back there.
+			mInsertIndex = mNode.ChildIndex;
+			mNode.Remove();
+			if (mTargetNode == mNode)
+			{
+				me.Nodes.Insert(mInsertIndex, mNode);
+			}
+			else
+			{
+				me.Nodes.Insert(mTargetNode, mWhere, mNode);
+			}
 			Operation.SelectionAfterDo = new Selection(mNode);
 		}
 		public override void Undo()

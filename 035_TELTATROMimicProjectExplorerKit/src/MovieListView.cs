@@ -385,7 +385,7 @@ namespace TELTATRO.MimicProjectExplorerKit
             MovieNode node = mDroppedNode;
             string path = node.LinkAttributePath;
             Operation op = this.StartOperation("Link to file");
-            op.AddChange(new PropertyChange(node, path, data));
+            op.AddChange(new PropertyChange(node.Source, path, data));
             op.TryRunWithUI();
         }
 
@@ -1194,6 +1194,8 @@ namespace TELTATRO.MimicProjectExplorerKit
         {
             MovieNode node = this.CreateMovieNode1(el);
             node.Source = el;
+            // What a copy of the node carries (see ProvideData and Parse): a section naming its movie.
+            node.Tag = "<Section Link=\"" + System.Security.SecurityElement.Escape(el.SourceUrl.ToString()) + "\"/>";
             return node;
         }
 
@@ -1207,7 +1209,19 @@ namespace TELTATRO.MimicProjectExplorerKit
 
         public List<MovieNode> Parse(string xml)
         {
-            return null;
+            // One new node for each copied section whose movie is in this collection.
+            List<MovieNode> nodes = new List<MovieNode>();
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml("<Sections>" + xml + "</Sections>");
+            foreach (System.Xml.XmlNode section in doc.DocumentElement.ChildNodes)
+            {
+                MimicMovieFile movie = mProject.FindMovie(new Url(section.GetAttributeString("Link", "")));
+                if (movie != null)
+                {
+                    nodes.Add(this.CreateMovieNode(movie));
+                }
+            }
+            return nodes;
         }
 
         public override bool OnCommand(CommandContext cc)
@@ -1248,7 +1262,8 @@ namespace TELTATRO.MimicProjectExplorerKit
                 return OnEditDeleteCommand(cc);
             }
 
-            return false;
+            // Cut, paste, move and properties are found by their handlers' names.
+            return base.OnCommand(cc);
         }
         #endregion
 
@@ -1723,6 +1738,8 @@ namespace TELTATRO.MimicProjectExplorerKit
         #region セレクションのアクセサ
         public void SetSelection(Selection sel)
         {
+            // A copy declared on the selected node takes its data before the selection moves on.
+            this.BroadcastWillChange();
             // The old selection is repainted before it is replaced so that its highlight is
             // erased.
             if (mSelection != null)

@@ -193,6 +193,11 @@ namespace TELTATRO.CoreKit
 			return Value.GetStringValue(this[path], null);
 		}
 
+		public string GetString(PropertyPath path, string defValue)
+		{
+			return Value.GetStringValue(this[path], defValue);
+		}
+
 		public string GetString(string path)
 		{
 			return Value.GetStringValue(this[path], null);

@@ -352,6 +352,8 @@ namespace TELTATRO.CoreKit
 		/// <summary>The relative link from the folder to this location, with '/' separators.</summary>
 		public Url ToRelative(IUrl folder)
 		{
+			if (folder == null)
+				return this;	// no folder (a temporary project's): the location stays whole
 			string[] mine = Parts(ToFileSystemPath());
 			string[] other = Parts(folder.ToFileSystemPath());
 			// a folder keeps its trailing '/' (and is "" relative to itself); a file keeps its name

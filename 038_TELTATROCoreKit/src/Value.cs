@@ -34,6 +34,11 @@ namespace TELTATRO.CoreKit
 			Parse(text);
 		}
 
+		/// <summary>Parses a value's text (a command argument or a control's value).</summary>
+		public Value(object value) : this(GetStringValue(value))
+		{
+		}
+
 		public Value(double number, Unit unit)
 		{
 			mNumber = (float)number;

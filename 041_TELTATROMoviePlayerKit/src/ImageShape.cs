@@ -103,11 +103,13 @@ namespace TELTATRO.MoviePlayerKit
 			}
 			set
 			{
+				// The processed copy goes first: while it is the picture itself, it must not be
+				// taken for a copy of the new one (recapture undo keeps the old picture).
+				ReleaseProcessed();
 				if (mOwnsImage && mImage != null && mImage != value)
 					mImage.Dispose();
 				mImage = value;
 				mOwnsImage = false;
-				ReleaseProcessed();
 			}
 		}
 
@@ -225,7 +227,7 @@ namespace TELTATRO.MoviePlayerKit
 					if (EnableGrayScaleEffect)
 						ImageEffects.GrayScale(bm);
 					if (EnableShadeEffect)
-						ImageEffects.Shade(bm, Style.ImageShadeFactor);
+						ImageEffects.Shade(bm, Style.ImageShadeFactor / 10f);
 					mEffectsApplied = bm;
 				}
 				return mEffectsApplied;

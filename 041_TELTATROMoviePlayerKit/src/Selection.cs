@@ -41,6 +41,19 @@ namespace TELTATRO.MoviePlayerKit
 
 		public void Remove(Shape shape) { mShapes.Remove(shape); }
 		public bool Contains(Shape shape) { return mShapes.Contains(shape); }
+
+		/// <summary>The same shapes in the same order (017 Repeat compares the operation's selection with the current one).</summary>
+		public bool EqualTo(Selection other)
+		{
+			if (other == null || other.Count != Count)
+				return false;
+			for (int i = 0; i < Count; i++)
+			{
+				if (mShapes[i] != other.mShapes[i])
+					return false;
+			}
+			return true;
+		}
 		public int Count { get { return mShapes.Count; } }
 		public Shape this[int index] { get { return mShapes[index]; } }
 		public bool IsEmpty { get { return mShapes.Count == 0; } }
@@ -68,15 +81,35 @@ namespace TELTATRO.MoviePlayerKit
 
 		public bool IsSingleType { get { return !IsEmpty && !(ShapeType is MultiplePropertyValue); } }
 
-		/// <summary>True when some shape of the selection is a frame's own shape (not an alter ego or the background).</summary>
+		/// <summary>
+		/// True when every shape lies in a normal frame of a movie (under its Frames element, not
+		/// under MasterFrames); a frame's alter ego stands for its frame.
+		/// </summary>
 		public bool ContainsOnlyNormalFrameShapes()
+		{
+			return All(s => InFrameList(s.XmlSource) == "Frames");
+		}
+
+		/// <summary>True when a frame of the selection (a frame's alter ego) plays a video.</summary>
+		public bool ContainsVideoFrames()
 		{
 			foreach (Shape s in mShapes)
 			{
-				if (s is MovieAlterEgoShape || s is ImageShape && ((ImageShape)s).IsBackground)
-					return false;
+				if (s is MovieAlterEgoShape && !string.IsNullOrEmpty(Shape.GetAttr(s.XmlSource, "Video", null)))
+					return true;
 			}
-			return !IsEmpty;
+			return false;
+		}
+
+		// The name of the frame list (Frames or MasterFrames) the node lies in, else null.
+		static string InFrameList(System.Xml.XmlNode node)
+		{
+			for (; node != null; node = node.ParentNode)
+			{
+				if (node.Name == "Frame" && node.ParentNode != null)
+					return node.ParentNode.Name;
+			}
+			return null;
 		}
 
 		bool All(Func<Shape, bool> f)

@@ -90,6 +90,14 @@ namespace TELTATRO.MoviePlayerKit
 			return shape;
 		}
 
+		/// <summary>A shape from its XML text, in a document of its own.</summary>
+		public static Shape CreateShape(string xml)
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<Shapes>" + xml + "</Shapes>");
+			return CreateShape(doc.DocumentElement.FirstChild);
+		}
+
 		/// <summary>A new shape of the given type in a document of its own, with the kind's defaults.</summary>
 		public static Shape CreateDefaultShape(string type)
 		{
@@ -693,6 +701,8 @@ namespace TELTATRO.MoviePlayerKit
 						Rtf = s;
 					else if (name == "innerXml")
 						mSource.InnerXml = s ?? "";
+					else if (name == "ComputedGradientColors")
+						GradientFile.SetComputedColors(mSource, s);
 					else
 						SetAttr(mSource, name, s);
 					break;
@@ -725,6 +735,8 @@ namespace TELTATRO.MoviePlayerKit
 						return SupportsRotation;
 					if (name == "PrimaryShapeOuterXml")
 						return mSource.OuterXml;
+					if (name == "ComputedGradientColors")
+						return GradientFile.GetComputedColors(mSource);
 					return GetAttr(mSource, name, null) ?? defaultValue;
 			}
 			return defaultValue;

@@ -141,6 +141,17 @@ namespace TELTATRO.MoviePlayerKit
 			mSounds.Add(sound);
 		}
 
+		/// <summary>The sound takes the new name (its data goes with it).</summary>
+		public void RenameSound(string oldName, string newName)
+		{
+			Sound s = FindSound(oldName);
+			if (s == null)
+				return;
+			mSounds.Remove(s);
+			RemoveSound(newName);
+			mSounds.Add(new Sound(newName, s.SoundData));
+		}
+
 		/// <summary>"movie:name" urls play from the sound's file; others are files already.</summary>
 		public IUrl GetPlayUrl(IUrl url)
 		{

@@ -123,7 +123,7 @@ namespace TELTATRO.MoviePlayerKit
 		}
 
 		public BackgroundType BackgroundType { get { return ParseBackgroundType(Get("BackgroundType"), BackgroundType.Solid); } }
-		public Color BackgroundColor { get { return GetC("BackgroundColor", Color.White); } }
+		public Color BackgroundColor { get { return GetC("BackgroundColor", Color.White); } set { Shape.SetAttr(Source, "BackgroundColor", Dialog.FormatColor(value)); } }
 		public Color BackgroundColorAlt { get { return GetC("BackgroundColorAlt", BackgroundColor); } }
 		public BackgroundType HoverBackgroundType { get { return ParseBackgroundType(Get(State("Hover", "BackgroundType")), BackgroundType); } }
 		public Color HoverBackgroundColor { get { return GetC(State("Hover", "BackgroundColor"), BackgroundColor); } }
@@ -274,11 +274,13 @@ namespace TELTATRO.MoviePlayerKit
 		public bool EnableGrayScaleEffect { get { return GetB("EnableGrayScaleEffect", false); } }
 		public bool EnableZoomEffect { get { return GetB("EnableZoomEffect", false); } }
 		public float ZoomEffectFactor { get { return GetF("ZoomEffectFactor", 2); } }
-		public int ImageBlurFactor { get { return GetI("ImageBlurFactor", 4); } }
-		public float ImageShadeFactor { get { return GetF("ImageShadeFactor", 0.5f); } }
-		public float ImageScaleFactor { get { return GetF("ImageScaleFactor", 1); } }
+		// The effect pages (017 ImageEffectsDialogPage) set these on their preview shapes.
+		public int ImageBlurFactor { get { return GetI("ImageBlurFactor", 4); } set { Shape.SetAttr(Source, "ImageBlurFactor", value.ToString()); } }
+		/// <summary>How dark the shade effect makes the picture: 1 (light) … 9 (dark), as the effect pages offer it.</summary>
+		public int ImageShadeFactor { get { return GetI("ImageShadeFactor", 5); } set { Shape.SetAttr(Source, "ImageShadeFactor", value.ToString()); } }
+		public float ImageScaleFactor { get { return GetF("ImageScaleFactor", 1); } set { Shape.SetAttr(Source, "ImageScaleFactor", Shape.Fmt(value)); } }
 
-		public bool ImageScaleCropEnabled { get { return GetB("EnableCropRectangle", false); } }
+		public bool ImageScaleCropEnabled { get { return GetB("EnableCropRectangle", false); } set { Shape.SetAttr(Source, "EnableCropRectangle", value ? "true" : null); } }
 
 		/// <summary>The crop of an image shape's picture, "x,y,w,h" in CropRectangle.</summary>
 		public Rectangle ImageScaleCropRectangle

@@ -18,7 +18,14 @@ using GradientPalette = TELTATRO.GradientEditorKit.PaletteFile;
 
 namespace Tests
 {
+	// The palettes folder under the documents is shared with other tests: run alone.
+	[CollectionDefinition("PaletteGradient", DisableParallelization = true)]
+	public class PaletteGradientCollection
+	{
+	}
+
 	// Shape palettes (.capal, 029) and gradients (.mcgrad, .mcgradpal, 025).
+	[Collection("PaletteGradient")]
 	public class PaletteGradientTests
 	{
 		static string NewFolder()
@@ -189,13 +196,12 @@ namespace Tests
 					if (made.Contains(folder.AddFile(names[i]).ToFileSystemPath()))
 						Assert.Equal(counts[i], file.ShapesCollection.Count);
 				}
-				PaletteFile user = new PaletteFile();
-				user.Load(CapturePaletteInterchange.GetUserPalette());
-				if (made.Count > 0)
+				string user = CapturePaletteInterchange.GetUserPalette().ToFileSystemPath();
+				if (made.Contains(user))
 				{
-					File.WriteAllText(made[0], "<CapturePalette><Shapes/></CapturePalette>");
+					File.WriteAllText(user, "<CapturePalette><Shapes/></CapturePalette>");
 					viewer.TryInstallUserPalette();
-					Assert.Equal("<CapturePalette><Shapes/></CapturePalette>", File.ReadAllText(made[0]));
+					Assert.Equal("<CapturePalette><Shapes/></CapturePalette>", File.ReadAllText(user));
 				}
 			}
 			finally
@@ -350,8 +356,8 @@ namespace Tests
 		}
 
 		// A gradient palette keeps its entries in step with its XML: entries added through the
-		// viewer's operations are saved and loaded back with their creator, and a removal is
-		// undone to the same place.
+		// viewer's operations are saved and loaded back with their creator, a removal keeps the
+		// copied data and is undone to the same place.
 		[Fact]
 		public void GradientPaletteChangesSavedAndLoaded()
 		{
@@ -380,10 +386,15 @@ namespace Tests
 				Assert.Equal("Path", loaded.Gradients[1].Gradient.GetSourceAttribute("BackgroundType", null));
 				Assert.Contains("@", loaded.Gradients[0].Gradient.GetSourceAttribute("GradientMetaCreator", null));
 
+				first.Gradient.SetProperty(new PropertyPath("attribute", "GradientMetaName"), "First");
+				viewer.PaletteView.Table.ClearSelection();
+				viewer.PaletteView.Table.Rows[0].Selected = true;
+				viewer.PaletteView.CopyTo(Pasteboard.Shared);
 				op = viewer.StartOperation("Delete");
 				op.AddChange(new TELTATRO.GradientEditorKit.RemoveGradientPaletteChange(first));
 				op.Run();
 				Assert.Same(second, palette.Gradients[0]);
+				Assert.Contains("\"First\"", (string)Pasteboard.Shared.GetData(TELTATRO.ControlsKit.GradientPaletteInterchange.ClipboardFormat));
 				Assert.Single(palette.Root.ChildNodes);
 				viewer.OperationManager.Undo();
 				Assert.Same(first, palette.Gradients[0]);

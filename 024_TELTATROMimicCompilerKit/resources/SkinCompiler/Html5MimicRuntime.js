@@ -278,12 +278,3 @@ var Movie = {
 	}
 };
 
-// The skin's toolbar scripts.
-function FMimicPause() { Movie.TogglePlay(); }
-function FMimicGotoFirst() { Movie.GotoFirst(); }
-function FMimicGotoNext() { Movie.GotoNext(); }
-function FMimicGotoPrev() { Movie.GotoPrevious(); }
-function FMimicGotoLast() { Movie.GotoLast(); }
-function FMimicHomePage(item) { window.open($(item).attr("url") || "about:blank"); }
-function FMimicAboutBox(item) { window.open("Data/About.htm", "About"); }
-function FMimicGotoSection(item) { var url = $(item).attr("url"); if (url) window.location.href = url; }

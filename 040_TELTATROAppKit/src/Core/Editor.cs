@@ -1039,4 +1039,10 @@ namespace TELTATRO.AppKit
 	{
 		void OnEditorClosed(Editor e);
 	}
+
+	// A view that shows the project of an MDI editor and lets go of it when the project closes.
+	public interface IProjectClosedEventSink
+	{
+		void OnProjectClosed(Editor e);
+	}
 }

@@ -406,7 +406,22 @@ namespace TELTATRO.AppKit
 		protected virtual void CloseProject()
 		{
 			OperationManager.Clear();
+			NotifyProjectClosed(this);
 			UpdateStartPage();
+		}
+
+		// Tells the views that show the project (IProjectClosedEventSink) that it is closed.
+		private void NotifyProjectClosed(Control c)
+		{
+			foreach (Control child in c.Controls)
+			{
+				IProjectClosedEventSink sink = child as IProjectClosedEventSink;
+				if (sink != null)
+				{
+					sink.OnProjectClosed(this);
+				}
+				NotifyProjectClosed(child);
+			}
 		}
 
 		public override bool CloseCurrentProject()

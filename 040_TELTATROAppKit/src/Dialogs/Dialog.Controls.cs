@@ -443,7 +443,12 @@ namespace TELTATRO.AppKit
 		public void SetControl(PropertyPath path, object value)
 		{
 			if (PropertyBag != null)
+			{
+				// The dialog's own live change: its controls show it already.
+				if (Value.EqualStringValue(PropertyBag[path], value))
+					return;
 				PropertyBag[path] = value;
+			}
 			SetPathTree(path, value);
 			UpdateUITree(null);
 		}
@@ -551,6 +556,11 @@ namespace TELTATRO.AppKit
 		public int GetControlInt(Control c, int defValue)
 		{
 			return Value.GetIntValue(GetControl(c), defValue);
+		}
+
+		public bool GetControlBool(Control c, bool defValue)
+		{
+			return Value.GetBooleanValue(GetControl(c), defValue);
 		}
 
 		/// <summary>Shows the value in the control; the change is not taken as a user edit.</summary>
@@ -833,8 +843,8 @@ namespace TELTATRO.AppKit
 
 		#region Bitmaps and colors
 
-		/// <summary>Shows the image file in the picture box.</summary>
-		public void SetControlBitmap(Control c, IUrl url, ImageFormat format)
+		/// <summary>Shows the image file in the picture box; returns it as base64 in the format.</summary>
+		public string SetControlBitmap(Control c, IUrl url, ImageFormat format)
 		{
 			string s = null;
 			if (url != null && url.DoesFileExist())
@@ -847,6 +857,7 @@ namespace TELTATRO.AppKit
 				}
 			}
 			SetControlBitmapString(c, s);
+			return s;
 		}
 
 		/// <summary>Shows a base64 image in the picture box (null clears it).</summary>

@@ -719,8 +719,21 @@ namespace TELTATRO.AppKit
 		protected virtual void ApplyPropertyBag(PropertyBag bag, string pretty)
 		{
 			if (PropertyBag != null)
+			{
+				// Values that are already so change nothing and make no operation.
+				List<PropertyPath> paths = new List<PropertyPath>();
 				foreach (PropertyPath p in bag)
-					PropertyBag[p] = bag[p];
+					paths.Add(p);
+				foreach (PropertyPath p in paths)
+				{
+					if (Value.EqualStringValue(PropertyBag[p], bag[p]))
+						bag.TryRemove(p);
+					else
+						PropertyBag[p] = bag[p];
+				}
+				if (bag.Count == 0)
+					return;
+			}
 			if (PreviewMode)
 				return;
 			object target = TopCaller;

@@ -45,6 +45,15 @@ namespace TELTATRO.AppKit
 			ShowPropertyPages();
 		}
 
+		// A modal editor given its document without a url (a skin edited from a page) shows its
+		// pages when it runs.
+		public override void Run()
+		{
+			base.Run();
+			if (Document != null)
+				ShowPropertyPages();
+		}
+
 		private void ShowPropertyPages()
 		{
 			if (mPagesShown)

@@ -126,6 +126,11 @@ namespace TELTATRO.CaptureControllerKit
 		}
 
 		public string Message { get { return mMessage.Text; } set { mMessage.Text = value; } }
+
+		public void AssureLocalizedStrings()
+		{
+			InitLocalizedStrings();
+		}
 		public SelectTopLevelType RunForType { get; set; }
 		public WindowProxy SelectedWindow { get; private set; }
 

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using TELTATRO.AppKit;
 
-namespace TELTATRO.MimicTimeLineKit
+namespace TELTATRO.MimicMovieEditorKit
 {
     public partial class FrameDialogPage : Dialog
     {

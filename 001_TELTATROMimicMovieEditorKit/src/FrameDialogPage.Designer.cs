@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using TELTATRO.AppKit;
 
-namespace TELTATRO.MimicTimeLineKit
+namespace TELTATRO.MimicMovieEditorKit
 {
     partial class FrameDialogPage
     {

@@ -1,0 +1,342 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using TELTATRO.AppKit;
+using TELTATRO.CaptureEditorApi;
+using TELTATRO.CaptureEditorKit;
+using TELTATRO.CoreKit;
+using TELTATRO.MoviePlayerKit;
+using TELTATRO.SpellCheckKit;
+using TELTATRO.XmlKit;
+using Xunit;
+using Selection = TELTATRO.MoviePlayerKit.Selection;
+
+namespace Tests
+{
+	public class CaptureEditorTests
+	{
+		static string NewFolder()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "capedit-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			return folder;
+		}
+
+		const string TwoShapes = "<fileProperties><ImageOverlay><Shapes>"
+			+ "<Shape Type=\"Rectangle\" Name=\"A\" X=\"10\" Y=\"20\" Width=\"100\" Height=\"50\">Hi</Shape>"
+			+ "<Shape Type=\"Oval\" Name=\"B\" X=\"200\" Y=\"20\" Width=\"40\" Height=\"40\"/>"
+			+ "</Shapes></ImageOverlay></fileProperties>";
+
+		static CaptureEditor OpenEditor(string path)
+		{
+			CaptureEditor editor = new CaptureEditor();
+			editor.Init();
+			Assert.True(editor.Open(new Url(path)));
+			return editor;
+		}
+
+		static CaptureEditor OpenDrawing(string xml)
+		{
+			string path = Path.Combine(NewFolder(), "drawing.mcdraw");
+			File.WriteAllText(path, xml);
+			return OpenEditor(path);
+		}
+
+		static string NewPicture(string folder, Color color)
+		{
+			string path = Path.Combine(folder, "shot.png");
+			using (Bitmap bm = new Bitmap(60, 40))
+			{
+				using (Graphics g = Graphics.FromImage(bm))
+					g.Clear(color);
+				bm.Save(path, ImageFormat.Png);
+			}
+			return path;
+		}
+
+		static XmlNode NewShapeNode(CaptureEditorPaneView view, string type, int x, int y)
+		{
+			XmlNode node = view.Shapes.XmlSource.OwnerDocument.CreateElement("Shape");
+			XmlNodeWrapper.SetAttribute(node, "Type", type);
+			XmlNodeWrapper.SetAttribute(node, "X", x);
+			XmlNodeWrapper.SetAttribute(node, "Y", y);
+			XmlNodeWrapper.SetAttribute(node, "Width", 20);
+			XmlNodeWrapper.SetAttribute(node, "Height", 10);
+			return node;
+		}
+
+		static void Run(CaptureEditorPaneView view, Change change)
+		{
+			Operation op = view.StartOperation("Test");
+			op.AddChange(change);
+			op.Run();
+		}
+
+		static string[] Names(XmlNode shapes)
+		{
+			return shapes.SelectNodes("Shape").Cast<XmlNode>().Select(n => XmlNodeWrapper.GetAttributeString(n, "Name", "")).ToArray();
+		}
+
+		// A drawing opens into the layer's shapes, a shape added by an operation goes into the
+		// document, and the saved file opens again with both.
+		[Fact]
+		public void DrawingOpensAndSavesWithItsShapes()
+		{
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			Assert.Equal(2, view.Shapes.Count);
+			Assert.Equal(new RectangleF(10, 20, 100, 50), view.Shapes[0].DefiningRectangle);
+
+			XmlNode node = NewShapeNode(view, "Bubble", 30, 80);
+			XmlNodeWrapper.SetAttribute(node, "Name", "C");
+			Run(view, new InsertCaptureEditorChange(new List<Shape> { Shape.CreateShape(node) }, null, InsertWhere.AfterTarget));
+
+			string saved = Path.Combine(NewFolder(), "copy.mcdraw");
+			Assert.True(editor.SaveTo(new Url(saved)));
+			CaptureEditorPaneView reopened = OpenEditor(saved).CaptureEditorPaneView;
+			Assert.Equal(new[] { "A", "B", "C" }, Names(reopened.Shapes.XmlSource));
+			Assert.Equal("Hi", reopened.Shapes[0].XmlSource.InnerText);
+			Assert.Equal(new RectangleF(30, 80, 20, 10), reopened.Shapes[2].DefiningRectangle);
+		}
+
+		// A picture saved with shapes is the rendered picture, and its side file keeps the shapes
+		// and the original picture: opening it again gives the unannotated picture and the shapes.
+		[Fact]
+		public void PictureSavesRenderedWithSideFile()
+		{
+			string folder = NewFolder();
+			CaptureEditor editor = OpenEditor(NewPicture(folder, Color.Red));
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			Assert.Equal(new Size(60, 40), view.Image.Size);
+			XmlNode node = NewShapeNode(view, "Rectangle", 5, 5);
+			XmlNodeWrapper.SetAttribute(node, "BackgroundColor", "#0000ff");
+			XmlNodeWrapper.SetAttribute(node, "BackgroundType", "Solid");
+			Run(view, new InsertCaptureEditorChange(new List<Shape> { Shape.CreateShape(node) }, null, InsertWhere.AfterTarget));
+
+			string saved = Path.Combine(folder, "annotated.png");
+			Assert.True(editor.SaveTo(new Url(saved)));
+			Assert.True(File.Exists(saved + ".mcprop"));
+			using (Bitmap rendered = new Bitmap(saved))
+				Assert.Equal(Color.Blue.ToArgb(), rendered.GetPixel(15, 10).ToArgb());
+
+			CaptureEditorPaneView reopened = OpenEditor(saved).CaptureEditorPaneView;
+			Assert.Equal(1, reopened.Shapes.Count);
+			Assert.Equal(Color.Red.ToArgb(), ((Bitmap)reopened.Image).GetPixel(15, 10).ToArgb());
+		}
+
+		// Insert, remove and move change the shapes and the XML together, and undo and redo
+		// put both back; the moved shape's node returns to its layer.
+		[Fact]
+		public void ShapeChangesDoAndUndo()
+		{
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			XmlNode layer = view.Shapes.XmlSource;
+
+			XmlNode node = NewShapeNode(view, "Rectangle", 0, 0);
+			XmlNodeWrapper.SetAttribute(node, "Name", "C");
+			Run(view, new InsertCaptureEditorChange(new List<Shape> { Shape.CreateShape(node) }, null, InsertWhere.AfterTarget));
+			Assert.Equal(new[] { "A", "B", "C" }, Names(layer));
+			Assert.Equal("C", view.SelectedShape.XmlSource.Attributes["Name"].Value);
+			editor.OperationManager.Undo();
+			Assert.Equal(new[] { "A", "B" }, Names(layer));
+			Assert.Equal(2, view.Shapes.Count);
+			editor.OperationManager.Redo();
+			Assert.Equal(3, view.Shapes.Count);
+
+			Run(view, new RemoveCaptureEditorChange(view.Shapes[0].XmlSource));
+			Assert.Equal(new[] { "B", "C" }, Names(layer));
+			Assert.Equal("B", view.SelectedShape.XmlSource.Attributes["Name"].Value);
+			editor.OperationManager.Undo();
+			Assert.Equal(new[] { "A", "B", "C" }, Names(layer));
+			Assert.Equal("A", view.Shapes[0].XmlSource.Attributes["Name"].Value);
+
+			Shape c = view.Shapes[2];
+			Run(view, new MoveCaptureEditorChange(c, view.Shapes[0], InsertWhere.Before));
+			Assert.Equal(new[] { "C", "A", "B" }, Names(layer));
+			Assert.Same(c, view.Shapes[0]);
+			editor.OperationManager.Undo();
+			Assert.Equal(new[] { "A", "B", "C" }, Names(layer));
+			Assert.Same(layer, c.XmlSource.ParentNode);
+			Assert.Same(c, view.Shapes[2]);
+		}
+
+		// A new layer goes into the document and becomes current; removing a layer takes its
+		// element away, and undo puts each back where it was.
+		[Fact]
+		public void LayerChangesDoAndUndo()
+		{
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			XmlNode overlay = editor.Overlay;
+			ShapeCollection first = view.Shapes;
+
+			Run(view, new InsertLayerCaptureEditorChange(overlay.OwnerDocument.CreateElement("Shapes")));
+			Assert.Equal(2, view.Collections.Count);
+			Assert.Equal(2, overlay.SelectNodes("Shapes").Count);
+			Assert.NotSame(first, view.Shapes);
+			editor.OperationManager.Undo();
+			Assert.Single(view.Collections);
+			Assert.Single(overlay.SelectNodes("Shapes").Cast<XmlNode>());
+			editor.OperationManager.Redo();
+			Assert.Equal(2, overlay.SelectNodes("Shapes").Count);
+
+			view.SetSelection(first);
+			Run(view, new RemoveLayerCaptureEditorChange(first));
+			Assert.Single(view.Collections);
+			Assert.Empty(overlay.SelectNodes("Shapes/Shape").Cast<XmlNode>());
+			editor.OperationManager.Undo();
+			Assert.Same(first, view.Collections[0]);
+			Assert.Same(first, view.Shapes);
+			Assert.Same(first.XmlSource, overlay.SelectSingleNode("Shapes"));
+			Assert.Equal(new[] { "A", "B" }, Names(first.XmlSource));
+		}
+
+		// Recapturing puts the new picture and screen rectangle in place; undo gives back the old
+		// ones and the view's ownership of its picture.
+		[Fact]
+		public void RecaptureDoAndUndo()
+		{
+			string folder = NewFolder();
+			CaptureEditor editor = OpenEditor(NewPicture(folder, Color.Red));
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			Image old = view.Image;
+			Assert.True(view.OwnsImage);
+			Bitmap fresh = new Bitmap(30, 20);
+
+			Run(view, new RecaptureCaptureEditorChange(old, new Rectangle(0, 0, 60, 40), fresh, new Rectangle(5, 6, 30, 20)));
+			Assert.Same(fresh, view.Image);
+			Assert.Equal("5,6,30,20", XmlNodeWrapper.GetAttributeString(editor.Overlay, "ScreenRectangle", null));
+			Assert.Equal(1, view.NewOriginalImageCount);
+			Assert.False(view.OwnsImage);
+
+			editor.OperationManager.Undo();
+			Assert.Same(old, view.Image);
+			Assert.Equal("0,0,60,40", XmlNodeWrapper.GetAttributeString(editor.Overlay, "ScreenRectangle", null));
+			Assert.Equal(0, view.NewOriginalImageCount);
+			Assert.True(view.OwnsImage);
+		}
+
+		// Applying a profile stamps the overlay and brings in its layer (the view reloads it);
+		// detaching removes the stamps; each undo restores what was there.
+		[Fact]
+		public void ProfileApplyAndDetachDoAndUndo()
+		{
+			string folder = NewFolder();
+			ProfileFile profile = new ProfileFile();
+			profile.Root.AppendChild(profile.Root.OwnerDocument.CreateElement("Shapes")).InnerXml = "<Shape Type=\"Bubble\" X=\"1\" Y=\"1\">Logo</Shape>";
+			profile.SourceUrl = new Url(Path.Combine(folder, "Web.capro"));
+			profile.Save();
+
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			XmlNode overlay = editor.Overlay;
+			Run(view, new ApplyProfileChange(overlay, profile, ProfileShapesApplicationMode.ReplaceOnTop));
+			Assert.Equal(profile.SourceUrl.ToString(), XmlNodeWrapper.GetAttributeString(overlay, "Profile", null));
+			Assert.Equal(2, view.Collections.Count);
+			Assert.Equal(0, view.PendingReload);
+
+			Run(view, new DetachProfileChange(overlay));
+			Assert.Null(XmlNodeWrapper.GetAttributeString(overlay, "Profile", null));
+			Assert.Null(XmlNodeWrapper.GetAttributeString(overlay, "ProfileHash", null));
+			Assert.Empty(XmlNodeWrapper.LookupDescendantsWithAttribute(overlay, null, "Profile", null).Cast<XmlNode>());
+			editor.OperationManager.Undo();
+			Assert.Equal(profile.SourceUrl.ToString(), XmlNodeWrapper.GetAttributeString(overlay, "Profile", null));
+			Assert.NotNull(XmlNodeWrapper.GetAttributeString(overlay, "ProfileHash", null));
+
+			editor.OperationManager.Undo();
+			Assert.Null(XmlNodeWrapper.GetAttributeString(overlay, "Profile", null));
+			Assert.Single(view.Collections);
+			Assert.Equal(new[] { "A", "B" }, Names(view.Shapes.XmlSource));
+		}
+
+		// Ignoring a word (one, or a new list) drops it from the shapes' spelling errors and keeps
+		// the list in the overlay; adding it to the dictionary saves it there. Undo takes each
+		// back and has the shapes checked again.
+		[Fact]
+		public void DictionaryChangesDoAndUndo()
+		{
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			Shape shape = view.Shapes[0];
+			Func<SpellErrorList> errors = () =>
+			{
+				SpellErrorList list = new SpellErrorList();
+				list.Add(new SpellError("Hii", 0, "en", view.DictionaryManager));
+				shape.SpellErrors = list;
+				shape.SpellChecked = true;
+				return list;
+			};
+			view.DictionaryManager = new SpellDictionaryManager();
+
+			SpellErrorList found = errors();
+			Run(view, new IgnoreWordTextChange("Hii"));
+			Assert.Empty(found);
+			Assert.Equal("Hii", XmlNodeWrapper.GetAttributeString(view.Root, "ignoredWords", null));
+			editor.OperationManager.Undo();
+			Assert.Null(XmlNodeWrapper.GetAttributeString(view.Root, "ignoredWords", null));
+			Assert.Null(shape.SpellErrors);
+			Assert.False(view.IgnoredWords.ContainsKey("Hii"));
+
+			errors();
+			Run(view, new IgnoreWordsTextChange(new IgnoredWordsDictionary("Foo;Bar")));
+			Assert.True(view.IgnoredWords.ContainsKey("Bar"));
+			Assert.Null(shape.SpellErrors);
+			editor.OperationManager.Undo();
+			Assert.False(view.IgnoredWords.ContainsKey("Bar"));
+
+			string language = "zz-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+			SpellDictionary dictionary = view.DictionaryManager.Get(language);
+			try
+			{
+				found = errors();
+				Run(view, new AddToDictionaryTextChange("Hii", language));
+				Assert.Empty(found);
+				Assert.Contains("Hii", File.ReadAllText(dictionary.SourceUrl.ToFileSystemPath()));
+				editor.OperationManager.Undo();
+				Assert.False(dictionary.Contains("Hii"));
+				Assert.DoesNotContain("Hii", File.ReadAllText(dictionary.SourceUrl.ToFileSystemPath()));
+				Assert.Null(shape.SpellErrors);
+			}
+			finally
+			{
+				File.Delete(dictionary.SourceUrl.ToFileSystemPath());
+			}
+		}
+
+		// Cropping records the crop on the picture and shifts the shapes by what was cut off on
+		// the left and top, except along a side they are anchored to; undo restores all.
+		[Fact]
+		public void CropShiftsUnanchoredShapes()
+		{
+			string folder = NewFolder();
+			CaptureEditor editor = OpenEditor(NewPicture(folder, Color.Red));
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			XmlNode free = NewShapeNode(view, "Rectangle", 30, 20);
+			XmlNode anchored = NewShapeNode(view, "Rectangle", 30, 20);
+			XmlNodeWrapper.SetAttribute(anchored, "Anchors", "Left");
+			Run(view, new InsertCaptureEditorChange(new List<Shape> { Shape.CreateShape(free), Shape.CreateShape(anchored) }, null, InsertWhere.AfterTarget));
+
+			Assert.True(view.OnCommand(new CommandContext(new FileCropModeCommand(), null, null, false)));
+			Assert.Equal(MouseMode.Crop, view.Mode);
+			CropControl crop = view.Controls.OfType<CropControl>().Single();
+			Assert.Equal(new Rectangle(0, 0, 60, 40), crop.Rectangle);
+			crop.Rectangle = new Rectangle(10, 5, 40, 30);
+			Assert.True(view.OnCommand(new CommandContext(new FileSaveAndExitCropModeCommand(), null, null, false)));
+
+			Assert.Equal(MouseMode.Select, view.Mode);
+			Assert.Equal(new Rectangle(10, 5, 40, 30), view.ImageShape.Style.ImageScaleCropRectangle);
+			Assert.True(view.ImageShape.Style.ImageScaleCropEnabled);
+			Assert.Equal(new RectangleF(20, 15, 20, 10), view.Shapes[0].DefiningRectangle);
+			Assert.Equal(new RectangleF(30, 15, 20, 10), view.Shapes[1].DefiningRectangle);
+
+			editor.OperationManager.Undo();
+			Assert.False(view.ImageShape.Style.ImageScaleCropEnabled);
+			Assert.Equal(new RectangleF(30, 20, 20, 10), view.Shapes[0].DefiningRectangle);
+		}
+	}
+}

@@ -1,0 +1,232 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml;
+using TELTATRO.CoreKit;
+using TELTATRO.MimicProjectKit;
+using TELTATRO.MimicPublishingKit;
+using TELTATRO.PublishingKit;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>MimicConsoleCompiler (018) run as the README starts it, on movies and collections the tests make.</summary>
+	public class ConsoleCompilerTests : IDisposable
+	{
+		readonly string mRoot = Path.Combine(Path.GetTempPath(), "cc-" + Guid.NewGuid().ToString("N"));
+
+		public ConsoleCompilerTests()
+		{
+			Directory.CreateDirectory(mRoot);
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(mRoot, true); } catch (IOException) { }
+		}
+
+		string F(string relative)
+		{
+			return Path.Combine(mRoot, relative.Replace('/', Path.DirectorySeparatorChar));
+		}
+
+		string Write(string relative, string text)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(F(relative)));
+			File.WriteAllText(F(relative), text);
+			return F(relative);
+		}
+
+		/// <summary>A 160x120 movie name.mimovf/name.mimov: one frame per color, the first with a captioned rectangle.</summary>
+		string Movie(string name, string rootAttributes, params Color[] frames)
+		{
+			Directory.CreateDirectory(F(name + ".mimovf"));
+			string xml = "";
+			for (int i = 0; i < frames.Length; i++)
+			{
+				using (Bitmap bm = new Bitmap(160, 120))
+				{
+					using (Graphics g = Graphics.FromImage(bm))
+						g.Clear(frames[i]);
+					bm.Save(F(name + ".mimovf/Frame" + (i + 1) + ".png"), ImageFormat.Png);
+				}
+				xml += "<Frame Name=\"F" + (i + 1) + "\" Bitmap=\"Frame" + (i + 1) + ".png\">" +
+					(i == 0 ? "<Shapes><Shapes><Shape Type=\"Rectangle\" X=\"10\" Y=\"10\" Width=\"80\" Height=\"30\">Hello " + name + "</Shape></Shapes></Shapes>" : "") + "</Frame>";
+			}
+			return Write(name + ".mimovf/" + name + ".mimov", "<MimicMovie Width=\"160\" Height=\"120\" SingleFileOutput=\"false\" " + rootAttributes + "><Frames>" + xml + "</Frames></MimicMovie>");
+		}
+
+		/// <summary>Course.miprj with sections A ("First", one frame) and B ("Second", two frames).</summary>
+		string Collection()
+		{
+			Movie("A", "", Color.Red);
+			Movie("B", "", Color.Blue, Color.Green);
+			return Write("Course.miprj", "<MimicProject OutputType=\"html5\" SingleFileOutput=\"false\"><Sections>" +
+				"<Section Link=\"A.mimovf/A.mimov\" Title=\"First\"/><Section Link=\"B.mimovf/B.mimov\" Title=\"Second\"/></Sections>" +
+				"<TargetSet><Target Title=\"Web\" OutputType=\"html5\"/><Target Title=\"Print\" OutputType=\"pdf\"/></TargetSet></MimicProject>");
+		}
+
+		class Run
+		{
+			public int ExitCode;
+			public string Out, Error;
+			public string Line(string prefix) { return Out.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(prefix)); }
+		}
+
+		static Run Compile(params string[] args)
+		{
+			string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MimicConsoleCompiler.exe");
+			ProcessStartInfo info = new ProcessStartInfo(exe, string.Join(" ", args.Select(a => "\"" + a + "\"")));
+			info.UseShellExecute = false;
+			info.RedirectStandardOutput = true;
+			info.RedirectStandardError = true;
+			using (Process p = Process.Start(info))
+			{
+				var error = p.StandardError.ReadToEndAsync();
+				string output = p.StandardOutput.ReadToEnd();
+				Assert.True(p.WaitForExit(300000), "the console compiler did not finish");
+				return new Run { ExitCode = p.ExitCode, Out = output, Error = error.Result };
+			}
+		}
+
+		static int PdfPages(string file)
+		{
+			string text = File.ReadAllText(file);
+			Assert.StartsWith("%PDF-", text);
+			return Regex.Matches(text, @"/Type\s*/Page\b").Count;
+		}
+
+		[Fact]
+		public void MovieBuildsToHtml5AndPdf()
+		{
+			string movie = Movie("Demo", "", Color.Red, Color.Blue);
+
+			Run html5 = Compile("-file", movie, "-output-type", "html5");
+			Assert.True(html5.ExitCode == 0, html5.Error);
+			string page = html5.Line("final:").Substring(6);
+			Assert.Equal(F("Demo.mimovf/Output/html5/Demo.mcmvf/Demo.htm"), page);
+			Assert.Equal("folder:" + F("Demo.mimovf/Output/html5/Demo.mcmvf/"), html5.Line("folder:"));
+			string html = File.ReadAllText(page);
+			string folder = Path.GetDirectoryName(page);
+			// the page loads the libraries, the movie script and the inlined runtime, in a script-safe CDATA
+			Assert.Contains("src=\"scripts/jquery-1.8.3.min.js\"", html);
+			Assert.Contains("src=\"scripts/Demo.js\"", html);
+			Assert.Contains("/*<![CDATA[*/", html);
+			Assert.Contains("var Movie = {", html);
+			Assert.Contains("id=\"MimicMovieHost\"", html);
+			foreach (string library in new[] { "jquery-1.8.3.min.js", "jquery-ui-1.9.2.custom.min.js", "jquery.ui.touch-punch.min.js", "kinetic-v4.4.0.torbetra.js", "modernizr.custom.js" })
+				Assert.True(new FileInfo(Path.Combine(folder, "scripts", library)).Length > 1000, library);
+			string script = File.ReadAllText(Path.Combine(folder, "scripts/Demo.js"));
+			Assert.Contains("frame2 : {", script);
+			Assert.Contains("text: \"Hello Demo\"", script);
+			// the trial banner stays on every frame
+			Assert.Contains("Generated by TorbeTra Mimic", script);
+			Assert.True(File.Exists(Path.Combine(folder, "images/Demo/frame0.png")));
+			Assert.True(File.Exists(Path.Combine(folder, "images/Demo/frame1.png")));
+			// the sound and video track, made by ffmpeg
+			Assert.True(new FileInfo(Path.Combine(folder, "videos/Demo/interactive/Demo.webm")).Length > 0);
+			Assert.Contains("videos/Demo/interactive/Demo.webm", html);
+
+			Run pdf = Compile("-file", movie, "-output-type", "pdf");
+			Assert.True(pdf.ExitCode == 0, pdf.Error);
+			Assert.Equal("final:" + F("Demo.mimovf/Output/pdf/Demo.pdf"), pdf.Line("final:"));
+			Assert.Equal(2, PdfPages(F("Demo.mimovf/Output/pdf/Demo.pdf")));
+		}
+
+		[Fact]
+		public void CollectionBuildsEachSectionToHtml5AndPdf()
+		{
+			string project = Collection();
+
+			Run html5 = Compile("-file", project);
+			Assert.True(html5.ExitCode == 0, html5.Error);
+			Assert.Equal("final:" + F("Output/html5/Course.mcmvf/A.htm"), html5.Line("final:"));
+			XmlDocument index = new XmlDocument();
+			index.Load(F("Output/html5/Course.mcmvf/Course.mcmv"));
+			Assert.Equal(new[] { "First:A.htm", "Second:B.htm" },
+				index.DocumentElement.ChildNodes.Cast<XmlElement>().Select(e => e.GetAttribute("Title") + ":" + e.GetAttribute("Link")));
+			string b = File.ReadAllText(F("Output/html5/Course.mcmvf/scripts/B.js"));
+			Assert.Contains("\"A.htm\",", b);
+			Assert.Contains("var MovieIndex = 1;", b);
+			Assert.Contains("class=\"hasFrames hasPreviousMovie\"", File.ReadAllText(F("Output/html5/Course.mcmvf/B.htm")));
+
+			Run pdf = Compile("-file", project, "-output-type", "pdf");
+			Assert.True(pdf.ExitCode == 0, pdf.Error);
+			Assert.Equal(1, PdfPages(F("Output/pdf/A.pdf")));
+			Assert.Equal(2, PdfPages(F("Output/pdf/B.pdf")));
+
+			// publishing takes the built type's own folder (Output/html5) to a file destination
+			MimicProject loaded = new MimicProject();
+			loaded.Load(new Url(project));
+			TargetPublisher target = new TargetPublisher(null, loaded, "html5");
+			Assert.Equal(F("Output/html5"), target.CurrentTypeOutputFolder.ToFileSystemPath().TrimEnd('/'));
+			Publisher publisher = Publisher.Create("file");
+			publisher.Directory = F("Site");
+			publisher.SourceFolder = target.CurrentTypeOutputFolder;
+			publisher.ProjectFolder = new Url(mRoot);
+			publisher.Files = FileSystem.Shared.CollectFiles(target.CurrentTypeOutputFolder, "*.*", FileTreeOperation.Files);
+			publisher.Publish(new ExecContext());
+			Assert.True(File.Exists(F("Site/Course.mcmvf/B.htm")));
+			loaded.Dispose();
+		}
+
+		[Fact]
+		public void SecondRunIsUpToDateUntilTheMovieOrItsConditionsChange()
+		{
+			string movie = Movie("Lazy", "", Color.Red);
+			string conditions = Write("only.txt", "include[] exclude[]");
+			Assert.Equal(0, Compile("-file", movie, "-output-type", "pdf", "-conditions", conditions).ExitCode);
+			string pdf = F("Lazy.mimovf/Output/pdf/Lazy.pdf");
+			DateTime built = File.GetLastWriteTimeUtc(pdf);
+
+			Run again = Compile("-file", movie, "-output-type", "pdf", "-conditions", conditions);
+			Assert.Equal(0, again.ExitCode);
+			Assert.Contains("Movie is up-to-date", again.Out);
+			Assert.Equal(built, File.GetLastWriteTimeUtc(pdf));
+
+			File.SetLastWriteTimeUtc(movie, built.AddSeconds(10));
+			Run changed = Compile("-file", movie, "-output-type", "pdf", "-conditions", conditions);
+			Assert.DoesNotContain("up-to-date", changed.Out);
+			Assert.NotEqual(built, File.GetLastWriteTimeUtc(pdf));
+
+			Run forced = Compile("-file", movie, "-output-type", "pdf", "-conditions", conditions, "-recompile");
+			Assert.DoesNotContain("up-to-date", forced.Out);
+		}
+
+		[Fact]
+		public void TargetSetBuildsEachNamedTargetIntoItsFolder()
+		{
+			string project = Collection();
+
+			Run run = Compile("-file", project, "-target", "Web,Print");
+			Assert.True(run.ExitCode == 0, run.Error);
+			Assert.True(File.Exists(F("Output/Targets/Web/Course.mcmvf/A.htm")));
+			Assert.True(File.Exists(F("Output/Targets/Web/Course.mcmvf/B.htm")));
+			Assert.Equal(2, PdfPages(F("Output/Targets/Print/B.pdf")));
+
+			Run unknown = Compile("-file", project, "-target", "Nowhere");
+			Assert.Equal(1, unknown.ExitCode);
+			Assert.Contains("Target \"Nowhere\" not found", unknown.Error);
+		}
+
+		[Fact]
+		public void MissingInputAndUnsupportedTypesEndInTheirErrors()
+		{
+			Run missing = Compile("-file", F("None.mimovf/None.mimov"));
+			Assert.Equal(1, missing.ExitCode);
+			Assert.Contains("Input file " + F("None.mimovf/None.mimov") + " does not exist", missing.Error);
+
+			Run file = Compile("-file", Write("notes.txt", "text"));
+			Assert.Equal(1, file.ExitCode);
+			Assert.Contains("Unsupported file type: " + F("notes.txt"), file.Error);
+
+			Run output = Compile("-file", Movie("M", "", Color.Red), "-output-type", "gif");
+			Assert.Equal(1, output.ExitCode);
+			Assert.Contains("Unknown compiler type: gif", output.Error);
+		}
+	}
+}
