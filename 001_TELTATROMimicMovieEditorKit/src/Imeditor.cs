@@ -926,8 +926,9 @@ namespace TELTATRO.MimicMovieEditorKit
                 #endregion
 
                 // The clone returned here, not newFrame, is what actually lives in the movie. Undo
-                // removes these clones, and the last one becomes the current frame.
-                last = Movie.InsertFrameWithClone(mTargetNode, mWhere, newFrame);
+                // removes these clones, and the last one becomes the current frame. Frames going
+                // after the target follow the one inserted before them, so they keep their order.
+                last = Movie.InsertFrameWithClone(mWhere == InsertWhere.After && last != null ? last : mTargetNode, mWhere, newFrame);
                 InsertedFrames.Add(last);
             }
 

@@ -386,7 +386,7 @@ namespace TELTATRO.MimicMovieEditorKit
 			XmlNode node = NewFrameNode();
 			IUrl bitmap = frame.GetBitmapUrl();
 			if (bitmap != null)
-				XmlNodeWrapper.SetAttribute(node, "Bitmap", new Url(mMovie.BaseUrl, bitmap).ToString());
+				XmlNodeWrapper.SetAttribute(node, "Bitmap", bitmap.ToString());
 			foreach (string attribute in new string[] { "Border", "BorderColor", "BorderWidth", "BackgroundColor" })
 				XmlNodeWrapper.SetAttribute(node, attribute, XmlNodeWrapper.GetAttributeString(frame.Root, attribute, null));
 			Declare(Pasteboard.Shared, FrameBackgroundFormat, node.OuterXml);

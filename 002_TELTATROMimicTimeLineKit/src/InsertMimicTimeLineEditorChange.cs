@@ -34,10 +34,15 @@ namespace TELTATRO.MimicTimeLineKit
 	        // selection changes later.
 	        Operation.SelectionAfterUndo = v.Selection.Duplicate();
 
+            TimeLineNode target = mTargetNode;
+            InsertWhere where = mWhere;
             foreach (TimeLineNode n in mFragment)
             {
-		        // Each pass overwrites the previous one, so only the last node of the fragment
-		        // ends up selected; an empty fragment leaves it unchanged.
+		        // The fragment goes in at the target in its own order. Each pass overwrites the
+		        // previous selection, so only the last node of the fragment ends up selected.
+		        v.ShapeNodes.Insert(target, where, n);
+		        target = n;
+		        where = InsertWhere.After;
 		        Operation.SelectionAfterDo = new Selection(n);
             }
         }

@@ -32,8 +32,10 @@ namespace TELTATRO.MimicTimeLineKit
         {
 	        TimeLineView v = TimeLineView;
 
-            // The collection's Insert throws if the node is still in the list, so it must be
-            // detached beforehand.
+            // The collection's Insert throws if the node is still in the list, so it is detached
+            // first; its old index is kept for Undo.
+            mInsertIndex = mNode.ChildIndex;
+            mNode.Remove();
             v.ShapeNodes.Insert(mTargetNode, mWhere, mNode);
 
 	        Operation.SelectionAfterDo = new Selection(mNode);

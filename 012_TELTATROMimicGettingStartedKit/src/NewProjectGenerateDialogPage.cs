@@ -147,6 +147,8 @@ namespace TELTATRO.MimicGettingStartedKit
                 // the new project, not the template.
                 mp.Load(projectUri);
 		        mp.Language = language;
+		        // The primary target's output type (its extension, see the target page) is the collection's.
+		        mp.OutputType = new Url(primaryTarget).Extension;
 		        mp.Save();
 		        xc.IncProgress();
 		        Sleep();

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using TELTATRO.CoreKit;
+using TELTATRO.XmlKit;
 
 using TELTATRO.AppKit;
 using TELTATRO.MimicProjectKit;
@@ -142,6 +143,7 @@ namespace TELTATRO.MimicGettingStartedKit
             try
             {
                 mTemplateProject = new MimicProject();
+                mTemplateProject.Load(uri);
 			}
             catch (System.Exception ex)
             {
@@ -150,7 +152,10 @@ namespace TELTATRO.MimicGettingStartedKit
 				return;
 			}
 
+            // One entry a target of the template: its title, with its output type as extension.
             UrlList ul = new UrlList();
+            foreach (System.Xml.XmlNode target in XmlNodeWrapper.LookupChildren(mTemplateProject.TargetSetFile.Root, "Target"))
+                ul.Add(new Url(XmlNodeWrapper.GetAttributeString(target, "Title", "") + "." + XmlNodeWrapper.GetAttributeString(target, "OutputType", "")));
 		    // An empty target list stops the page here, leaving the list box as it was and the
 		    // browser unchanged.
 		    if (ul.Count == 0)

@@ -595,7 +595,9 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
       throw new OperationAppKitException("No drop data in clipboard");
     }
 
-    // The copy is added to the movie through its editor; the view then reopens on the movie.
+    // The copy is added to the movie through its editor, after the frame it is dropped on (the
+    // current one); the view then reopens on the movie.
+    mMovie.CurrentFrameElement = mDroppedNode.Source;
     mMovie.Editor.RunAddFrameOperation(xml, MimicFrameFileType.Normal);
     Open(mMovie);
   }

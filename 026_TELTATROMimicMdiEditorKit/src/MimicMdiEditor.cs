@@ -1084,14 +1084,13 @@ namespace TELTATRO.MimicMdiEditorKit
             mProject.CurrentMovie = mProject.Movies[mProject.Movies.Count - 1];
             }
           // A movie that was never saved has no SourceUrl, so it is opened under a generated
-          // untitled name with the movie object in the Tag. Note that the Tag is taken from the
-          // first movie in the list.
+          // untitled name with the movie object in the Tag.
           if (mProject.CurrentMovie.SourceUrl == null)
             {
             Url newUrl;
 
             newUrl=GetNextUntitledContainedUrl("mimov").ToUrl();
-            newUrl.Tag=mProject.Movies[0];
+            newUrl.Tag=mProject.CurrentMovie;
             OpenContainedEditor(newUrl); // this will set the new movie into active mode
             }
           else
@@ -2325,7 +2324,7 @@ namespace TELTATRO.MimicMdiEditorKit
     public UrlList CollectSearchFiles(string patterns=null,IUrl baseFolder=null,FileTreeOperation fileOp=FileTreeOperation.FilesOnly)
       {
       IUrl root=baseFolder ?? GetSearchRoot();
-      UrlList urls = FileSystem.Shared.CollectFiles(root,GetSearchableTopicPatterns(),fileOp);
+      UrlList urls = FileSystem.Shared.CollectFiles(root,patterns ?? GetSearchableTopicPatterns(),fileOp);
       UrlList filteredUrls=new UrlList();
       UrlList excludedFolders=new UrlList();
 

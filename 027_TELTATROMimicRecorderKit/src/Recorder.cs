@@ -82,6 +82,7 @@ namespace TELTATRO.MimicRecorderKit
 		private bool mStarted;
 		private bool mPaused;
 		private bool mStopped;
+		private bool mShotAfterKey;
 		private bool mButtonDown;
 		private bool mDragging;
 		private Point mButtonDownLocation;
@@ -181,13 +182,13 @@ namespace TELTATRO.MimicRecorderKit
 		/// <summary>Starts a clip, or ends the one started so; false when none can be started.</summary>
 		public bool TryToggleAnimationRecording()
 		{
-			if (mClip != null)
+			if (IsManuallyRecordingAnimation)
 			{
 				EndClip();
 				TakeScreenshot();
 				return true;
 			}
-			if (!IsRecording || !CanRecordAnimation)
+			if (mClip != null || !IsRecording || !CanRecordAnimation)
 				return false;
 			return TryStartClip(true);
 		}
@@ -232,9 +233,13 @@ namespace TELTATRO.MimicRecorderKit
 				System.Media.SystemSounds.Asterisk.Play();
 		}
 
-		/// <summary>The screenshot comes after the delay, unless a new action comes first and takes it then.</summary>
-		private void ScheduleScreenshot(int delay)
+		/// <summary>
+		/// The screenshot comes after the delay, unless a new action comes first and takes it then;
+		/// while the user types, each key puts it off again.
+		/// </summary>
+		private void ScheduleScreenshot(int delay, bool afterKey)
 		{
+			mShotAfterKey = afterKey;
 			if (delay <= 0)
 			{
 				TakeScreenshot();
@@ -409,7 +414,7 @@ namespace TELTATRO.MimicRecorderKit
 				EndClip();
 			if (mOptions.RecordMouse)
 				mEvents.Add(new MouseEvent(Now(), type, Control.MousePosition, GetWindowInfo(window)));
-			ScheduleScreenshot(mOptions.MouseDelay);
+			ScheduleScreenshot(mOptions.MouseDelay, false);
 		}
 
 		/// <summary>A move past the drag distance with a button down marks a drag, and records it as a clip when asked to.</summary>
@@ -433,9 +438,10 @@ namespace TELTATRO.MimicRecorderKit
 				TakeScreenshot();
 			if (mOptions.Mode != RecordingMode.Auto)
 				return;
-			FlushScreenshot();
+			if (!mShotAfterKey)
+				FlushScreenshot();
 			mEvents.Add(new KeyUpEvent(Now(), key, GetWindowInfo(window)));
-			ScheduleScreenshot(mOptions.KeyboardDelay);
+			ScheduleScreenshot(mOptions.KeyboardDelay, true);
 		}
 
 		/// <summary>What the window shows where the user acts: an edit's text and font, a button's caption, a list's hot item, a page's active field.</summary>

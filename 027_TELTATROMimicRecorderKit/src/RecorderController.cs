@@ -111,6 +111,7 @@ namespace TELTATRO.MimicRecorderKit
 			}
 			catch(Exception e)
 			{
+				mRecordingActionsWindow.Hide();
 				UnhideAfterRecord();
 				this.State = RecorderControllerState.Idle;
 				mEditor.UA.ReportException(e.Message);

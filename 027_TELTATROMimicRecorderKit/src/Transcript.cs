@@ -177,6 +177,9 @@ namespace TELTATRO.MimicRecorderKit {
 					hotItemRect = keyEvent.Focus.HotItemRectangle;
 				}
 			}
+			if (isConverting) {
+				this.ConvertTypingEvent(firstIndex, lastIndex, convertTypingIntoShapes);
+			}
 		}
 
 		private void ConvertTypingEvent(int firstIndex, int lastIndex, bool convertTypingIntoShapes) {

@@ -689,7 +689,10 @@ namespace TELTATRO.MoviePlayerKit
 			{
 				case "attribute":
 				case "ndattribute":
-					SetAttr(mSource, name, string.IsNullOrEmpty(s) && cat == "attribute" ? null : s);
+					if (name == "zIndex")
+						SetZIndex((int)Value.GetFloatValue(s, 0f));
+					else
+						SetAttr(mSource, name, string.IsNullOrEmpty(s) && cat == "attribute" ? null : s);
 					break;
 				case "medium":
 					SetAttr(GetMediumNode(path.TryGetAt(1), true), name, s);
@@ -721,6 +724,8 @@ namespace TELTATRO.MoviePlayerKit
 			{
 				case "attribute":
 				case "ndattribute":
+					if (name == "zIndex")
+						return SiblingShapes().IndexOf(mSource);
 					return GetAttr(mSource, name, null) ?? defaultValue;
 				case "medium":
 					return GetAttr(GetMediumNode(path.TryGetAt(1), false), name, null) ?? defaultValue;
@@ -740,6 +745,41 @@ namespace TELTATRO.MoviePlayerKit
 					return GetAttr(mSource, name, null) ?? defaultValue;
 			}
 			return defaultValue;
+		}
+
+		// "zIndex" is the shape's place among the shapes of its layer (0 is drawn first): setting it
+		// moves the shape's node, and the shape in its collection, to that place.
+		void SetZIndex(int index)
+		{
+			XmlNode parent = mSource.ParentNode;
+			if (parent == null)
+				return;
+			List<XmlNode> others = SiblingShapes();
+			others.Remove(mSource);
+			index = Math.Max(0, Math.Min(index, others.Count));
+			parent.RemoveChild(mSource);
+			if (index < others.Count)
+				parent.InsertBefore(mSource, others[index]);
+			else if (others.Count > 0)
+				parent.InsertAfter(mSource, others[others.Count - 1]);
+			else
+				parent.AppendChild(mSource);
+			ShapeCollection owner = mShapes;
+			if (owner != null && owner.IndexOf(this) >= 0)
+			{
+				owner.Remove(this);
+				owner.Insert(null, InsertWhere.Before, this);
+			}
+		}
+
+		List<XmlNode> SiblingShapes()
+		{
+			List<XmlNode> list = new List<XmlNode>();
+			if (mSource.ParentNode != null)
+				foreach (XmlNode n in mSource.ParentNode.ChildNodes)
+					if (n.NodeType == XmlNodeType.Element && n.Name == "Shape")
+						list.Add(n);
+			return list;
 		}
 
 		/// <summary>Writes every value of the bag into the shape's XML and reinitialises it.</summary>

@@ -4,6 +4,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using TELTATRO.AppKit;
 using TELTATRO.CaptureEditorApi;
@@ -306,6 +308,115 @@ namespace Tests
 			{
 				File.Delete(dictionary.SourceUrl.ToFileSystemPath());
 			}
+		}
+
+		// A mouse event at a point of the picture (shape coordinates).
+		static void Mouse(CaptureEditorPaneView view, string what, int x, int y)
+		{
+			Point p = view.FromShapePoint(new Point(x, y));
+			MethodInfo m = typeof(Control).GetMethod("OnMouse" + what, BindingFlags.Instance | BindingFlags.NonPublic);
+			m.Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0) });
+		}
+
+		static void Click(CaptureEditorPaneView view, int x, int y)
+		{
+			Mouse(view, "Down", x, y);
+			Mouse(view, "Up", x, y);
+		}
+
+		// Each new-shape command puts the pane in its mode, and the mouse then draws that kind of
+		// shape: a dragged rectangle, or clicked points for the line kinds (a second click on the
+		// last point ends a polygon or polyline). The pane is back in select mode afterwards.
+		[Fact]
+		public void MouseDrawsEachShapeKind()
+		{
+			CaptureEditorPaneView view = OpenDrawing(TwoShapes).CaptureEditorPaneView;
+			Assert.Equal(MouseMode.Select, view.Mode);
+			var dragged = new Dictionary<Command, string> {
+				{ new EditNewBubbleCommand(), "Bubble" }, { new EditNewAnnotationCommand(), "Annotation" }, { new EditNewLoopCommand(), "Loop" },
+				{ new EditNewButtonCommand(), "Button" }, { new EditNewRolloverCaptionCommand(), "RolloverCaption" },
+				{ new EditNewInputHintCaptionCommand(), "InputHintCaption" }, { new EditNewInputSuccessCaptionCommand(), "InputSuccessCaption" },
+				{ new EditNewInputFailureCaptionCommand(), "InputFailureCaption" }, { new EditNewInputBoxCommand(), "InputBox" },
+				{ new EditNewTypingBoxCommand(), "TypingBox" }, { new EditNewCursorCommand(), "Cursor" }, { new EditNewOvalCommand(), "Oval" },
+				{ new EditNewQuadrilateralCommand(), "Quadrilateral" }, { new EditNewXagonCommand(), "Xagon" }, { new EditNewTriangleCommand(), "Triangle" },
+				{ new EditNewArrowBoxCommand(), "ArrowBox" }, { new EditNewCloudCommand(), "Cloud" }, { new EditNewStarCommand(), "Star" },
+				{ new EditNewRectangleCommand(), "Rectangle" }, { new EditNewRectangleBlurredCommand(), "Rectangle" },
+				{ new EditNewRectangleBlurredInsideCommand(), "Rectangle" }, { new EditNewRectangleShadedCommand(), "Rectangle" },
+				{ new EditNewRectangleGrayScaledCommand(), "Rectangle" }, { new EditNewRectangleZoomedCommand(), "Rectangle" } };
+			foreach (KeyValuePair<Command, string> kind in dragged)
+			{
+				int count = view.Shapes.Count;
+				Assert.True(view.OnCommand(new CommandContext(kind.Key, null, null, false)));
+				Assert.NotEqual(MouseMode.Select, view.Mode);
+				Mouse(view, "Down", 40, 50);
+				Mouse(view, "Move", 80, 90);
+				Mouse(view, "Up", 80, 90);
+				Assert.Equal(count + 1, view.Shapes.Count);
+				XmlNode node = view.Shapes[count].XmlSource;
+				Assert.Equal(kind.Value, XmlNodeWrapper.GetAttributeString(node, "Type", null));
+				Assert.Equal("40,50,40,40", string.Join(",", new[] { "X", "Y", "Width", "Height" }.Select(a => XmlNodeWrapper.GetAttributeString(node, a, null))));
+				Assert.Equal(MouseMode.Select, view.Mode);
+			}
+			Assert.Equal("true", XmlNodeWrapper.GetAttributeString(view.Shapes[view.Shapes.Count - 1].XmlSource, "EnableZoomEffect", null));
+
+			var clicked = new Dictionary<Command, string> {
+				{ new EditNewPolygonCommand(), "Polygon" }, { new EditNewPolylineCommand(), "Polyline" }, { new EditNewPolylineCurvedCommand(), "Polyline" },
+				{ new EditNewPolylineZigZagCommand(), "Polyline" }, { new EditNewLineCommand(), "Polyline" },
+				{ new EditNewArrowCommand(), "Arrow" }, { new EditNewSplitArrowCommand(), "SplitArrow" } };
+			foreach (KeyValuePair<Command, string> kind in clicked)
+			{
+				int count = view.Shapes.Count;
+				Assert.True(view.OnCommand(new CommandContext(kind.Key, null, null, false)));
+				Click(view, 10, 290);
+				Click(view, 70, 300);
+				if (view.Shapes.Count == count)
+					Click(view, 130, 370);
+				if (view.Shapes.Count == count)
+					Click(view, 130, 370);
+				Assert.Equal(count + 1, view.Shapes.Count);
+				XmlNode node = view.Shapes[count].XmlSource;
+				Assert.Equal(kind.Value, XmlNodeWrapper.GetAttributeString(node, "Type", null));
+				Assert.StartsWith("10,290,70,300", XmlNodeWrapper.GetAttributeString(node, "Coordinates", "10,290,70,300"));
+				Assert.Equal(MouseMode.Select, view.Mode);
+			}
+			Assert.Equal("curve", XmlNodeWrapper.GetAttributeString(view.Shapes[view.Shapes.Count - 5].XmlSource, "LineType", null).ToLowerInvariant());
+			Assert.Equal("10,290,70,300", XmlNodeWrapper.GetAttributeString(view.Shapes[view.Shapes.Count - 3].XmlSource, "Coordinates", null));
+			Assert.Equal("130", XmlNodeWrapper.GetAttributeString(view.Shapes[view.Shapes.Count - 1].XmlSource.SelectSingleNode("Head"), "X", null));
+		}
+
+		// In select mode a drag over empty space selects the shapes inside the band; a drag on a
+		// shape moves the selection, a drag on a handle resizes the shape, each as one undo step.
+		[Fact]
+		public void MouseSelectsMovesAndResizes()
+		{
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			Shape a = view.Shapes[0], b = view.Shapes[1];
+
+			Mouse(view, "Down", 2, 2);
+			Mouse(view, "Move", 140, 90);
+			Assert.Equal(new[] { a }, view.Selection.ToArray());
+			Mouse(view, "Move", 290, 90);
+			Mouse(view, "Up", 290, 90);
+			Assert.Equal(2, view.Selection.Count);
+			Click(view, 490, 290);
+			Assert.True(view.Selection.IsEmpty);
+
+			Mouse(view, "Down", 50, 40);
+			Assert.Same(a, view.SelectedShape);
+			Mouse(view, "Move", 60, 50);
+			Mouse(view, "Move", 70, 60);
+			Mouse(view, "Up", 70, 60);
+			Assert.Equal(new RectangleF(30, 40, 100, 50), view.Shapes[0].DefiningRectangle);
+			Assert.Equal(new RectangleF(200, 20, 40, 40), b.DefiningRectangle);
+
+			Mouse(view, "Down", 130, 90);
+			Mouse(view, "Move", 150, 100);
+			Mouse(view, "Up", 150, 100);
+			Assert.Equal(new RectangleF(30, 40, 120, 60), view.Shapes[0].DefiningRectangle);
+			editor.OperationManager.Undo();
+			editor.OperationManager.Undo();
+			Assert.Equal(new RectangleF(10, 20, 100, 50), view.Shapes[0].DefiningRectangle);
 		}
 
 		// Cropping records the crop on the picture and shifts the shapes by what was cut off on

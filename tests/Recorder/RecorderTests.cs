@@ -106,7 +106,7 @@ namespace Tests
 		[Fact]
 		public void ProcessingPairsClicksAndTurnsTypingIntoABox()
 		{
-			int dbl = SystemInformation.DoubleClickTime / 4;
+			int dbl = Math.Min(SystemInformation.DoubleClickTime / 4, 100);
 			IRecordedEvent[] events =
 			{
 				Shot(4000),
@@ -137,15 +137,16 @@ namespace Tests
 			Assert.Equal(new Rectangle(200, 300, 120, 20), typing.Rectangle);
 			// The run lasts from its first key to the event after its last one.
 			Assert.Equal(At(2000), transcript.OfType<TypingStartEvent>().Single().Timestamp);
-			Assert.Equal(At(3300 + dbl), typing.Timestamp);
+			Assert.Equal(At(3300), typing.Timestamp);
 			Assert.Equal(new Point(301, 200), transcript.OfType<MouseEvent>().Single(e => e.EventType == MouseEvent.Type.LeftDoubleClick).Location);
 			Assert.Equal("OK", transcript.OfType<MouseEvent>().First().Focus.Text);
 			// Processing runs once.
 			transcript.Process(new Transcript.ProcessOptions().ToReadOnly());
 			Assert.Equal(12, transcript.Count);
 
-			// Typing into a field that holds no text (or with typing boxes off) becomes a video clip,
-			// which needs the Windows Media Format runtime.
+			// Typing as the recording starts is a run too; outside an edit field it becomes a video
+			// clip, which needs the Windows Media Format runtime.
+			Assert.Equal("Bitmap TypingStart TypingEnd Bitmap RecordingEnd", Kinds(Process(new IRecordedEvent[] { Shot(0), new KeyUpEvent(At(100), Keys.A, Edit("x")), Shot(400), new RecordingEndEvent(At(500)) }, true)));
 			Assert.Throws<NotSupportedException>(() => Process(new IRecordedEvent[] { Shot(0), new KeyUpEvent(At(100), Keys.A, Button("x")), Shot(400), new RecordingEndEvent(At(500)) }, true));
 		}
 

@@ -1,6 +1,16 @@
 // The html5 player: plays a movie that Mimic's html5 compiler wrote as MovieProps (the frames and
 // their times), MovieShapes (each frame's shapes) and Movies (the sections), on the KineticJS
 // stage and with the page's <video id="movie_media"> (the movie's sound and video track).
+
+// KineticJS 5 empties the stage's container, where the page keeps the player's markup and the
+// video: they are put back in front of the canvas.
+(function (build) {
+	Kinetic.Stage.prototype._buildDOM = function () {
+		var kept = $(this.getContainer()).children().detach();
+		build.call(this);
+		$(this.getContainer()).prepend(kept);
+	};
+})(Kinetic.Stage.prototype._buildDOM);
 var Movie = {
 	lastFrameIndex: 0,
 	frameIndex: 1,

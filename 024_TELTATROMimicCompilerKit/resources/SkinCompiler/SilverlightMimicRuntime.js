@@ -71,3 +71,25 @@ function FMimicOnSoundObjectBegin(sender, args) { }
 function FMimicOnSuccessMessageCompleted(sender, args) { Movie.ShowFrame(Movie.frame + 1); }
 function FMimicOnTypingBegin(sender, args) { }
 function FMimicReplayMediaElement(sender, args) { if (sender.stop) { sender.stop(); sender.play(); } }
+
+// The page's toolbar (SkinCompiler): buttons swap to their hover and pressed images and run these.
+function FMimicImage(td, state) {
+	var image = td.getAttribute(state) || td.getAttribute("mcNormalImage");
+	if (!td.getAttribute("mcNormalImage"))
+		td.setAttribute("mcNormalImage", td.style.backgroundImage);
+	if (image)
+		td.style.backgroundImage = image;
+}
+function FMimicOnMouseOver(td) { FMimicImage(td, "backgroundImageHover"); }
+function FMimicOnMouseOut(e, td) { FMimicImage(td, "mcNormalImage"); }
+function FMimicOnMouseDown(td) { FMimicImage(td, "backgroundImagePressed"); }
+function FMimicOnMouseUp(td) { FMimicImage(td, "backgroundImageHover"); }
+function FMimicPause() { var s = Movie.host && Movie.host.content.findName("Frame_" + Movie.frame + "_Animation"); if (s) { if (Movie.paused) s.resume(); else s.pause(); Movie.paused = !Movie.paused; } }
+function FMimicGotoFirst() { Movie.ShowFrame(1); }
+function FMimicGotoNext() { Movie.ShowFrame(Movie.frame + 1); }
+function FMimicGotoPrev() { if (Movie.frame > 1) Movie.ShowFrame(Movie.frame - 1); }
+function FMimicGotoLast() { var n = Movie.filesToDownload.length; if (n > 0) Movie.ShowFrame(n); }
+function FMimicAboutBox(td) { window.open(td.getAttribute("mcAboutPage"), "About", td.getAttribute("mcAboutWindowCommands") || ""); }
+function FMimicHomePage(td) { window.open(td.getAttribute("mcHome")); }
+function FMimicGotoSection(td) { if (td.getAttribute("mcSection")) window.location.href = td.getAttribute("mcSection"); }
+function FMimicOnSelectSection(select) { if (select.value) window.location.href = select.value; }

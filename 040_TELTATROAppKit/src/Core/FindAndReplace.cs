@@ -14,4 +14,15 @@ namespace TELTATRO.AppKit
 	public class FindAndReplaceContext
 	{
 	}
+
+	// A main window that names the files of its project that pages link to (topics, stylesheets,
+	// scripts).
+	public interface IFilePatternProvider
+	{
+	}
+
+	// A main window that collects the files of its project to search in.
+	public interface IFileSearchProvider
+	{
+	}
 }
