@@ -62,16 +62,30 @@ namespace TELTATRO.MimicTimeLineKit
         }
         public virtual TimeLineNode CreateTimeLineNode1(Shape s)
         {
+            // Kinds come before the kinds they derive from (captions are bubbles, input boxes and
+            // animations are rectangles).
             if (s is LoopShape) {
                 return new LoopTimeLineNode(s);
             } else if (s is ArrowShape) {
                 return new ArrowTimeLineNode(s);
+            } else if (s is InputHintCaptionBubbleShape) {
+                return new InputHintCaptionTimeLineNode(s);
+            } else if (s is InputSuccessCaptionBubbleShape) {
+                return new InputSuccessCaptionTimeLineNode(s);
+            } else if (s is InputFailureCaptionBubbleShape) {
+                return new InputFailureCaptionTimeLineNode(s);
+            } else if (s is RolloverCaptionBubbleShape) {
+                return new RolloverCaptionTimeLineNode(s);
             } else if (s is BubbleShape) {
                 return new BubbleTimeLineNode(s);
             } else if (s is ButtonShape) {
                 return new ButtonTimeLineNode(s);
             } else if (s is TypingBoxShape) {
                 return new TypingBoxTimeLineNode(s);
+            } else if (s is InputBoxShape) {
+                return new InputBoxTimeLineNode(s);
+            } else if (s is AnimationShape) {
+                return new AnimationTimeLineNode(s);
             } else if (s is ImageShape) {
                 return new ImageTimeLineNode(s);
             } else if (s is CursorOvalShape) {
@@ -84,16 +98,6 @@ namespace TELTATRO.MimicTimeLineKit
                 return new PolygonTimeLineNode(s);
             } else if (s is RectangleShape) {
                 return new RectangleTimeLineNode(s);
-            } else if (s is InputBoxShape) {
-                return new InputBoxTimeLineNode(s);
-            } else if (s is InputHintCaptionBubbleShape) {
-                return new InputHintCaptionTimeLineNode(s);
-            } else if (s is InputSuccessCaptionBubbleShape) {
-                return new InputSuccessCaptionTimeLineNode(s);
-            } else if (s is InputFailureCaptionBubbleShape) {
-                return new InputFailureCaptionTimeLineNode(s);
-            } else if (s is RolloverCaptionBubbleShape) {
-                return new RolloverCaptionTimeLineNode(s);
             } else {
                 return new GenericTimeLineNode(s);
             }

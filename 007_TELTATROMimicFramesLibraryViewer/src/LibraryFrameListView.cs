@@ -220,12 +220,13 @@ namespace TELTATRO.MimicFramesLibraryViewerKit
                 {
                     list.Add(fn.Source);
                 }
-                // Copy declares pasteboard formats only; the data is produced later by
-                // ProvideData.
+                // ProvideData gives the current frame's XML; it is asked at once, before a click
+                // on another frame changes the current frame.
                 list.Sort();
                 Pasteboard.Shared.Clear();
                 Pasteboard.Shared.Declare(this, "text");
                 Pasteboard.Shared.Declare(this, "MimicFrame");
+                this.BroadcastWillChange();
             }
             return true;
         }

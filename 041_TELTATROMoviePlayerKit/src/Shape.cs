@@ -540,12 +540,13 @@ namespace TELTATRO.MoviePlayerKit
 			return list;
 		}
 
+		/// <summary>The profile the shape came from; an empty Url when none (017 shows its name).</summary>
 		public IUrl Profile
 		{
 			get
 			{
 				string p = GetAttr(mSource, "Profile", null);
-				return string.IsNullOrEmpty(p) ? null : new Url(p);
+				return new Url(p ?? "");
 			}
 		}
 

@@ -384,7 +384,7 @@ namespace Tests
 			Assert.Equal("130", XmlNodeWrapper.GetAttributeString(view.Shapes[view.Shapes.Count - 1].XmlSource.SelectSingleNode("Head"), "X", null));
 		}
 
-		// In select mode a drag over empty space selects the shapes inside the band; a drag on a
+		// In select mode the shape under the mouse is hot; a drag over empty space selects the shapes inside the band; a drag on a
 		// shape moves the selection, a drag on a handle resizes the shape, each as one undo step.
 		[Fact]
 		public void MouseSelectsMovesAndResizes()
@@ -392,6 +392,8 @@ namespace Tests
 			CaptureEditor editor = OpenDrawing(TwoShapes);
 			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
 			Shape a = view.Shapes[0], b = view.Shapes[1];
+			Mouse(view, "Move", 50, 40);
+			Assert.Same(a, view.HotShape);
 
 			Mouse(view, "Down", 2, 2);
 			Mouse(view, "Move", 140, 90);

@@ -172,16 +172,16 @@ namespace Tests
 		public void RaisedExceptionGivesExitCodeOne()
 		{
 			Probe p = new Probe { Fail = true };
-			TextWriter err = Console.Error;
+			TextWriter err = System.Console.Error;
 			StringWriter captured = new StringWriter();
-			Console.SetError(captured);
+			System.Console.SetError(captured);
 			try
 			{
 				Assert.Equal(1, p.Run(new[] { "-file", "x.miprj" }));
 			}
 			finally
 			{
-				Console.SetError(err);
+				System.Console.SetError(err);
 			}
 			Assert.Contains("Input file x.miprj does not exist", captured.ToString());
 		}

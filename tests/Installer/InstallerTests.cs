@@ -84,16 +84,16 @@ namespace Tests
 		{
 			string title = GlobalVariables.ProgramTitle;
 			string version = GlobalVariables.ProgramVersion;
-			TextWriter console = Console.Out;
+			TextWriter console = System.Console.Out;
 			StringWriter log = new StringWriter();
-			Console.SetOut(log);
+			System.Console.SetOut(log);
 			try
 			{
 				new MimicCustomInstaller().Uninstall(new Hashtable());
 			}
 			finally
 			{
-				Console.SetOut(console);
+				System.Console.SetOut(console);
 				GlobalVariables.ProgramVersion = version;
 			}
 			Assert.Equal(title, GlobalVariables.ProgramTitle);

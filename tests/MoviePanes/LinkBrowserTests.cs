@@ -67,7 +67,7 @@ namespace Tests
 
 		static string Shape(string action, string value)
 		{
-			return "<Shapes><Shape Type=\"Rectangle\" Left=\"10\" Top=\"10\" Width=\"20\" Height=\"10\" " + action + "=\"" + value + "\"/></Shapes>";
+			return "<Shapes><Shapes><Shape Type=\"Rectangle\" Left=\"10\" Top=\"10\" Width=\"20\" Height=\"10\" " + action + "=\"" + value + "\"/></Shapes></Shapes>";
 		}
 
 		static Links Open(MimicFolder dir, out MimicMovieFile movie, params string[] frames)

@@ -81,6 +81,7 @@ namespace Tests
 				Explorer view = new Explorer(MimicFrameFileType.Normal);
 				view.Open(Movie(dir, "<Frames><Frame Name=\"A\"/><Frame Name=\"B\"/></Frames>"));
 
+				view.SetSelection(new Selection(view.Nodes[0]));
 				List<FrameNode> nodes = view.Parse("<Frame Name=\"X\"/><Sound/><Frame Name=\"Y\"/>");
 				Assert.Equal(new[] { "X", "Y" }, nodes.Select(n => n.Source.Name));
 				Run(view, new InsertMimicMovieExplorerChange(nodes, view.Nodes[0], InsertWhere.After));

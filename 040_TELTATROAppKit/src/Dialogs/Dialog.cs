@@ -51,9 +51,10 @@ namespace TELTATRO.AppKit
 			return ShowDialog(owner);
 		}
 
+		/// <summary>Who runs the dialog; a page without its own has its dialog's.</summary>
 		public object Caller
 		{
-			get { return mCaller; }
+			get { return mCaller ?? (mParentDialog != null ? mParentDialog.Caller : null); }
 			set { mCaller = value; }
 		}
 

@@ -1,0 +1,150 @@
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using TELTATRO.AppKit;
+using TELTATRO.CoreKit;
+using TELTATRO.MimicLanguageSkinKit;
+using TELTATRO.MimicProjectEditorKit;
+using TELTATRO.MimicProjectExplorerKit;
+using TELTATRO.MimicProjectKit;
+using TELTATRO.MimicSkinEditorKit;
+using TELTATRO.XmlKit;
+using Xunit;
+
+namespace Tests
+{
+	// The collection's windows: the movies pane's changes, the collection editor, the skin and
+	// language-skin editors (run under xvfb-run: they are forms).
+	public class CollectionTests
+	{
+		static MimicProject Collection(MimicFolder dir, params string[] movies)
+		{
+			dir.Write("Course.miprj", "<MimicProject OutputType=\"html5\"/>");
+			foreach (string m in movies)
+				dir.Movie(m, m + "1");
+			MimicProject project = new MimicProject();
+			project.Load(dir.Url("Course.miprj"));
+			return project;
+		}
+
+		static string[] Tiles(MovieListView view)
+		{
+			return view.Nodes.Cast<MovieNode>().Select(n => n.Source.Name).ToArray();
+		}
+
+		// An operation of the pane's kind, run and undone through an operation manager.
+		static void Run(OperationManager manager, MovieListView view, Change change)
+		{
+			Operation op = manager.StartOperation("Test");
+			op.Originator = view;
+			op.AddChange(change);
+			op.Run();
+		}
+
+		[Fact]
+		public void MoviesPaneMovesInsertsAndRemovesTilesAndUndoes()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			using (MovieListView view = new MovieListView())
+			{
+				view.Open(Collection(dir, "A", "B", "C"));
+				Assert.Equal(new[] { "A", "B", "C" }, Tiles(view));
+				MovieNode a = view.Nodes[0], b = view.Nodes[1], c = view.Nodes[2];
+				OperationManager manager = new OperationManager();
+
+				Run(manager, view, new MoveMimicProjectExplorerChange(a, c, InsertWhere.After));
+				Assert.Equal(new[] { "B", "C", "A" }, Tiles(view));
+				Assert.Same(a, view.SelectedNode);
+				manager.Undo();
+				Assert.Equal(new[] { "A", "B", "C" }, Tiles(view));
+				manager.Redo();
+				Assert.Equal(new[] { "B", "C", "A" }, Tiles(view));
+				manager.Undo();
+
+				// A tile moved next to itself stays where it was.
+				Run(manager, view, new MoveMimicProjectExplorerChange(b, b, InsertWhere.Before));
+				Assert.Equal(new[] { "A", "B", "C" }, Tiles(view));
+				manager.Undo();
+
+				// What a copy of B carries makes a new tile of B's movie; two go in, in order.
+				var copies = view.Parse((string)b.Tag + (string)c.Tag);
+				Assert.Equal(new[] { b.Source, c.Source }, copies.Select(n => n.Source));
+				Run(manager, view, new InsertMimicProjectExplorerChange(copies, a, InsertWhere.After));
+				Assert.Equal(new[] { "A", "B", "C", "B", "C" }, Tiles(view));
+				Assert.Same(copies[1], view.SelectedNode);
+				manager.Undo();
+				Assert.Equal(new[] { "A", "B", "C" }, Tiles(view));
+
+				Run(manager, view, new RemoveMimicProjectExplorerChange(b));
+				Assert.Equal(new[] { "A", "C" }, Tiles(view));
+				Assert.Same(c, view.SelectedNode);
+				manager.Undo();
+				Assert.Equal(new[] { "A", "B", "C" }, Tiles(view));
+				Assert.Same(b, view.SelectedNode);
+			}
+		}
+
+		[Fact]
+		public void MoviesPaneCopyKeepsWhatWasSelectedAndCutIsRouted()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			using (MovieListView view = new MovieListView())
+			{
+				view.Open(Collection(dir, "A", "B"));
+				MovieNode a = view.Nodes[0], b = view.Nodes[1];
+				view.SelectedNode = a;
+				Assert.True(CommandRouter.TryInvoke(view, view, new EditCopyCommand()));
+				string format = a.ClipboardFormat;
+				Assert.True(Pasteboard.Shared.Contains(format));
+
+				// Selecting another tile before the paste still pastes the copied one.
+				view.SelectedNode = b;
+				var pasted = view.Parse((string)Pasteboard.Shared.GetData(format));
+				Assert.Same(a.Source, pasted.Single().Source);
+
+				// Cut has no line of its own in the pane's command chain: it is found by its name.
+				Assert.True(CommandRouter.TryInvoke(view, view, new EditCutCommand()));
+				Assert.Same(b, view.CutSelection.PrimaryNode);
+			}
+		}
+
+		[Fact]
+		public void CollectionEditorWritesThePagesValuesIntoTheCollectionFile()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				Collection(dir, "A", "B");
+				using (MimicProjectEditor editor = new MimicProjectEditor(null))
+				{
+					Assert.True(editor.Open(dir.Url("Course.miprj")));
+					PropertyBag shown = editor.PropertiesDialog.PropertyBag;
+					Assert.Equal("html5", shown.GetString(new DialogPropertyPath("attribute_OutputType")));
+					string sections = shown.GetString(new DialogPropertyPath("sections"));
+					Assert.Contains("A.mimovf", sections);
+
+					PropertyBag bag = new PropertyBag(DialogPropertyPath.Delimiter);
+					bag["attribute_OutputType"] = "pdf";
+					bag["attribute_AdobeAir_Title"] = "Course";
+					bag["prop_VariableSet"] = "<Variables><Variable Name=\"Author\">Ann</Variable></Variables>";
+					// The Sections page's order: B before A, with a title.
+					XmlDocument order = new XmlDocument();
+					order.LoadXml("<Sections>" + sections + "</Sections>");
+					XmlNode first = order.DocumentElement.FirstChild;
+					order.DocumentElement.AppendChild(first);
+					((XmlElement)order.DocumentElement.FirstChild).SetAttribute("Title", "Basics");
+					bag["sections"] = order.DocumentElement.InnerXml;
+					editor.RunApplyPropertyBagOperation(bag, "Edit");
+					// What the main window's Save does with the collection.
+					editor.Project.Save();
+				}
+				MimicProject saved = new MimicProject();
+				saved.Load(dir.Url("Course.miprj"));
+				Assert.Equal("pdf", saved.OutputType);
+				Assert.Equal("Course", saved.Root["AdobeAir"].GetAttribute("Title"));
+				Assert.Equal("Ann", saved.VariablesFile.Lookup("Author"));
+				Assert.Equal(new[] { "B", "A" }, saved.CollectSectionNames().ToArray());
+				Assert.Equal("Basics", saved.CollectSectionUrls()[0].Title);
+			}
+		}
+	}
+}
