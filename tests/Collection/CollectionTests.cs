@@ -146,5 +146,62 @@ namespace Tests
 				Assert.Equal("Basics", saved.CollectSectionUrls()[0].Title);
 			}
 		}
+		[Fact]
+		public void SkinEditorChangesImportsAndSavesASkin()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				string file = dir.Write("Blue.miskn", "<MimicSkin ToolbarAtTop=\"false\"><ToolbarBottom Buttons=\"Pause\"/></MimicSkin>");
+				using (MimicSkinEditor editor = new MimicSkinEditor())
+				{
+					Assert.True(editor.Open(new Url(file)));
+					Assert.Equal("Pause", editor.PropertiesDialog.PropertyBag.GetString(new DialogPropertyPath("attribute_ToolbarBottom_Buttons")));
+					PropertyBag bag = new PropertyBag(DialogPropertyPath.Delimiter);
+					bag["attribute_ToolbarAtTop"] = true;
+					bag["attribute_ToolbarBottom_Buttons"] = "Pause|First|Back";
+					bag["innerText_AboutBox"] = "Qk0=";
+					editor.RunApplyPropertyBagOperation(bag, "Edit");
+					Assert.True(editor.SkinFile.LookupAttributeBool("ToolbarAtTop"));
+
+					// Import puts another skin in its place, which undo takes back.
+					bag = new PropertyBag(DialogPropertyPath.Delimiter);
+					bag["skin"] = "<MimicSkin CenterScreenProgressBar=\"true\"/>";
+					editor.RunApplyPropertyBagOperation(bag, "Import");
+					Assert.True(editor.SkinFile.LookupAttributeBool("CenterScreenProgressBar"));
+					Assert.False(editor.SkinFile.LookupAttributeBool("ToolbarAtTop"));
+					editor.OperationManager.Undo();
+					Assert.True(editor.SkinFile.LookupAttributeBool("ToolbarAtTop"));
+					Assert.True(editor.Save());
+				}
+				MimicSkinFile saved = new MimicSkinFile(MimicProject.SharedTemporaryProject);
+				saved.Load(new Url(file));
+				Assert.True(saved.LookupAttributeBool("ToolbarAtTop"));
+				Assert.False(saved.LookupAttributeBool("CenterScreenProgressBar"));
+				Assert.Equal("Pause|First|Back", saved.Root["ToolbarBottom"].GetAttribute("Buttons"));
+				Assert.Equal("Qk0=", saved.Root["AboutBox"].InnerText);
+			}
+		}
+
+		[Fact]
+		public void LanguageSkinEditorChangesAStyleAndSavesIt()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				string file = dir.Write("de.milng", "<Stylesheet><Style Name=\"ToolbarItem\" ToolTip=\"Pause\"><Class Name=\"First\" ToolTip=\"Erste\"/></Style></Stylesheet>");
+				Assert.Null(MimicLanguageSkinEditor.CreateEditor(new Url(dir.File("de.miskn"))));
+				using (Editor editor = MimicLanguageSkinEditor.CreateEditor(new Url(file)))
+				{
+					Assert.True(editor.Open(new Url(file)));
+					DataGridView table = editor.EditorBody.Controls.OfType<DataGridView>().Single();
+					DataGridViewRow row = table.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "ToolbarItem" && (string)r.Cells[1].Value == "First");
+					Assert.Equal("Erste", row.Cells[3].Value);
+					row.Cells[3].Value = "Anfang";
+					Assert.True(editor.Save());
+				}
+				XmlDocument saved = new XmlDocument();
+				saved.Load(file);
+				Assert.Equal("Anfang", ((XmlElement)saved.SelectSingleNode("//Class[@Name='First']")).GetAttribute("ToolTip"));
+			}
+		}
 	}
 }
