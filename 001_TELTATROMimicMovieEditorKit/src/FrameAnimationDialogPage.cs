@@ -292,9 +292,9 @@ namespace TELTATRO.MimicMovieEditorKit
                 int index = 1;
                 while (destination.DoesFileExist() == true)
                 {
-                    // The counter goes after the full name, extension included, so a clash on
-                    // "a.png" tries "a.png1", "a.png2" and so on.
-                    destination = new Url(mmev.Movie.BaseUrl, url.Name + index++);
+                    // The counter goes before the extension, so a clash on "a.png" tries "a1.png",
+                    // "a2.png" and so on.
+                    destination = new Url(mmev.Movie.BaseUrl, url.GetFileName() + index++, url.Extension);
                 }
 
                 bool wasCopied = this.UA.TryCopyFile(url, destination);

@@ -175,9 +175,8 @@ namespace TELTATRO.MimicMovieEditorKit
 
 				int num = 1;
 				while (dst.DoesFileExist()) {
-					// A number is appended after the full name, including the extension, for
-					// example "a.png" then "a.png1".
-					dst = new Url(view.Movie.BaseUrl, url.Name + (num++));
+					// A number goes before the extension, for example "a.png" then "a1.png".
+					dst = new Url(view.Movie.BaseUrl, url.GetFileName() + (num++), url.Extension);
 				}
 				bool result = UA.TryCopyFile(url, dst);
 				// If the copy does not succeed, nothing changes.

@@ -861,9 +861,9 @@ namespace TELTATRO.MimicMovieEditorKit
                 // the first new frame.
                 if (mTargetNode != null && newFrame.Root.OwnerDocument != mTargetNode.Root.OwnerDocument)
                 {
-                    // Padding is removed once, before the first foreign frame. The same flag later
-                    // tells Do and Undo whether frames must be realigned.
-                    if (! mRealign)
+                    // Padding is removed once, before the first foreign frame, when the movie has an
+                    // old version. The same flag later tells Do and Undo whether frames must be realigned.
+                    if (! mRealign && Movie.AquireOldVersion() != null)
                     {
                         mRealign = true;
                         Movie.RemovePaddedness();

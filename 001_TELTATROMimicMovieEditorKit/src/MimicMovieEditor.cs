@@ -167,7 +167,7 @@ namespace TELTATRO.MimicMovieEditorKit
 			{
 				mMovie.Editor = null;
 				if (Modified > 0 && mMovie.SourceUrl != null && mMovie.SourceUrl.DoesFileExist())
-					mMovie.ReloadDocument();
+					mMovie.Load(mMovie.SourceUrl);
 			}
 			base.OnFormClosed(e);
 		}
@@ -741,6 +741,58 @@ namespace TELTATRO.MimicMovieEditorKit
 			string name = cc.Command.OperationName;
 			if (!recorder.RecordMoreFrames(mMovie.InnerRectangle, delegate { InsertRecordedFrames(recorder.RecordedMovie, name); }))
 				cc.Aborted = true;
+			return true;
+		}
+
+		/// <summary>
+		/// Slides of a presentation become frames after the current one: the converter works on a
+		/// copy of the saved movie file (the slide pictures go beside it), and the frames it added
+		/// are inserted from there.
+		/// </summary>
+		protected bool OnEditFrameInsertFromPowerPointCommand(CommandContext cc)
+		{
+			if (cc.InUpdate)
+			{
+				cc.Enabled = HasFrame && mMovie.CurrentFrameListType == MimicFrameFileType.Normal;
+				return true;
+			}
+			if ((HasChangesToSave() || mMovie.SourceUrl == null || !mMovie.SourceUrl.DoesFileExist()) && !Save())
+			{
+				cc.Aborted = true;
+				return true;
+			}
+			XmlDocument doc = new XmlDocument();
+			doc.Load(mMovie.SourceUrl.ToFileSystemPath());
+			int count = XmlNodeWrapper.AquireChild(doc.DocumentElement, "Frames").ChildNodes.Count;
+			int index = mMovie.CurrentFrameElement.NonPseudoFrameIndex + 1;
+			TELTATRO.PowerPointConverterKit.PowerPointConversionArgs args;
+			using (TELTATRO.PowerPointConverterKit.ImportPowerPointWizardDialog wizard = new TELTATRO.PowerPointConverterKit.ImportPowerPointWizardDialog())
+			{
+				wizard.HelpSystemCSHID = "Import_PowerPoint_Wizard";
+				wizard.TargetMovie = doc.DocumentElement;
+				wizard.InsertIndex = index;
+				if (wizard.Run(this) != DialogResult.OK)
+				{
+					cc.Aborted = true;
+					return true;
+				}
+				args = wizard.Args;
+			}
+			using (TELTATRO.PowerPointConverterKit.ImportPowerPointProgressDialog progress = new TELTATRO.PowerPointConverterKit.ImportPowerPointProgressDialog())
+			{
+				progress.Args = args;
+				progress.Run(this);
+			}
+			MimicMovieFile converted = new MimicMovieFile(mProject);
+			converted.SourceUrl = mMovie.SourceUrl;
+			converted.LoadDocument(doc);
+			int added = converted.NormalFrames.Count - count;
+			if (added <= 0)
+			{
+				cc.Failed = true;
+				return true;
+			}
+			RunInsertFramesOperation(new List<MimicFrameFile>(converted.NormalFrames).GetRange(index, added), cc.Command.OperationName);
 			return true;
 		}
 

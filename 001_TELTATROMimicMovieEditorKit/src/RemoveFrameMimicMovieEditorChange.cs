@@ -63,7 +63,14 @@ public class RemoveFrameMimicMovieEditorChange : MimicMovieEditorChange {
         // Frames go back in list order, each before the same target, so the original order is
         // restored.
         foreach ( MimicFrameFile frame in mRemoveFrames ) {
-            mimicMovieFile.InsertFrame( mUndoTarget, InsertWhere.AsChildBeforeTarget, frame );
+            // Master frames that were last in their list go back at its end (a null target
+            // would put them among the normal frames).
+            if ( mUndoTarget == null && frame.Type == MimicFrameFileType.Master ) {
+                mimicMovieFile.InsertFrame( mimicMovieFile.MasterFrames[ mimicMovieFile.MasterFrames.Count - 1 ], InsertWhere.AfterSibling, frame );
+            }
+            else {
+                mimicMovieFile.InsertFrame( mUndoTarget, InsertWhere.AsChildBeforeTarget, frame );
+            }
         }
         if ( mRealign ) {
             mimicMovieFile.TryRealignFrames( true );

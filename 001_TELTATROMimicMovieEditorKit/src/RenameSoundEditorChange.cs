@@ -48,7 +48,7 @@ namespace TELTATRO.MimicMovieEditorKit
 				if (url != null)
 				{
 					Url u = new Url(url);
-					if (mOldName == u.Name)
+					if (mOldName == u.Name && u.Scheme == "movie")
 					{
 						mUsers[root] = this.mOldName;
 					}

@@ -224,6 +224,8 @@ namespace TELTATRO.MimicProjectExplorerKit
 			mProjectListView.Dock = DockStyle.Fill;
 			mProjectListView.BackColor = Color.White;
 			mProjectListView.AllowDrop = true;
+			// The arrow a tile shows where a dragged tile will go (its lime is keyed out).
+			mProjectListView.SetDropNodeImage(new Url("resources:Images/DropArrow.bmp"));
 		}
 		/// <summary>
 		/// This is what goes into the standard tool bar.

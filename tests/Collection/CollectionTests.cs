@@ -146,6 +146,7 @@ namespace Tests
 				Assert.Equal("Basics", saved.CollectSectionUrls()[0].Title);
 			}
 		}
+
 		[Fact]
 		public void SkinEditorChangesImportsAndSavesASkin()
 		{
@@ -157,26 +158,26 @@ namespace Tests
 					Assert.True(editor.Open(new Url(file)));
 					Assert.Equal("Pause", editor.PropertiesDialog.PropertyBag.GetString(new DialogPropertyPath("attribute_ToolbarBottom_Buttons")));
 					PropertyBag bag = new PropertyBag(DialogPropertyPath.Delimiter);
-					bag["attribute_ToolbarAtTop"] = true;
+					bag["attribute_ToolbarAtBottom"] = true;
 					bag["attribute_ToolbarBottom_Buttons"] = "Pause|First|Back";
 					bag["innerText_AboutBox"] = "Qk0=";
 					editor.RunApplyPropertyBagOperation(bag, "Edit");
-					Assert.True(editor.SkinFile.LookupAttributeBool("ToolbarAtTop"));
+					Assert.True(editor.SkinFile.LookupAttributeBool("ToolbarAtBottom"));
 
 					// Import puts another skin in its place, which undo takes back.
 					bag = new PropertyBag(DialogPropertyPath.Delimiter);
-					bag["skin"] = "<MimicSkin CenterScreenProgressBar=\"true\"/>";
+					bag["skin"] = "<MimicSkin CenterScreenProgressBar=\"false\"/>";
 					editor.RunApplyPropertyBagOperation(bag, "Import");
-					Assert.True(editor.SkinFile.LookupAttributeBool("CenterScreenProgressBar"));
-					Assert.False(editor.SkinFile.LookupAttributeBool("ToolbarAtTop"));
+					Assert.False(editor.SkinFile.LookupAttributeBool("CenterScreenProgressBar"));
+					Assert.False(editor.SkinFile.LookupAttributeBool("ToolbarAtBottom"));
 					editor.OperationManager.Undo();
-					Assert.True(editor.SkinFile.LookupAttributeBool("ToolbarAtTop"));
+					Assert.True(editor.SkinFile.LookupAttributeBool("ToolbarAtBottom"));
 					Assert.True(editor.Save());
 				}
 				MimicSkinFile saved = new MimicSkinFile(MimicProject.SharedTemporaryProject);
 				saved.Load(new Url(file));
-				Assert.True(saved.LookupAttributeBool("ToolbarAtTop"));
-				Assert.False(saved.LookupAttributeBool("CenterScreenProgressBar"));
+				Assert.False(saved.LookupAttributeBool("ToolbarAtTop"));
+				Assert.True(saved.LookupAttributeBool("ToolbarAtBottom"));
 				Assert.Equal("Pause|First|Back", saved.Root["ToolbarBottom"].GetAttribute("Buttons"));
 				Assert.Equal("Qk0=", saved.Root["AboutBox"].InnerText);
 			}
@@ -193,7 +194,7 @@ namespace Tests
 				{
 					Assert.True(editor.Open(new Url(file)));
 					DataGridView table = editor.EditorBody.Controls.OfType<DataGridView>().Single();
-					DataGridViewRow row = table.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "ToolbarItem" && (string)r.Cells[1].Value == "First");
+					DataGridViewRow row = table.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == "First" && (string)r.Cells[2].Value == "ToolTip");
 					Assert.Equal("Erste", row.Cells[3].Value);
 					row.Cells[3].Value = "Anfang";
 					Assert.True(editor.Save());

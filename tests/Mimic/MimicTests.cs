@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
 using TELTATRO.MimicMdiEditorKit;
+using TELTATRO.MimicProjectKit;
 using Xunit;
 
 namespace Tests
@@ -43,15 +47,79 @@ namespace Tests
 			{
 				foreach (string file in new[] { "Intro.htm", "Demo.mimovf/Demo.mimov", "Styles.css", "Output/Intro.htm", "Temporary/Demo.mimov", "Output/Styles.css" })
 					Touch(folder, file);
-				using (MimicMdiEditor editor = new MimicMdiEditor())
-				{
-					Assert.Equal("Demo.mimovf/Demo.mimov,Intro.htm", Names(folder, editor.CollectSearchFiles(null, new Url(folder))));
-					Assert.Equal("Styles.css", Names(folder, editor.CollectSearchFiles(editor.GetStylesheetPatterns(), new Url(folder))));
-				}
+				// Mono can't compile the window's constructor (its recorder holds a WPF window),
+				// so the window is taken without it: the search needs none of what it sets up.
+				MimicMdiEditor editor = (MimicMdiEditor)FormatterServices.GetUninitializedObject(typeof(MimicMdiEditor));
+				Assert.Equal("Demo.mimovf/Demo.mimov,Intro.htm", Names(folder, editor.CollectSearchFiles(null, new Url(folder))));
+				Assert.Equal("Styles.css", Names(folder, editor.CollectSearchFiles(editor.GetStylesheetPatterns(), new Url(folder))));
 			}
 			finally
 			{
 				Directory.Delete(folder, true);
+			}
+		}
+	
+
+		// Tools > Options as the window fills it (LoadOptionsDialog adds the Mimic page).
+		class OptionsHost : TELTATRO.AppKit.Editor
+		{
+			protected override void LoadOptionsDialog(PropertiesDialog dialog)
+			{
+				base.LoadOptionsDialog(dialog);
+				dialog.AddPage(new MimicOptionsDialogPage(), "Mimic");
+			}
+
+			// Runs the dialog: shows the option's state, then ticks it and accepts, or cancels.
+			public bool Options(bool tick)
+			{
+				bool shown = false;
+				using (Timer timer = new Timer())
+				{
+					timer.Interval = 50;
+					timer.Tick += delegate
+					{
+						foreach (Form f in System.Windows.Forms.Application.OpenForms)
+						{
+							PropertiesDialog dialog = f as PropertiesDialog;
+							if (dialog == null)
+								continue;
+							timer.Stop();
+							CheckBox box = (CheckBox)dialog.Controls.Find("sync_rootregistry_KeepShapeTimeSpanRatio", true)[0];
+							shown = box.Checked;
+							box.Checked = tick;
+							if (tick && dialog.TryAcceptInput())
+								dialog.CloseDialog(DialogResult.OK);
+							else
+								dialog.CloseDialog(DialogResult.Cancel);
+							return;
+						}
+					};
+					timer.Start();
+					ShowOptionsDialog();
+				}
+				return shown;
+			}
+		}
+
+		// The Mimic option is the setting the frames read when their time span changes.
+		[Fact]
+		public void OptionsKeepTheShapeTimeSpanSetting()
+		{
+			bool before = MimicFrameFile.KeepShapeTimeSpanRatio;
+			try
+			{
+				MimicFrameFile.KeepShapeTimeSpanRatio = false;
+				using (OptionsHost host = new OptionsHost())
+				{
+					Assert.False(host.Options(true));
+					Assert.True(MimicFrameFile.KeepShapeTimeSpanRatio);
+					Assert.True(host.Options(false));
+					Assert.True(MimicFrameFile.KeepShapeTimeSpanRatio);
+				}
+			}
+			finally
+			{
+				MimicFrameFile.KeepShapeTimeSpanRatio = before;
 			}
 		}
 	}

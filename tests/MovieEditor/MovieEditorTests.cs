@@ -114,6 +114,23 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AMovieClosedUnsavedIsReadAgainAndASavedOneKeepsItsFrames()
+		{
+			MimicMovieFile movie = Movie("M", "A", "B");
+			MimicMovieEditor editor = Editor(movie);
+			editor.RunInsertBlankFrameOperation("Insert Blank");
+			editor.PerformCloseWithoutPrompt();
+			Assert.Null(movie.Editor);
+			Assert.Equal(new[] { "A", "B" }, Names(movie.NormalFrames));
+
+			editor = Editor(movie);
+			editor.GotoFrame(1);
+			editor.RunDuplicateFrameOperation("Duplicate");
+			Assert.True(editor.SaveTo(movie.SourceUrl));
+			Assert.Equal(new[] { "A", "B", null }, Names(Load(movie.SourceUrl.ToFileSystemPath()).NormalFrames));
+		}
+
+		[Fact]
 		public void RemovedAndMovedFramesComeBackInPlace()
 		{
 			MimicMovieFile movie = Movie("M", "A", "B", "C", "D");
@@ -187,6 +204,14 @@ namespace Tests
 			Assert.Equal(MimicFrameFileType.Master, movie.CurrentFrameListType);
 			Assert.Equal("Logo", movie.CurrentFrameElement.Name);
 			Assert.Equal(new[] { "A", "B" }, Names(movie.NormalFrames));
+
+			// The last master frame, removed and put back, is a master frame again.
+			editor.RunRemoveFramesOperation(new[] { movie.MasterFrames.Last() });
+			Assert.Equal(masters, movie.MasterFrames.Count);
+			editor.OperationManager.Undo();
+			Assert.Equal("Logo", movie.MasterFrames.Last().Name);
+			Assert.Equal(new[] { "A", "B" }, Names(movie.NormalFrames));
+			editor.OperationManager.Undo();
 			editor.OperationManager.Undo();
 			Assert.Equal(masters, movie.MasterFrames.Count);
 

@@ -405,9 +405,11 @@ namespace TELTATRO.XmlKit
 			List<XmlNode> nodes = new List<XmlNode>();
 			foreach (XmlNode n in fragment.ChildNodes)
 				nodes.Add(n);
+			// The node goes first, so a document's root element can be replaced too.
 			XmlNode parent = node.ParentNode;
-			parent.InsertBefore(fragment, node);
+			XmlNode next = node.NextSibling;
 			parent.RemoveChild(node);
+			parent.InsertBefore(fragment, next);
 			return nodes.ToArray();
 		}
 

@@ -286,14 +286,36 @@ namespace TELTATRO.AppKit
 			}
 		}
 
-		// Shows the options dialog with the pages of LoadOptionsDialog.
+		// Shows the options dialog with the pages of LoadOptionsDialog; OK keeps what they changed.
 		protected void ShowOptionsDialog()
 		{
 			using (PropertiesDialog dialog = new PropertiesDialog())
 			{
+				OptionsHolder options = new OptionsHolder();
 				dialog.Text = "Options";
+				dialog.PropertyBag = new LazyPropertyBag(options);
 				LoadOptionsDialog(dialog);
-				dialog.Run(this);
+				if (dialog.Run(this) == DialogResult.OK)
+				{
+					dialog.NewPropertyBag.Set(options);
+				}
+			}
+		}
+
+		// The values of the options pages: "rootregistry/X" is the program's setting X.
+		private class OptionsHolder : IPropertyHolder
+		{
+			public void SetProperty(PropertyPath path, object value)
+			{
+				if (path.TryGetAt(0) == "rootregistry")
+				{
+					Registry.Shared.Set(path.Last, value);
+				}
+			}
+
+			public object TryGetProperty(PropertyPath path, object defValue)
+			{
+				return path.TryGetAt(0) == "rootregistry" ? Registry.Shared.GetString(path.Last, null) ?? defValue : defValue;
 			}
 		}
 
