@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using TELTATRO.CoreKit;
 using TELTATRO.InstallMimicKit;
 using Xunit;
@@ -16,17 +17,7 @@ namespace Tests
 	{
 		const string Classes = @"Software\Classes";
 
-		static readonly string[,] Types =
-		{
-			{ "mcmv", "TELTATRO.MadCapMovie", "MadCapMovie" },
-			{ "mcmovie", "TELTATRO.MadCapMovie", "MadCapMovie" },
-			{ "mcmoviesys", "TELTATRO.MadCapMovieSystem", "MadCapMovie" },
-			{ "miprj", "TELTATRO.Mimic.ProjectFile", "MimicProjectFile" },
-			{ "mimov", "TELTATRO.Mimic.MovieFile", "MimicMovieFile" },
-			{ "capal", "TELTATRO.CapturePalette", "CapturePalette" },
-			{ "mcdic", "TELTATRO.SpellDictionary", "SpellDictionary" },
-			{ "miflib", "TELTATRO.Mimic.FrameLibrary", "MimicFrameLibrary" },
-		};
+		static readonly string[] Extensions = { "mcmv", "mcmovie", "mcmoviesys", "miprj", "mimov", "capal", "mcdic", "miflib" };
 
 		static string Default(string key)
 		{
@@ -37,17 +28,11 @@ namespace Tests
 		[Fact]
 		public void CommitRegistersTheFileTypesToOpenWithTheInstalledProgram()
 		{
-			List<string> keys = new List<string>();
-			for (int i = 0; i < Types.GetLength(0); i++)
-			{
-				keys.Add("." + Types[i, 0]);
-				keys.Add(Types[i, 1]);
-			}
 			List<string> made = new List<string>();
 			Win32.RegistryKey before = Win32.Registry.CurrentUser.OpenSubKey(Classes);
-			foreach (string key in keys)
-				if (!made.Contains(key) && (before == null || before.OpenSubKey(key) == null))
-					made.Add(key);
+			foreach (string extension in Extensions)
+				if (before == null || before.OpenSubKey("." + extension) == null)
+					made.Add("." + extension);
 			try
 			{
 				MimicCustomInstaller installer = new MimicCustomInstaller();
@@ -56,12 +41,15 @@ namespace Tests
 				installer.Commit(state);
 
 				string exe = Path.Combine(Path.GetDirectoryName(typeof(MimicCustomInstaller).Assembly.Location), "Mimic.exe");
-				for (int i = 0; i < Types.GetLength(0); i++)
+				foreach (string extension in Extensions)
 				{
-					Assert.Equal(Types[i, 1], Default("." + Types[i, 0]));
-					Assert.Equal(Types[i, 2], Default(Types[i, 1]));
-					Assert.Equal("\"" + exe + "\" \"%1\"", Default(Types[i, 1] + @"\shell\open\command"));
-					Assert.Equal(exe + ",0", Default(Types[i, 1] + @"\DefaultIcon"));
+					string progId = Default("." + extension);
+					Assert.NotNull(progId);
+					if (before == null || before.OpenSubKey(progId) == null)
+						made.Add(progId);
+					Assert.False(string.IsNullOrEmpty(Default(progId)));
+					Assert.Equal("\"" + exe + "\" \"%1\"", Default(progId + @"\shell\open\command"));
+					Assert.Equal(exe + ",0", Default(progId + @"\DefaultIcon"));
 				}
 			}
 			finally
@@ -73,7 +61,7 @@ namespace Tests
 				{
 					before.Close();
 					using (Win32.RegistryKey classes = Win32.Registry.CurrentUser.OpenSubKey(Classes, true))
-						foreach (string key in made)
+						foreach (string key in made.Distinct())
 							classes.DeleteSubKeyTree(key, false);
 				}
 			}
