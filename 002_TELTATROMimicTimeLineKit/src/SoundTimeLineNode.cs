@@ -71,9 +71,9 @@ namespace TELTATRO.MimicTimeLineKit {
         public SoundTimeLineNode(MimicSoundObject soundObject, TimeLineView view) {
             this.mView = view;
             this.mSoundObject = soundObject;
-            // A missing file gets a fixed 2000 ms length so the clip still shows as a clickable
-            // bar.
-            if (soundObject.FilePath.DoesFileExist()) {
+            // A missing file (or a movie sound the movie lacks, which has no path) gets a fixed
+            // 2000 ms length so the clip still shows as a clickable bar.
+            if (soundObject.FilePath != null && soundObject.FilePath.DoesFileExist()) {
                 SoundFileMetadata md = SoundFileMetadata.Get(soundObject.FilePath);
                 this.mDurationMS = md.DurationInMS;
                 // Seconds rounded to one decimal for the label, e.g. 12345 ms gives 12.3 s.

@@ -360,6 +360,7 @@ namespace TELTATRO.CaptureEditorKit {
                     bag["attribute", "BackgroundSystemTextureStyle"] = fs.SystemImageUrl.ToString ( );
                 else
                     bag["attribute", "BackgroundTextureStyle"] = name;
+                bag["attribute", "BackgroundType"] = fs.SystemImageUrl != null ? "SystemTexture" : "Texture";
                 op.AddChange (new PropertyChange (s, bag));
             }
             op.TryRunWithUI ( );

@@ -11,6 +11,7 @@ using System.IO;
 using TELTATRO;
 using TELTATRO.XmlKit;
 using TELTATRO.XmlFormatKit;
+using SelectVariableDialog = TELTATRO.XmlFormatKit.SelectVariableDialog;
 using TELTATRO.XmlConditionsKit;
 using TELTATRO.XmlTextApi;
 using TELTATRO.CoreKit;

@@ -162,11 +162,54 @@ namespace TELTATRO.MoviePlayerKit
 					if (!Enum.TryParse(Get("BackgroundHatchStyle") ?? "", true, out hs))
 						hs = HatchStyle.ForwardDiagonal;
 					return new HatchBrush(hs, Alpha(GetC("BackgroundHatchLineColor", Color.Black)), c1);
-				case BackgroundType.Solid: case BackgroundType.SolidColor: case BackgroundType.Texture: case BackgroundType.SystemTexture:
+				case BackgroundType.Texture: case BackgroundType.SystemTexture:
+					Image texture = GetTexture(type);
+					return texture != null ? (Brush)new TextureBrush(texture, WrapMode.Tile) : new SolidBrush(c1);
+				case BackgroundType.Solid: case BackgroundType.SolidColor:
 					return new SolidBrush(c1);
 				default:
 					return GradientFile.CreateBrush(Source, r, type, c1, c2) ?? new SolidBrush(c1);
 			}
+		}
+
+		static readonly System.Collections.Generic.Dictionary<string, Image> smSystemTextures = new System.Collections.Generic.Dictionary<string, Image>();
+
+		/// <summary>
+		/// The picture a texture fill tiles: a file of the factory textures (BackgroundSystemTextureStyle,
+		/// relative to their folder), or the image shape of a resource layer named by BackgroundTextureStyle.
+		/// </summary>
+		Image GetTexture(BackgroundType type)
+		{
+			if (type == BackgroundType.SystemTexture)
+			{
+				string rel = Get("BackgroundSystemTextureStyle");
+				if (string.IsNullOrEmpty(rel))
+					return null;
+				lock (smSystemTextures)
+				{
+					Image img;
+					if (!smSystemTextures.TryGetValue(rel, out img))
+					{
+						IUrl url = new Url(TELTATRO.ControlsKit.TexturePaletteInterchange.GetFactoryFolder(), rel);
+						img = url.DoesFileExist() ? Image.FromFile(url.ToFileSystemPath()) : null;
+						smSystemTextures[rel] = img;
+					}
+					return img;
+				}
+			}
+			string name = Get("BackgroundTextureStyle");
+			ShapeCollection shapes = mShape.Shapes;
+			if (string.IsNullOrEmpty(name) || shapes == null || shapes.LayerCollection == null)
+				return null;
+			foreach (ShapeCollection layer in shapes.LayerCollection.ResourceLayers)
+			{
+				foreach (Shape s in layer)
+				{
+					if (s is ImageShape && Shape.GetAttr(s.XmlSource, "Name", null) == name)
+						return ((ImageShape)s).Image;
+				}
+			}
+			return null;
 		}
 
 		/// <summary>Fills a rectangle with the shape's background (the frame background for alter-ego shapes).</summary>

@@ -58,7 +58,6 @@ namespace Tests
 				Directory.Delete(folder, true);
 			}
 		}
-	
 
 		// Tools > Options as the window fills it (LoadOptionsDialog adds the Mimic page).
 		class OptionsHost : TELTATRO.AppKit.Editor
@@ -80,11 +79,13 @@ namespace Tests
 					{
 						foreach (Form f in System.Windows.Forms.Application.OpenForms)
 						{
+							// Other tests' dialogs run on their own threads.
 							PropertiesDialog dialog = f as PropertiesDialog;
-							if (dialog == null)
+							Control[] found = dialog == null || dialog.InvokeRequired ? new Control[0] : dialog.Controls.Find("sync_rootregistry_KeepShapeTimeSpanRatio", true);
+							if (found.Length == 0)
 								continue;
 							timer.Stop();
-							CheckBox box = (CheckBox)dialog.Controls.Find("sync_rootregistry_KeepShapeTimeSpanRatio", true)[0];
+							CheckBox box = (CheckBox)found[0];
 							shown = box.Checked;
 							box.Checked = tick;
 							if (tick && dialog.TryAcceptInput())

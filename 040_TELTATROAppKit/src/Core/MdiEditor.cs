@@ -86,7 +86,8 @@ namespace TELTATRO.AppKit
 			List<string> files = new List<string>();
 			for (int n = 1; n < args.Length; ++n)
 			{
-				if (!args[n].StartsWith("-") && !args[n].StartsWith("/"))
+				// A switch starts with - or / (an absolute path on Unix starts with / too).
+				if (!args[n].StartsWith("-") && (!args[n].StartsWith("/") || File.Exists(args[n])))
 				{
 					files.Add(args[n]);
 				}
