@@ -23,7 +23,6 @@ using TELTATRO.MimicRecorderKit;
 using TELTATRO.CaptureControllerKit;
 using Application = TELTATRO.AppKit.Application;
 using Selection = TELTATRO.MoviePlayerKit.Selection;
-using SelectConditionTagsDialogPage = TELTATRO.XmlFormatKit.SelectConditionTagsDialogPage;
 
 namespace TELTATRO.MimicMovieEditorKit
 {

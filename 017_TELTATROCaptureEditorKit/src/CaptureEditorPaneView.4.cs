@@ -10,7 +10,6 @@ using TELTATRO.CaptureControllerKit;
 using System.Windows.Forms;
 using TELTATRO.CommonDialogsKit;
 using TELTATRO.XmlFormatKit;
-using SelectConditionTagsDialogPage = TELTATRO.XmlFormatKit.SelectConditionTagsDialogPage;
 using TELTATRO.CaptureCompilerKit;
 using TELTATRO.ControlsKit;
 

@@ -11,7 +11,6 @@ using System.IO;
 using TELTATRO;
 using TELTATRO.XmlKit;
 using TELTATRO.XmlFormatKit;
-using SelectVariableDialog = TELTATRO.XmlFormatKit.SelectVariableDialog;
 using TELTATRO.XmlConditionsKit;
 using TELTATRO.XmlTextApi;
 using TELTATRO.CoreKit;

@@ -9,7 +9,6 @@ using TELTATRO.AppKit;
 using TELTATRO.CommonDialogsKit;
 using TELTATRO.CaptureEditorApi;
 using TELTATRO.XmlFormatKit;
-using SelectConditionTagsDialogPage = TELTATRO.XmlFormatKit.SelectConditionTagsDialogPage;
 using TELTATRO.CommonInterfacesKit;
 
 namespace TELTATRO.CaptureEditorKit
