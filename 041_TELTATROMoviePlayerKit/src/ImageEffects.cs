@@ -122,6 +122,13 @@ namespace TELTATRO.MoviePlayerKit
 					i += 3;
 					continue;
 				}
+				if (i + 1 < rtf.Length && rtf[i + 1] == '*')
+				{
+					// {\* …} holds a destination a reader may ignore (e.g. \generator).
+					if (skipDepth < 0) skipDepth = depth;
+					i++;
+					continue;
+				}
 				int j = i + 1;
 				while (j < rtf.Length && char.IsLetter(rtf[j])) j++;
 				string word = rtf.Substring(i + 1, j - i - 1);
@@ -130,7 +137,7 @@ namespace TELTATRO.MoviePlayerKit
 				string arg = rtf.Substring(j, k - j);
 				if (k < rtf.Length && rtf[k] == ' ') k++;
 				i = k - 1;
-				if (word == "fonttbl" || word == "colortbl" || word == "stylesheet" || word == "info" || word == "pict" || word == "*")
+				if (word == "fonttbl" || word == "colortbl" || word == "stylesheet" || word == "info" || word == "pict")
 				{
 					if (skipDepth < 0) skipDepth = depth;
 					continue;
