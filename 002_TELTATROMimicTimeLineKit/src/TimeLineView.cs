@@ -1938,9 +1938,6 @@ namespace TELTATRO.MimicTimeLineKit
 
         public virtual void RunApplyPropertyBagOperation(PropertyBag bag, String pretty)
         {
-            // Inside an operation opened by StartOperation the changes join it, and RunOperation
-            // runs them all as one step.
-            bool nested = InOpenOperation;
             Operation op = StartOperation(pretty);
             // A bag tagged with this view targets the frame itself, and the frame may add span
             // changes for its shapes. Untagged bags apply to every selected node.
@@ -1955,24 +1952,12 @@ namespace TELTATRO.MimicTimeLineKit
                     op.AddChange(new PropertyChange(n,bag));
                 }
             }
-            if (!nested) {
-                op.Run();
-            }
+            op.Run();
         }
         
-        Operation mOpenOperation;
-        bool InOpenOperation {
-            get { return mOpenOperation != null && mOpenOperation == OperationManager.CurrentOperation; }
-        }
-
         public virtual Operation StartOperation(string name)
         {
-            // An operation started here and not yet run is handed out again (see RunOperation).
-            if (InOpenOperation) {
-                return mOpenOperation;
-            }
             Operation op = OperationManager.StartOperation(name);
-            mOpenOperation = op;
             op.Originator = this;
             // The current selection is stored with the operation, so OnAfterDoOperation restores
             // it after redo.

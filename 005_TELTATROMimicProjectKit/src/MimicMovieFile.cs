@@ -885,21 +885,21 @@ namespace TELTATRO.MimicProjectKit {
         }
 
 
-        public MimicTargetOutputFile GetCurrentOutputFile () {
+        public MimicTargetOutputFile GetCurrentOutputFile (string type = null) {
             // This returns null when the log file does not exist. When OutputFolder is null, as
             // for an unsaved movie, the call throws instead.
-            IUrl logUrl = OutputFolder.AddFolder ("Temporary").AddFile (OutputType + ".miout");
+            IUrl logUrl = OutputFolder.AddFolder ("Temporary").AddFile ((type ?? OutputType) + ".miout");
             if (!logUrl.DoesFileExist ())
                 return null;
-            MimicTargetOutputFile log = GetEmptyOutputLog ();
+            MimicTargetOutputFile log = GetEmptyOutputLog (type);
             if (logUrl.DoesFileExist ())
                 log.TryLoad (logUrl);
             return log;
         }
 
 
-        public MimicTargetOutputFile GetEmptyOutputLog () {
-            IUrl logUrl = OutputFolder.AddFolder ("Temporary").AddFile (OutputType + ".miout");
+        public MimicTargetOutputFile GetEmptyOutputLog (string type = null) {
+            IUrl logUrl = OutputFolder.AddFolder ("Temporary").AddFile ((type ?? OutputType) + ".miout");
             MimicTargetOutputFile log = new MimicTargetOutputFile (mProject);
             log.SourceUrl = logUrl;
             return log;

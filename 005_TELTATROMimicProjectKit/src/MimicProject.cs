@@ -930,14 +930,14 @@ namespace TELTATRO.MimicProjectKit
         /// Returns null when the output log file does not exist. Otherwise it returns a log bound
         /// to that path and loaded from it.
         /// </summary>
-        public MimicTargetOutputFile GetCurrentOutputFile()
+        public MimicTargetOutputFile GetCurrentOutputFile(string type = null)
         {
-            IUrl outputUrl = OutputFolder.AddFolder("Temporary").AddFile(OutputType + ".miout");
+            IUrl outputUrl = OutputFolder.AddFolder("Temporary").AddFile((type ?? OutputType) + ".miout");
 
             // Locate and load file
             if (!outputUrl.DoesFileExist())
                 return null;
-            MimicTargetOutputFile ret = GetEmptyOutputLog();
+            MimicTargetOutputFile ret = GetEmptyOutputLog(type);
             if (outputUrl.DoesFileExist())
                 ret.TryLoad(outputUrl);
             return ret;
@@ -945,9 +945,9 @@ namespace TELTATRO.MimicProjectKit
         #endregion
 
         #region GetEmptyOutputLog
-        public MimicTargetOutputFile GetEmptyOutputLog()
+        public MimicTargetOutputFile GetEmptyOutputLog(string type = null)
         {
-            IUrl outputUrl = OutputFolder.AddFolder("Temporary").AddFile(OutputType + ".miout");
+            IUrl outputUrl = OutputFolder.AddFolder("Temporary").AddFile((type ?? OutputType) + ".miout");
             MimicTargetOutputFile ret = new MimicTargetOutputFile(this);
             ret.SourceUrl = outputUrl;
             return ret;

@@ -364,9 +364,8 @@ namespace TELTATRO.CaptureEditorKit {
 			Operation op = StartOperation(pretty);
 			foreach (Shape shape in Selection) {
 				if (shape.CanEditRichLabel && shape.HasRtf) {
-					// The RTF is rewritten through a separate operation that runs immediately, so
-					// it becomes its own undo step rather than part of the font operation built
-					// here.
+					// The RTF is rewritten through RunSetShapePropertyOperation, whose operation
+					// joins the font operation built here, so both undo as one step.
 					string newRtf = CustomRichTextBox.SetRtf(shape.Text, setProps);
 					if (newRtf != shape.Text) {
 						RunSetShapePropertyOperation(shape, "innerRtf", newRtf, null);

@@ -95,6 +95,7 @@ namespace Console.MimicConsoleCompiler
 					if( targetList != null )
 					{
 						TargetSetCompiler compiler = new TargetSetCompiler( project, targetList );
+						compiler.ExecContext = ExecContext;
 						compiler.Compile();
 					}
 					else
@@ -134,6 +135,7 @@ namespace Console.MimicConsoleCompiler
 				if( targetList != null )
 				{
 					TargetSetCompiler compiler = new TargetSetCompiler( project, targetList );
+					compiler.ExecContext = ExecContext;
 					compiler.Compile();
 				}
 				else

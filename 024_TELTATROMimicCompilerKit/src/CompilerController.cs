@@ -137,10 +137,10 @@ namespace TELTATRO.MimicCompilerKit {
       bool is_output_OK = false;
 
       if (checkCurrentMovie) {
-        is_output_OK = (mProject.CurrentMovie.GetCurrentOutputFile() != null);
+        is_output_OK = (mProject.CurrentMovie.GetCurrentOutputFile(targetType) != null);
       }
       else {
-        is_output_OK = (mProject.GetCurrentOutputFile() != null);
+        is_output_OK = (mProject.GetCurrentOutputFile(targetType) != null);
       }
 
       // If there is no output at all, a Yes here means "generate". The flag is then cleared, so

@@ -1905,7 +1905,7 @@ namespace TELTATRO.MimicCompilerKit
 				{
 					if (SoundFile.Mp3CodecMissing)
 					{
-						LogWarning(SharedStrings.MP3CodecNeeded, "Flash", src.ToUIString());
+						LogWarning(SharedStrings.MP3CodecNeeded, "Flash", "http://www.vendor.example/downloads/mimiccodec.aspx");
 						return null;
 					}
 					try

@@ -1518,7 +1518,7 @@ namespace TELTATRO.MimicCompilerKit
                     // with a warning.
                     if (SoundFile.Mp3CodecMissing)
                     {
-                        LogWarning(SharedStrings.MP3CodecNeeded, "Silverlight", resolvedSource.ToUIString());
+                        LogWarning(SharedStrings.MP3CodecNeeded, "Silverlight", "http://www.vendor.example/downloads/mimiccodec.aspx");
                         return null;
                     }
 

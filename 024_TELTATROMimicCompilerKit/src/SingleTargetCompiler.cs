@@ -678,11 +678,11 @@ namespace TELTATRO.MimicCompilerKit {
             IncProgress(2);
             MimicTargetOutputFile file;
             if (CompilingMovie) {
-                file = mMovie.GetEmptyOutputLog();
+                file = mMovie.GetEmptyOutputLog(mOutputType);
                 file.InsertMOTW = mMovie.InsertMOTW;
             }
             else {
-                file = mProject.GetEmptyOutputLog();
+                file = mProject.GetEmptyOutputLog(mOutputType);
                 file.InsertMOTW = mProject.InsertMOTW;
             }
             if (mExternalVariables != null) {
@@ -749,11 +749,11 @@ namespace TELTATRO.MimicCompilerKit {
             MimicTargetOutputFile file = null;
             bool insertMOTW = false;
             if (CompilingMovie) {
-                file = mMovie.GetEmptyOutputLog();
+                file = mMovie.GetEmptyOutputLog(mOutputType);
                 insertMOTW = mMovie.InsertMOTW;
             }
             else {
-                file = mProject.GetEmptyOutputLog();
+                file = mProject.GetEmptyOutputLog(mOutputType);
                 insertMOTW = mProject.InsertMOTW;
             }
             // Without an earlier log, only the output file timestamps decide.

@@ -152,7 +152,7 @@ namespace TELTATRO.MimicCompilerKit
 							{
 								compiler.OutputTypeFolder = outPath;
 								compiler.ExecContext = ExecContext;
-								compiler.TryCompile();
+								if (!compiler.TryCompile()) ExecContext.Log("Warnings", new LogEntry("Mimic Compiler", compiler.LastExceptionString));
 							}
 						}
 						catch (MimicCompilerException e)
@@ -182,7 +182,7 @@ namespace TELTATRO.MimicCompilerKit
 						{
 							compiler.OutputTypeFolder = outPath;
 							compiler.ExecContext = ExecContext;
-							compiler.TryCompile();
+							if (!compiler.TryCompile()) ExecContext.Log("Warnings", new LogEntry("Mimic Compiler", compiler.LastExceptionString));
 						}
 					}
 				}

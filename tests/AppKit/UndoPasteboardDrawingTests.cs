@@ -122,6 +122,53 @@ namespace Tests
 			Assert.False(om.CanUndo);
 		}
 
+		// A setter run inside a gesture starts and runs its own operation: it joins the open one,
+		// and the outermost Run does all the changes as one undo step.
+		[Fact]
+		public void ANestedGestureIsOneUndoStep()
+		{
+			OperationManager om = new OperationManager();
+			List<string> list = new List<string>();
+			Operation op = om.StartOperation("Edit Label");
+			Operation inner = om.StartOperation(null);
+			Assert.Same(op, inner);
+			inner.AddChange(new AppendChange(list, "a"));
+			inner.Run();
+			Assert.Empty(list);
+			om.StartOperation(null).AddChange(new AppendChange(list, "b"));
+			om.CurrentOperation.Run();
+			op.Run();
+			Assert.Equal(new[] { "a", "b" }, list);
+			Assert.Equal("Edit Label", om.FirstUndo.Name);
+			om.Undo();
+			Assert.Empty(list);
+			Assert.False(om.CanUndo);
+		}
+
+		// A gesture whose run fails, or that is left unrun when the program waits for input
+		// again, takes in no later edit.
+		[Fact]
+		public void AFailedOrAbandonedOperationTakesInNoLaterEdit()
+		{
+			OperationManager om = new OperationManager();
+			List<string> list = new List<string>();
+			Operation op = om.StartOperation("Bad");
+			om.StartOperation(null).AddChange(new FailingChange());
+			om.CurrentOperation.Run();
+			Assert.Throws<OperationAppKitException>(() => op.Run());
+			Assert.Null(om.CurrentOperation);
+
+			om.StartOperation("Left").AddChange(new AppendChange(list, "x"));
+			System.Windows.Forms.Application.RaiseIdle(EventArgs.Empty);
+			op = om.StartOperation("Add");
+			op.AddChange(new AppendChange(list, "a"));
+			op.Run();
+			Assert.Equal(new[] { "a" }, list);
+			Assert.Equal("Add", om.FirstUndo.Name);
+			om.Undo();
+			Assert.False(om.CanUndo);
+		}
+
 		[Fact]
 		public void PropertyChangeUndoPutsBackTheOldValues()
 		{

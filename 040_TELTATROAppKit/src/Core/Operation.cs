@@ -64,9 +64,15 @@ namespace TELTATRO.AppKit
 		}
 
 		// Does every change and records the operation for undo; a failing change rolls back the
-		// changes done before it and the exception goes on to the caller.
+		// changes done before it and the exception goes on to the caller. Run of an operation
+		// started inside another (a joined level) only closes that level: the outermost Run does
+		// the changes of all levels as one step. An operation without changes is not recorded.
 		public void Run()
 		{
+			if ((mManager != null && !mManager.Close(this)) || mChanges.Count == 0)
+			{
+				return;
+			}
 			Do();
 			if (mManager != null)
 			{
@@ -207,6 +213,7 @@ namespace TELTATRO.AppKit
 		private List<Operation> mUndo = new List<Operation>();
 		private List<Operation> mRedo = new List<Operation>();
 		private Operation mCurrentOperation;
+		private int mDepth;
 
 		public OperationManager()
 		{
@@ -248,20 +255,50 @@ namespace TELTATRO.AppKit
 			get { return mRedo.Count > 0 ? mRedo[mRedo.Count - 1] : null; }
 		}
 
+		// An operation started while another is open (by a caller further up, e.g. a setter run
+		// inside a gesture) joins it: the open operation is returned and one level deeper.
 		public Operation StartOperation(string name)
 		{
+			if (mDepth++ > 0)
+			{
+				return mCurrentOperation;
+			}
 			mCurrentOperation = new Operation(this, name);
+			System.Windows.Forms.Application.Idle += OnIdle;
 			return mCurrentOperation;
+		}
+
+		// Closes one level of the open operation; true when the operation is to be done now (its
+		// outermost level, or an operation no longer open).
+		internal bool Close(Operation op)
+		{
+			if (op != mCurrentOperation || --mDepth > 0)
+			{
+				return op != mCurrentOperation;
+			}
+			Abandon();
+			return true;
+		}
+
+		// A gesture's levels all open and close within one event: an operation still open when
+		// the program waits for input again was left unrun (an exception, an early return) and
+		// is dropped, so that it takes in no later edit.
+		private void OnIdle(object sender, EventArgs e)
+		{
+			Abandon();
+		}
+
+		private void Abandon()
+		{
+			System.Windows.Forms.Application.Idle -= OnIdle;
+			mCurrentOperation = null;
+			mDepth = 0;
 		}
 
 		internal void Done(Operation op)
 		{
 			mUndo.Add(op);
 			mRedo.Clear();
-			if (mCurrentOperation == op)
-			{
-				mCurrentOperation = null;
-			}
 			if (mEditor != null)
 			{
 				mEditor.Modified++;
@@ -304,7 +341,7 @@ namespace TELTATRO.AppKit
 		{
 			mUndo.Clear();
 			mRedo.Clear();
-			mCurrentOperation = null;
+			Abandon();
 		}
 	}
 
