@@ -175,9 +175,8 @@ namespace TELTATRO.CaptureEditorKit {
 				mAnchorShape.Reshape(mTempBag, dx, dy, 0, 0);
 				BubbleShape bubble = mAnchorShape as BubbleShape;
 				if (bubble != null) {
-					RectangleF r = bubble.DefiningRectangle;
-					mTempBag["attribute", "TipX"] = ((int)Math.Round(bubble.Tip.X - r.X - dx)).ToString();
-					mTempBag["attribute", "TipY"] = ((int)Math.Round(bubble.Tip.Y - r.Y - dy)).ToString();
+					mTempBag["attribute", "TipX"] = ((int)Math.Round(bubble.Tip.X)).ToString();
+					mTempBag["attribute", "TipY"] = ((int)Math.Round(bubble.Tip.Y)).ToString();
 				}
 				mTempShape.ReadBag(mTempBag);
 				Invalidate();
@@ -215,12 +214,10 @@ namespace TELTATRO.CaptureEditorKit {
 				case KnobbieHandle.South: mAnchorShape.Reshape(mTempBag, 0, 0, 0, dy); break;
 				case KnobbieHandle.SouthWest: mAnchorShape.Reshape(mTempBag, dx, 0, -dx, dy); break;
 				case KnobbieHandle.West: mAnchorShape.Reshape(mTempBag, dx, 0, -dx, 0); break;
-				case KnobbieHandle.Tip: {
-					RectangleF r = mAnchorShape.DefiningRectangle;
-					mTempBag["attribute", "TipX"] = ((int)Math.Round(point.X - r.X)).ToString();
-					mTempBag["attribute", "TipY"] = ((int)Math.Round(point.Y - r.Y)).ToString();
+				case KnobbieHandle.Tip:
+					mTempBag["attribute", "TipX"] = point.X.ToString();
+					mTempBag["attribute", "TipY"] = point.Y.ToString();
 					break;
-				}
 				case KnobbieHandle.Waypoint: case KnobbieHandle.BezierAnchor: case KnobbieHandle.Centerpoint: case KnobbieHandle.BezierRay: {
 					// A point added at the press (centre point or bezier ray) lives on the temporary
 					// copy only; an existing point is moved from the shape's own points.

@@ -257,7 +257,7 @@ namespace TELTATRO.MoviePlayerKit
 		}
 
 		/// <summary>The frame's length in milliseconds (TimeSpan).</summary>
-		public int TimeLength { get { return (int)Math.Round(Shape.GetFloat(mRoot, "TimeSpan", 3000)); } }
+		public int TimeLength { get { return (int)Math.Round(Shape.GetFloat(mRoot, "TimeSpan", 10000)); } }
 
 		/// <summary>False when the frame waits for the viewer (it has an input box or a button to click).</summary>
 		public bool TimeSpanned { get { return Value.GetBooleanValue(Shape.GetAttr(mRoot, "TimeSpanned", null), true); } }

@@ -266,9 +266,9 @@ namespace TELTATRO.MoviePlayerKit
 				{
 					string s = GetAttr(n, "TimeSpan", null);
 					if (s != null)
-						return (int)Math.Round(Value.GetDoubleValue(s, 3000));
+						return (int)Math.Round(Value.GetDoubleValue(s, 10000));
 				}
-				return 3000;
+				return 10000;
 			}
 		}
 
@@ -291,10 +291,10 @@ namespace TELTATRO.MoviePlayerKit
 		public int ComputedEndTime { get { return (int)Math.Round(FrameTimeLength * EndTimePercent); } }
 		public bool TimeSpanned { get { return GetSourceAttributeBool("TimeSpanned", true); } }
 
-		/// <summary>Milliseconds a shape with its own duration (typing box, cursor) takes.</summary>
+		/// <summary>Milliseconds a shape with its own duration (a success or failure caption) shows.</summary>
 		public int ShapeTimeSpan
 		{
-			get { return (int)Math.Round(GetSourceAttributeDouble("ShapeTimeSpanSeconds", ComputedEndTime / 1000.0 - ComputedStartTime / 1000.0) * 1000); }
+			get { return (int)Math.Round(GetSourceAttributeDouble("ShapeTimeSpan", 3000)); }
 		}
 
 		Animation mAnimation, mInAnimation, mOutAnimation;

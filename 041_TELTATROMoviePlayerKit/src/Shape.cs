@@ -146,7 +146,7 @@ namespace TELTATRO.MoviePlayerKit
 			}
 		}
 
-		/// <summary>Shifts X/Y (or Coordinates) of a node from one origin to another, as for group children.</summary>
+		/// <summary>Shifts X/Y (or Coordinates) and a callout's tip of a node from one origin to another, as for group children.</summary>
 		public static void RelativizePosition(XmlNode node, Point from, Point to)
 		{
 			int dx = from.X - to.X, dy = from.Y - to.Y;
@@ -165,6 +165,11 @@ namespace TELTATRO.MoviePlayerKit
 			{
 				SetAttr(node, "X", Fmt(GetFloat(node, "X", 0) + dx));
 				SetAttr(node, "Y", Fmt(GetFloat(node, "Y", 0) + dy));
+			}
+			if (GetAttr(node, "TipX", null) != null)
+			{
+				SetAttr(node, "TipX", Fmt(GetFloat(node, "TipX", 0) + dx));
+				SetAttr(node, "TipY", Fmt(GetFloat(node, "TipY", 0) + dy));
 			}
 		}
 
@@ -692,6 +697,8 @@ namespace TELTATRO.MoviePlayerKit
 				case "ndattribute":
 					if (name == "zIndex")
 						SetZIndex((int)Value.GetFloatValue(s, 0f));
+					else if (IsDerived(name))
+						SetDerived(name, value);
 					else
 						SetAttr(mSource, name, string.IsNullOrEmpty(s) && cat == "attribute" ? null : s);
 					break;
@@ -727,6 +734,8 @@ namespace TELTATRO.MoviePlayerKit
 				case "ndattribute":
 					if (name == "zIndex")
 						return SiblingShapes().IndexOf(mSource);
+					if (IsDerived(name))
+						return GetDerived(name);
 					return GetAttr(mSource, name, null) ?? defaultValue;
 				case "medium":
 					return GetAttr(GetMediumNode(path.TryGetAt(1), false), name, null) ?? defaultValue;
@@ -746,6 +755,60 @@ namespace TELTATRO.MoviePlayerKit
 					return GetAttr(mSource, name, null) ?? defaultValue;
 			}
 			return defaultValue;
+		}
+
+		// Attributes the dialogs show in another unit or form than the XML keeps them: seconds and
+		// percents of the frame for StartTime/EndTime (fractions of the frame), seconds for
+		// TimeSpan and ShapeTimeSpan (ms), a percentage for Transparency (0 to 1), and check boxes
+		// for FontWeight and FontStyle (also with the Hover and Pressed prefixes).
+		static readonly string[] sDerived = { "StartTimeSeconds", "TimeLengthSeconds", "StartTimePercent", "TimeLengthPercent", "ShapeTimeSpanSeconds", "TimeSpanSeconds", "TransparencyPercentage" };
+
+		static bool IsDerived(string name)
+		{
+			return Array.IndexOf(sDerived, name) >= 0 || name.EndsWith("FontBold") || name.EndsWith("FontItalic");
+		}
+
+		object GetDerived(string name)
+		{
+			double unit = name.EndsWith("Seconds") ? FrameTimeLength / 1000.0 : 100;
+			switch (name)
+			{
+				case "StartTimeSeconds": case "StartTimePercent": return StartTimePercent * unit;
+				case "TimeLengthSeconds": case "TimeLengthPercent": return (EndTimePercent - StartTimePercent) * unit;
+				case "ShapeTimeSpanSeconds": return ShapeTimeSpan / 1000.0;
+				case "TimeSpanSeconds": return GetFloat(mSource, "TimeSpan", 10000) / 1000.0;
+				case "TransparencyPercentage": return GetFloat(mSource, "Transparency", 0) * 100.0;
+			}
+			bool bold = name.EndsWith("FontBold");
+			string prefix = name.Substring(0, name.Length - (bold ? 8 : 10)), kept = bold ? "FontWeight" : "FontStyle";
+			return string.Equals(GetAttr(mSource, prefix + kept, null) ?? GetAttr(mSource, kept, null), bold ? "bold" : "italic", StringComparison.OrdinalIgnoreCase);
+		}
+
+		void SetDerived(string name, object value)
+		{
+			double v = Value.GetDoubleValue(value, double.NaN);
+			double unit = name.EndsWith("Seconds") ? FrameTimeLength / 1000.0 : 100;
+			switch (name)
+			{
+				case "StartTimeSeconds": case "StartTimePercent":
+					// The shape keeps its length.
+					float length = EndTimePercent - StartTimePercent;
+					SetAttr(mSource, "StartTime", double.IsNaN(v) ? null : Fmt(Math.Min(Math.Max(v / unit, 0), 1)));
+					SetAttr(mSource, "EndTime", Fmt(Math.Min(StartTimePercent + length, 1)));
+					return;
+				case "TimeLengthSeconds": case "TimeLengthPercent":
+					SetAttr(mSource, "EndTime", double.IsNaN(v) ? null : Fmt(Math.Min(StartTimePercent + Math.Max(v / unit, 0), 1)));
+					return;
+				case "ShapeTimeSpanSeconds": case "TimeSpanSeconds":
+					SetAttr(mSource, name.Substring(0, name.Length - 7), double.IsNaN(v) ? null : Fmt(Math.Round(v * 1000)));
+					return;
+				case "TransparencyPercentage":
+					SetAttr(mSource, "Transparency", double.IsNaN(v) ? null : Fmt(v / 100));
+					return;
+			}
+			bool bold = name.EndsWith("FontBold");
+			string prefix = name.Substring(0, name.Length - (bold ? 8 : 10));
+			SetAttr(mSource, prefix + (bold ? "FontWeight" : "FontStyle"), value == null ? null : !Value.GetBooleanValue(value) ? "normal" : bold ? "bold" : "italic");
 		}
 
 		// "zIndex" is the shape's place among the shapes of its layer (0 is drawn first): setting it

@@ -78,19 +78,30 @@ namespace TELTATRO.MoviePlayerKit
 	public class SoundManager
 	{
 		readonly List<Sound> mSounds = new List<Sound>();
+		// The folder last read or written and the sound files this manager keeps there.
+		string mFolder;
+		List<string> mFiles = new List<string>();
 
 		public List<Sound> Sounds { get { return mSounds; } }
 
 		public void Load(IUrl folder)
 		{
 			mSounds.Clear();
+			mFolder = FullPath(folder);
+			mFiles = new List<string>();
 			if (!folder.DoesDirectoryExist())
 				return;
 			foreach (string f in Directory.GetFiles(folder.ToFileSystemPath()))
+			{
 				mSounds.Add(new Sound(Path.GetFileName(f), new Url(f)));
+				mFiles.Add(Path.GetFileName(f));
+			}
 		}
 
-		/// <summary>Writes every sound into the folder (files of other movies' names there stay).</summary>
+		/// <summary>
+		/// Writes every sound into the folder; the files there of sounds removed or renamed since
+		/// they were read or written are deleted (other files there, as the movie's soundtrack, stay).
+		/// </summary>
 		public void Unload(IUrl folder)
 		{
 			Unload(folder, null);
@@ -99,11 +110,30 @@ namespace TELTATRO.MoviePlayerKit
 		/// <summary>Writes the sounds into the folder, their names prefixed (for a movie saved under another name).</summary>
 		public void Unload(IUrl folder, string prefix)
 		{
-			if (mSounds.Count == 0)
-				return;
-			Directory.CreateDirectory(folder.ToFileSystemPath());
+			string dir = FullPath(folder);
+			List<string> written = new List<string>();
+			if (mSounds.Count > 0)
+				Directory.CreateDirectory(dir);
 			foreach (Sound s in mSounds)
-				s.WriteTo(Path.Combine(folder.ToFileSystemPath(), (prefix ?? "") + s.Name));
+			{
+				written.Add((prefix ?? "") + s.Name);
+				s.WriteTo(Path.Combine(dir, written[written.Count - 1]));
+			}
+			if (string.IsNullOrEmpty(prefix) && string.Equals(mFolder, dir, StringComparison.OrdinalIgnoreCase))
+			{
+				foreach (string f in mFiles)
+				{
+					if (!written.Exists(w => string.Equals(w, f, StringComparison.OrdinalIgnoreCase)) && System.IO.File.Exists(Path.Combine(dir, f)))
+						System.IO.File.Delete(Path.Combine(dir, f));
+				}
+			}
+			mFolder = dir;
+			mFiles = written;
+		}
+
+		static string FullPath(IUrl folder)
+		{
+			return Path.GetFullPath(folder.ToFileSystemPath()).TrimEnd(Path.DirectorySeparatorChar);
 		}
 
 		public Sound FindSound(string name)

@@ -106,15 +106,8 @@ namespace TELTATRO.MoviePlayerKit
 
 		#region Fill
 
-		/// <summary>0 (opaque) to 1 (invisible); TransparencyPercentage is the dialog's form of it.</summary>
-		public float Transparency
-		{
-			get
-			{
-				string p = Get("TransparencyPercentage");
-				return p != null ? GetF("TransparencyPercentage", 0) / 100f : GetF("Transparency", 0);
-			}
-		}
+		/// <summary>0 (opaque) to 1 (invisible); the dialogs show it as TransparencyPercentage.</summary>
+		public float Transparency { get { return GetF("Transparency", 0); } }
 
 		public Color Alpha(Color c)
 		{

@@ -67,7 +67,7 @@ namespace Tests
 			Movie("B", "", Color.Blue, Color.Green);
 			return Write("Course.miprj", "<MimicProject OutputType=\"html5\" SingleFileOutput=\"false\"><Sections>" +
 				"<Section Link=\"A.mimovf/A.mimov\" Title=\"First\"/><Section Link=\"B.mimovf/B.mimov\" Title=\"Second\"/></Sections>" +
-				"<TargetSet><Target Title=\"Web\" OutputType=\"html5\"/><Target Title=\"Print\" OutputType=\"pdf\"/></TargetSet></MimicProject>");
+				"<TargetSet><Target Title=\"Web\" OutputType=\"html5\"/><Target Title=\"Print\" OutputType=\"pdf\"/><Target Title=\"Swf\" OutputType=\"flash\"/></TargetSet></MimicProject>");
 		}
 
 		class Run
@@ -77,10 +77,16 @@ namespace Tests
 			public string Line(string prefix) { return Out.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(prefix)); }
 		}
 
+		static readonly string Exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MimicConsoleCompiler.exe");
+
 		static Run Compile(params string[] args)
 		{
-			string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MimicConsoleCompiler.exe");
-			ProcessStartInfo info = new ProcessStartInfo(exe, string.Join(" ", args.Select(a => "\"" + a + "\"")));
+			return Start(Exe, args);
+		}
+
+		static Run Start(string program, params string[] args)
+		{
+			ProcessStartInfo info = new ProcessStartInfo(program, string.Join(" ", args.Select(a => "\"" + a + "\"")));
 			info.UseShellExecute = false;
 			info.RedirectStandardOutput = true;
 			info.RedirectStandardError = true;
@@ -198,6 +204,33 @@ namespace Tests
 		}
 
 		[Fact]
+		public void EachOutputTypeIsJudgedByItsOwnLog()
+		{
+			string movie = Movie("Typed", "OutputType=\"mcmovie\"", Color.Red);
+			string all = Write("all.txt", "include[] exclude[]");
+			string some = Write("some.txt", "include[] exclude[Set.Pro]");
+			Assert.Equal(0, Compile("-file", movie, "-output-type", "pdf", "-conditions", some).ExitCode);
+			Assert.Equal(0, Compile("-file", movie, "-output-type", "silverlight", "-conditions", all).ExitCode);
+			// the pdf was built under other conditions than the silverlight output
+			Run pdf = Compile("-file", movie, "-output-type", "pdf", "-conditions", all);
+			Assert.DoesNotContain("up-to-date", pdf.Out);
+			Assert.Contains("Movie is up-to-date", Compile("-file", movie, "-output-type", "pdf", "-conditions", all).Out);
+		}
+
+		[Fact]
+		public void WithoutAnMp3CodecTheSoundIsSkippedPointingToTheCodecPage()
+		{
+			// Mono's map sends acmFormatEnum to a call that lists no format, so no MP3 codec is found
+			string config = Write("nocodec.config", File.ReadAllText("/etc/mono/config").Replace("</configuration>",
+				"<dllmap dll=\"msacm32.dll\"><dllentry dll=\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libmsacm32.so") +
+				"\" name=\"acmMetrics\" target=\"acmMetrics\"/><dllentry dll=\"libc.so.6\" name=\"acmFormatEnum\" target=\"getpid\"/></dllmap></configuration>"));
+			string movie = Movie("Sound", "EnableSoundEffect=\"true\" SoundEffect=\"" + Write("click.wav", "RIFF") + "\"", Color.Red, Color.Blue);
+			Run run = Start("mono", "--config", config, Exe, "-file", movie, "-output-type", "silverlight");
+			Assert.True(run.ExitCode == 0, run.Error);
+			Assert.Contains("MP3 codec is needed to transcode sound file for Silverlight output. Visit TorbeTra's redistributables page for suggested codecs: http://www.vendor.example/downloads/mimiccodec.aspx", run.Error);
+		}
+
+		[Fact]
 		public void TargetSetBuildsEachNamedTargetIntoItsFolder()
 		{
 			string project = Collection();
@@ -207,6 +240,11 @@ namespace Tests
 			Assert.True(File.Exists(F("Output/Targets/Web/Course.mcmvf/A.htm")));
 			Assert.True(File.Exists(F("Output/Targets/Web/Course.mcmvf/B.htm")));
 			Assert.Equal(2, PdfPages(F("Output/Targets/Print/B.pdf")));
+
+			// a failing target is reported as a warning
+			Run swf = Compile("-file", project, "-target", "Swf");
+			Assert.Equal(0, swf.ExitCode);
+			Assert.Contains("Warnings: Mimic Compiler: Failed to generate SWF file " + F("Output/Targets/Swf/Course.mcmvf/A.movief/A.swf"), swf.Error);
 
 			Run unknown = Compile("-file", project, "-target", "Nowhere");
 			Assert.Equal(1, unknown.ExitCode);
