@@ -53,10 +53,39 @@ namespace TELTATRO.MoviePlayerKit
 
 		public override void SetInitialProperties() { }
 
+		/// <summary>
+		/// The picture's box; with EdgeEffect "torn" its Top/Left/Right/BottomEdgeEffect edges (all
+		/// when none is set) are torn: teeth WaveLength pixels apart, cutting up to WaveHeight in.
+		/// </summary>
 		protected override void AddOutline(GraphicsPath path, RectangleF r)
 		{
-			path.AddRectangle(r);
+			if (!IsTorn)
+			{
+				path.AddRectangle(r);
+				return;
+			}
+			string[] names = { "TopEdgeEffect", "RightEdgeEffect", "BottomEdgeEffect", "LeftEdgeEffect" };
+			bool any = Array.Exists(names, e => GetSourceAttributeBool(e, false));
+			PointF[] k = { new PointF(r.Left, r.Top), new PointF(r.Right, r.Top), new PointF(r.Right, r.Bottom), new PointF(r.Left, r.Bottom) };
+			float length = Math.Max(GetFloat(mSource, "WaveLength", 20), 1), height = Math.Max(GetFloat(mSource, "WaveHeight", 6), 0);
+			Random rnd = new Random(1);
+			List<PointF> pts = new List<PointF>();
+			for (int e = 0; e < 4; e++)
+			{
+				PointF a = k[e], b = k[(e + 1) % 4];
+				float dx = b.X - a.X, dy = b.Y - a.Y, len = Math.Max(Math.Abs(dx) + Math.Abs(dy), 1);
+				int n = !any || GetSourceAttributeBool(names[e], false) ? Math.Max((int)(len / length * 2), 1) : 1;
+				for (int i = 0; i < n; i++)
+				{
+					// Deep and shallow teeth in turn, each a little uneven; the corners stay.
+					float d = i == 0 ? 0 : height * (i % 2 == 1 ? 0.6f + 0.4f * (float)rnd.NextDouble() : 0.3f * (float)rnd.NextDouble());
+					pts.Add(new PointF(a.X + dx * i / n - dy / len * d, a.Y + dy * i / n + dx / len * d));
+				}
+			}
+			path.AddPolygon(pts.ToArray());
 		}
+
+		bool IsTorn { get { return string.Equals(GetAttr(mSource, "EdgeEffect", null), "torn", StringComparison.OrdinalIgnoreCase); } }
 
 		public override void Reinit()
 		{
@@ -246,6 +275,8 @@ namespace TELTATRO.MoviePlayerKit
 			}
 			RectangleF r = DefiningRectangle;
 			GraphicsState gs = g.Save();
+			if (IsTorn)
+				g.SetClip(GraphicsPath, CombineMode.Intersect);
 			if (Rotation != 0)
 			{
 				g.TranslateTransform(r.X + r.Width / 2, r.Y + r.Height / 2);
@@ -265,10 +296,10 @@ namespace TELTATRO.MoviePlayerKit
 			}
 			else
 				g.DrawImage(img, r);
+			g.Restore(gs);
 			if (!IsBackground && Style.LineWidth > 0 && GetAttr(mSource, "LineWidth", null) != null)
 				using (Pen pen = Style.CreatePen(""))
-					g.DrawRectangle(pen, r.X, r.Y, r.Width, r.Height);
-			g.Restore(gs);
+					g.DrawPath(pen, GraphicsPath);
 			PaintText(g, state);
 		}
 

@@ -102,10 +102,24 @@ namespace TELTATRO.MoviePlayerKit
 
 		public override void SetInitialProperties() { SetDefaults(mSource); }
 
-		/// <summary>Line symbols (dots, dashes) leave gaps only on the open line kinds.</summary>
-		public static bool SupportsLineSymbolGap(string type)
+		/// <summary>Only the line symbols set in a row (shape kinds, as Star) have a distance between them; Wave, ZigZag and Spiral are one line.</summary>
+		public static bool SupportsLineSymbolGap(string symbol)
 		{
-			return type == "Polyline" || type == "Arrow";
+			return SymbolKind(symbol, null) != null;
+		}
+
+		/// <summary>The kind a row symbol is drawn as, over the line's own node (its TipCount, DipLength … shape it).</summary>
+		internal static Shape SymbolKind(string symbol, XmlNode node)
+		{
+			switch (symbol)
+			{
+				case "Star": return new StarShape(node);
+				case "Triangle": return new TriangleShape(node);
+				case "Xagon": return new XagonShape(node);
+				case "Quadrilateral": return new QuadrilateralShape(node);
+				case "Rectangle": return new RectangleShape(node);
+			}
+			return null;
 		}
 
 		public List<PointF> Points
@@ -319,11 +333,137 @@ namespace TELTATRO.MoviePlayerKit
 
 		protected internal override void Paint(Graphics g, Image image, string state, Point imagePosition)
 		{
-			base.Paint(g, image, state, imagePosition);
+			if (LineSymbol == null)
+				base.Paint(g, image, state, imagePosition);
+			else
+				PaintSymbols(g, state);
 			foreach (ArrowHead h in ArrowHeads)
 				h.Draw(g);
 			foreach (ArrowHead h in ArrowTails)
 				h.Draw(g);
+		}
+
+		/// <summary>The decoration of an open line (LineSymbol), null for none.</summary>
+		string LineSymbol
+		{
+			get
+			{
+				string s = GetAttr(mSource, "LineSymbol", null);
+				return IsClosed || string.IsNullOrEmpty(s) || s == "None" ? null : s;
+			}
+		}
+
+		/// <summary>The line flattened to points, with each point's distance along the line.</summary>
+		List<PointF> FlatPoints(List<float> at)
+		{
+			List<PointF> pts = new List<PointF>();
+			using (GraphicsPath flat = (GraphicsPath)GraphicsPath.Clone())
+			{
+				flat.Flatten();
+				if (flat.PointCount > 0)
+					pts.AddRange(flat.PathPoints);
+			}
+			for (int i = 0; i < pts.Count; i++)
+				at.Add(i == 0 ? 0 : at[i - 1] + (float)Math.Sqrt((pts[i].X - pts[i - 1].X) * (pts[i].X - pts[i - 1].X) + (pts[i].Y - pts[i - 1].Y) * (pts[i].Y - pts[i - 1].Y)));
+			return pts;
+		}
+
+		/// <summary>The point s along the line and the line's direction there (a unit vector).</summary>
+		static PointF PointAt(List<PointF> pts, List<float> at, float s, out PointF dir)
+		{
+			int i = 0;
+			while (i < pts.Count - 2 && (at[i + 1] < s || at[i + 1] == at[i]))
+				i++;
+			float len = at[i + 1] - at[i], t = len > 0 ? Math.Min(Math.Max((s - at[i]) / len, 0), 1) : 0;
+			PointF a = pts[i], b = pts[i + 1];
+			dir = len > 0 ? new PointF((b.X - a.X) / len, (b.Y - a.Y) / len) : new PointF(1, 0);
+			return new PointF(a.X + (b.X - a.X) * t, a.Y + (b.Y - a.Y) * t);
+		}
+
+		/// <summary>The symbol's size: LineSymbolWidth × LineSymbolHeight, pixels or a percentage of the line's length.</summary>
+		SizeF SymbolSize(float length)
+		{
+			return new SizeF(Math.Max(Style.GetLength("LineSymbolWidth", length, 20), 2), Math.Max(Style.GetLength("LineSymbolHeight", length, 20), 0));
+		}
+
+		/// <summary>
+		/// The line drawn with its symbol in place of the stroke: Wave, ZigZag and Spiral bend it,
+		/// a period LineSymbolWidth long and LineSymbolHeight across; a row symbol (a shape kind)
+		/// is set along it at that size, LineSymbolGap apart (pixels or a percentage of the width),
+		/// filled like the shape and outlined with its line.
+		/// </summary>
+		void PaintSymbols(Graphics g, string state)
+		{
+			List<float> at = new List<float>();
+			List<PointF> pts = FlatPoints(at);
+			if (pts.Count < 2)
+				return;
+			float total = at[at.Count - 1];
+			SizeF size = SymbolSize(total);
+			float w = size.Width, h = size.Height;
+			Style st = Style;
+			PointF dir;
+			using (Pen pen = st.CreatePen(state))
+			{
+				Shape kind = SymbolKind(LineSymbol, mSource);
+				if (kind != null)
+				{
+					float gap = Math.Max(st.GetLength("LineSymbolGap", w, 0), 0);
+					for (float s = w / 2; s <= Math.Max(total - w / 2, w / 2) + 0.01f; s += w + gap)
+					{
+						PointF p = PointAt(pts, at, s, out dir);
+						using (GraphicsPath sp = new GraphicsPath())
+						using (Matrix m = new Matrix())
+						{
+							kind.AddOutlineTo(sp, new RectangleF(-w / 2, -h / 2, w, h));
+							m.Translate(p.X, p.Y);
+							m.Rotate((float)(Math.Atan2(dir.Y, dir.X) * 180 / Math.PI));
+							sp.Transform(m);
+							if (st.PaintsBackground)
+								using (Brush b = st.CreateBrush(sp.GetBounds(), state))
+									g.FillPath(b, sp);
+							if (st.LineWidth > 0)
+								g.DrawPath(pen, sp);
+						}
+					}
+					return;
+				}
+				List<PointF> line = new List<PointF>();
+				float r = h / 2;
+				for (float s = 0; s <= total + 0.5f; s += 1)
+				{
+					double phase = 2 * Math.PI * Math.Min(s, total) / w;
+					float along = Math.Min(s, total), across;
+					if (LineSymbol == "ZigZag")
+						across = r * (float)(2 / Math.PI * Math.Asin(Math.Sin(phase)));
+					else if (LineSymbol == "Spiral")
+					{
+						// Loops: a turn of radius r rolled along the line.
+						across = r * (float)Math.Sin(phase);
+						along += r * (1 - (float)Math.Cos(phase));
+					}
+					else
+						across = r * (float)Math.Sin(phase);
+					PointF p = PointAt(pts, at, along, out dir);
+					line.Add(new PointF(p.X + dir.Y * across, p.Y - dir.X * across));
+				}
+				if (line.Count > 1 && pen.Width > 0)
+					g.DrawLines(pen, line.ToArray());
+			}
+		}
+
+		public override Rectangle GetDisplayRect()
+		{
+			Rectangle r = base.GetDisplayRect();
+			if (LineSymbol != null)
+			{
+				List<float> at = new List<float>();
+				FlatPoints(at);
+				SizeF s = SymbolSize(at.Count > 0 ? at[at.Count - 1] : 0);
+				int d = (int)Math.Ceiling(s.Width + s.Height) / 2;
+				r.Inflate(d, d);
+			}
+			return r;
 		}
 
 		/// <summary>Ends connected through HeadTarget/TailTarget follow the centre of their target's edge.</summary>
@@ -430,6 +570,13 @@ namespace TELTATRO.MoviePlayerKit
 				{
 					SetAttr(mSource, "ArrowHeads", "end");
 					c = base.ArrowHeads;
+				}
+				// HeadRotation turns the head about its tip, in degrees clockwise.
+				double turn = GetFloat(mSource, "HeadRotation", 0) * Math.PI / 180;
+				foreach (ArrowHead h in turn == 0 ? new ArrowHeadCollection() : c)
+				{
+					float x = h.Start.X - h.End.X, y = h.Start.Y - h.End.Y;
+					h.Start = new PointF(h.End.X + x * (float)Math.Cos(turn) - y * (float)Math.Sin(turn), h.End.Y + x * (float)Math.Sin(turn) + y * (float)Math.Cos(turn));
 				}
 				return c;
 			}

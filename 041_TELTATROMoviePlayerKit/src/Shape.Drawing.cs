@@ -103,12 +103,73 @@ namespace TELTATRO.MoviePlayerKit
 				using (Brush b = st.CreateBrush(path.GetBounds(), state))
 					g.FillPath(b, path);
 			}
+			if (FillsPath && st.EnableInnerShadow)
+				PaintInnerShadow(g, path);
+			if (FillsPath && st.EnableLightEffect)
+				PaintLight(g, path);
 			if (st.LineWidth > 0)
 			{
 				using (Pen pen = st.CreatePen(state))
 					g.DrawPath(pen, path);
 			}
 			PaintText(g, state);
+		}
+
+		/// <summary>
+		/// The inner shadow: the outline moved by InnerShadowDX/DY leaves a band inside the shape in
+		/// the shadow colour, fading over InnerShadowWidth into the moved outline.
+		/// </summary>
+		void PaintInnerShadow(Graphics g, GraphicsPath path)
+		{
+			Style st = Style;
+			RectangleF r = path.GetBounds();
+			float dx = st.GetLength("InnerShadowDX", r.Width, 4), dy = st.GetLength("InnerShadowDY", r.Height, 4);
+			float w = Math.Max(st.GetLength("InnerShadowWidth", Math.Min(r.Width, r.Height), 4), 0);
+			int a = (int)(255 * (1 - Math.Min(Math.Max(st.InnerShadowTransparency, 0), 1)));
+			GraphicsState gs = g.Save();
+			g.SetClip(path, CombineMode.Intersect);
+			using (GraphicsPath lit = (GraphicsPath)path.Clone())
+			using (Matrix m = new Matrix())
+			using (Region dark = new Region(RectangleF.Inflate(r, Math.Abs(dx) + 1, Math.Abs(dy) + 1)))
+			{
+				m.Translate(dx, dy);
+				lit.Transform(m);
+				dark.Exclude(lit);
+				using (Brush b = new SolidBrush(Color.FromArgb(a, st.InnerShadowColor)))
+					g.FillRegion(b, dark);
+				// The fade: strokes along the moved outline inside it, the narrower ones adding up near the edge.
+				g.SetClip(lit, CombineMode.Intersect);
+				int steps = Math.Min((int)Math.Ceiling(w), 8);
+				for (int i = 1; i <= steps; i++)
+					using (Pen p = new Pen(Color.FromArgb(a / (steps + 1), st.InnerShadowColor), 2 * w * i / steps))
+						g.DrawPath(p, lit);
+			}
+			g.Restore(gs);
+		}
+
+		/// <summary>A light on the fill: LightEffectColor at LightEffectCenterX/Y (percent of the box), fading out over half the box's longer side.</summary>
+		void PaintLight(Graphics g, GraphicsPath path)
+		{
+			Style st = Style;
+			RectangleF r = path.GetBounds();
+			PointF c = new PointF(r.X + st.GetLength("LightEffectCenterX", r.Width, 0, Unit.Percentage), r.Y + st.GetLength("LightEffectCenterY", r.Height, 0, Unit.Percentage));
+			float rad = Math.Max(Math.Max(r.Width, r.Height) / 2, 1), f = Math.Min(Math.Max(st.LightEffectFactor, 0), 1);
+			int a = (int)(255 * (1 - Math.Min(Math.Max(st.LightEffectTransparency, 0), 1)));
+			GraphicsState gs = g.Save();
+			g.SetClip(path, CombineMode.Intersect);
+			using (GraphicsPath light = new GraphicsPath())
+			{
+				light.AddEllipse(c.X - rad, c.Y - rad, rad * 2, rad * 2);
+				using (PathGradientBrush b = new PathGradientBrush(light))
+				{
+					b.CenterPoint = c;
+					b.CenterColor = Color.FromArgb(a, st.LightEffectColor);
+					b.SurroundColors = new[] { Color.FromArgb(0, st.LightEffectColor) };
+					b.FocusScales = new PointF(f, f);
+					g.FillPath(b, light);
+				}
+			}
+			g.Restore(gs);
 		}
 
 		/// <summary>
@@ -130,7 +191,15 @@ namespace TELTATRO.MoviePlayerKit
 			{
 				float f = Math.Max(st.ZoomEffectFactor, 1);
 				float w = r.Width / f, h = r.Height / f;
-				g.DrawImage(image, r, new RectangleF(r.X + (r.Width - w) / 2, r.Y + (r.Height - h) / 2, w, h), GraphicsUnit.Pixel);
+				PointF o = ZoomEffectOffset;
+				RectangleF src = new RectangleF(r.X + (r.Width - w) / 2, r.Y + (r.Height - h) / 2, w, h);
+				if (!o.IsEmpty)
+				{
+					g.Restore(gs);
+					PaintMovedZoom(g, image, r, src, o);
+					return;
+				}
+				g.DrawImage(image, r, src, GraphicsUnit.Pixel);
 			}
 			else if (st.EnableBlurInsideEffect)
 			{
@@ -141,6 +210,51 @@ namespace TELTATRO.MoviePlayerKit
 			else
 				g.DrawImage(image, r, r, GraphicsUnit.Pixel);
 			g.Restore(gs);
+		}
+
+		PointF ZoomEffectOffset
+		{
+			get
+			{
+				RectangleF r = GetPathBounds();
+				return new PointF(Style.ZoomEffectMoveXFactor * r.Width, Style.ZoomEffectMoveYFactor * r.Height);
+			}
+		}
+
+		/// <summary>
+		/// The magnified picture shown away from its area, moved by o: framed, and joined to the area
+		/// by the two outer lines between their corners, in ZoomEffectLineColor/Width.
+		/// </summary>
+		void PaintMovedZoom(Graphics g, Image image, RectangleF r, RectangleF src, PointF o)
+		{
+			Style st = Style;
+			using (GraphicsPath view = (GraphicsPath)GraphicsPath.Clone())
+			using (Matrix m = new Matrix())
+			using (Pen pen = new Pen(st.Alpha(st.ZoomEffectLineColor), st.ZoomEffectLineWidth))
+			{
+				m.Translate(o.X, o.Y);
+				view.Transform(m);
+				float cx = r.X + r.Width / 2, cy = r.Y + r.Height / 2;
+				PointF[] k = { new PointF(r.Left, r.Top), new PointF(r.Right, r.Top), new PointF(r.Right, r.Bottom), new PointF(r.Left, r.Bottom) };
+				int hi = 0, lo = 0;
+				float[] side = new float[4];
+				for (int i = 0; i < 4; i++)
+				{
+					// Across the move; ties go to the corner nearer the view.
+					side[i] = o.X * (k[i].Y - cy) - o.Y * (k[i].X - cx) + 0.001f * (o.X * (k[i].X - cx) + o.Y * (k[i].Y - cy));
+					if (side[i] > side[hi]) hi = i;
+					if (side[i] < side[lo]) lo = i;
+				}
+				if (st.ZoomEffectLineWidth > 0)
+					foreach (int i in new[] { hi, lo })
+						g.DrawLine(pen, k[i], new PointF(k[i].X + o.X, k[i].Y + o.Y));
+				GraphicsState gs = g.Save();
+				g.SetClip(view, CombineMode.Intersect);
+				g.DrawImage(image, new RectangleF(r.X + o.X, r.Y + o.Y, r.Width, r.Height), src, GraphicsUnit.Pixel);
+				g.Restore(gs);
+				if (st.ZoomEffectLineWidth > 0)
+					g.DrawPath(pen, view);
+			}
 		}
 
 		/// <summary>The text, with variables resolved, in the text bounds, rotated with the shape.</summary>
@@ -159,9 +273,12 @@ namespace TELTATRO.MoviePlayerKit
 				g.TranslateTransform(-(r.X + r.Width / 2), -(r.Y + r.Height / 2));
 			}
 			Color color = state == "Hover" ? st.HoverColor : state == "Pressed" ? st.PressedColor : st.Color;
+			Font font = state == "Hover" || state == "Pressed" ? CreateStateFont(state == "Hover" ? CellState.Hover : CellState.Pressed) : st.Font;
 			using (Brush b = new SolidBrush(color))
 			using (StringFormat sf = st.CreateStringFormat())
-				g.DrawString(text, st.Font, b, TextBounds, sf);
+				g.DrawString(text, font, b, TextBounds, sf);
+			if (font != st.Font)
+				font.Dispose();
 			g.Restore(gs);
 		}
 
@@ -233,9 +350,7 @@ namespace TELTATRO.MoviePlayerKit
 				bool own = false;
 				if (state != CellState.Normal)
 				{
-					string p = state.ToString();
-					font = Style.CreateFont(st.FontFamily, Style.ToSize(p == "Hover" ? st.HoverFontSize : st.PressedFontSize),
-						p == "Hover" ? st.HoverFontWeight : st.PressedFontWeight, p == "Hover" ? st.HoverFontStyle : st.PressedFontStyle, st.Underline);
+					font = CreateStateFont(state);
 					own = true;
 				}
 				Color c = state == CellState.Hover ? st.HoverColor : state == CellState.Pressed ? st.PressedColor : st.Color;
@@ -245,6 +360,15 @@ namespace TELTATRO.MoviePlayerKit
 					font.Dispose();
 			}
 			return bm;
+		}
+
+		/// <summary>The font of the Hover or Pressed look: its size, weight, style and underline.</summary>
+		Font CreateStateFont(CellState state)
+		{
+			Style st = Style;
+			bool hover = state == CellState.Hover;
+			return Style.CreateFont(st.FontFamily, Style.ToSize(hover ? st.HoverFontSize : st.PressedFontSize), hover ? st.HoverFontWeight : st.PressedFontWeight,
+				hover ? st.HoverFontStyle : st.PressedFontStyle, hover ? st.HoverUnderline : st.PressedUnderline);
 		}
 
 		/// <summary>Rich text rendered through XAML needs WPF, which this build does not run: null, so callers use GDI+.</summary>

@@ -30,6 +30,12 @@ namespace TELTATRO.MoviePlayerKit
 			path.AddRectangle(r);
 		}
 
+		/// <summary>The kind's outline in r, for a line symbol drawn as this kind.</summary>
+		internal void AddOutlineTo(GraphicsPath path, RectangleF r)
+		{
+			AddOutline(path, r);
+		}
+
 		/// <summary>The outline, rotated, in shape coordinates.</summary>
 		public GraphicsPath GraphicsPath
 		{
@@ -69,6 +75,13 @@ namespace TELTATRO.MoviePlayerKit
 				RectangleF s = r;
 				s.Offset(Style.ShadowDX, Style.ShadowDY);
 				r = RectangleF.Union(r, s);
+			}
+			if (Style.EnableZoomEffect && !ZoomEffectOffset.IsEmpty)
+			{
+				RectangleF v = r;
+				v.Offset(ZoomEffectOffset);
+				v.Inflate(Style.ZoomEffectLineWidth, Style.ZoomEffectLineWidth);
+				r = RectangleF.Union(r, v);
 			}
 			return Rectangle.Ceiling(r);
 		}

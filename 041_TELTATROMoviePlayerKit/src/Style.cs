@@ -40,6 +40,15 @@ namespace TELTATRO.MoviePlayerKit
 		Color GetC(string name, Color def) { return ParseColor(Get(name), def); }
 		string State(string prefix, string name) { return Get(prefix + name) != null ? prefix + name : name; }
 
+		/// <summary>A length as the dialogs' length controls write it ("4pt", "10%", "6" in the plain unit): pixels, or a percentage of whole.</summary>
+		internal float GetLength(string name, float whole, float def, Unit plain = Unit.Pixel)
+		{
+			Value v = new Value(Get(name), plain);
+			if (v.Unit == Unit.None)
+				return def;
+			return v.IsPercent ? whole * v.NumberValue / 100 : v.GetPixelValue();
+		}
+
 		public static Color ParseColor(string s, Color def)
 		{
 			if (string.IsNullOrEmpty(s))
@@ -157,7 +166,13 @@ namespace TELTATRO.MoviePlayerKit
 					return new HatchBrush(hs, Alpha(GetC("BackgroundHatchLineColor", Color.Black)), c1);
 				case BackgroundType.Texture: case BackgroundType.SystemTexture:
 					Image texture = GetTexture(type);
-					return texture != null ? (Brush)new TextureBrush(texture, WrapMode.Tile) : new SolidBrush(c1);
+					if (texture == null)
+						return new SolidBrush(c1);
+					// The picture starts at the shape's corner; BackgroundTextureWrapMode tiles, flips or (Clamp) shows it once.
+					WrapMode wm;
+					TextureBrush tb = new TextureBrush(texture, Enum.TryParse(Get("BackgroundTextureWrapMode") ?? "", true, out wm) ? wm : WrapMode.Tile);
+					tb.TranslateTransform(r.X, r.Y);
+					return tb;
 				case BackgroundType.Solid: case BackgroundType.SolidColor:
 					return new SolidBrush(c1);
 				default:
@@ -224,6 +239,8 @@ namespace TELTATRO.MoviePlayerKit
 		public string FontWeight { get { return Get("FontWeight") ?? (GetB("FontBold", false) ? "Bold" : "Normal"); } }
 		public string FontStyle { get { return Get("FontStyle") ?? (GetB("FontItalic", false) ? "Italic" : "Normal"); } }
 		public bool Underline { get { return GetB("Underline", false); } }
+		internal bool HoverUnderline { get { return GetB(State("Hover", "Underline"), false); } }
+		internal bool PressedUnderline { get { return GetB(State("Pressed", "Underline"), false); } }
 		public Color Color { get { return Alpha(GetC("Color", Color.Black)); } }
 		public string HoverFontSize { get { return Get(State("Hover", "FontSize")) ?? FontSize; } }
 		public string HoverFontWeight { get { return Get(State("Hover", "FontWeight")) ?? FontWeight; } }
@@ -304,12 +321,28 @@ namespace TELTATRO.MoviePlayerKit
 		public int ShadowLineWidth { get { return GetI("ShadowLineWidth", LineWidth); } }
 		public Color ShadowLineColor { get { return GetC("ShadowLineColor", ShadowColor); } }
 
+		// Inner shadow and light: offsets and width are lengths (a percentage of the shape's width or
+		// height); the transparencies are kept as percentages, as their dialog pages write them.
+		internal bool EnableInnerShadow { get { return GetB("EnableInnerShadow", false); } }
+		internal Color InnerShadowColor { get { return GetC("InnerShadowColor", Color.Black); } }
+		internal float InnerShadowTransparency { get { return GetF("InnerShadowTransparencyPercentage", 50) / 100; } }
+		internal bool EnableLightEffect { get { return GetB("EnableLightEffect", false); } }
+		internal Color LightEffectColor { get { return GetC("LightEffectColor", Color.White); } }
+		internal float LightEffectTransparency { get { return GetF("LightEffectTransparencyPercentage", 0) / 100; } }
+		/// <summary>Intensity 0 … 1: the share of the light's radius that is lit at full strength.</summary>
+		internal float LightEffectFactor { get { return GetF("LightEffectFactor", 0); } }
+
 		public bool EnableBlurEffect { get { return GetB("EnableBlurEffect", false); } }
 		public bool EnableBlurInsideEffect { get { return GetB("EnableBlurInsideEffect", false); } }
 		public bool EnableShadeEffect { get { return GetB("EnableShadeEffect", false); } }
 		public bool EnableGrayScaleEffect { get { return GetB("EnableGrayScaleEffect", false); } }
 		public bool EnableZoomEffect { get { return GetB("EnableZoomEffect", false); } }
 		public float ZoomEffectFactor { get { return GetF("ZoomEffectFactor", 2); } }
+		/// <summary>Where the magnified picture is shown: moved by these factors of the shape's width and height.</summary>
+		internal float ZoomEffectMoveXFactor { get { return GetF("ZoomEffectMoveXFactor", 0); } }
+		internal float ZoomEffectMoveYFactor { get { return GetF("ZoomEffectMoveYFactor", 0); } }
+		internal int ZoomEffectLineWidth { get { return GetI("ZoomEffectLineWidth", 1); } }
+		internal Color ZoomEffectLineColor { get { return GetC("ZoomEffectLineColor", LineColor); } }
 		// The effect pages (017 ImageEffectsDialogPage) set these on their preview shapes.
 		public int ImageBlurFactor { get { return GetI("ImageBlurFactor", 4); } set { Shape.SetAttr(Source, "ImageBlurFactor", value.ToString()); } }
 		/// <summary>How dark the shade effect makes the picture: 1 (light) … 9 (dark), as the effect pages offer it.</summary>
