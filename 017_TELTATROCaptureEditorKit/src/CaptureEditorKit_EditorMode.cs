@@ -97,6 +97,8 @@ namespace TELTATRO.CaptureEditorKit {
 		/// its primary shape and lets the panes and tool strips follow.
 		/// </summary>
 		public void SetSelection(Selection sel) {
+			// A copy declared on the old selection takes its data before the selection moves on.
+			BroadcastWillChange();
 			mSelection = sel ?? new Selection();
 			mAnchorTipControl.DisplayShape(mSelection.PrimaryShape);
 			mTrajectoryModeControl.DisplayShape(mSelection.PrimaryShape);

@@ -26,19 +26,20 @@ namespace TELTATRO.CaptureEditorKit
             // before this change.
             Operation.SelectionAfterUndo = view.Selection.Duplicate();
 
-            // Insert each of the fragments
-
+            // Insert each of the fragments; after a target, each goes after the one before it,
+            // so they keep their order.
+            Shape target = mTargetNode;
             foreach (Shape fragment in mFragment)
             {
                 // With no target, the XML goes at the end under the current shapes' node, whatever
                 // mWhere says.
-                if (mTargetNode == null) {
+                if (target == null) {
                     XmlNode targetXmlNode = CurrentShapes.XmlSource;
                     XmlNodeWrapper.Insert(targetXmlNode, InsertWhere.AppendUnder, fragment.XmlSource);
                 }
                 else
                 {
-                    XmlNode targetXmlNode = mTargetNode.XmlSource;
+                    XmlNode targetXmlNode = target.XmlSource;
                     XmlNodeWrapper.Insert(targetXmlNode, mWhere, fragment.XmlSource);
                 }
 
@@ -46,7 +47,9 @@ namespace TELTATRO.CaptureEditorKit
                 // the collection.
                 Shape shape = fragment.Disposed ? Shape.CreateShape(fragment.XmlSource) : fragment;
 
-                CurrentShapes.Insert(mTargetNode, mWhere, shape);
+                CurrentShapes.Insert(target, mWhere, shape);
+                if (mWhere == InsertWhere.After)
+                    target = shape;
 
                 if (!IsResourceChange)
                 {

@@ -245,7 +245,9 @@ namespace TELTATRO.CaptureEditorKit
       mTable.RowHeadersVisible = false;
       mTable.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
       
-      mTable.AddStandardTextColumn("Dummy", "").Width = 0;
+      // As narrow as it goes: .NET takes 0 as MinimumWidth, Mono refuses it.
+      DataGridViewColumn dummy = mTable.AddStandardTextColumn("Dummy", "");
+      dummy.Width = dummy.MinimumWidth;
       mTable.AddStandardCheckboxColumn("Hide", "Hide", false).Width = 40;
       mTable.AddStandardCheckboxColumn("Lock", "Lock", false).Width = 40;
       mTable.AddStandardTextColumn("Type", "Type");

@@ -174,7 +174,7 @@ namespace TELTATRO.MimicCompilerKit
 					}
 					break;
 			}
-			return sb.ToString();
+			return sb.Length == 0 ? "{}" : sb.ToString();
 		}
 
 		protected string GenerateShapeText(Shape sourceShape)

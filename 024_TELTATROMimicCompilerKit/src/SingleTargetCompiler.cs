@@ -521,7 +521,7 @@ namespace TELTATRO.MimicCompilerKit {
         protected void CompressImages(MimicMovieFile movie, Movie outmovie) {
             // Throws if no image quality was set; the value is clamped to 1..100.
             int quality = mImageQuality.Value;
-            int compression = mCompression;
+            int compression = SplitImages ? mCompression : 1;
             if (quality < 1) {
                 quality = 1;
             }

@@ -274,6 +274,7 @@ namespace TELTATRO.MoviePlayerKit
 				return;
 			}
 			RectangleF r = DefiningRectangle;
+			PaintShadow(g, GraphicsPath);
 			GraphicsState gs = g.Save();
 			if (IsTorn)
 				g.SetClip(GraphicsPath, CombineMode.Intersect);
@@ -300,7 +301,17 @@ namespace TELTATRO.MoviePlayerKit
 			if (!IsBackground && Style.LineWidth > 0 && GetAttr(mSource, "LineWidth", null) != null)
 				using (Pen pen = Style.CreatePen(""))
 					g.DrawPath(pen, GraphicsPath);
-			PaintText(g, state);
+		}
+
+		/// <summary>The node's text is the picture's data, not a label: none is drawn.</summary>
+		protected override void PaintText(Graphics g, string state)
+		{
+		}
+
+		/// <summary>Torn edges, too, are this drawing's own.</summary>
+		public override bool NeedsPrecompile()
+		{
+			return base.NeedsPrecompile() || IsTorn;
 		}
 
 		public override Bitmap AsTextureBitmap

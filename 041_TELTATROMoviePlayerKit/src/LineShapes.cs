@@ -343,6 +343,12 @@ namespace TELTATRO.MoviePlayerKit
 				h.Draw(g);
 		}
 
+		/// <summary>Line symbols, too, are this drawing's own.</summary>
+		public override bool NeedsPrecompile()
+		{
+			return base.NeedsPrecompile() || LineSymbol != null;
+		}
+
 		/// <summary>The decoration of an open line (LineSymbol), null for none.</summary>
 		string LineSymbol
 		{

@@ -465,12 +465,14 @@ namespace TELTATRO.MoviePlayerKit
 				foreach (int p in Parts)
 				{
 					using (Image part = mManager.CreatePart(p))
-						g.DrawImage(part, x, y, part.Width, part.Height);
-					x += CompositeImageManager.TileSize;
-					if (x >= Size.Width)
 					{
-						x = 0;
-						y += CompositeImageManager.TileSize;
+						g.DrawImage(part, x, y, part.Width, part.Height);
+						x += part.Width;
+						if (x >= Size.Width)
+						{
+							x = 0;
+							y += part.Height;
+						}
 					}
 				}
 			}
@@ -479,12 +481,12 @@ namespace TELTATRO.MoviePlayerKit
 	}
 
 	/// <summary>
-	/// Splits frame pictures into tiles, keeps each distinct tile once (compressed as JPEG at the
-	/// quality, shrunk by the compression factor), and gives them back at full size.
+	/// Splits frame pictures into tiles, the compression factor of them across and down (the
+	/// compiler keeps a tile about 100 pixels or more), and keeps each distinct tile once, as JPEG
+	/// at the quality: frames that share parts of their picture store those parts once.
 	/// </summary>
 	public class CompositeImageManager : IDisposable
 	{
-		public const int TileSize = 64;
 		readonly List<byte[]> mParts = new List<byte[]>();
 		readonly List<Size> mPartSizes = new List<Size>();
 		readonly Dictionary<string, int> mByHash = new Dictionary<string, int>();
@@ -512,14 +514,15 @@ namespace TELTATRO.MoviePlayerKit
 		public CompositeImage SplitImage(Image image, int quality, int compression)
 		{
 			List<int> parts = new List<int>();
+			int c = Math.Max(compression, 1), tw = (image.Width + c - 1) / c, th = (image.Height + c - 1) / c;
 			using (SHA1 sha = SHA1.Create())
 			using (Bitmap src = AssureMemoryImage(image))
 			{
-				for (int y = 0; y < src.Height; y += TileSize)
+				for (int y = 0; y < src.Height; y += th)
 				{
-					for (int x = 0; x < src.Width; x += TileSize)
+					for (int x = 0; x < src.Width; x += tw)
 					{
-						Rectangle r = new Rectangle(x, y, Math.Min(TileSize, src.Width - x), Math.Min(TileSize, src.Height - y));
+						Rectangle r = new Rectangle(x, y, Math.Min(tw, src.Width - x), Math.Min(th, src.Height - y));
 						using (Bitmap tile = src.Clone(r, PixelFormat.Format32bppArgb))
 						{
 							string key = Convert.ToBase64String(sha.ComputeHash(Pixels(tile)));
@@ -527,7 +530,7 @@ namespace TELTATRO.MoviePlayerKit
 							if (!mByHash.TryGetValue(key, out index))
 							{
 								index = mParts.Count;
-								mParts.Add(Encode(tile, quality, compression));
+								mParts.Add(Encode(tile, quality));
 								mPartSizes.Add(r.Size);
 								mByHash[key] = index;
 							}
@@ -558,10 +561,8 @@ namespace TELTATRO.MoviePlayerKit
 			}
 		}
 
-		static byte[] Encode(Bitmap tile, int quality, int compression)
+		static byte[] Encode(Bitmap tile, int quality)
 		{
-			int c = Math.Max(compression, 1);
-			using (Bitmap small = new Bitmap(tile, Math.Max(tile.Width / c, 1), Math.Max(tile.Height / c, 1)))
 			using (MemoryStream ms = new MemoryStream())
 			{
 				ImageCodecInfo jpeg = null;
@@ -573,9 +574,9 @@ namespace TELTATRO.MoviePlayerKit
 				EncoderParameters ep = new EncoderParameters(1);
 				ep.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)Math.Min(Math.Max(quality, 1), 100));
 				if (jpeg != null)
-					small.Save(ms, jpeg, ep);
+					tile.Save(ms, jpeg, ep);
 				else
-					small.Save(ms, ImageFormat.Jpeg);
+					tile.Save(ms, ImageFormat.Jpeg);
 				return ms.ToArray();
 			}
 		}

@@ -238,13 +238,12 @@ namespace TELTATRO.MoviePlayerKit
 					Image part;
 					if (!parts.TryGetValue((int)f, out part))
 						continue;
-					int pw = Math.Min(CompositeImageManager.TileSize, w - x), ph = Math.Min(CompositeImageManager.TileSize, h - y);
-					g.DrawImage(part, new Rectangle(x, y, pw, ph));
-					x += CompositeImageManager.TileSize;
+					g.DrawImage(part, new Rectangle(x, y, part.Width, part.Height));
+					x += part.Width;
 					if (x >= w)
 					{
 						x = 0;
-						y += CompositeImageManager.TileSize;
+						y += part.Height;
 					}
 				}
 			}

@@ -81,21 +81,7 @@ namespace TELTATRO.MoviePlayerKit
 			if (path.PointCount == 0)
 				return;
 			Style st = Style;
-			if (st.EnableShadow)
-			{
-				GraphicsState gs = g.Save();
-				g.TranslateTransform(st.ShadowDX, st.ShadowDY);
-				Color sc = Color.FromArgb((int)(255 * (1 - Math.Min(Math.Max(st.ShadowTransparency, 0), 1))), st.ShadowColor);
-				using (Brush b = new SolidBrush(sc))
-				{
-					if (FillsPath)
-						g.FillPath(b, path);
-					else
-						using (Pen p = new Pen(b, Math.Max(st.LineWidth, 1)))
-							g.DrawPath(p, path);
-				}
-				g.Restore(gs);
-			}
+			PaintShadow(g, path);
 			if (image != null && FillsPath)
 				PaintEffects(g, image);
 			if (FillsPath && st.PaintsBackground)
@@ -110,9 +96,36 @@ namespace TELTATRO.MoviePlayerKit
 			if (st.LineWidth > 0)
 			{
 				using (Pen pen = st.CreatePen(state))
-					g.DrawPath(pen, path);
+				using (GraphicsPath line = CreateLinePath())
+					g.DrawPath(pen, line ?? path);
 			}
 			PaintText(g, state);
+		}
+
+		/// <summary>The path the line is drawn along where a kind draws it along part of its outline only; null: the outline.</summary>
+		protected virtual GraphicsPath CreateLinePath()
+		{
+			return null;
+		}
+
+		/// <summary>The drop shadow when EnableShadow is on: the outline filled (an open line drawn) in the shadow colour, moved by ShadowDX/DY.</summary>
+		protected void PaintShadow(Graphics g, GraphicsPath path)
+		{
+			Style st = Style;
+			if (!st.EnableShadow)
+				return;
+			GraphicsState gs = g.Save();
+			g.TranslateTransform(st.ShadowDX, st.ShadowDY);
+			Color sc = Color.FromArgb((int)(255 * (1 - Math.Min(Math.Max(st.ShadowTransparency, 0), 1))), st.ShadowColor);
+			using (Brush b = new SolidBrush(sc))
+			{
+				if (FillsPath)
+					g.FillPath(b, path);
+				else
+					using (Pen p = new Pen(b, Math.Max(st.LineWidth, 1)))
+						g.DrawPath(p, path);
+			}
+			g.Restore(gs);
 		}
 
 		/// <summary>
@@ -518,11 +531,15 @@ namespace TELTATRO.MoviePlayerKit
 			return list;
 		}
 
-		/// <summary>Effects that need the picture under the shape can't be output as vectors: the frame is prerendered.</summary>
-		public bool NeedsPrecompile()
+		/// <summary>
+		/// Effects that only this drawing shows, which the compilers' vector outputs can't: those on
+		/// the picture under the shape, the inner shadow and the light (kinds add theirs); the frame is prerendered.
+		/// </summary>
+		public virtual bool NeedsPrecompile()
 		{
 			Style st = Style;
-			return st.EnableBlurEffect || st.EnableBlurInsideEffect || st.EnableShadeEffect || st.EnableGrayScaleEffect || st.EnableZoomEffect;
+			return st.EnableBlurEffect || st.EnableBlurInsideEffect || st.EnableShadeEffect || st.EnableGrayScaleEffect || st.EnableZoomEffect
+				|| st.EnableInnerShadow || st.EnableLightEffect;
 		}
 
 		public bool NeedsPrecompiledFrame()

@@ -578,7 +578,8 @@ namespace TELTATRO.MoviePlayerKit
 		public virtual bool IsConnectorSourceCandidate { get { return false; } }
 		public virtual bool IsConnectorTargetCandidate { get { return SupportsText; } }
 
-		public string ClipboardFormat { get { return "TELTATRO.Shape"; } }
+		// The capture editor's and the palettes' (029 ShapeNode) shape format, so a copy pastes in either.
+		public string ClipboardFormat { get { return "CapturePalette"; } }
 		public string DragFileClipboardFormat { get { return DataFormats.FileDrop; } }
 		public string DropFileClipboardFormat { get { return DataFormats.FileDrop; } }
 
@@ -695,12 +696,14 @@ namespace TELTATRO.MoviePlayerKit
 			{
 				case "attribute":
 				case "ndattribute":
+				case "nattribute":
+				case "iattribute":
 					if (name == "zIndex")
 						SetZIndex((int)Value.GetFloatValue(s, 0f));
 					else if (IsDerived(name))
 						SetDerived(name, value);
 					else
-						SetAttr(mSource, name, string.IsNullOrEmpty(s) && cat == "attribute" ? null : s);
+						SetAttr(mSource, name, string.IsNullOrEmpty(s) && cat != "ndattribute" ? null : s);
 					break;
 				case "medium":
 					SetAttr(GetMediumNode(path.TryGetAt(1), true), name, s);
@@ -730,8 +733,15 @@ namespace TELTATRO.MoviePlayerKit
 			string name = path.Last;
 			switch (cat)
 			{
+				case "iattribute":
+					// Inherited: the shape's own value, else the nearest enclosing element's (frame, movie).
+					for (XmlNode n = mSource; n is XmlElement; n = n.ParentNode)
+						if (((XmlElement)n).HasAttribute(name))
+							return ((XmlElement)n).GetAttribute(name);
+					return defaultValue;
 				case "attribute":
 				case "ndattribute":
+				case "nattribute":
 					if (name == "zIndex")
 						return SiblingShapes().IndexOf(mSource);
 					if (IsDerived(name))

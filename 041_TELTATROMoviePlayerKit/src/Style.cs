@@ -49,6 +49,19 @@ namespace TELTATRO.MoviePlayerKit
 			return v.IsPercent ? whole * v.NumberValue / 100 : v.GetPixelValue();
 		}
 
+		/// <summary>A place along a side, as a fraction of whole: "30%" or a length ("12px") as the shape pages' length controls write it, or a plain fraction ("0.3").</summary>
+		internal float GetFraction(string name, float whole, float def)
+		{
+			Value v = new Value(Get(name));
+			if (v.Unit == Unit.None)
+				return def;
+			if (v.Unit == Unit.Number)
+				return v.NumberValue;
+			if (v.IsPercent)
+				return v.NumberValue / 100;
+			return whole > 0 ? v.GetPixelValue() / whole : def;
+		}
+
 		public static Color ParseColor(string s, Color def)
 		{
 			if (string.IsNullOrEmpty(s))
@@ -295,10 +308,13 @@ namespace TELTATRO.MoviePlayerKit
 			return def;
 		}
 
-		public int PaddingLeft { get { return GetI("PaddingLeft", 4); } }
-		public int PaddingTop { get { return GetI("PaddingTop", 4); } }
-		public int PaddingRight { get { return GetI("PaddingRight", 4); } }
-		public int PaddingBottom { get { return GetI("PaddingBottom", 4); } }
+		// Text keeps 4 pixels off the edges; a picture (the editor's canvas too, like a frame's
+		// root in MimicMovieFile) has none, so a saved capture keeps its size.
+		int DefaultPadding { get { return mShape is ImageShape ? 0 : 4; } }
+		public int PaddingLeft { get { return GetI("PaddingLeft", DefaultPadding); } }
+		public int PaddingTop { get { return GetI("PaddingTop", DefaultPadding); } }
+		public int PaddingRight { get { return GetI("PaddingRight", DefaultPadding); } }
+		public int PaddingBottom { get { return GetI("PaddingBottom", DefaultPadding); } }
 		public Padding Padding { get { return new Padding(PaddingLeft, PaddingTop, PaddingRight, PaddingBottom); } }
 
 		public StringFormat CreateStringFormat()

@@ -137,6 +137,33 @@ namespace Tests
 			}
 		}
 
+		// A modal properties dialog's pages take input: Mono disables the other open forms while
+		// one is modal, the pages inside it too.
+		[Fact]
+		public void ModalDialogsPagesAreEnabled()
+		{
+			using (PropertiesDialog dialog = new PropertiesDialog())
+			using (Timer timer = new Timer())
+			{
+				SamplePage page = new SamplePage();
+				dialog.PropertyBag = new LazyPropertyBag(new Holder());
+				dialog.AddPage(page, "Sample");
+				bool enabled = false;
+				timer.Interval = 50;
+				timer.Tick += delegate
+				{
+					if (!dialog.Visible)
+						return;
+					timer.Stop();
+					enabled = page.Enabled && page.sync_attribute_Title.Enabled;
+					dialog.CloseDialog(DialogResult.Cancel);
+				};
+				timer.Start();
+				dialog.Run(null);
+				Assert.True(enabled);
+			}
+		}
+
 		private class NameDialog : Dialog
 		{
 			public TextBox mName = new TextBox();

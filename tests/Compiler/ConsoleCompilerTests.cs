@@ -180,6 +180,26 @@ namespace Tests
 			loaded.Dispose();
 		}
 
+		// A shape shown the whole frame with an effect only the drawing shows (an inner shadow) is
+		// drawn into the frame's picture and left out of the script's vector shapes (the movie's
+		// OutputType decides what is prerendered).
+		[Fact]
+		public void EffectsTheVectorOutputCannotShowArePrerenderedIntoTheFrame()
+		{
+			string movie = Movie("Fx", "OutputType=\"html5\"", Color.White);
+			File.WriteAllText(movie, File.ReadAllText(movie).Replace("Height=\"30\"", "Height=\"30\" TimeSpanned=\"false\" LineWidth=\"0\" BackgroundType=\"Solid\" " +
+				"BackgroundColor=\"#ffffff\" EnableInnerShadow=\"true\" InnerShadowColor=\"#000000\" InnerShadowTransparencyPercentage=\"0\" InnerShadowDX=\"8\" InnerShadowDY=\"8\" InnerShadowWidth=\"0\""));
+			Run html5 = Compile("-file", movie, "-output-type", "html5");
+			Assert.True(html5.ExitCode == 0, html5.Error);
+			string folder = Path.GetDirectoryName(html5.Line("final:").Substring(6));
+			Assert.DoesNotContain("Hello Fx", File.ReadAllText(Path.Combine(folder, "scripts/Fx.js")));
+			using (Bitmap frame = new Bitmap(Path.Combine(folder, "images/Fx/frame0.png")))
+			{
+				Assert.True(frame.GetPixel(13, 30).R < 60);
+				Assert.True(frame.GetPixel(50, 30).R > 200);
+			}
+		}
+
 		[Fact]
 		public void SecondRunIsUpToDateUntilTheMovieOrItsConditionsChange()
 		{

@@ -126,7 +126,8 @@ namespace Tests
 			Assert.Equal(3, layers.AllShapes.Count());
 		}
 
-		// Equal tiles are stored once, and the picture comes back from its parts.
+		// The picture is split compression times across and down; equal tiles are stored once, and
+		// the picture comes back from its parts at full size.
 		[Fact]
 		public void CompositeImageSharesEqualParts()
 		{
@@ -138,16 +139,29 @@ namespace Tests
 					g.Clear(Color.Blue);
 					g.FillRectangle(Brushes.Yellow, 0, 0, 64, 64);
 				}
-				CompositeImage ci = movie.CompositeImageManager.SplitImage(bm, 90, 1);
-				Assert.Equal(8, ci.Parts.Count);
+				CompositeImage ci = movie.CompositeImageManager.SplitImage(bm, 90, 4);
+				Assert.Equal(16, ci.Parts.Count);
 				Assert.Equal(2, movie.CompositeImageManager.PartCount);
 				using (Bitmap back = ci.AquireImage())
 				{
 					Color c = back.GetPixel(200, 100);
 					Assert.True(c.B > 200 && c.R < 60);
 					Assert.True(back.GetPixel(30, 30).R > 200);
+					Assert.True(back.GetPixel(63, 40).R > 200 && back.GetPixel(64, 40).R < 60);
 				}
 			}
+		}
+
+		// Besides the style's effects, the kinds' own drawing-only looks need a prerendered frame:
+		// a picture's torn edges, a line's symbols.
+		[Fact]
+		public void TornEdgesAndLineSymbolsNeedPrecompiling()
+		{
+			Assert.False(Shape.CreateShape(Node("<Shape Type=\"Image\"/>")).NeedsPrecompile());
+			Assert.True(Shape.CreateShape(Node("<Shape Type=\"Image\" EdgeEffect=\"torn\"/>")).NeedsPrecompile());
+			Assert.False(Shape.CreateShape(Node("<Shape Type=\"Polyline\" Coordinates=\"0,0,50,0\" LineSymbol=\"None\"/>")).NeedsPrecompile());
+			Assert.True(Shape.CreateShape(Node("<Shape Type=\"Polyline\" Coordinates=\"0,0,50,0\" LineSymbol=\"Wave\"/>")).NeedsPrecompile());
+			Assert.True(Shape.CreateShape(Node("<Shape Type=\"Rectangle\" EnableLightEffect=\"true\"/>")).NeedsPrecompile());
 		}
 
 		[Fact]

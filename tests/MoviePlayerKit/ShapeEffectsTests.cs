@@ -281,5 +281,82 @@ namespace Tests
 				underlined = Count(bm, new Rectangle(0, 0, 120, 40), dark);
 			Assert.True(underlined > plain + 15, plain + " " + underlined);
 		}
+
+		// An image shape's node text is its picture's data: drawn as the picture, not as a label; its
+		// shadow is drawn as other shapes' are.
+		[Fact]
+		public void ImageShapesDrawTheirShadowButNotTheirDataAsText()
+		{
+			using (Bitmap green = Solid(60, 40, Color.Lime))
+			{
+				string image = "<Shape Type=\"Image\" X=\"10\" Y=\"10\" Width=\"60\" Height=\"40\" LineWidth=\"0\" FontSize=\"14\" Color=\"#000000\"";
+				using (Bitmap plain = Render(image + ">" + Base64(green) + "</Shape>", 90, 70))
+				using (Bitmap shadow = Render(image + " EnableShadow=\"true\" ShadowDX=\"6\" ShadowDY=\"6\" ShadowColor=\"#000000\" ShadowTransparency=\"0\">" + Base64(green) + "</Shape>", 90, 70))
+				{
+					Assert.Equal(0, Count(plain, new Rectangle(10, 10, 60, 40), c => c.G < 200));
+					Assert.True(Is(plain, 73, 53, Color.White));
+					Assert.True(Is(shadow, 73, 53, Color.Black));
+					Assert.True(Is(shadow, 40, 30, Color.Lime));
+				}
+			}
+		}
+
+		// Corner and dip positions are read as the shape pages write them: percentages (and lengths)
+		// from the length controls, plain fractions from the triangle page.
+		[Fact]
+		public void CornerPositionsReadPercentagesAndFractions()
+		{
+			string triangle = "<Shape Type=\"Triangle\" X=\"10\" Y=\"10\" Width=\"100\" Height=\"80\"" + Fill;
+			using (Bitmap centred = Render(triangle + "/>", 120, 100))
+			using (Bitmap percent = Render(triangle + " TopPoint=\"10%\"/>", 120, 100))
+			using (Bitmap fraction = Render(triangle + " TopPoint=\"0.1\"/>", 120, 100))
+			using (Bitmap pixels = Render(triangle + " TopPoint=\"10px\"/>", 120, 100))
+			{
+				Assert.True(Is(centred, 21, 16, Color.White));
+				Assert.True(Is(percent, 21, 16, Red));
+				Assert.True(Is(fraction, 21, 16, Red));
+				Assert.True(Is(pixels, 21, 16, Red));
+			}
+			string quad = "<Shape Type=\"Quadrilateral\" X=\"10\" Y=\"10\" Width=\"100\" Height=\"80\"" + Fill;
+			using (Bitmap box = Render(quad + "/>", 120, 100))
+			using (Bitmap moved = Render(quad + " TopPoint=\"50%\" BottomPoint=\"50%\"/>", 120, 100))
+			{
+				Assert.True(Is(box, 14, 14, Red));
+				Assert.True(Is(moved, 14, 14, Color.White));
+				Assert.True(Is(moved, 106, 86, Color.White));
+			}
+			string star = "<Shape Type=\"Star\" X=\"10\" Y=\"10\" Width=\"100\" Height=\"100\"" + Fill;
+			using (Bitmap thin = Render(star + " DipLength=\"20%\"/>", 120, 120))
+			using (Bitmap fat = Render(star + " DipLength=\"90%\"/>", 120, 120))
+			{
+				Assert.True(Is(thin, 60, 85, Color.White));
+				Assert.True(Is(fat, 60, 85, Red));
+			}
+		}
+
+		// The annotation's box takes CornerRadius; SideLength draws its line as a bracket on the tip's
+		// side, arms that long, with the pointer from its middle, while the box stays filled.
+		[Fact]
+		public void AnnotationDrawsCornerRadiusAndSideLength()
+		{
+			string note = "<Shape Type=\"Annotation\" X=\"20\" Y=\"20\" Width=\"100\" Height=\"40\" TipX=\"160\" TipY=\"100\" LineWidth=\"3\" LineColor=\"#0000ff\" BackgroundType=\"Solid\" BackgroundColor=\"#ff0000\"";
+			Func<Color, bool> blue = c => c.B > 200 && c.R < 100;
+			using (Bitmap box = Render(note + "/>", 180, 120))
+			using (Bitmap round = Render(note + " CornerRadius=\"15\"/>", 180, 120))
+			using (Bitmap bracket = Render(note + " SideLength=\"20%\"/>", 180, 120))
+			{
+				Assert.True(Is(box, 22, 22, Red));
+				Assert.True(Is(round, 22, 22, Color.White));
+				Assert.True(Count(box, new Rectangle(50, 17, 10, 6), blue) > 0);
+				Assert.True(Count(box, new Rectangle(17, 35, 6, 10), blue) > 0);
+				Assert.Equal(0, Count(bracket, new Rectangle(50, 17, 10, 6), blue));
+				Assert.Equal(0, Count(bracket, new Rectangle(17, 35, 6, 10), blue));
+				Assert.True(Count(bracket, new Rectangle(105, 17, 10, 6), blue) > 0);
+				Assert.True(Is(bracket, 50, 40, Red));
+				// the pointer leaves the middle of the right side, not the bottom
+				Assert.True(Count(box, new Rectangle(97, 70, 6, 6), blue) > 0);
+				Assert.Equal(0, Count(bracket, new Rectangle(97, 70, 6, 6), blue));
+			}
+		}
 	}
 }

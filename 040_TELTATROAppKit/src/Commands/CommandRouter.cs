@@ -93,8 +93,11 @@ namespace TELTATRO.AppKit
 
 		public static bool TryInvoke(object target, object sender, Command command, object argument, out bool handled)
 		{
-			CommandContext cc = new CommandContext(command, sender, argument, false);
-			handled = Route(ResponderOf(target), cc);
+			IResponder responder = ResponderOf(target);
+			CommandContext update = new CommandContext(command, sender, argument, true);
+			Route(responder, update);
+			CommandContext cc = new CommandContext(command, sender, argument, false) { Checked = update.Checked };
+			handled = Route(responder, cc);
 			if (handled)
 				UpdateSoon();
 			return handled && !cc.Aborted && !cc.Failed;
@@ -284,7 +287,8 @@ namespace TELTATRO.AppKit
 			CommandContext update = new CommandContext(command, Item, argument, true);
 			if (!Route(FirstResponder, update) || !update.Enabled)
 				return;
-			CommandContext cc = new CommandContext(command, Item, argument, false);
+			// A toggle's handler reads Checked to know which way to switch.
+			CommandContext cc = new CommandContext(command, Item, argument, false) { Checked = update.Checked };
 			if (isValue)
 				cc.Value = argument;
 			Route(FirstResponder, cc);

@@ -624,6 +624,14 @@ namespace TELTATRO.AppKit
 			SelectPrimary();
 		}
 
+		// A window of its own gives the focus to its main view once shown, so that the commands of
+		// its menus and tool strips reach that view first.
+		protected override void OnShown(EventArgs e)
+		{
+			base.OnShown(e);
+			SelectPrimary();
+		}
+
 		// Gives the focus to the main view.
 		public virtual void SelectPrimary()
 		{
@@ -645,11 +653,12 @@ namespace TELTATRO.AppKit
 			return Open(url);
 		}
 
+		// The contained editor whose Tag is the object its opener gave it (an embedded object's).
 		public Editor FindContainedEditorByTag(object tag)
 		{
 			foreach (Editor e in RootEditor.mSubEditors)
 			{
-				if (e.mCurrentUrl != null && e.mCurrentUrl.Tag == tag)
+				if (tag != null && e.Tag == tag)
 				{
 					return e;
 				}

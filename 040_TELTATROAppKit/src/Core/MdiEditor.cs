@@ -245,9 +245,10 @@ namespace TELTATRO.AppKit
 		}
 
 		// The editor for the url; null when the program has none (the system then opens the file).
+		// An editor made by its caller comes as the url's tag (an embedded object's editor).
 		protected virtual Editor NewContainedEditor(IUrl url)
 		{
-			return null;
+			return url.Tag as Editor;
 		}
 
 		public override bool OpenContainedEditor(IUrl url)

@@ -153,7 +153,7 @@ namespace TELTATRO.AppKit
 		// applies it at once in a live (editor) dialog, then updates the UI.
 		private void ControlChanged(Control c, Change change)
 		{
-			if (!mHasInit || mInSetControl > 0 || RootDialog.mInSetControl > 0)
+			if (!mHasInit || mInSetControl > 0 || RootDialog.mInSetControl > 0 || mDisposing || RootDialog.mDisposing)
 				return;
 			if (c is CustomDataGridView && ((CustomDataGridView)c).InLoad)
 				return;

@@ -24,6 +24,7 @@ namespace TELTATRO.AppKit
 		private object mCaller;
 		private Dialog mParentDialog;
 		private bool mHasInit;
+		private bool mDisposing;
 		private bool mPreviewMode;
 		private int mInSetControl;
 		private int mSuspendUpdateUI;
@@ -298,6 +299,10 @@ namespace TELTATRO.AppKit
 
 		protected override void OnLoad(EventArgs e)
 		{
+			// Mono disables every other open form while one is modal, the pages inside this one
+			// too (they are forms); Windows leaves child forms alone.
+			if (Modal)
+				EnablePages(this);
 			base.OnLoad(e);
 			// A page is initialized by its dialog; a dialog (also one shown in an editor's body) here.
 			if (!mHasInit && mParentDialog == null)
@@ -314,6 +319,16 @@ namespace TELTATRO.AppKit
 			OnDialogActivated(EventArgs.Empty);
 			if (mEnableBackgroundThread)
 				StartBackgroundThread();
+		}
+
+		private static void EnablePages(Control parent)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (c is Form)
+					c.Enabled = true;
+				EnablePages(c);
+			}
 		}
 
 		/// <summary>Hooks the controls, runs OnDialogInit, loads the bag and the saved settings.</summary>
@@ -440,6 +455,8 @@ namespace TELTATRO.AppKit
 
 		protected override void Dispose(bool disposing)
 		{
+			// Controls torn down (a grid clearing its selection) raise no user changes.
+			mDisposing = true;
 			if (disposing)
 			{
 				foreach (IDisposable d in mAutoDisposable)
