@@ -456,8 +456,8 @@ namespace TELTATRO.CaptureEditorKit
 
 					var row = mTable.Rows[mTable.Rows.Count-1];
 
-					if (LastView.Shapes == coll)
-						row.Selected = true;
+					// The grid selects the first row it gets by itself; only the current layer's stays selected.
+					row.Selected = LastView.Shapes == coll;
 
 					row.Tag = coll;
 					row.Cells["Type"].Value = coll.IsResourceLayer ? "Resources" : "";

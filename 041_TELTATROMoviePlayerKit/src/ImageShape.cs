@@ -265,7 +265,9 @@ namespace TELTATRO.MoviePlayerKit
 
 		protected internal override void Paint(Graphics g, Image image, string state, Point imagePosition)
 		{
-			Image img = IsBackground ? ProcessedImage : Image;
+			// A background shows the whole-picture effects (blur, shade, gray scale) that shapes
+			// switch on; those shapes show the plain picture inside them.
+			Image img = IsBackground ? EffectsAppliedImage ?? ProcessedImage : Image;
 			if (img == null)
 			{
 				if (IsCanvas)

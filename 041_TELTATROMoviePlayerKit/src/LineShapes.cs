@@ -132,8 +132,34 @@ namespace TELTATRO.MoviePlayerKit
 					float[] c = ParseFloats(GetAttr(mSource, "Coordinates", null));
 					for (int i = 0; i + 1 < c.Length; i += 2)
 						mPoints.Add(new PointF(c[i], c[i + 1]));
+					// A new split arrow keeps its points in its Tail, Body and Head children.
+					foreach (string part in c.Length == 0 ? new[] { "Tail", "Body", "Head" } : new string[0])
+					{
+						XmlNode n = mSource.SelectSingleNode(part);
+						if (n != null && GetAttr(n, "X", null) != null)
+							mPoints.Add(new PointF(GetFloat(n, "X", 0), GetFloat(n, "Y", 0)));
+					}
 				}
 				return mPoints;
+			}
+		}
+
+		/// <summary>The points the line goes through: with LineType right-angle, an elbow between each two.</summary>
+		protected List<PointF> DrawnPoints
+		{
+			get
+			{
+				List<PointF> p = Points;
+				if (IsClosed || !string.Equals(Style.LineType, "right-angle", StringComparison.OrdinalIgnoreCase))
+					return p;
+				List<PointF> d = new List<PointF>();
+				for (int i = 0; i < p.Count; i++)
+				{
+					if (i > 0 && p[i].X != p[i - 1].X && p[i].Y != p[i - 1].Y)
+						d.Add(new PointF(p[i].X, p[i - 1].Y));
+					d.Add(p[i]);
+				}
+				return d;
 			}
 		}
 
@@ -164,7 +190,7 @@ namespace TELTATRO.MoviePlayerKit
 
 		protected override void AddOutline(GraphicsPath path, RectangleF r)
 		{
-			PointF[] p = Points.ToArray();
+			PointF[] p = DrawnPoints.ToArray();
 			if (p.Length < 2)
 				return;
 			if (IsCurve)
@@ -309,7 +335,7 @@ namespace TELTATRO.MoviePlayerKit
 			get
 			{
 				ArrowHeadCollection c = new ArrowHeadCollection();
-				List<PointF> p = Points;
+				List<PointF> p = DrawnPoints;
 				string mode = GetAttr(mSource, "ArrowHeads", GetAttr(mSource, "ArrowHeadLength", null) != null ? "end" : "none");
 				if (!IsClosed && p.Count > 1 && mode != "none" && mode != "start")
 					c.Add(NewArrow(p[p.Count - 2], p[p.Count - 1], ArrowPosition.Head, true));
@@ -323,7 +349,7 @@ namespace TELTATRO.MoviePlayerKit
 			get
 			{
 				ArrowHeadCollection c = new ArrowHeadCollection();
-				List<PointF> p = Points;
+				List<PointF> p = DrawnPoints;
 				string mode = GetAttr(mSource, "ArrowHeads", "end");
 				if (!IsClosed && p.Count > 1 && (mode == "ends" || mode == "start"))
 					c.Add(NewArrow(p[0], p[1], ArrowPosition.Tail, false));

@@ -183,6 +183,9 @@ namespace TELTATRO.MoviePlayerKit
 
 		public object TryGetProperty(PropertyPath path, object defaultValue)
 		{
+			// The primary shape's XML (a page's preview shows that shape), also when the shapes differ.
+			if (path.TryGetAt(0) == "prop" && path.Last == "PrimaryShapeOuterXml")
+				return PrimaryShape == null ? "" : PrimaryShape.XmlSource.OuterXml;
 			object val = null;
 			bool first = true;
 			foreach (Shape s in mShapes)

@@ -691,6 +691,9 @@ namespace TELTATRO.MoviePlayerKit
 		{
 			string cat = path.TryGetAt(0);
 			string name = path.Last;
+			// The editors write the text as attribute/innerText, innerRtf or innerRawText.
+			if (cat == "attribute" && name.StartsWith("inner"))
+				cat = "prop";
 			string s = value == null ? null : Value.GetStringValue(value);
 			switch (cat)
 			{
@@ -711,7 +714,7 @@ namespace TELTATRO.MoviePlayerKit
 				case "prop":
 					if (name == "innerText")
 						Text = s;
-					else if (name == "innerRtf")
+					else if (name == "innerRtf" || name == "innerRawText")
 						Rtf = s;
 					else if (name == "innerXml")
 						mSource.InnerXml = s ?? "";
@@ -731,6 +734,8 @@ namespace TELTATRO.MoviePlayerKit
 		{
 			string cat = path.TryGetAt(0);
 			string name = path.Last;
+			if (cat == "attribute" && name.StartsWith("inner"))
+				cat = "prop";
 			switch (cat)
 			{
 				case "iattribute":
@@ -752,7 +757,7 @@ namespace TELTATRO.MoviePlayerKit
 				case "prop":
 					if (name == "innerText")
 						return Text;
-					if (name == "innerRtf")
+					if (name == "innerRtf" || name == "innerRawText")
 						return Rtf ?? defaultValue;
 					if (name == "innerXml")
 						return mSource.InnerXml;
@@ -933,15 +938,18 @@ namespace TELTATRO.MoviePlayerKit
 					if ((t.NodeType == XmlNodeType.Text || t.NodeType == XmlNodeType.CDATA) && IsRtf(t.Value))
 						return t.Value;
 				}
-				return null;
+				// Plain text is what the rich text editor starts from (and what undo puts back).
+				return Text;
 			}
 			set
 			{
 				XmlNode n = FindChild("Rtf");
-				if (string.IsNullOrEmpty(value))
+				if (string.IsNullOrEmpty(value) || !IsRtf(value))
 				{
 					if (n != null)
 						mSource.RemoveChild(n);
+					if (value != null)
+						Text = value;
 					return;
 				}
 				if (n == null)
@@ -951,7 +959,7 @@ namespace TELTATRO.MoviePlayerKit
 			}
 		}
 
-		public bool HasRtf { get { return !string.IsNullOrEmpty(Rtf); } }
+		public bool HasRtf { get { string rtf = Rtf; return !string.IsNullOrEmpty(rtf) && IsRtf(rtf); } }
 
 		/// <summary>True when the rich text changes font, size, colour or style inside the text.</summary>
 		public bool RtfHasLocalFormatting

@@ -414,11 +414,17 @@ namespace TELTATRO.MoviePlayerKit
 
 		public void SetProperty(PropertyPath path, object value)
 		{
-			Shape.SetAttr(mSource, path.Last, value == null ? null : Value.GetStringValue(value));
+			// zIndex is the layer's place among the layers (the layers pane's depth commands).
+			if (path.Last == "zIndex" && LayerCollection != null)
+				LayerCollection.Move(this, (int)Value.GetFloatValue(value, 0f));
+			else
+				Shape.SetAttr(mSource, path.Last, value == null ? null : Value.GetStringValue(value));
 		}
 
 		public object TryGetProperty(PropertyPath path, object defaultValue)
 		{
+			if (path.Last == "zIndex" && LayerCollection != null)
+				return LayerIndex;
 			return Shape.GetAttr(mSource, path.Last, null) ?? defaultValue;
 		}
 
@@ -523,6 +529,27 @@ namespace TELTATRO.MoviePlayerKit
 			sc.VariableFormatter = mFormatter;
 			sc.Load(node);
 			return sc;
+		}
+
+		/// <summary>Puts the layer (and its element among the overlay's) at the index; the current layer stays current.</summary>
+		public void Move(ShapeCollection sc, int index)
+		{
+			ShapeCollection current = CurrentShapes;
+			Remove(sc);
+			index = Math.Max(0, Math.Min(index, Count));
+			XmlNode node = sc.XmlSource, parent = node.ParentNode;
+			if (parent != null)
+			{
+				parent.RemoveChild(node);
+				if (index < Count)
+					parent.InsertBefore(node, this[index].XmlSource);
+				else if (Count > 0)
+					parent.InsertAfter(node, this[Count - 1].XmlSource);
+				else
+					parent.AppendChild(node);
+			}
+			Insert(index, sc);
+			CurrentShapes = current;
 		}
 
 		/// <summary>Adds a layer for the node at the index (-1: on top) and makes it current.</summary>

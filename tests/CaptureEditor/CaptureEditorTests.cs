@@ -19,7 +19,7 @@ using Selection = TELTATRO.MoviePlayerKit.Selection;
 
 namespace Tests
 {
-	public class CaptureEditorTests
+	public partial class CaptureEditorTests
 	{
 		static string NewFolder()
 		{

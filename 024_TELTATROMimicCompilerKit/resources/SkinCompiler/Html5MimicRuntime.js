@@ -22,6 +22,11 @@ var Movie = {
 	images: {},
 	timer: null,
 	shownFrame: 0,
+	back: null,	// the layer with the frame a transition leaves, under the new one
+	inputs: {},	// the input boxes' <input> elements, by frame:id
+	shown: {},	// callouts shown by the viewer (rollover, hint, success, failure), by id
+	hot: null,	// the id of the button under the mouse
+	down: null,	// the id of the shape pressed
 
 	isRecording: function () {
 		try { return !!(window.external && window.external.isGenerator && window.external.isGenerator()); }
@@ -77,6 +82,7 @@ var Movie = {
 	},
 
 	Play: function () {
+		var self = this, last = new Date().getTime();
 		if (this.playing || this.lastFrameIndex == 0)
 			return;
 		if (this.time >= this.FrameEnd(this.lastFrameIndex) - 1)
@@ -87,9 +93,11 @@ var Movie = {
 		{
 			this.video.currentTime = this.time / 1000;
 			this.video.muted = this.muted;
-			this.video.play();
+			// a browser that lets no page start sound by itself plays it muted: the mute button shows it
+			var video = this.video, started = video.play();
+			if (started && started["catch"])
+				started["catch"](function () { if (!video.muted) { self.ToggleMute(); video.play(); } });
 		}
-		var self = this, last = new Date().getTime();
 		this.timer = setInterval(function () {
 			var now = new Date().getTime();
 			self.Advance(self.video != null && !self.video.paused ? self.video.currentTime * 1000 : self.time + now - last);
@@ -121,9 +129,20 @@ var Movie = {
 		$("a.muteButton").toggleClass("muted", this.muted);
 	},
 
-	// Moves the clock on while playing; a frame that waits for the viewer stops at its end.
+	// Moves the clock on while playing; a frame that waits for the viewer stops at its end, and a
+	// shape's end action is done when its time is over.
 	Advance: function (t) {
-		var n = this.frameIndex;
+		var n = this.frameIndex, shapes = MovieShapes["frame" + n] || [];
+		for (var i = 0; i < shapes.length; i++)
+		{
+			var s = shapes[i], end = this.FrameStart(n) + s.start + s.duration;
+			if (s.endAction && s.duration > 0 && this.time < end && t >= end)
+			{
+				this.Render(end);
+				this.DoAction(s.endAction.action, s.endAction.actionArg);
+				return;
+			}
+		}
 		if (t >= this.FrameEnd(n))
 		{
 			if (this.Frame(n).pause || n == this.lastFrameIndex)
@@ -146,9 +165,15 @@ var Movie = {
 		n = Math.max(1, Math.min(this.lastFrameIndex, parseInt(n, 10)));
 		var playing = this.playing;
 		this.Pause();
-		this.Seek(this.FrameStart(n));
+		// played from its start, so its transition shows
 		if (playing || !this.Frame(n).pause)
+		{
+			this.time = this.FrameStart(n);
 			this.Play();
+			this.Render(this.time);
+		}
+		else
+			this.Seek(this.FrameStart(n));
 	},
 
 	GotoFirst: function () { this.GotoFrame(1); },
@@ -176,52 +201,195 @@ var Movie = {
 		}
 	},
 
+	// How a shape shows at a frame time: "" when hidden, else a key of its look (a typing box's
+	// count of typed letters). Callouts that answer the viewer show only while shown.
+	State: function (s, local) {
+		if (/^bubble-(rollover|hint|success|failure)$/.test(s.pathType))
+			return this.shown[s.id] ? "1" : "";
+		if (s.start !== undefined && (local < s.start || (s.duration > 0 && local >= s.start + s.duration)))
+			return "";
+		var typed = s.typedText && s.typedText.typedText;
+		return typed ? "t" + Math.min(typed.length, Math.floor(typed.length * (local - s.start) / Math.max(s.typedText.duration, 1))) : "1";
+	},
+
 	// Draws the frame playing at time t with the shapes shown then.
 	Render: function (t) {
+		var n = this.FrameAt(t), self = this;
+		if (n != this.frameIndex)
+		{
+			this.shown = {};
+			this.hot = null;
+		}
 		this.time = t;
-		var n = this.FrameAt(t);
 		this.frameIndex = n;
 		$(".frameCounter").text(n + " / " + this.lastFrameIndex);
 		var local = t - this.FrameStart(n), shapes = MovieShapes["frame" + n] || [];
-		var key = n + ":" + $.map(shapes, function (s) { return s.start === undefined || (local >= s.start && (s.duration <= 0 || local < s.start + s.duration)) ? 1 : 0; }).join("");
-		if (key == this.shownFrame)
-			return;
-		this.shownFrame = key;
-		this.layer.destroyChildren();
-		for (var i = 0; i < shapes.length; i++)
+		var key = n + ":" + $.map(shapes, function (s) { return self.State(s, local); }).join(",");
+		var changed = key != this.shownFrame;
+		if (changed)
 		{
-			var s = shapes[i];
-			if (s.start !== undefined && (local < s.start || (s.duration > 0 && local >= s.start + s.duration)))
-				continue;
-			this.AddShape(s);
+			this.shownFrame = key;
+			this.Draw(this.layer, n, local);
+			$.each(this.inputs, function (k, input) {
+				if (!input.shown)
+				{
+					$(input).remove();
+					delete self.inputs[k];
+				}
+			});
 		}
-		this.layer.draw();
+		if (this.Transition(n, local) || changed)
+			this.layer.draw();
 	},
 
-	Fill: function (fill, config) {
+	// Puts the shapes of frame n shown at its time local on the layer.
+	Draw: function (layer, n, local) {
+		var shapes = MovieShapes["frame" + n] || [];
+		layer.destroyChildren();
+		if (layer == this.layer)
+			$.each(this.inputs, function (k, input) { input.shown = false; });
+		for (var i = 0; i < shapes.length; i++)
+		{
+			var state = this.State(shapes[i], local);
+			if (state != "")
+				this.AddShape(layer, shapes[i], state);
+		}
+	},
+
+	// The change into frame n from the one before while its transition lasts: the new frame fades
+	// in, or slides in over the old one, or pushes it out. True while it moves the layers.
+	Transition: function (n, local) {
+		var f = this.Frame(n), d = parseInt(f.transitionDuration, 10) || 0;
+		var effect = this.playing && n > 1 && local >= 0 && local < d ? f.transitionEffect : "";
+		if (effect != "fade" && effect != "slide" && effect != "push")
+		{
+			var was = this.back != null;
+			if (was)
+				this.back.destroy();
+			this.back = null;
+			this.layer.setAttrs({ x: 0, y: 0, opacity: 1 });
+			return was;
+		}
+		if (this.back == null || this.back.frame != n - 1)
+		{
+			if (this.back == null)
+			{
+				this.back = new Kinetic.Layer({ listening: false });
+				stage.add(this.back);
+				this.back.moveToBottom();
+			}
+			this.back.frame = n - 1;
+			this.Draw(this.back, n - 1, this.FrameEnd(n - 1) - 1 - this.FrameStart(n - 1));
+		}
+		var p = local / d, w = stage.getWidth(), h = stage.getHeight();
+		var dx = { left: -1, right: 1 }[f.transitionDirection] || 0, dy = { up: -1, down: 1 }[f.transitionDirection] || 0;
+		if (effect == "fade")
+			this.layer.opacity(p);
+		else
+		{
+			this.layer.position({ x: -dx * w * (1 - p), y: -dy * h * (1 - p) });
+			if (effect == "push")
+				this.back.position({ x: dx * w * p, y: dy * h * p });
+		}
+		this.back.draw();
+		return true;
+	},
+
+	// Shows or hides callouts by id; timed ones (success, failure) hide again after their time.
+	Show: function (ids, on, timed) {
+		var self = this, changed = false, shapes = MovieShapes["frame" + this.frameIndex] || [];
+		$.each(ids || [], function (i, id) {
+			changed = changed || !self.shown[id] != !on;
+			self.shown[id] = on;
+			$.each(shapes, function (j, s) {
+				if (timed && s.id == id && s.duration > 0)
+					setTimeout(function () { self.Show([id], false); }, s.duration);
+			});
+		});
+		if (changed)
+		{
+			this.shownFrame = null;
+			this.Render(this.time);
+		}
+	},
+
+	// The viewer's answer in an input box: a right entry shows the success callouts, a wrong one
+	// the failure callouts; after them the success action (else the movie goes on), or when the
+	// attempts are used up the failure action.
+	Answer: function (s, input) {
+		var self = this, info = s.inputInfo || {}, entries = info.entries || [];
+		var right = entries.length == 0 || $.inArray($.trim(input.value), entries) >= 0;
+		input.tries = (input.tries || 0) + 1;
+		this.Show(right ? info.failure : info.success, false);
+		this.Show(right ? info.success : info.failure, true, true);
+		if (!right && (info.attempts == "infinite" || input.tries < info.attempts))
+			return;
+		input.disabled = true;
+		var action = right ? s.successAction : s.failureAction, wait = 0, ids = (right ? info.success : info.failure) || [];
+		$.each(MovieShapes["frame" + this.frameIndex] || [], function (i, c) { if ($.inArray(c.id, ids) >= 0) wait = Math.max(wait, c.duration); });
+		setTimeout(function () {
+			if (action && action.action)
+				self.DoAction(action.action, action.actionArg);
+			else
+				self.GotoNext();
+		}, wait);
+	},
+
+	// The <input> the viewer types into, over an input box.
+	AddInput: function (s) {
+		var self = this, t = s.text || {}, k = this.frameIndex + ":" + s.id, input = this.inputs[k];
+		if (input == null)
+		{
+			input = this.inputs[k] = $("<input type='text' class='mimicInput'/>").css({
+				left: s.x, top: s.y, width: s.width, height: s.height, color: t.textFill, textAlign: t.align,
+				font: (t.fontStyle || "normal") + " " + (t.fontWeight || "normal") + " " + t.fontSize + "px " + t.fontFamily
+			}).appendTo("#MimicMovieHost")[0];
+			var hints = (s.inputInfo || {}).hint;
+			$(input).on("mouseenter focus", function () { self.Show(hints, true); }).on("mouseleave blur", function () { self.Show(hints, false); })
+				.on("keydown", function (e) { if (e.keyCode == 13) self.Answer(s, input); });
+		}
+		input.shown = true;
+	},
+
+	// The fill of a shape; gradients of shapes drawn from their path's points are given in the
+	// movie's coordinates, so they are moved by the shape's place (ox, oy).
+	Fill: function (fill, config, ox, oy) {
 		if (!fill || !fill.type)
 			return;
 		if (fill.type == "solid")
+		{
 			config.fill = fill.color1;
+			config.fillPriority = "color";
+		}
 		else
 		{
-			config.fillLinearGradientStartPoint = { x: fill.start[0], y: fill.start[1] };
-			config.fillLinearGradientEndPoint = { x: fill.end[0], y: fill.end[1] };
+			config.fillLinearGradientStartPoint = { x: fill.start[0] - (ox || 0), y: fill.start[1] - (oy || 0) };
+			config.fillLinearGradientEndPoint = { x: fill.end[0] - (ox || 0), y: fill.end[1] - (oy || 0) };
 			config.fillLinearGradientColorStops = [0, fill.color1, 1, fill.color2];
+			config.fillPriority = "linear-gradient";
 		}
 	},
 
-	AddShape: function (s) {
+	// A shape's text in its box, aligned across and down as the shape says.
+	Text: function (s, t, text) {
+		var node = new Kinetic.Text({ x: t.x - s.x, y: t.y - s.y, width: t.width, text: text, fontSize: t.fontSize, fontFamily: t.fontFamily,
+			fontStyle: ((t.fontStyle == "italic" ? "italic " : "") + (t.fontWeight == "bold" ? "bold" : "")) || "normal", fill: t.textFill, align: t.align });
+		if (t.height > 0 && (t.verticalAlign == "middle" || t.verticalAlign == "bottom"))
+			node.y(node.y() + (t.height - node.getHeight()) / (t.verticalAlign == "middle" ? 2 : 1));
+		return node;
+	},
+
+	AddShape: function (layer, s, state) {
 		var self = this, ox = s.offset ? s.offset[0] : 0, oy = s.offset ? s.offset[1] : 0;
 		var group = new Kinetic.Group({ x: s.x + ox, y: s.y + oy, offsetX: ox, offsetY: oy, rotation: s.rotation || 0, opacity: s.opacity === undefined ? 1 : s.opacity });
-		var box = { x: 0, y: 0, width: s.width, height: s.height, stroke: s.stroke, strokeWidth: s.strokeWidth || 0 };
+		var box = { x: 0, y: 0, width: s.width, height: s.height, stroke: s.strokeWidth > 0 ? s.stroke : null, strokeWidth: s.strokeWidth > 0 ? s.strokeWidth : 0 };
 		if (s.shadow && s.shadow.color)
 		{
 			box.shadowColor = s.shadow.color;
 			box.shadowOffset = { x: s.shadow.offset[0], y: s.shadow.offset[1] };
 			box.shadowOpacity = s.shadow.opacity;
 		}
-		var node = null;
+		var node = null, text = null;
 		switch (s.shape)
 		{
 			case "background":
@@ -244,41 +412,73 @@ var Movie = {
 			case "poly":
 				box.points = $.map(s.data || [], function (v, i) { return v - (i % 2 == 0 ? s.x : s.y); });
 				box.closed = s.shape == "poly";
-				this.Fill(s.fill, box);
+				this.Fill(s.fill, box, s.x, s.y);
 				node = new Kinetic.Line(box);
 				break;
 			case "path":
+				// each figure of the outline is closed before the next starts
 				box.sceneFunc = function (context) {
 					context.beginPath();
 					$.each(s.data || [], function (i, p) {
 						var d = p.data;
-						if (p.type == "start") context.moveTo(d[0] - s.x, d[1] - s.y);
+						if (p.type == "start")
+						{
+							if (i > 0) context.closePath();
+							context.moveTo(d[0] - s.x, d[1] - s.y);
+						}
 						else if (p.type == "line") context.lineTo(d[0] - s.x, d[1] - s.y);
 						else context.bezierCurveTo(d[0] - s.x, d[1] - s.y, d[2] - s.x, d[3] - s.y, d[4] - s.x, d[5] - s.y);
 					});
 					context.closePath();
 					context.fillStrokeShape(this);
 				};
-				this.Fill(s.fill, box);
+				this.Fill(s.fill, box, s.x, s.y);
 				node = new Kinetic.Shape(box);
 				break;
 		}
-		if (node != null && s.shape != "border")
+		if (node != null)
 			group.add(node);
 		if (s.imageSource && this.images[s.imageSource])
 			group.add(new Kinetic.Image({ x: 0, y: 0, image: this.images[s.imageSource], width: s.shape == "image" || s.shape == "background" ? s.width : s.imageWidth, height: s.shape == "image" || s.shape == "background" ? s.height : s.imageHeight }));
-		if (s.text && s.text.text)
-		{
-			var style = (s.text.fontStyle == "italic" ? "italic " : "") + (s.text.fontWeight == "bold" ? "bold" : "");
-			group.add(new Kinetic.Text({ x: s.text.x - s.x, y: s.text.y - s.y, width: s.text.width, text: s.text.text, fontSize: s.text.fontSize, fontFamily: s.text.fontFamily, fontStyle: style || "normal", fill: s.text.textFill, align: s.text.align }));
-		}
+		if (s.text && (s.text.text || state.charAt(0) == "t"))
+			group.add(text = this.Text(s, s.text, state.charAt(0) == "t" ? s.typedText.typedText.substr(0, parseInt(state.substr(1), 10)) : s.text.text));
+		if (s.shape == "input" && layer == this.layer)
+			this.AddInput(s);
 		if (s.clickAction)
 		{
-			group.on(s.clickAction.doubleClickEnabled ? "dblclick dbltap" : "click tap", function () { self.DoAction(s.clickAction.action, s.clickAction.actionArg); });
+			// a click is a press and a release on the same shape, even when the layer is drawn anew between them
+			var act = function () { self.DoAction(s.clickAction.action, s.clickAction.actionArg); };
+			if (s.clickAction.doubleClickEnabled)
+				group.on("dblclick dbltap", act);
+			group.on("mousedown touchstart", function () { self.down = s.id; });
+			group.on("mouseup touchend", function () { if (self.down === s.id && !s.clickAction.doubleClickEnabled) act(); self.down = null; });
 			group.on("mouseenter", function () { document.body.style.cursor = "pointer"; });
 			group.on("mouseleave", function () { document.body.style.cursor = "default"; });
 		}
-		this.layer.add(group);
+		if (s.hover && node != null)
+		{
+			// a button takes its hover and pressed looks under the mouse (kept while the layer is drawn anew)
+			var look = function (l, hot) {
+				self.hot = hot;
+				var c = { stroke: l.strokeWidth > 0 ? l.stroke : null, strokeWidth: l.strokeWidth > 0 ? l.strokeWidth : 0 };
+				self.Fill(l.fill, c);
+				node.setAttrs(c);
+				if (text != null && l.text && l.text.text)
+					text.setAttrs(self.Text(s, l.text, l.text.text).getAttrs());
+				layer.draw();
+			};
+			group.on("mouseenter mouseup touchend", function () { look(s.hover, s.id); });
+			group.on("mouseleave", function () { look(s, null); });
+			group.on("mousedown touchstart", function () { look(s.pressed || s.hover, s.id); });
+			if (this.hot === s.id && layer == this.layer)
+				look(s.hover, s.id);
+		}
+		if (s.rollover)
+		{
+			group.on("mouseenter", function () { self.Show(s.rollover, true); });
+			group.on("mouseleave", function () { self.Show(s.rollover, false); });
+		}
+		layer.add(group);
 	},
 
 	// For the single-file video: the picture at movie time t, as a PNG data url.

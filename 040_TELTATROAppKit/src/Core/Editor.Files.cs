@@ -131,6 +131,16 @@ namespace TELTATRO.AppKit
 
 		public virtual bool Save()
 		{
+			// An embedded object's editor (its document is no file) hands its content to its owner.
+			if (mOwnerEditor != null && mCurrentUrl != null && mCurrentUrl.Scheme == "embedded")
+			{
+				if (!ValidateInput())
+				{
+					return false;
+				}
+				Saved(mCurrentUrl);
+				return true;
+			}
 			if (NeedsSaveAs() || mReadOnly)
 			{
 				return SaveAs();

@@ -565,7 +565,11 @@ namespace TELTATRO.AppKit
 
 		internal void AddSubEditor(Editor editor)
 		{
-			editor.mOwnerEditor = this;
+			// An editor opened for another editor's object (embedded shapes) keeps that owner.
+			if (editor.mOwnerEditor == null)
+			{
+				editor.mOwnerEditor = this;
+			}
 			if (!mSubEditors.Contains(editor))
 			{
 				mSubEditors.Add(editor);
@@ -1016,6 +1020,11 @@ namespace TELTATRO.AppKit
 			if (mOwnerEditor != null)
 			{
 				mOwnerEditor.RemoveSubEditor(this);
+				// An embedded object's editor is held by the root, not by its owner.
+				if (root != mOwnerEditor && root != this)
+				{
+					root.RemoveSubEditor(this);
+				}
 				Pane pane = Parent as Pane;
 				if (pane != null && pane.mDock != null)
 				{

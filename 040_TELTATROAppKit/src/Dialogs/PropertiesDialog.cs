@@ -92,7 +92,7 @@ namespace TELTATRO.AppKit
 			}
 		}
 
-		/// <summary>When set, OK runs the changes as an operation of this editor on the bag's holder.</summary>
+		/// <summary>When set, OK runs the changes as an operation of this editor (its AddPropertyBagChanges).</summary>
 		public IOperationOriginator OnAcceptOperationOriginator
 		{
 			get { return mOnAcceptOperationOriginator; }
@@ -242,13 +242,13 @@ namespace TELTATRO.AppKit
 				return;
 			if (mOnAcceptOperationOriginator != null)
 			{
-				LazyPropertyBag lazy = PropertyBag as LazyPropertyBag;
+				// The editor adds the changes that apply the bag to what it edits (its selected entries).
 				Editor editor = mOnAcceptOperationOriginator as Editor;
-				if (editor != null && lazy != null && lazy.Holder != null)
+				if (editor != null)
 				{
 					Operation op = editor.StartOperation(Text);
 					op.Originator = mOnAcceptOperationOriginator;
-					op.AddChange(new PropertyChange(lazy.Holder, NewPropertyBag));
+					editor.AddPropertyBagChanges(op, NewPropertyBag);
 					op.Run();
 				}
 				return;
