@@ -13,11 +13,12 @@ namespace TELTATRO.SoundEditorKit
         }
 
         /// <summary>
-        /// The selection is kept by reference; subclasses may change it.
+        /// The selection is kept as a copy, which later mouse edits of the view's selection leave
+        /// alone; subclasses may change it.
         /// </summary>
         public SoundEditorChange(Selection sel)
         {
-            mSelection = sel;
+            mSelection = sel.Clone();
         }
 
         #endregion Constructors

@@ -1227,9 +1227,9 @@ namespace TELTATRO.SoundEditorKit
                             }
                             else
                             {
-                                // With no selection, mCurrentFrame may be -1 here. The Playhead
-                                // case clamps it to 0.
-                                insertPos = mCurrentFrame;
+                                // With no selection, mCurrentFrame may be -1 (no playhead), which
+                                // inserts at the start, as in the Playhead case.
+                                insertPos = Math.Max(mCurrentFrame, 0);
                             }
                             break;
                         case InsertSilenceDialog.InsertionPositions.Playhead:
@@ -1416,10 +1416,9 @@ namespace TELTATRO.SoundEditorKit
             int stopPoint = DisplayRectangle.X * -1
                 + (int)grfx.VisibleClipBounds.X + (int)grfx.VisibleClipBounds.Width;
 
-            // Integer start: truncates a fractional frames-per-pixel before multiplying, e.g. 2.7
-            // becomes 2, so pixel 100 starts at frame 200 while PointToFrame maps it to 270. Also
-            // leaves out mOffsetInSamples, which stopSamples adds.
-            int framesPos = i * (int)mFramesPerPixel;
+            // Pixel i starts at frame i * fpp, as PointToFrame maps it. Leaves out
+            // mOffsetInSamples, which stopSamples adds.
+            int framesPos = (int)(i * mFramesPerPixel);
             int stopSamples = (int)(stopPoint * (mFramesPerPixel) + mOffsetInSamples);
             stopSamples = Math.Min(stopSamples, mSoundFile.WaveFile.NumFrames);
             // Turns the view position back into a client x, because painting happens in client
@@ -1525,9 +1524,8 @@ namespace TELTATRO.SoundEditorKit
                 prevLinePointX = clientRectX;
                 prevLinePointY = negativeY;
                 clientRectX++;
-                // Steps at least one frame per column even when frames-per-pixel is below 1, so
-                // the loop always moves forward.
-                framesPos += Math.Max((int)mFramesPerPixel, 1);
+                // The next column starts at its own first frame, at least one frame on.
+                framesPos = Math.Max(framesPos + 1, (int)(++i * mFramesPerPixel));
             }
         }
 

@@ -1776,7 +1776,7 @@ $(document).ready(function(){
 
 			// Every sound is converted to 44.1 kHz stereo so SoX can mix the intermediates, since
 			// SoX mixing needs a matching rate and channel count.
-			string arguments = "-i \"" + url.ToFileSystemPath() + "\" -ar 44100 -ac 2 -y \"" + destUrl.ToFileSystemPath();
+			string arguments = "-i \"" + url.ToFileSystemPath() + "\" -ar 44100 -ac 2 -y \"" + destUrl.ToFileSystemPath() + "\"";
 			FFMPEGProcess.Run(arguments);
 
 			return destUrl;

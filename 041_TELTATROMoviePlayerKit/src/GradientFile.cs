@@ -135,7 +135,8 @@ namespace TELTATRO.MoviePlayerKit
 			}
 			if (path.TryGetAt(0) != "attribute")
 				return false;
-			result = Shape.GetAttr(mRoot, path.Last, null) ?? defValue;
+			// An attribute not set shows what the gradient is drawn with (GradientAngle 90 …).
+			result = Shape.GetAttr(mRoot, path.Last, null) ?? GetDefaultValue(path.Last) ?? defValue;
 			return true;
 		}
 
@@ -189,12 +190,12 @@ namespace TELTATRO.MoviePlayerKit
 				float angle;
 				switch (type)
 				{
-					case BackgroundType.LeftToRight: case BackgroundType.Horizontal: case BackgroundType.HorizontalLRtoRL: angle = 0; break;
-					case BackgroundType.RightToLeft: case BackgroundType.Horizontal2: case BackgroundType.HorizontalRLtoLR: angle = 180; break;
-					case BackgroundType.BottomToTop: case BackgroundType.Vertical2: case BackgroundType.VerticalBTtoTB: angle = 270; break;
-					case BackgroundType.TopLeftToBottomRight: case BackgroundType.Diagonal: angle = 45; break;
-					case BackgroundType.BottomLeftToTopRight: case BackgroundType.Diagonal2: angle = 315; break;
-					case BackgroundType.TopToBottom: case BackgroundType.Vertical: case BackgroundType.VerticalTBtoBT: case BackgroundType.Linear: angle = 90; break;
+					case BackgroundType.LeftToRight: case BackgroundType.HorizontalLRtoRL: angle = 0; break;
+					case BackgroundType.RightToLeft: case BackgroundType.HorizontalRLtoLR: angle = 180; break;
+					case BackgroundType.BottomToTop: case BackgroundType.VerticalBTtoTB: angle = 270; break;
+					case BackgroundType.TopLeftToBottomRight: angle = 45; break;
+					case BackgroundType.BottomLeftToTopRight: angle = 315; break;
+					case BackgroundType.TopToBottom: case BackgroundType.VerticalTBtoBT: case BackgroundType.Linear: angle = 90; break;
 					default: return null;
 				}
 				angle = Shape.GetFloat(attrs, "GradientAngle", angle);

@@ -389,7 +389,7 @@ namespace TELTATRO.MoviePlayerKit
 		List<PointF> FlatPoints(List<float> at)
 		{
 			List<PointF> pts = new List<PointF>();
-			using (GraphicsPath flat = (GraphicsPath)GraphicsPath.Clone())
+			using (GraphicsPath flat = CreateLinePath() ?? (GraphicsPath)GraphicsPath.Clone())
 			{
 				flat.Flatten();
 				if (flat.PointCount > 0)
@@ -591,6 +591,43 @@ namespace TELTATRO.MoviePlayerKit
 	{
 		public ArrowShape(XmlNode src) : base(src) { }
 		protected override bool IsClosed { get { return false; } }
+
+		/// <summary>
+		/// The line there and back (so that closing its figure adds nothing), then its heads: the
+		/// compilers draw an arrow from this outline alone. Hit tests take the heads in too.
+		/// </summary>
+		protected override void AddOutline(GraphicsPath path, RectangleF r)
+		{
+			PointF[] p = DrawnPoints.ToArray();
+			if (p.Length < 2)
+				return;
+			PointF[] back = p.Reverse().ToArray();
+			if (IsCurve)
+			{
+				path.AddCurve(p);
+				path.AddCurve(back);
+			}
+			else
+				path.AddLines(p.Concat(back.Skip(1)).ToArray());
+			foreach (ArrowHead h in ArrowHeads.Concat(ArrowTails))
+				using (GraphicsPath hp = h.GraphicsPath)
+					path.AddPath(hp, false);
+		}
+
+		/// <summary>The editor strokes the line alone and fills the heads in their own colour.</summary>
+		protected override GraphicsPath CreateLinePath()
+		{
+			GraphicsPath line = new GraphicsPath();
+			RectangleF r = DefiningRectangle;
+			base.AddOutline(line, r);
+			if (Rotation != 0)
+				using (Matrix m = new Matrix())
+				{
+					m.RotateAt(Rotation, new PointF(r.X + r.Width / 2, r.Y + r.Height / 2));
+					line.Transform(m);
+				}
+			return line;
+		}
 
 		public override ArrowHeadCollection ArrowHeads
 		{

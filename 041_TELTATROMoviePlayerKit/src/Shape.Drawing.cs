@@ -628,11 +628,11 @@ namespace TELTATRO.MoviePlayerKit
 			return block;
 		}
 
-		/// <summary>Plain text as a XAML TextBlock in the state's font.</summary>
+		/// <summary>Plain text as a XAML TextBlock in the state's font (empty for an empty input box, which the viewer types into).</summary>
 		public XamlXmlNodeWrapper TryAddTextToXaml(XamlXmlNodeWrapper canvas, CellState state)
 		{
-			string text = DisplayText;
-			if (string.IsNullOrEmpty(text))
+			string text = DisplayText ?? "";
+			if (text.Length == 0 && !(this is InputBoxShape))
 				return null;
 			Style st = Style;
 			XamlXmlNodeWrapper block = canvas.AddChild("TextBlock");

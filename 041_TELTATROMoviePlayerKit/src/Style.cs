@@ -9,12 +9,14 @@ using TELTATRO.CssKit;
 
 namespace TELTATRO.MoviePlayerKit
 {
+	/// <summary>The fill kinds; SolidColor, Vertical, Horizontal, Diagonal (and the …2 reverse kinds) are other names of the kinds they alias.</summary>
 	public enum BackgroundType
 	{
-		None, Solid, SolidColor, TopToBottom, BottomToTop, LeftToRight, RightToLeft, TopLeftToBottomRight, BottomLeftToTopRight,
-		Diagonal, Diagonal2, Horizontal, Horizontal2, HorizontalLRtoRL, HorizontalRLtoLR, Vertical, Vertical2,
-		VerticalBTtoTB, VerticalTBtoBT, RadialLRtoUL, RadialULtoLR, Path, Hatch, Texture, SystemTexture,
-		Linear	// a linear gradient along GradientAngle (the gradient editor's type)
+		None, Solid, TopToBottom, BottomToTop, LeftToRight, RightToLeft, TopLeftToBottomRight, BottomLeftToTopRight,
+		HorizontalLRtoRL, HorizontalRLtoLR, VerticalBTtoTB, VerticalTBtoBT, RadialLRtoUL, RadialULtoLR, Path, Hatch, Texture, SystemTexture,
+		Linear,	// a linear gradient along GradientAngle (the gradient editor's type)
+		SolidColor = Solid, Vertical = TopToBottom, Vertical2 = BottomToTop, Horizontal = LeftToRight, Horizontal2 = RightToLeft,
+		Diagonal = TopLeftToBottomRight, Diagonal2 = BottomLeftToTopRight
 	}
 
 	/// <summary>
@@ -138,7 +140,8 @@ namespace TELTATRO.MoviePlayerKit
 		}
 
 		public BackgroundType BackgroundType { get { return ParseBackgroundType(Get("BackgroundType"), BackgroundType.Solid); } }
-		public Color BackgroundColor { get { return GetC("BackgroundColor", Color.White); } set { Shape.SetAttr(Source, "BackgroundColor", Dialog.FormatColor(value)); } }
+		// With neither type nor colour set (or a fill of None) the colour is transparent, as the editor draws no fill.
+		public Color BackgroundColor { get { return GetC("BackgroundColor", Get("BackgroundType") == null || BackgroundType == BackgroundType.None ? Color.Transparent : Color.White); } set { Shape.SetAttr(Source, "BackgroundColor", Dialog.FormatColor(value)); } }
 		public Color BackgroundColorAlt { get { return GetC("BackgroundColorAlt", BackgroundColor); } }
 		public BackgroundType HoverBackgroundType { get { return ParseBackgroundType(Get(State("Hover", "BackgroundType")), BackgroundType); } }
 		public Color HoverBackgroundColor { get { return GetC(State("Hover", "BackgroundColor"), BackgroundColor); } }
@@ -154,9 +157,6 @@ namespace TELTATRO.MoviePlayerKit
 		{
 			get
 			{
-				string t = Get("BackgroundType");
-				if (t == null && Get("BackgroundColor") == null)
-					return false;
 				return BackgroundType != BackgroundType.None && BackgroundColor.A != 0;
 			}
 		}
@@ -186,7 +186,7 @@ namespace TELTATRO.MoviePlayerKit
 					TextureBrush tb = new TextureBrush(texture, Enum.TryParse(Get("BackgroundTextureWrapMode") ?? "", true, out wm) ? wm : WrapMode.Tile);
 					tb.TranslateTransform(r.X, r.Y);
 					return tb;
-				case BackgroundType.Solid: case BackgroundType.SolidColor:
+				case BackgroundType.Solid:
 					return new SolidBrush(c1);
 				default:
 					return GradientFile.CreateBrush(Source, r, type, c1, c2) ?? new SolidBrush(c1);

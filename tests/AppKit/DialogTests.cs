@@ -164,6 +164,73 @@ namespace Tests
 			}
 		}
 
+		private class GridPage : Dialog
+		{
+			public DataGridView mGrid = new DataGridView();
+			public int Changes;
+
+			public GridPage()
+			{
+				mGrid.Name = "mGrid";
+				mGrid.Columns.Add("A", "A");
+				mGrid.Rows.Add("x");
+				mGrid.Rows.Add("y");
+				Controls.Add(mGrid);
+			}
+
+			protected override void OnSelectedIndexChanged(Control c)
+			{
+				Changes++;
+				base.OnSelectedIndexChanged(c);
+			}
+		}
+
+		// Closing a dialog is no user change: a grid that clears its selection as it is disposed
+		// (Mono) reaches no page that is already disposed.
+		[Fact]
+		public void ClosingADialogRaisesNoChanges()
+		{
+			GridPage page = new GridPage();
+			PropertiesDialog dialog = new PropertiesDialog();
+			dialog.AddPage(page, "Grid");
+			dialog.Show();
+			System.Windows.Forms.Application.DoEvents();
+			page.mGrid.Rows[1].Selected = true;
+			int changes = page.Changes;
+			Assert.True(changes > 0);
+			dialog.Dispose();
+			Assert.Equal(changes, page.Changes);
+		}
+
+		// A row added from code comes with its values: a page's own SelectionChanged handler (the
+		// first row becomes current, so the save results open the first saved picture) reads them.
+		[Fact]
+		public void AddedRowsComeWithTheirValues()
+		{
+			using (Dialog dialog = new Dialog())
+			{
+				DataGridView grid = new DataGridView();
+				grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+				grid.AllowUserToAddRows = false;
+				grid.Columns.Add("Name", "Name");
+				dialog.Controls.Add(grid);
+				dialog.Show();
+				List<object> seen = new List<object>();
+				grid.SelectionChanged += delegate
+				{
+					if (grid.SelectedRows.Count > 0)
+						seen.Add(grid.SelectedRows[0].Cells[0].Value);
+				};
+				dialog.AddRow(grid, "First");
+				dialog.AddRow(grid, "Second");
+				Assert.Equal(2, grid.Rows.Count);
+				Assert.Equal("Second", grid.Rows[1].Cells[0].Value);
+				Assert.Equal("First", seen[0]);
+				Assert.DoesNotContain(null, seen);
+				dialog.Close();
+			}
+		}
+
 		private class NameDialog : Dialog
 		{
 			public TextBox mName = new TextBox();

@@ -423,6 +423,28 @@ namespace Tests
 
 		// Cropping records the crop on the picture and shifts the shapes by what was cut off on
 		// the left and top, except along a side they are anchored to; undo restores all.
+		// The connector page (B4Author edition) shows a line's jumping setting and keeps the
+		// user's change.
+		[Fact]
+		public void ConnectionsPageEditsJumping()
+		{
+			Shape line = Shape.CreateShape("<Shape Type=\"Polyline\" Coordinates=\"0,0,50,50\" EnableJumping=\"true\"/>");
+			using (PropertiesDialog dialog = new PropertiesDialog())
+			{
+				ConnectionsDialogPage page = new ConnectionsDialogPage();
+				dialog.PropertyBag = new LazyPropertyBag(new Selection(line));
+				dialog.AddPage(page);
+				dialog.Show();
+				System.Windows.Forms.Application.DoEvents();
+				ComboBox jumping = (ComboBox)page.Controls.Find("sync_ndattribute_EnableJumping", true)[0];
+				Assert.Equal("Yes", jumping.Text);
+				jumping.SelectedIndex = jumping.FindStringExact("No");
+				Assert.True(dialog.TryAcceptInput());
+				Assert.Equal("false", dialog.NewPropertyBag.GetString(new PropertyPath("ndattribute", "EnableJumping")));
+				dialog.Close();
+			}
+		}
+
 		[Fact]
 		public void CropShiftsUnanchoredShapes()
 		{

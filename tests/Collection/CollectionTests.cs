@@ -204,5 +204,93 @@ namespace Tests
 				Assert.Equal("Anfang", ((XmlElement)saved.SelectSingleNode("//Class[@Name='First']")).GetAttribute("ToolTip"));
 			}
 		}
+
+		// The skin editor run from a page (modal): its pages take input (Mono disables the forms
+		// in it) and its tabs show below its tool strip.
+		[Fact]
+		public void ModalSkinEditorPagesAreUsable()
+		{
+			MimicSkinFile skin = new MimicSkinFile(MimicProject.SharedTemporaryProject);
+			skin.LoadXml("<MimicSkin ToolbarAtBottom=\"false\"/>");
+			bool enabled = false, clear = false;
+			using (MimicSkinEditor editor = new MimicSkinEditor())
+			using (Timer timer = new Timer())
+			{
+				editor.SkinFile = skin;
+				timer.Interval = 50;
+				timer.Tick += delegate
+				{
+					if (!editor.Visible)
+						return;
+					timer.Stop();
+					enabled = editor.PropertiesDialog.FindPageOfType(typeof(AppearanceDialogPage)).Enabled;
+					clear = editor.PropertiesDialog.Top >= editor.EditorBody.Controls.OfType<ToolStripPanel>().Single(p => p.Dock == DockStyle.Top).Bottom;
+					editor.DialogResult = DialogResult.OK;
+				};
+				timer.Start();
+				Assert.Equal(DialogResult.OK, TELTATRO.AppKit.Application.Shared.RunModalEditor(editor, null));
+			}
+			Assert.True(enabled);
+			Assert.True(clear);
+		}
+
+		// A toolbar button moved on the skin editor's Toolbar page is one step: undo gives the
+		// list back whole (the page's refilled list makes no changes of its own).
+		[Fact]
+		public void SkinEditorUndoesAToolbarButtonMove()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				string file = dir.Write("Blue.miskn", "<MimicSkin><ToolbarTop Buttons=\"First|Back|Last\" EnableCustomLayout=\"true\"/></MimicSkin>");
+				using (MimicSkinEditor editor = new MimicSkinEditor())
+				{
+					editor.Init();
+					editor.StartUpUrl = new Url(file);
+					editor.Run();
+					editor.Show();
+					editor.PropertiesDialog.SelectPage("ToolbarTop");
+					Dialog page = editor.PropertiesDialog.FindPageOfType(typeof(ToolbarDialogPage));
+					DataGridView buttons = (DataGridView)page.Controls.Find("mButtons", true).Single();
+					buttons.ClearSelection();
+					buttons.Rows[0].Selected = true;
+					typeof(ToolbarDialogPage).GetMethod("MoveDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(page, null);
+					Assert.Equal("Back|First|Last", editor.SkinFile.Root["ToolbarTop"].GetAttribute("Buttons"));
+					editor.OperationManager.Undo();
+					Assert.Equal("First|Back|Last", editor.SkinFile.Root["ToolbarTop"].GetAttribute("Buttons"));
+				}
+			}
+		}
+
+		// A user language skin made from the English template offers the toolbar items' texts to
+		// translate; saved, it is listed once (the copy kept of it before the save is no language
+		// skin of the user's: once removed, it must not come back).
+		[Fact]
+		public void UserLanguageSkinTranslatesATooltipAndIsListedOnce()
+		{
+			string code = "x" + System.Guid.NewGuid().ToString("N").Substring(0, 8);
+			IUrl url = MimicProject.GetCustomLanguageSkinUrl(code);
+			System.IO.Directory.CreateDirectory(url.ToFolder().ToFileSystemPath());
+			System.IO.File.WriteAllText(url.ToFileSystemPath(), "<Stylesheet/>");
+			try
+			{
+				for (int save = 0; save < 2; save++)
+					using (Editor editor = MimicLanguageSkinEditor.CreateEditor(url))
+					{
+						Assert.True(editor.Open(url));
+						DataGridView table = editor.EditorBody.Controls.OfType<DataGridView>().Single();
+						table.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == "Home" && (string)r.Cells[2].Value == "Tooltip").Cells[3].Value = "Anfang" + save;
+						Assert.True(editor.Save());
+					}
+				XmlDocument saved = new XmlDocument();
+				saved.Load(url.ToFileSystemPath());
+				Assert.Equal("Anfang1", ((XmlElement)saved.SelectSingleNode("//Class[@Name='Home']")).GetAttribute("Tooltip"));
+				Assert.Single(MimicProject.GetLangaugeSkins().Cast<IUrl>().Where(u => u.Name == code + ".milng"));
+			}
+			finally
+			{
+				foreach (string f in System.IO.Directory.GetFiles(Url.UserApplicationDataPath.ToFileSystemPath(), code + ".milng", System.IO.SearchOption.AllDirectories))
+					System.IO.File.Delete(f);
+			}
+		}
 	}
 }

@@ -101,6 +101,61 @@ namespace Tests
 			Assert.Contains("f.transitionEffect", page);
 		}
 
+		// Silverlight's frame: an empty input box keeps the TextBlock its script colours, a solid
+		// fill is a plain colour, and the trial banner (no fill given) leaves the frame unwashed.
+		[Fact]
+		public void SilverlightFrameKeepsInputBoxesAndPlainFills()
+		{
+			string movie = Movie("Name=\"One\"><Shapes><Shapes>" +
+				"<Shape Type=\"InputBox\" X=\"20\" Y=\"40\" Width=\"150\" Height=\"24\" InputCorrectEntries=\"mimic\"/>" +
+				"<Shape Type=\"Rectangle\" X=\"20\" Y=\"100\" Width=\"80\" Height=\"40\" BackgroundType=\"SolidColor\" BackgroundColor=\"#ff0000\"/></Shapes></Shapes>");
+			Compile(movie, "silverlight");
+			string frame = File.ReadAllText(F("M.mimovf/Output/silverlight/M.mcmvf/Data/Js/Frame_1.js")).Replace("\\\"", "\"");
+			Assert.Contains("<TextBlock Text=\"\"", frame.Replace("\\u003c", "<"));
+			Assert.Contains("Fill=\"#FFFF0000\"", frame);
+			Assert.DoesNotContain("GradientStop Color=\"#FFFFFFFF\"", frame);
+		}
+
+		// The html5 page plays the shapes' in, out and over-time animations, draws the frame's
+		// border, and a cursor's sound goes into the movie's sound track.
+		[Fact]
+		public void Html5PagePlaysAnimationsBorderAndShapeSounds()
+		{
+			string movie = Movie("Name=\"One\" Border=\"groove\" BorderWidth=\"8\"><Shapes><Shapes>" +
+				"<Shape Type=\"Rectangle\" X=\"20\" Y=\"40\" Width=\"120\" Height=\"40\" InAnimation=\"Fade(Duration=1)\" OutAnimation=\"Reveal(Direction=LeftToRight;Duration=1)\" Animation=\"Shake(DeltaX=6;Duration=0.1)\"/>" +
+				"<Shape Type=\"Cursor\" X=\"150\" Y=\"200\" EnableSoundEffect=\"true\" SoundEffect=\"" + Sound() + "\"/></Shapes></Shapes>");
+			Compile(movie, "html5");
+			string folder = F("M.mimovf/Output/html5/M.mcmvf");
+			string script = File.ReadAllText(Path.Combine(folder, "scripts/M.js")), page = File.ReadAllText(Path.Combine(folder, "M.htm"));
+			Assert.Contains("inAnim: {effect: \"fade\"", script);
+			Assert.Contains("outAnim: {effect: \"reveal\", direction: \"wiperight\"", script);
+			Assert.Contains("animation: {effect: \"shake\"", script);
+			Assert.Contains("strokeType: \"groove\"", script);
+			foreach (string key in new[] { "inAnim", "outAnim", "animation", "strokeType", "xAlpha", "data3" })
+				Assert.Contains("." + key, page);
+			// the track has sound only from the cursor
+			string track = File.ReadAllText(Path.Combine(folder, "videos/M/interactive/M.webm"), System.Text.Encoding.ASCII);
+			Assert.True(track.Contains("A_OPUS") || track.Contains("A_VORBIS"), "the track has no sound");
+		}
+
+		// A short tone as a wave file.
+		string Sound()
+		{
+			string file = F("tone.wav");
+			short[] samples = new short[8000];
+			for (int i = 0; i < samples.Length; i++)
+				samples[i] = (short)(8000 * Math.Sin(i * 2 * Math.PI * 440 / 8000));
+			using (BinaryWriter w = new BinaryWriter(File.Create(file)))
+			{
+				w.Write("RIFF".ToCharArray()); w.Write(36 + samples.Length * 2); w.Write("WAVEfmt ".ToCharArray());
+				w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+				w.Write("data".ToCharArray()); w.Write(samples.Length * 2);
+				foreach (short v in samples)
+					w.Write(v);
+			}
+			return file;
+		}
+
 		// The player's movie file keeps the picture in tiles at full size: the compression factor
 		// (16, kept to tiles of 100 pixels or more) splits the picture three times across and down,
 		// it does not shrink it; equal tiles (the stripes' three columns) are stored once.

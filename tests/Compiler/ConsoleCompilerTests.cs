@@ -180,6 +180,29 @@ namespace Tests
 			loaded.Dispose();
 		}
 
+		// The publishing log lists the destinations the last upload went to (its grid makes its
+		// column while the dialog initializes).
+		[Fact]
+		public void PublishingLogListsTheDestinations()
+		{
+			MimicProject loaded = new MimicProject();
+			loaded.Load(new Url(Collection()));
+			MimicUploadLogFile log = loaded.GetEmptyUploadLog();
+			log.SetFiles("Site", new UrlList(), new UrlList());
+			log.Save();
+			using (PublishingLogDialog dialog = new PublishingLogDialog())
+			{
+				dialog.LogFile = log;
+				dialog.Publisher = new TargetPublisher(null, loaded, "html5");
+				dialog.Caller = this;
+				dialog.Show();
+				System.Windows.Forms.DataGridView servers = (System.Windows.Forms.DataGridView)dialog.Controls.Find("mServers", true)[0];
+				Assert.Equal(new object[] { "Site" }, servers.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Select(r => r.Cells[0].Value));
+				dialog.Close();
+			}
+			loaded.Dispose();
+		}
+
 		// A shape shown the whole frame with an effect only the drawing shows (an inner shadow) is
 		// drawn into the frame's picture and left out of the script's vector shapes (the movie's
 		// OutputType decides what is prerendered).

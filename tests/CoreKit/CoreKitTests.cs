@@ -313,8 +313,8 @@ namespace Tests
 			}
 			finally
 			{
-				using (Microsoft.Win32.RegistryKey vendor = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\TorbeTra Software\\" + GlobalVariables.ProgramTitle, true))
-					vendor.DeleteSubKeyTree(name);
+				// (opening the program's own key and closing it would, under Mono, close Registry.Shared's handle too)
+				Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree("Software\\TorbeTra Software\\" + GlobalVariables.ProgramTitle + "\\" + name);
 			}
 		}
 	}

@@ -18,6 +18,32 @@ namespace Tests
 			return doc.DocumentElement.FirstChild;
 		}
 
+		// The dialog pages' kinds: iattribute (a button's action, a frame's transition) is the
+		// shape's own value or the nearest enclosing element's, nattribute only its own; both are
+		// written to the shape. A selection's PrimaryShapeOuterXml is its primary shape's, also
+		// when the shapes differ (the animation preview of a mixed selection).
+		[Fact]
+		public void DialogPathKindsReadAndWriteTheShape()
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<MimicMovie Transition=\"fade\"><Frames><Frame><Shapes><Shapes><Shape Type=\"Button\" Action=\"next\"/><Shape Type=\"Oval\"/></Shapes></Shapes></Frame></Frames></MimicMovie>");
+			XmlNode frame = doc.SelectSingleNode("//Frame");
+			XmlNodeList nodes = frame.SelectNodes(".//Shape");
+			Shape button = Shape.CreateShape(nodes[0]);
+			Assert.Equal("next", button.TryGetProperty(new PropertyPath("iattribute", "Action"), null));
+			button.SetProperty(new PropertyPath("iattribute", "Action"), "prev");
+			Assert.Equal("prev", nodes[0].Attributes["Action"].Value);
+			MovieAlterEgoShape alter = new MovieAlterEgoShape(frame);
+			Assert.Equal("fade", alter.TryGetProperty(new PropertyPath("iattribute", "Transition"), null));
+			Assert.Null(alter.TryGetProperty(new PropertyPath("nattribute", "Transition"), null));
+			alter.SetProperty(new PropertyPath("nattribute", "Transition"), "wipe");
+			Assert.Equal("wipe", frame.Attributes["Transition"].Value);
+
+			Selection both = new Selection(button);
+			both.Add(Shape.CreateShape(nodes[1]));
+			Assert.Equal(both.PrimaryShape.XmlSource.OuterXml, both.TryGetProperty(new PropertyPath("prop", "PrimaryShapeOuterXml"), null));
+		}
+
 		// A kind's SetDefaults fills only what the node lacks, and CreateShape picks the kind by Type.
 		[Fact]
 		public void BubbleDefaultsAndKind()

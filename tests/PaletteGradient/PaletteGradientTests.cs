@@ -408,5 +408,99 @@ namespace Tests
 				Directory.Delete(folder, true);
 			}
 		}
+
+		// The palette viewer's list of palettes shows the palette opened, also one it did not
+		// list before (a palette opened from a file or just made).
+		[Fact]
+		public void PaletteListShowsTheOpenedPalette()
+		{
+			string folder = NewFolder();
+			try
+			{
+				using (PaletteViewer viewer = new PaletteViewer())
+				{
+					viewer.Init();
+					viewer.Run();
+					System.Windows.Forms.ToolStripComboBox list = Strips(viewer).SelectMany(t => t.Items.OfType<System.Windows.Forms.ToolStripComboBox>()).Single();
+					CommandRouter.UpdateUI(list.Owner);
+					Assert.True(viewer.Open(new Url(WritePalette(folder, "A"))));
+					CommandRouter.UpdateUI(list.Owner);
+					Assert.Equal("Test", list.Text);
+				}
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		class PaletteHost : MdiEditor
+		{
+			public PaletteController Palettes;
+
+			public PaletteHost()
+			{
+				Palettes = new PaletteController(this);
+				ResponderControllers.Add(Palettes);
+			}
+		}
+
+		// A palette file opened in the main window (as 026 does) opens in the Palettes pane.
+		[Fact]
+		public void PaletteOpensInThePaneOfTheMainWindow()
+		{
+			string folder = NewFolder();
+			try
+			{
+				using (PaletteHost host = new PaletteHost())
+				{
+					host.Init();
+					host.Run();
+					Assert.True(host.Palettes.Open(new Url(WritePalette(folder, "A", "B"))));
+					PaletteViewer viewer = (PaletteViewer)host.PaneDock.FindPane("PaletteViewer").View;
+					Assert.Equal("A,B", Names(viewer.PaletteView));
+				}
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		static IEnumerable<System.Windows.Forms.ToolStrip> Strips(System.Windows.Forms.Control c)
+		{
+			foreach (System.Windows.Forms.Control child in c.Controls)
+			{
+				if (child is System.Windows.Forms.ToolStrip)
+					yield return (System.Windows.Forms.ToolStrip)child;
+				foreach (System.Windows.Forms.ToolStrip strip in Strips(child))
+					yield return strip;
+			}
+		}
+
+		// A gradient's settings it does not set show as what it is drawn with (a linear gradient
+		// at 90 degrees), and the stop's position field shows its number.
+		[Fact]
+		public void GradientEditorShowsTheSettingsInForce()
+		{
+			string folder = NewFolder();
+			try
+			{
+				string path = Path.Combine(folder, "Plain.mcgrad");
+				File.WriteAllText(path, "<Gradient BackgroundType=\"Linear\" GradientBlend=\"Color\" GradientColors=\"0%:Red:0;50%:Lime:0.5;100%:Blue:1\"/>");
+				TELTATRO.GradientEditorKit.GradientEditor editor = new TELTATRO.GradientEditorKit.GradientEditor();
+				editor.PreInitAsComponent();
+				editor.Init();
+				editor.StartUpUrl = new Url(path);
+				editor.Run();
+				Dialog basic = editor.PropertiesDialog.FindPageOfType(typeof(TELTATRO.GradientEditorKit.GradientBasicDialogPage));
+				Assert.Equal(90m, ((System.Windows.Forms.NumericUpDown)Find(basic, "sync_attribute_GradientAngle")).Value);
+				Assert.True(Find(basic, "mColorPositionField").Controls.OfType<System.Windows.Forms.NumericUpDown>().Single().Width > 0);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
 	}
 }

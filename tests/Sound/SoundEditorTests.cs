@@ -1,6 +1,10 @@
 using System;
+using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 using TELTATRO.AppKit;
+using TELTATRO.CoreKit;
+using TELTATRO.SoundEditorApi;
 using TELTATRO.SoundEditorKit;
 using TELTATRO.SoundKit;
 using Xunit;
@@ -40,6 +44,11 @@ namespace Tests
 			public void Wheel(int delta)
 			{
 				OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, 0, 0, delta));
+			}
+
+			public void PaintTo(Graphics g)
+			{
+				OnPaint(new PaintEventArgs(g, new Rectangle(Point.Empty, Size)));
 			}
 		}
 
@@ -165,6 +174,103 @@ namespace Tests
 			Run(view, new AdjustVolumeSoundEditorChange(new Selection(0, 9), view.SoundFile, 100, true, false, 2f, 10));
 			Assert.Equal(32767, Samples(view)[9]);
 			Assert.Equal(ramp[10] * 2, Samples(view)[10]);
+		}
+
+		[Fact]
+		public void ZoomedInViewDrawsTheFramesUnderEachPixel()
+		{
+			// Loud frames up to 430, silence after; at 4300 % a pixel holds 2.3 frames.
+			short[] s = new short[20000];
+			for (int i = 0; i < 430; i++)
+			{
+				s[i] = (short)(i % 2 == 0 ? 20000 : -20000);
+			}
+			View view = Open(s);
+			for (int i = 0; i < 42; i++)
+			{
+				view.Wheel(120);
+			}
+			int edge = (int)(430 / view.FramesPerPixel);
+			using (Bitmap b = new Bitmap(view.Width, view.Height))
+			{
+				using (Graphics g = Graphics.FromImage(b))
+				{
+					g.Clear(Color.White);
+					view.PaintTo(g);
+				}
+				int y = b.Height * 5 / 8;
+				Assert.NotEqual(Color.White.ToArgb(), b.GetPixel(edge - 20, y).ToArgb());
+				Assert.Equal(Color.White.ToArgb(), b.GetPixel(edge + 5, y).ToArgb());
+			}
+		}
+
+		[Fact]
+		public void UndoAndRedoKeepTheirRangeWhenTheSelectionIsDraggedAfterwards()
+		{
+			// Dragging an edge of the selection changes its range in place.
+			short[] ramp = Ramp(100);
+			View view = Open(ramp);
+			view.SetSelection(new Selection(10, 19));
+			Run(view, new AdjustVolumeSoundEditorChange(view.Selection, view.SoundFile, 200, false, false, 2f, 10));
+			view.Selection.PrimaryRange.EndSample = 49;
+			mManager.Undo();
+			Assert.Equal(ramp, Samples(view));
+
+			view.SetSelection(new Selection(10, 19));
+			view.Delete();
+			mManager.Undo();
+			view.Selection.PrimaryRange.EndSample = 49;
+			mManager.Redo();
+			Assert.Equal(90, view.SoundFile.WaveFile.NumFrames);
+			mManager.Undo();
+			Assert.Equal(ramp, Samples(view));
+		}
+
+		[Fact]
+		public void PasteFromASoundOfAnotherFormatSelectsAndUndoesTheFramesInserted()
+		{
+			View source = new View();
+			source.Manager = mManager;
+			source.Open(new SoundFile(SoundTests.MakeWav(16000, 2, SoundTests.Sine(16000, 2, 400, 500, 8000))));
+			source.SetSelection(new Selection(0, 199));
+			source.CutToPasteboard();
+
+			short[] ramp = Ramp(100);
+			View target = Open(ramp);
+			target.SetSelection(new Selection(50));
+			target.Paste();
+			int inserted = target.SoundFile.WaveFile.NumFrames - 100;
+			Assert.InRange(inserted, 99, 101);
+			Assert.Equal(50 + inserted - 1, target.Selection.PrimaryRange.NormalizedEnd);
+			mManager.Undo();
+			Assert.Equal(ramp, Samples(target));
+		}
+
+		[Fact]
+		public void CommandsOfTheShownEditorReachItsSoundView()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "sound-" + Guid.NewGuid().ToString("N") + ".wav");
+			File.WriteAllBytes(path, SoundTests.MakeWav(8000, 1, Ramp(8000)));
+			try
+			{
+				using (SoundEditor editor = new SoundEditor())
+				{
+					editor.StartUpUrl = new Url(path);
+					editor.Init();
+					editor.Run();
+					editor.Show();
+					System.Windows.Forms.Application.DoEvents();
+					CommandContext cc = new CommandContext(new LabelDurationCommand(), null, null, true);
+					Assert.True(CommandRouter.Route(editor, cc));
+					Assert.IsType<SoundView>(cc.Handler);
+					Assert.Equal("Duration: 0:01.00", cc.Caption);
+					editor.Close();
+				}
+			}
+			finally
+			{
+				File.Delete(path);
+			}
 		}
 	}
 }

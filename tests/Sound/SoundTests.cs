@@ -110,6 +110,9 @@ namespace Tests
 			Url saved = new Url(Path.Combine(mFolder, "out.wav"));
 			sound.Save(saved);
 			Assert.Equal(original, File.ReadAllBytes(saved.ToFileSystemPath()));
+
+			// A file that is no WAVE file fails to load (the editor reports it).
+			Assert.ThrowsAny<Exception>(() => new SoundFile().Load(Write("text.wav", System.Text.Encoding.ASCII.GetBytes("no wave file"))));
 		}
 
 		[Fact]

@@ -21,10 +21,12 @@ var Movie = {
 	layer: null,
 	images: {},
 	timer: null,
+	ticker: null,	// moves the animated shapes on
 	shownFrame: 0,
 	back: null,	// the layer with the frame a transition leaves, under the new one
 	inputs: {},	// the input boxes' <input> elements, by frame:id
 	shown: {},	// callouts shown by the viewer (rollover, hint, success, failure), by id
+	shownAt: {},	// when each was shown (ms of the clock), for its in and out animations
 	hot: null,	// the id of the button under the mouse
 	down: null,	// the id of the shape pressed
 
@@ -57,6 +59,11 @@ var Movie = {
 		{
 			this.layer = new Kinetic.Layer();
 			stage.add(this.layer);
+		}
+		if (this.ticker == null)
+		{
+			var self = this;
+			this.ticker = setInterval(function () { self.Tick(); }, 40);
 		}
 		this.video = document.getElementById("movie_media");
 		if (this.video != null && this.video.getElementsByTagName("source").length == 0)
@@ -218,6 +225,7 @@ var Movie = {
 		if (n != this.frameIndex)
 		{
 			this.shown = {};
+			this.shownAt = {};
 			this.hot = null;
 		}
 		this.time = t;
@@ -246,6 +254,7 @@ var Movie = {
 	Draw: function (layer, n, local) {
 		var shapes = MovieShapes["frame" + n] || [];
 		layer.destroyChildren();
+		layer.animated = [];
 		if (layer == this.layer)
 			$.each(this.inputs, function (k, input) { input.shown = false; });
 		for (var i = 0; i < shapes.length; i++)
@@ -253,6 +262,88 @@ var Movie = {
 			var state = this.State(shapes[i], local);
 			if (state != "")
 				this.AddShape(layer, shapes[i], state);
+		}
+		this.Animate(layer, local);
+	},
+
+	// Moves the shapes that play animations on to the clock, while any shows.
+	Tick: function () {
+		if (this.layer != null && this.layer.animated && this.layer.animated.length > 0)
+		{
+			this.Animate(this.layer, this.time - this.FrameStart(this.frameIndex));
+			this.layer.draw();
+		}
+	},
+
+	// A shape's in and out animations (fade; reveal, a wipe across it in its direction) run from
+	// its start and up to its end, its move (to xTo, yTo) over its time; a shake swings it by
+	// xAlpha, yAlpha and back, a leg each duration, as long as it shows. Callouts the viewer
+	// calls up play them from when they show.
+	Animate: function (layer, local) {
+		var now = new Date().getTime(), self = this;
+		$.each(layer.animated || [], function (i, a) {
+			var s = a.s, g = a.group, x = a.x, y = a.y, opacity = a.opacity, clip = null;
+			var e = /^bubble-(rollover|hint|success|failure)$/.test(s.pathType) ? now - (self.shownAt[s.id] || now) : local - (s.start || 0);
+			var effect = function (anim, v, out) {
+				if (!anim || v >= 1)
+					return;
+				v = Math.max(v, 0);
+				if (anim.effect == "fade")
+					opacity *= v;
+				else if (anim.effect == "reveal")
+				{
+					// the part shown grows from the side the wipe starts at; going out, the wipe hides it from there
+					var across = anim.direction == "wiperight" || anim.direction == "wipeleft", m = (s.strokeWidth || 0) + 10;
+					var w = s.width + 2 * m, h = s.height + 2 * m, fromStart = (anim.direction == "wiperight" || anim.direction == "wipedown") != out;
+					clip = across ? { x: -m + (fromStart ? 0 : w * (1 - v)), y: -m, width: w * v, height: h }
+						: { x: -m, y: -m + (fromStart ? 0 : h * (1 - v)), width: w, height: h * v };
+				}
+			};
+			if (s.inAnim)
+				effect(s.inAnim, e / Math.max(s.inAnim.duration, 1), false);
+			if (s.outAnim && s.duration > 0)
+				effect(s.outAnim, (s.duration - e) / Math.max(s.outAnim.duration, 1), true);
+			var anim = s.animation;
+			if (anim && anim.effect == "move")
+			{
+				var p = Math.min(Math.max(e / Math.max(anim.duration, 1), 0), 1);
+				x += (anim.xTo - s.x) * p;
+				y += (anim.yTo - s.y) * p;
+			}
+			else if (anim && anim.effect == "shake")
+			{
+				var d = Math.max(anim.duration, 1), t = now % (2 * d), leg = t < d ? t / d : 2 - t / d;
+				x += (anim.xAlpha || 0) * leg;
+				y += (anim.yAlpha || 0) * leg;
+			}
+			g.setAttrs({ x: x, y: y, opacity: opacity });
+			g.clip(clip || { x: -1e5, y: -1e5, width: 2e5, height: 2e5 });
+		});
+	},
+
+	// The frame's border: a line around the frame, dashed or dotted, two lines (double), or in
+	// darker and lighter parts that make it look cut in (groove, inset) or raised (ridge, outset).
+	AddBorder: function (group, s) {
+		var w = s.strokeWidth, base = s.stroke || s.strokeInnerDarker, dark = s.strokeOuterDarker, light = s.stroke || s.strokeTopOuterDarker;
+		var line = function (data, color, width, dash) {
+			if (data)
+				group.add(new Kinetic.Line({ points: $.map(data, function (v, i) { return v - (i % 2 == 0 ? s.x : s.y); }), stroke: color, strokeWidth: width, dash: dash, dashEnabled: !!dash, lineCap: "square" }));
+		};
+		switch (s.strokeType)
+		{
+			case "solid": line(s.data, base, w); break;
+			case "dashed": line(s.data, base, w, [w * 3, w * 2]); break;
+			case "dotted": line(s.data, base, w, [w, w]); break;
+			case "double": line(s.data1, base, w / 3); line(s.data2, base, w / 3); break;
+			case "groove": case "ridge":
+				var a = s.strokeType == "groove" ? dark : light, b = s.strokeType == "groove" ? light : dark;
+				line(s.data1, a, w / 2); line(s.data2, b, w / 2); line(s.data3, b, w / 2);
+				break;
+			case "inset": case "outset":
+				var tl = s.strokeType == "inset" ? dark : light, br = s.strokeType == "inset" ? light : dark;
+				line(s.data1, tl, w / 2); line(s.data2, s.strokeType == "inset" ? s.strokeInnerDarker : light, w / 2);
+				line(s.data3, br, w / 2); line(s.data4, s.strokeType == "inset" ? light : s.strokeInnerDarker, w / 2);
+				break;
 		}
 	},
 
@@ -301,6 +392,10 @@ var Movie = {
 		$.each(ids || [], function (i, id) {
 			changed = changed || !self.shown[id] != !on;
 			self.shown[id] = on;
+			if (on && !self.shownAt[id])
+				self.shownAt[id] = new Date().getTime();
+			if (!on)
+				delete self.shownAt[id];
 			$.each(shapes, function (j, s) {
 				if (timed && s.id == id && s.duration > 0)
 					setTimeout(function () { self.Show([id], false); }, s.duration);
@@ -436,6 +531,8 @@ var Movie = {
 				node = new Kinetic.Shape(box);
 				break;
 		}
+		if (s.shape == "border")
+			this.AddBorder(group, s);
 		if (node != null)
 			group.add(node);
 		if (s.imageSource && this.images[s.imageSource])
@@ -478,6 +575,8 @@ var Movie = {
 			group.on("mouseenter", function () { self.Show(s.rollover, true); });
 			group.on("mouseleave", function () { self.Show(s.rollover, false); });
 		}
+		if (s.inAnim || s.outAnim || s.animation)
+			layer.animated.push({ s: s, group: group, x: group.x(), y: group.y(), opacity: group.opacity() });
 		layer.add(group);
 	},
 

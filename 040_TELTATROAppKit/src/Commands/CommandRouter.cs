@@ -308,6 +308,14 @@ namespace TELTATRO.AppKit
 			try
 			{
 				handled = Route(FirstResponder, cc);
+				// A pick list whose value is not among its entries (a file opened since) asks for them again.
+				ToolStripComboBox combo = Item as ToolStripComboBox;
+				if (combo != null && handled && !cc.LoadNewItems && cc.Value != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && IndexOfValue(combo, cc.Value) < 0)
+				{
+					cc = new CommandContext(Command, Item, Command.DefaultArgument, true);
+					cc.LoadNewItems = true;
+					handled = Route(FirstResponder, cc);
+				}
 			}
 			catch (Exception)
 			{
@@ -417,13 +425,7 @@ namespace TELTATRO.AppKit
 				}
 				if (cc.Value != null && !combo.Focused && !combo.DroppedDown)
 				{
-					int index = -1;
-					for (int i = 0; i < combo.Items.Count && index < 0; i++)
-					{
-						object o = combo.Items[i];
-						if (Equals(o, cc.Value) || Equals(ValueOf(o), cc.Value) || o.ToString() == cc.Value.ToString())
-							index = i;
-					}
+					int index = IndexOfValue(combo, cc.Value);
 					if (index >= 0)
 						combo.SelectedIndex = index;
 					else if (combo.DropDownStyle == ComboBoxStyle.DropDown)
@@ -442,6 +444,17 @@ namespace TELTATRO.AppKit
 				if (decimal.TryParse(cc.Value.ToString(), out value))
 					upDown.Value = Math.Max(upDown.Minimum, Math.Min(upDown.Maximum, value));
 			}
+		}
+
+		private static int IndexOfValue(ToolStripComboBox combo, object value)
+		{
+			for (int i = 0; i < combo.Items.Count; i++)
+			{
+				object o = combo.Items[i];
+				if (Equals(o, value) || Equals(ValueOf(o), value) || o.ToString() == value.ToString())
+					return i;
+			}
+			return -1;
 		}
 
 		/// <summary>

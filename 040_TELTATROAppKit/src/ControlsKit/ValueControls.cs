@@ -28,6 +28,9 @@ namespace TELTATRO.ControlsKit
 
 		public CssLengthControl()
 		{
+			// The size the two boxes fill: they stretch with the control from here (from the
+			// UserControl's 150 x 150 a 90-wide control would leave them no width).
+			Size = new Size(60, 43);
 			mNumber.DecimalPlaces = 2;
 			mNumber.Minimum = -100000;
 			mNumber.Maximum = 100000;

@@ -87,6 +87,8 @@ namespace TELTATRO.AppKit
 			}
 			editor.StartPosition = FormStartPosition.CenterParent;
 			editor.ShowInTaskbar = false;
+			// Mono disables every other open form while one is modal, the dialogs in the editor too.
+			editor.Load += delegate { EnableInnerForms(editor); };
 			editor.Init();
 			editor.Run();
 			Form ownerForm = owner != null ? owner.FindForm() : null;
@@ -95,6 +97,16 @@ namespace TELTATRO.AppKit
 				ownerForm = ownerForm.Parent.FindForm();
 			}
 			return ownerForm != null ? editor.ShowDialog(ownerForm) : editor.ShowDialog();
+		}
+
+		private static void EnableInnerForms(Control parent)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (c is Form)
+					c.Enabled = true;
+				EnableInnerForms(c);
+			}
 		}
 
 		// Shows the file (e.g. a generated page) in the program the system opens it with.

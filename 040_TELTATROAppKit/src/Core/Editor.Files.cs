@@ -246,7 +246,8 @@ namespace TELTATRO.AppKit
 			return null;
 		}
 
-		// Keeps the file as it was before the first save of the session in a Backups folder.
+		// Keeps the file as it was before the first save of the session in the program's Backups
+		// folder (not beside it, where the lists of a folder's skins or palettes would find it).
 		private bool TryBackup(IUrl url)
 		{
 			if (!mSupportsBackupsFolder || !url.DoesFileExist() || mBackedUp.Contains(url.ToString()))
@@ -254,7 +255,7 @@ namespace TELTATRO.AppKit
 				return true;
 			}
 			mBackedUp.Add(url.ToString());
-			return UA.TryCopyFile(url, url.ToFolder().AddFolder("Backups").AddFile(url.Name));
+			return UA.TryCopyFile(url, Url.UserApplicationDataPath.AddFolder("Backups").AddFile(url.Name));
 		}
 
 		private List<string> mBackedUp = new List<string>();

@@ -323,7 +323,7 @@ namespace TELTATRO.AppKit
 		public bool CanChangeUI { get { return mCanChangeUI; } set { mCanChangeUI = value; } }
 		public bool SupportsTopToolStrip { get { return mSupportsTopToolStrip; } set { mSupportsTopToolStrip = value; } }
 		public bool SupportsBottomToolStrip { get { return mSupportsBottomToolStrip; } set { mSupportsBottomToolStrip = value; } }
-		// Whether a save first copies the old file into a Backups folder beside it.
+		// Whether a save first copies the old file into the program's Backups folder.
 		public bool SupportsBackupsFolder { get { return mSupportsBackupsFolder; } set { mSupportsBackupsFolder = value; } }
 		public bool HideExtension { get { return mHideExtension; } set { mHideExtension = value; } }
 
@@ -633,7 +633,9 @@ namespace TELTATRO.AppKit
 		protected override void OnShown(EventArgs e)
 		{
 			base.OnShown(e);
-			SelectPrimary();
+			// An editor in a pane is shown before its Init makes its views.
+			if (TopLevel)
+				SelectPrimary();
 		}
 
 		// Gives the focus to the main view.

@@ -312,9 +312,14 @@ namespace TELTATRO.AppKit
 				return;
 			}
 			TabControl tabs = (TabControl)page.Parent;
-			tabs.TabPages.Remove(page);
-			page.Dispose();
-			if (tabs.TabPages.Count == 0)
+			// The last page leaves with its tab control: Mono's tab control fails when it takes the
+			// focus of a removed page with no page left.
+			if (tabs.TabPages.Count > 1)
+			{
+				tabs.TabPages.Remove(page);
+				page.Dispose();
+			}
+			else
 			{
 				foreach (KeyValuePair<DockStyle, TabControl> side in mSides)
 				{

@@ -666,14 +666,17 @@ namespace TELTATRO.AppKit
 
 		#region Lists
 
+		// Lists filled from code (rows added, values set) make no user change.
 		public void ClearList(Control c)
 		{
+			mInSetControl++;
 			if (c is ComboBox)
 				((ComboBox)c).Items.Clear();
 			else if (c is ListBox)
 				((ListBox)c).Items.Clear();
 			else if (c is DataGridView)
 				((DataGridView)c).Rows.Clear();
+			mInSetControl--;
 		}
 
 		/// <summary>Adds an item showing its value as text.</summary>
@@ -742,11 +745,16 @@ namespace TELTATRO.AppKit
 		/// <summary>Adds a row with the cell values (as many as given).</summary>
 		public DataGridViewRow AddRow(DataGridView grid, params object[] values)
 		{
-			int n = grid.Rows.Add();
-			DataGridViewRow row = grid.Rows[n];
-			for (int i = 0; i < values.Length && i < row.Cells.Count; i++)
-				row.Cells[i].Value = values[i];
-			return row;
+			mInSetControl++;
+			// The row is filled before it goes in, so a page's own SelectionChanged handler (the
+			// first row becomes current) sees its values.
+			object[] cells = new object[Math.Min(values.Length, grid.ColumnCount)];
+			Array.Copy(values, cells, cells.Length);
+			DataGridViewRow row = (DataGridViewRow)grid.RowTemplate.Clone();
+			row.CreateCells(grid, cells);
+			int n = grid.Rows.Add(row);
+			mInSetControl--;
+			return grid.Rows[n];
 		}
 
 		/// <summary>A grid cell's value (null for an empty cell).</summary>

@@ -25,6 +25,7 @@ namespace TELTATRO.AppKit
 		private Dialog mParentDialog;
 		private bool mHasInit;
 		private bool mDisposing;
+		private bool mInDialogInit;
 		private bool mPreviewMode;
 		private int mInSetControl;
 		private int mSuspendUpdateUI;
@@ -144,9 +145,10 @@ namespace TELTATRO.AppKit
 			set { mHelpSystemCSHID = value; }
 		}
 
+		/// <summary>OnDialogInit has run (false while it runs: a page builds its grid columns then, once).</summary>
 		public bool HasInit
 		{
-			get { return mHasInit; }
+			get { return mHasInit && !mInDialogInit; }
 		}
 
 		/// <summary>Above zero while controls are set from code, so change events are not user edits.</summary>
@@ -338,7 +340,15 @@ namespace TELTATRO.AppKit
 				return;
 			mHasInit = true;
 			HookControls(this);
-			OnDialogInit(EventArgs.Empty);
+			mInDialogInit = true;
+			try
+			{
+				OnDialogInit(EventArgs.Empty);
+			}
+			finally
+			{
+				mInDialogInit = false;
+			}
 			foreach (Dialog page in ChildPages)
 				page.InitDialog();
 			mInSetControl++;
@@ -730,8 +740,8 @@ namespace TELTATRO.AppKit
 		}
 
 		/// <summary>
-		/// Applies a bag of changed values: through the editor that hosts the dialog, through the
-		/// accept originator, or through the caller's RunApplyPropertyBagOperation(bag, pretty).
+		/// Applies a bag of changed values: through the accept originator (an editor's changes),
+		/// through the caller's RunApplyPropertyBagOperation(bag, pretty), or into the caller.
 		/// The shown values are updated too.
 		/// </summary>
 		protected virtual void ApplyPropertyBag(PropertyBag bag, string pretty)
@@ -754,6 +764,17 @@ namespace TELTATRO.AppKit
 			}
 			if (PreviewMode)
 				return;
+			// A properties dialog with an accept originator applies through that editor's changes.
+			PropertiesDialog dialog = this as PropertiesDialog;
+			Editor originator = dialog != null ? dialog.OnAcceptOperationOriginator as Editor : null;
+			if (originator != null)
+			{
+				Operation op = originator.StartOperation(pretty);
+				op.Originator = originator;
+				originator.AddPropertyBagChanges(op, bag);
+				op.Run();
+				return;
+			}
 			object target = TopCaller;
 			MethodInfo m = target == null ? null : target.GetType().GetMethod("RunApplyPropertyBagOperation", new Type[] { typeof(PropertyBag), typeof(string) });
 			if (m != null)

@@ -69,6 +69,8 @@ namespace TELTATRO.AppKit
 			dialog.FormBorderStyle = FormBorderStyle.None;
 			dialog.Dock = DockStyle.Fill;
 			EditorBody.Controls.Add(dialog);
+			// In front of the tool strips' panels, so that it fills the space they leave.
+			dialog.BringToFront();
 			dialog.StartupPage = mStartupPage;
 			dialog.Show();
 		}

@@ -152,11 +152,20 @@ namespace TELTATRO.SoundKit
         }
 
         /// <summary>
-        /// Inserts the frames of soundFile, converted first when its format differs from this one's.
+        /// Inserts the frames of soundFile. One in another format (a paste from another sound, a
+        /// stereo recording) is first converted to this one's in place, so that its frames are the
+        /// ones inserted, which the callers select and undo.
         /// </summary>
         public void InsertSoundFile(int startFrame, SoundFile soundFile, FmtBlock fmt)
         {
-            InsertBytes(startFrame, ConvertFrom(soundFile.WaveFile, fmt), fmt);
+            WaveFile waveFile = soundFile.WaveFile;
+            byte[] data = ConvertFrom(waveFile, fmt);
+            if (data != waveFile.DataBlock.Data)
+            {
+                waveFile.FormatBlock.ReadFromFormatBytes(FormatBytes(fmt));
+                waveFile.DataBlock.ReadFromDataBytes(data);
+            }
+            InsertBytes(startFrame, data, fmt);
         }
 
         /// <summary>
@@ -255,14 +264,14 @@ namespace TELTATRO.SoundKit
 
         /// <summary>
         /// The frames of waveFile in the format fmt, converted by the compression manager when the
-        /// rate, channels or sample size differ.
+        /// rate, channels or sample size differ (else its own data).
         /// </summary>
         static byte[] ConvertFrom(WaveFile waveFile, FmtBlock fmt)
         {
             FmtBlock from = waveFile.FormatBlock;
             byte[] data = waveFile.DataBlock.Data;
             if (from.SamplesPerSec == fmt.SamplesPerSec && from.Channels == fmt.Channels && from.BitsPerSample == fmt.BitsPerSample)
-                return (byte[])data.Clone();
+                return data;
             IntPtr src = FormatHandle(from), dst = FormatHandle(fmt);
             try
             {
@@ -277,13 +286,22 @@ namespace TELTATRO.SoundKit
 
         static IntPtr FormatHandle(FmtBlock fmt)
         {
+            byte[] bytes = FormatBytes(fmt);
+            IntPtr handle = Marshal.AllocHGlobal(bytes.Length);
+            Marshal.Copy(bytes, 0, handle, bytes.Length);
+            return handle;
+        }
+
+        // The WAVEFORMATEX of the chunk (its bytes after ID and size).
+        static byte[] FormatBytes(FmtBlock fmt)
+        {
             using (MemoryStream ms = new MemoryStream())
             {
                 fmt.Write(new BinaryWriter(ms));
                 byte[] bytes = ms.ToArray();
-                IntPtr handle = Marshal.AllocHGlobal(bytes.Length - 8);
-                Marshal.Copy(bytes, 8, handle, bytes.Length - 8);
-                return handle;
+                byte[] format = new byte[bytes.Length - 8];
+                Array.Copy(bytes, 8, format, 0, format.Length);
+                return format;
             }
         }
         #endregion

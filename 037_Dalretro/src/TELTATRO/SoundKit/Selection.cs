@@ -68,7 +68,7 @@ namespace TELTATRO.SoundKit
         {
             foreach (Range range in other)
             {
-                mRanges.Add(range);
+                mRanges.Add(new Range(range.StartSample, range.EndSample));
             }
         }
         public Selection(Range range)

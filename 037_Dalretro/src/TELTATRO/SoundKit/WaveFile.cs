@@ -443,6 +443,9 @@ namespace TELTATRO.SoundKit
                 }
                 catch
                 {
+                    // Only a file that never reached its data (no WAVE file) fails to load.
+                    if (mDataBlock == null)
+                        throw;
                 }
             }
         }

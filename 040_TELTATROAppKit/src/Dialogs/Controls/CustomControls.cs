@@ -142,11 +142,20 @@ namespace TELTATRO.AppKit
 	}
 
 	/// <summary>A yes/no combo box; its items, with "(default)" and "(as is)" when enabled, come from the designer.</summary>
-	public class BooleanComboBox : ComboBox
+	public class BooleanComboBox : ComboBox, System.ComponentModel.ISupportInitialize
 	{
 		public BooleanComboBox()
 		{
 			DropDownStyle = ComboBoxStyle.DropDownList;
+		}
+
+		// The designer code brackets its settings with these.
+		public void BeginInit()
+		{
+		}
+
+		public void EndInit()
+		{
 		}
 
 		public bool EnableAsIsItem { get; set; }
