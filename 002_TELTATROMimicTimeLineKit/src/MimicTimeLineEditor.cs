@@ -218,7 +218,7 @@ namespace TELTATRO.MimicTimeLineKit
 		protected override void InitSaveFileDialog(SaveFileDialog dlg)
 		{
 			dlg.Filter = "";
-			dlg.Filter += "Mimic Movie files (*.mmovie)|*.mmovie";
+			dlg.Filter += "Mimic Movie files (*.mimov)|*.mimov";
 			dlg.Filter += "|All files (*.*)|*.*";
 			dlg.FilterIndex = 1;
 			dlg.RestoreDirectory = true;

@@ -217,7 +217,7 @@ namespace TELTATRO.MimicMovieExplorerKit
 		)
 		{
 			dlg.Filter =  "" ;
-			dlg.Filter += "Mimic Movie files (*.mmovie)|*.mmovie" ;
+			dlg.Filter += "Mimic Movie files (*.mimov)|*.mimov" ;
 			dlg.Filter += "|All files (*.*)|*.*" ;
 			dlg.FilterIndex = 1 ;
 			dlg.RestoreDirectory = true ;		

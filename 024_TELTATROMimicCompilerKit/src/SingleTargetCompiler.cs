@@ -366,6 +366,8 @@ namespace TELTATRO.MimicCompilerKit {
             mOwnsProject = false;
             mProject = null;
             mMovie = mergedMovie;
+            // The final target is now the merged movie's output.
+            mFinalUrl = GetFinalUrl();
             InitializeMoviesToProcess();
         }
 

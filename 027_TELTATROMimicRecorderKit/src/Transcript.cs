@@ -308,9 +308,9 @@ namespace TELTATRO.MimicRecorderKit {
 			}
 			const int bpp = 32;
 			int bitsPerFrame = bpp * size.Width * size.Height;
-			// Frames per millisecond rounded up, e.g. 3 frames over 1500 ms gives 0.002, so 1 fps.
+			// Frames per second rounded up, e.g. 3 frames over 1500 ms gives 2 fps.
 			// Zero milliseconds here divides to infinity before the cast.
-			int framesPerSecond = (int)Math.Ceiling(bitmapList.Count / milliseconds);
+			int framesPerSecond = (int)Math.Ceiling(bitmapList.Count * 1000.0 / milliseconds);
 			int bitRate = bitsPerFrame * framesPerSecond;
 			// Ticks of 100 ns per frame: 1500 ms over 3 frames gives 5,000,000 ticks, or 0.5 s.
 			long avgTimePerFrame = 10000L * (long)Math.Ceiling(milliseconds) / bitmapList.Count;

@@ -68,15 +68,27 @@ namespace TELTATRO.CoreKit
 			}
 		}
 
+		// A name "UI/FFmpegEncoder" is the value FFmpegEncoder of the sub-key UI, as paths are.
+		Win32.RegistryKey KeyOf(ref string name)
+		{
+			int slash = name.LastIndexOf('/');
+			if (slash < 0)
+				return Key;
+			Win32.RegistryKey key = Win32.Registry.CurrentUser.CreateSubKey(mPath + "\\" + name.Substring(0, slash).Replace('/', '\\'));
+			name = name.Substring(slash + 1);
+			return key;
+		}
+
 		public void Set(string name, object value)
 		{
-			Key.SetValue(name, Value.GetStringValue(value, ""));
-			Key.Flush();
+			Win32.RegistryKey key = KeyOf(ref name);
+			key.SetValue(name, Value.GetStringValue(value, ""));
+			key.Flush();
 		}
 
 		public string GetString(string name, string defValue)
 		{
-			object v = Key.GetValue(name);
+			object v = KeyOf(ref name).GetValue(name);
 			return v == null ? defValue : v.ToString();
 		}
 
@@ -87,12 +99,12 @@ namespace TELTATRO.CoreKit
 
 		public bool GetBool(string name, bool defValue)
 		{
-			return Value.GetBooleanValue(Key.GetValue(name), defValue);
+			return Value.GetBooleanValue(KeyOf(ref name).GetValue(name), defValue);
 		}
 
 		public int GetInt(string name, int defValue)
 		{
-			return Value.GetIntValue(Key.GetValue(name), defValue);
+			return Value.GetIntValue(KeyOf(ref name).GetValue(name), defValue);
 		}
 
 		/// <summary>The list kept in this key as the values "0", "1" ….</summary>

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.Xml;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
+using TELTATRO.XmlKit;
 
 namespace TELTATRO.MoviePlayerKit
 {
@@ -39,7 +40,7 @@ namespace TELTATRO.MoviePlayerKit
 			string b = Shape.GetAttr(frame.Root, "Bitmap", null);
 			if (string.IsNullOrEmpty(b))
 				return null;
-			IUrl url = new Url(b);
+			IUrl url = new Url(frame.Movie.SourceUrl == null ? null : frame.Movie.SourceUrl.ToFolder(), b);
 			try
 			{
 				if (url.Scheme == "resources")
@@ -149,9 +150,9 @@ namespace TELTATRO.MoviePlayerKit
 
 	/// <summary>
 	/// The movie player window. Stand-in renderer: it opens a .mcmovie (or the first movie of an
-	/// .mcmoviesys index), rebuilds each frame's picture from its composite-image parts and shows
-	/// the frames in order, each for its TimeLength, with their shapes; sounds, videos, actions and
-	/// transitions of the real player are not played.
+	/// .mcmoviesys index, or a .mimov the movie editor previews), rebuilds each frame's picture
+	/// from its composite-image parts and shows the frames in order, each for its TimeLength, with
+	/// their shapes; sounds, videos, actions and transitions of the real player are not played.
 	/// </summary>
 	public class MoviePlayer : Editor
 	{
@@ -170,7 +171,7 @@ namespace TELTATRO.MoviePlayerKit
 			PlayFrameCount = -1;
 		}
 
-		/// <summary>The first frame shown (zero-based) and how many are played (-1: to the end).</summary>
+		/// <summary>The first frame shown (zero-based) and how many more are played after it (-1: to the end).</summary>
 		public int StartFrameIndex { get; set; }
 		public int PlayFrameCount { get; set; }
 
@@ -198,8 +199,11 @@ namespace TELTATRO.MoviePlayerKit
 		/// <summary>Reads the movie document and composes each frame's picture from its parts.</summary>
 		void LoadMovie(IUrl url)
 		{
-			XmlDocument doc = new XmlDocument();
-			doc.Load(url.ToFileSystemPath());
+			// A quick preview hands its prepared copy of a .mimov in the url's Tag.
+			XmlDocumentWrapper prepared = url.Tag as XmlDocumentWrapper;
+			XmlDocument doc = prepared != null ? prepared.Document : new XmlDocument();
+			if (prepared == null)
+				doc.Load(url.ToFileSystemPath());
 			XmlNode root = doc.DocumentElement;
 			mMovie.SetRootProperties(root);
 			mMovie.SourceUrl = url;
@@ -214,7 +218,7 @@ namespace TELTATRO.MoviePlayerKit
 			Dictionary<string, XmlNode> composites = new Dictionary<string, XmlNode>();
 			foreach (XmlNode c in root.SelectNodes("CompositeImages/CompositeImage"))
 				composites[Shape.GetAttr(c, "Index", "")] = c;
-			foreach (XmlNode f in root.SelectNodes("Frame"))
+			foreach (XmlNode f in root.SelectNodes("Frame|Frames/Frame"))
 			{
 				MovieFrame frame = mMovie.AddFrame(f);
 				XmlNode c;
@@ -264,7 +268,7 @@ namespace TELTATRO.MoviePlayerKit
 
 		void Next()
 		{
-			int last = PlayFrameCount < 0 ? mMovie.Frames.Count - 1 : Math.Min(StartFrameIndex + PlayFrameCount, mMovie.Frames.Count) - 1;
+			int last = PlayFrameCount < 0 ? mMovie.Frames.Count - 1 : Math.Min(StartFrameIndex + PlayFrameCount, mMovie.Frames.Count - 1);
 			if (mFrame >= last)
 			{
 				mTimer.Stop();

@@ -570,7 +570,8 @@ namespace TELTATRO.MoviePlayerKit
 		public virtual bool SupportsTransparency { get { return true; } }
 		public virtual bool SupportsAnchoredTip { get { return false; } }
 		public virtual bool SupportsEmbeddedShapes { get { return false; } }
-		public virtual bool CanCaptureArea { get { return false; } }
+		// Shapes with an area of their own (not lines): they take a fill, a texture or a gradient.
+		public virtual bool CanCaptureArea { get { return FillsPath; } }
 		public virtual bool CanEditRichLabel { get { return SupportsText; } }
 		public virtual bool CanEditLabel { get { return SupportsText && !LockedInEditor; } }
 		/// <summary>Kinds whose outline has an inner area of its own look (flow chart boxes).</summary>

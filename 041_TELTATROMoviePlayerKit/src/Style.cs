@@ -197,7 +197,7 @@ namespace TELTATRO.MoviePlayerKit
 
 		/// <summary>
 		/// The picture a texture fill tiles: a file of the factory textures (BackgroundSystemTextureStyle,
-		/// relative to their folder), or the image shape of a resource layer named by BackgroundTextureStyle.
+		/// relative to the folder above them, e.g. Basic/x.png), or the image shape of a resource layer named by BackgroundTextureStyle.
 		/// </summary>
 		Image GetTexture(BackgroundType type)
 		{
@@ -211,7 +211,7 @@ namespace TELTATRO.MoviePlayerKit
 					Image img;
 					if (!smSystemTextures.TryGetValue(rel, out img))
 					{
-						IUrl url = new Url(TELTATRO.ControlsKit.TexturePaletteInterchange.GetFactoryFolder(), rel);
+						IUrl url = new Url(TELTATRO.ControlsKit.TexturePaletteInterchange.GetFactoryFolder().ToFolder(), rel);
 						img = url.DoesFileExist() ? Image.FromFile(url.ToFileSystemPath()) : null;
 						smSystemTextures[rel] = img;
 					}

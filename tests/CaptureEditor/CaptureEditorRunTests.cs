@@ -69,6 +69,34 @@ namespace Tests
 			Assert.Equal(new[] { "A", "B", null }, view.Shapes.Cast<Shape>().Select(s => Attr(s, "Name")).ToArray());
 		}
 
+		// Arrange commands: the others line up on the primary shape, a shape centres on the
+		// canvas and turns; one undo takes back each command.
+		[Fact]
+		public void AlignCentreAndRotate()
+		{
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			view.SetSelection(view.Shapes.Cast<Shape>());
+			Assert.Equal("B", Attr(view.SelectedShape, "Name"));
+			Invoke(view, new EditRectangleSameRightCommand());
+			Assert.Equal("140", Attr(view.Shapes[0], "X"));
+			Invoke(view, new EditRectangleSameTopCommand());
+			editor.OperationManager.Undo();
+			Assert.Equal("140", Attr(view.Shapes[0], "X"));
+			editor.OperationManager.Undo();
+			Assert.Equal("10", Attr(view.Shapes[0], "X"));
+
+			view.SetSelection(view.Shapes[1]);
+			Invoke(view, new EditRectangleCenteredOnCanvasCommand());
+			RectangleF r = view.Shapes[1].DefiningRectangle;
+			Assert.Equal(view.DrawingSize.Width / 2f, r.X + r.Width / 2, 0);
+			Invoke(view, new FormatRotate90ClockwiseCommand());
+			Invoke(view, new FormatRotate90ClockwiseCommand());
+			Assert.Equal("180", Attr(view.Shapes[1], "Rotate"));
+			Invoke(view, new FormatRotateResetCommand());
+			Assert.Null(Attr(view.Shapes[1], "Rotate"));
+		}
+
 		// The layers pane's depth commands set a layer's zIndex: the layer and its element move,
 		// and undo moves them back.
 		[Fact]

@@ -167,6 +167,65 @@ namespace Tests
 			Assert.Same(c, view.Shapes[2]);
 		}
 
+		// A palette's texture goes onto the selected shape, undoably; a loop (a line) takes neither
+		// a texture nor a gradient.
+		[Fact]
+		public void TextureAppliesToTheSelectedShape()
+		{
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			view.SetSelection(view.Shapes[0]);
+			Assert.True(view.CanApplyGradient);
+			view.ApplyTexture(new FillStyle(new Url("Paper.png"), new Url(Path.Combine(NewFolder(), "Paper.png"))));
+			Assert.Equal("SystemTexture", Attr(view.Shapes[0], "BackgroundType"));
+			Assert.Equal("Paper.png", Attr(view.Shapes[0], "BackgroundSystemTextureStyle"));
+			Assert.Null(Attr(view.Shapes[1], "BackgroundType"));
+			editor.OperationManager.Undo();
+			Assert.Null(Attr(view.Shapes[0], "BackgroundSystemTextureStyle"));
+
+			XmlNode loop = NewShapeNode(view, "Loop", 0, 0);
+			Run(view, new InsertCaptureEditorChange(new List<Shape> { Shape.CreateShape(loop) }, null, InsertWhere.AfterTarget));
+			Assert.False(view.CanApplyGradient);
+			Assert.False(view.CanApplyTexture);
+		}
+
+		// A shape taken from a palette (029's double-click) goes in at 20,20 and is selected.
+		[Fact]
+		public void ShapeFromAPaletteIsAdded()
+		{
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			view.AddFromPalette("<Shape Type=\"Star\" Name=\"P\" X=\"300\" Y=\"300\" Width=\"30\" Height=\"30\"/>");
+			Assert.Equal(3, view.Shapes.Count);
+			Assert.Equal("Star", Attr(view.SelectedShape, "Type"));
+			Assert.Equal(new PointF(20, 20), view.SelectedShape.DefiningRectangle.Location);
+			editor.OperationManager.Undo();
+			Assert.Equal(2, view.Shapes.Count);
+		}
+
+		// Printing tiles a drawing larger than the page over several pages, or scales it onto one.
+		[Fact]
+		public void PrintTilesOrScalesToThePage()
+		{
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			Size size = editor.CaptureEditorPaneView.DrawingSize;
+			Rectangle page = editor.GetInnerPrintPage();
+			int tiles = ((size.Width + page.Width - 1) / page.Width) * ((size.Height + page.Height - 1) / page.Height);
+			Assert.True(tiles > 1, size + " on " + page);
+			MethodInfo newDocument = typeof(Editor).GetMethod("NewPrintDocument", BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (bool scale in new[] { false, true })
+			{
+				editor.ScaleToPage = scale;
+				using (System.Drawing.Printing.PrintDocument doc = (System.Drawing.Printing.PrintDocument)newDocument.Invoke(editor, null))
+				{
+					System.Drawing.Printing.PreviewPrintController preview = new System.Drawing.Printing.PreviewPrintController();
+					doc.PrintController = preview;
+					doc.Print();
+					Assert.Equal(scale ? 1 : tiles, preview.GetPreviewPageInfo().Length);
+				}
+			}
+		}
+
 		// A new layer goes into the document and becomes current; removing a layer takes its
 		// element away, and undo puts each back where it was.
 		[Fact]
@@ -442,6 +501,34 @@ namespace Tests
 				Assert.True(dialog.TryAcceptInput());
 				Assert.Equal("false", dialog.NewPropertyBag.GetString(new PropertyPath("ndattribute", "EnableJumping")));
 				dialog.Close();
+			}
+		}
+
+		// The properties dialog of each shape kind opens with its pages and takes their input.
+		[Fact]
+		public void PropertiesDialogOfEachShapeKind()
+		{
+			CaptureEditorPaneView view = OpenDrawing(TwoShapes).CaptureEditorPaneView;
+			MethodInfo load = typeof(CaptureEditorPaneView).GetMethod("LoadPropertiesDialog", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(PropertiesDialog), typeof(Selection) }, null);
+			foreach (string type in new[] { "Rectangle", "Oval", "SemiOval", "Pie", "Bubble", "Annotation", "Cloud", "Loop", "Quadrilateral", "ArrowBox",
+				"Xagon", "Triangle", "Star", "Polygon", "Polyline", "Arrow", "SplitArrow", "Button", "InputBox", "TypingBox", "RolloverCaption",
+				"InputHintCaption", "Cursor", "Animation", "Image", "FlowChart" })
+			{
+				XmlNode node = NewShapeNode(view, type, 10, 10);
+				XmlNodeWrapper.SetAttribute(node, "Coordinates", "0,0,50,50,0,50");
+				Run(view, new InsertCaptureEditorChange(new List<Shape> { Shape.CreateShape(node) }, null, InsertWhere.AfterTarget));
+				// as the properties command opens it
+				view.DialogSelection = view.Selection;
+				using (PropertiesDialog dialog = new PropertiesDialog())
+				{
+					dialog.Caller = view;
+					dialog.PropertyBag = new LazyPropertyBag(view.Selection);
+					load.Invoke(view, new object[] { dialog, view.Selection });
+					dialog.Show();
+					System.Windows.Forms.Application.DoEvents();
+					Assert.True(dialog.TryAcceptInput(), type);
+					dialog.Close();
+				}
 			}
 		}
 

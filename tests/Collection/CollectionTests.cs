@@ -261,6 +261,69 @@ namespace Tests
 			}
 		}
 
+		// Import a movie: its folder is copied into the collection under the new name, and the
+		// collection lists it.
+		[Fact]
+		public void ImportedMovieIsCopiedUnderItsNewNameAndListed()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			using (MimicFolder other = new MimicFolder())
+			{
+				MimicProject project = Collection(dir, "A");
+				string source = other.Movie("Tour", "t1");
+				other.Write("Tour.mimovf/t1.png", "png");
+				using (TELTATRO.MimicGettingStartedKit.ImportMovieDialog dialog = new TELTATRO.MimicGettingStartedKit.ImportMovieDialog())
+				{
+					dialog.Project = project;
+					TextBox[] boxes = dialog.Controls.OfType<TextBox>().ToArray();
+					boxes[0].Text = source;
+					boxes[1].Text = "Intro";
+					Assert.True(dialog.TryAcceptInput());
+				}
+				Assert.True(System.IO.File.Exists(dir.File("Intro.mimovf/Intro.mimov")));
+				Assert.True(System.IO.File.Exists(dir.File("Intro.mimovf/t1.png")));
+				Assert.Contains("Intro", project.CollectSectionNames().Cast<string>());
+			}
+		}
+
+		// The HTML5 options: the formats shown come from the target's values, the ones the user
+		// picks go back to it, and the encoder that H.264 needs is the one the compiler runs.
+		[Fact]
+		public void Html5OptionsReturnTheFormatsAndGiveTheCompilerItsEncoder()
+		{
+			string before = Registry.Shared.GetString("UI/FFmpegEncoder", "");
+			try
+			{
+				using (TELTATRO.MimicControlsKit.Html5OptionsDialog dialog = new TELTATRO.MimicControlsKit.Html5OptionsDialog())
+				{
+					PropertyBag target = new PropertyBag(DialogPropertyPath.Delimiter);
+					target["attribute_webM"] = "false";
+					target["attribute_h264"] = "false";
+					dialog.PropertyBag = target;
+					dialog.Show();
+					System.Windows.Forms.Application.DoEvents();
+					CheckBox webM = (CheckBox)dialog.Controls.Find("sync_attribute_webM", true).Single();
+					CheckBox h264 = (CheckBox)dialog.Controls.Find("sync_attribute_h264", true).Single();
+					// Neither format on: WebM is turned on as the dialog opens.
+					Assert.True(webM.Checked);
+					Assert.False(h264.Checked);
+					h264.Checked = true;
+					dialog.Controls.Find("mFFmpegEncoderPath", true).Single().Text = "/usr/bin/ffmpeg";
+					Assert.True(dialog.TryAcceptInput());
+					PropertyBag chosen = new PropertyBag(DialogPropertyPath.Delimiter);
+					dialog.SaveToPropertyBag(chosen);
+					Assert.Equal("true", chosen.GetString(new DialogPropertyPath("attribute_webM")));
+					Assert.Equal("true", chosen.GetString(new DialogPropertyPath("attribute_h264")));
+					dialog.Close();
+				}
+				Assert.Equal("/usr/bin/ffmpeg", TELTATRO.MimicCompilerKit.FFMPEGProcess.GetFFmpegPath());
+			}
+			finally
+			{
+				Registry.Shared.Set("UI/FFmpegEncoder", before);
+			}
+		}
+
 		// A user language skin made from the English template offers the toolbar items' texts to
 		// translate; saved, it is listed once (the copy kept of it before the save is no language
 		// skin of the user's: once removed, it must not come back).

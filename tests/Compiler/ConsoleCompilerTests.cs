@@ -274,6 +274,37 @@ namespace Tests
 		}
 
 		[Fact]
+		public void VariablesFileFillsTheTextAndMotwMarksThePage()
+		{
+			string movie = Movie("Var", "", Color.Red);
+			File.WriteAllText(movie, File.ReadAllText(movie).Replace("Hello Var", "Hello [%=General.Product%]"));
+			string variables = Write("vars.flvar", "<CatapultVariableSet><Variable Name=\"Product\">Mimic</Variable></CatapultVariableSet>");
+
+			Run html5 = Compile("-file", movie, "-output-type", "html5", "-variables", variables);
+			Assert.True(html5.ExitCode == 0, html5.Error);
+			Assert.Contains("text: \"Hello Mimic\"", File.ReadAllText(F("Var.mimovf/Output/html5/Var.mcmvf/scripts/Var.js")));
+
+			Run silverlight = Compile("-file", movie, "-output-type", "silverlight", "-motw", "true");
+			Assert.True(silverlight.ExitCode == 0, silverlight.Error);
+			Assert.Contains("<!-- saved from url=(0014)about:internet -->", File.ReadAllText(F("Var.mimovf/Output/silverlight/Var.mcmvf/Var.htm")));
+		}
+
+		[Fact]
+		public void MergedCollectionBuildsOneMovieThatIsTheFinalTarget()
+		{
+			string project = Collection();
+			File.WriteAllText(project, File.ReadAllText(project).Replace("<MimicProject ", "<MimicProject MergeMovies=\"true\" "));
+
+			Run run = Compile("-file", project, "-output-type", "mcmovie");
+			Assert.True(run.ExitCode == 0, run.Error);
+			string final = F("Output/mcmovie/Course.mcmoviesysf/Data/Course.mcmovief/Course.mcmovie");
+			Assert.Equal("final:" + final, run.Line("final:"));
+			using (var zip = System.IO.Compression.ZipFile.OpenRead(final))
+			using (var reader = new StreamReader(zip.Entries[0].Open()))
+				Assert.Equal(3, Regex.Matches(reader.ReadToEnd(), "<Frame[ >]").Count);
+		}
+
+		[Fact]
 		public void TargetSetBuildsEachNamedTargetIntoItsFolder()
 		{
 			string project = Collection();

@@ -4,6 +4,8 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
@@ -414,5 +416,26 @@ namespace Tests
 			XmlNode masterShape = movie.MasterFrames[0].AquireInnerShapes().AddChild("Shape");
 			Assert.False(new Selection(Shape.CreateShape(masterShape)).ContainsOnlyNormalFrameShapes());
 		}
-	}
+
+		// Quick preview and the old version's frame play a .mimov in the movie player.
+		[Fact]
+		public void TheMoviePlayerShowsAMimovFrameWithItsPicture()
+		{
+			MimicMovieFile movie = Movie("M", "A Bitmap=\"a.png\"");
+			using (Bitmap bm = new Bitmap(40, 30))
+			{
+				using (Graphics g = Graphics.FromImage(bm))
+					g.Clear(Color.Red);
+				bm.Save(Path.Combine(mDir, "M.mimovf", "a.png"));
+			}
+			using (MoviePlayer player = new MoviePlayer())
+			using (Bitmap shot = new Bitmap(40, 30))
+			{
+				Assert.True(player.Open(movie.SourceUrl));
+				using (Graphics g = Graphics.FromImage(shot))
+					typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(player.Controls.Cast<Control>().Single(c => c.GetType().Name == "PlayerView"), new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(20, 15).ToArgb());
+			}
+		}
+}
 }

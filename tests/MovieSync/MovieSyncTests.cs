@@ -130,6 +130,32 @@ namespace Tests
 			}
 		}
 
+		// Copy objects (MimicMovieSyncMdiEditor.OnEditCopyShapesToNewCommand's operation): the old
+		// frame's shapes replace the new frame's in one step, the frame's shapes are built anew,
+		// and undo gives the new frame its own shapes back.
+		[Fact]
+		public void OldFramesObjectsAreCopiedToTheNewFrameAndUndone()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				string oldFile = dir.Write("Old.mimov", "<MimicMovie Width=\"40\" Height=\"30\"><Frames><Frame Name=\"a\"><Shapes><Shapes><Shape Type=\"Rectangle\">Old</Shape></Shapes></Shapes></Frame></Frames></MimicMovie>");
+				string newFile = dir.Write("New.mimov", "<MimicMovie Width=\"40\" Height=\"30\" OldVersion=\"" + oldFile + "\"><Frames><Frame Name=\"a\"><Shapes><Shapes><Shape Type=\"Ellipse\">New</Shape></Shapes></Shapes></Frame></Frames></MimicMovie>");
+				MimicMovieFile movie = Load(newFile);
+				MimicFrameFile frame = movie.CurrentFrameElement;
+				object shown = frame.AquireShapesCollection();
+				PropertyBag shapes = new PropertyBag();
+				shapes["prop", "shapes"] = movie.AquireOldVersion().CurrentFrameElement.Shapes.InnerXml;
+				OperationManager manager = new OperationManager();
+				Run(manager, new PropertyChange(frame, shapes));
+				Assert.Contains(">Old<", frame.Shapes.InnerXml);
+				Assert.DoesNotContain(">New<", frame.Shapes.InnerXml);
+				Assert.NotSame(shown, frame.AquireShapesCollection());
+				manager.Undo();
+				Assert.Contains(">New<", frame.Shapes.InnerXml);
+				Assert.DoesNotContain(">Old<", frame.Shapes.InnerXml);
+			}
+		}
+
 		// The two frame lists of the frames pane, each the other's twin.
 		static FrameListView[] Pane(MimicMovieFile oldMovie, MimicMovieFile newMovie)
 		{

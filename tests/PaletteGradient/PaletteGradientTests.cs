@@ -445,6 +445,32 @@ namespace Tests
 			}
 		}
 
+		// The texture browser lists the factory textures; one chosen there and applied to a
+		// shape of the capture view fills it with its picture.
+		[Fact]
+		public void TextureFromTheBrowserFillsTheShape()
+		{
+			TELTATRO.GradientEditorKit.TextureView textures = new TELTATRO.GradientEditorKit.TextureView();
+			textures.InitiateUpdate();
+			System.Windows.Forms.DataGridViewRow[] rows = textures.Table.Rows.Cast<System.Windows.Forms.DataGridViewRow>().ToArray();
+			Assert.Equal(new[] { "Checks.png", "Stripes.png" }, rows.Select(r => r.Cells["Name"].Value.ToString()).OrderBy(s => s));
+			rows.Single(r => r.Cells["Name"].Value.ToString() == "Stripes.png").Selected = true;
+
+			string path = Path.Combine(NewFolder(), "drawing.mcdraw");
+			File.WriteAllText(path, "<fileProperties><ImageOverlay><Shapes><Shape Type=\"Rectangle\" X=\"0\" Y=\"0\" Width=\"40\" Height=\"40\" LineWidth=\"0\"/></Shapes></ImageOverlay></fileProperties>");
+			TELTATRO.CaptureEditorKit.CaptureEditor editor = new TELTATRO.CaptureEditorKit.CaptureEditor();
+			editor.Init();
+			Assert.True(editor.Open(new Url(path)));
+			TELTATRO.CaptureEditorKit.CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			view.SetSelection(view.Shapes[0]);
+			view.ApplyTexture(textures.SelectedTexture);
+			using (Bitmap bm = view.CreateBitmap())
+			{
+				Assert.Equal(Color.FromArgb(70, 110, 180).ToArgb(), bm.GetPixel(9, 9).ToArgb());
+				Assert.Equal(Color.FromArgb(160, 190, 230).ToArgb(), bm.GetPixel(13, 9).ToArgb());
+			}
+		}
+
 		// A palette file opened in the main window (as 026 does) opens in the Palettes pane.
 		[Fact]
 		public void PaletteOpensInThePaneOfTheMainWindow()

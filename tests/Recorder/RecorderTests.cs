@@ -251,5 +251,26 @@ namespace Tests
 				Assert.All(shots, f => Assert.False(System.IO.File.Exists(f)));
 			}
 		}
+
+		[Fact]
+		public void CountdownCallsTimeUpAfterThreeSeconds()
+		{
+			using (TimerWindow timer = new TimerWindow())
+			{
+				System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+				long upAt = -1;
+				timer.TimeUp = () => upAt = watch.ElapsedMilliseconds;
+				timer.Show(Area);
+				Assert.Equal(new Point(Area.X + 152, Area.Y + 102), timer.Location);
+				while (upAt < 0 && watch.ElapsedMilliseconds < 6000)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(20);
+				}
+				timer.StopAndHide();
+				Assert.InRange(upAt, 2900, 4500);
+				Assert.False(timer.Visible);
+			}
+		}
 	}
 }

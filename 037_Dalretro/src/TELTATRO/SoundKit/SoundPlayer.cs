@@ -49,7 +49,7 @@ namespace TELTATRO.SoundKit
 
 		/// <summary>
 		/// Runs once for each finished buffer. Playback is stopped here only when someone listens
-		/// to FinishedEvent and the millisecond position exactly equals the duration read in Play.
+		/// to FinishedEvent and the millisecond position has reached the duration read in Play.
 		/// </summary>
 		private void mPlayer_Done(object sender, A.DataEventArgs e)
 		{
@@ -59,7 +59,7 @@ namespace TELTATRO.SoundKit
 			if (PlayedPortionEvent != null)
 				PlayedPortionEvent(samples);
 			if (FinishedEvent != null)
-				if (ms == mSoundDuration)
+				if (ms >= mSoundDuration)
 					Stop();
 		}
 
