@@ -264,8 +264,11 @@ namespace TELTATRO.MoviePlayerKit
 		}
 	}
 
-	/// <summary>Shows a gradient filling an oval or a rectangle (ShapeTypeSource), for the gradient editor.</summary>
-	public class GradientPreviewControl : Panel
+	/// <summary>
+	/// Shows a gradient filling an oval or a rectangle (ShapeTypeSource), for the gradient editor;
+	/// a click or drag in it moves the gradient's centre there and tells the dialog (ValueChanged).
+	/// </summary>
+	public class GradientPreviewControl : Panel, TELTATRO.DataKit.IValueControl
 	{
 		GradientFile mGradient;
 
@@ -280,6 +283,32 @@ namespace TELTATRO.MoviePlayerKit
 		public bool UseAltHotState { get; set; }
 		public bool AlwaysUseAltHotState { get; set; }
 		public object Value { get; set; }
+		public event ValueEventHandler ValueChanged;
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown(e);
+			MoveCenter(e);
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			MoveCenter(e);
+		}
+
+		void MoveCenter(MouseEventArgs e)
+		{
+			Rectangle r = ClientRectangle;
+			r.Inflate(-8, -8);
+			if (mGradient == null || e.Button != MouseButtons.Left || !r.Contains(e.Location))
+				return;
+			Shape.SetAttr(mGradient.Root, "GradientCenterX", Math.Round((double)(e.X - r.X) / r.Width, 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
+			Shape.SetAttr(mGradient.Root, "GradientCenterY", Math.Round((double)(e.Y - r.Y) / r.Height, 2).ToString(System.Globalization.CultureInfo.InvariantCulture));
+			Invalidate();
+			if (ValueChanged != null)
+				ValueChanged(this, EventArgs.Empty);
+		}
 
 		public void LoadPreview(GradientFile gradient)
 		{

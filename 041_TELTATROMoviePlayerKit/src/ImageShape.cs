@@ -263,6 +263,16 @@ namespace TELTATRO.MoviePlayerKit
 			}
 		}
 
+		float mViewTransparency;
+
+		/// <summary>A view may show the picture faded (ImageTransparency: the trajectory and preview modes).</summary>
+		public override void OnPaint(ShapePaintEventArgs se)
+		{
+			mViewTransparency = se.ImageTransparency;
+			base.OnPaint(se);
+			mViewTransparency = 0;
+		}
+
 		protected internal override void Paint(Graphics g, Image image, string state, Point imagePosition)
 		{
 			// A background shows the whole-picture effects (blur, shade, gray scale) that shapes
@@ -286,7 +296,7 @@ namespace TELTATRO.MoviePlayerKit
 				g.RotateTransform(Rotation);
 				g.TranslateTransform(-(r.X + r.Width / 2), -(r.Y + r.Height / 2));
 			}
-			float t = Style.Transparency;
+			float t = 1 - (1 - Style.Transparency) * (1 - mViewTransparency);
 			if (t > 0)
 			{
 				using (ImageAttributes ia = new ImageAttributes())

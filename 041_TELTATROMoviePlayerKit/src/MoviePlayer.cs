@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.IO.Compression;
 using System.Windows.Forms;
 using System.Xml;
 using TELTATRO.AppKit;
@@ -30,8 +32,39 @@ namespace TELTATRO.MoviePlayerKit
 					continue;
 				if (shapeTimeMS >= 0 && s.TimeSpanned && (shapeTimeMS < s.ComputedStartTime || shapeTimeMS > s.ComputedEndTime))
 					continue;
-				s.OnPaint(se);
+				float alpha = shapeTimeMS < 0 ? 1 : Share(s, shapeTimeMS, typeof(FadeAnimation));
+				float reveal = shapeTimeMS < 0 ? 1 : Share(s, shapeTimeMS, typeof(RevealAnimation));
+				if (alpha >= 1 && reveal >= 1)
+				{
+					s.OnPaint(se);
+					continue;
+				}
+				// A reveal shows the part of the shape its Direction has passed over.
+				Rectangle d = s.GetDisplayRect();
+				string dir = (s.InAnimation is RevealAnimation ? s.InAnimation : s.OutAnimation ?? s.InAnimation).Direction;
+				int w = (int)(d.Width * reveal), h = (int)(d.Height * reveal);
+				Rectangle part = dir == "RightToLeft" ? new Rectangle(d.Width - w, 0, w, d.Height) : dir == "TopToBottom" ? new Rectangle(0, 0, d.Width, h)
+					: dir == "BottomToTop" ? new Rectangle(0, d.Height - h, d.Width, h) : new Rectangle(0, 0, w, d.Height);
+				if (part.Width <= 0 || part.Height <= 0)
+					continue;
+				using (Bitmap bm = s.CreateAsBitmap())
+				using (ImageAttributes ia = new ImageAttributes())
+				{
+					ia.SetColorMatrix(new ColorMatrix { Matrix33 = alpha });
+					g.DrawImage(bm, new Rectangle(d.X + part.X, d.Y + part.Y, part.Width, part.Height), part.X, part.Y, part.Width, part.Height, GraphicsUnit.Pixel, ia);
+				}
 			}
+		}
+
+		/// <summary>How much of a Fade (Reveal) in or out animation has shown: its duration after the shape's start and before its end, 0..1.</summary>
+		static float Share(Shape s, int time, Type kind)
+		{
+			float a = 1;
+			if (kind.IsInstanceOfType(s.InAnimation) && s.InAnimation.DurationMS > 0)
+				a = Math.Min(a, (float)(time - s.ComputedStartTime) / s.InAnimation.DurationMS);
+			if (kind.IsInstanceOfType(s.OutAnimation) && s.OutAnimation.DurationMS > 0)
+				a = Math.Min(a, (float)(s.ComputedEndTime - time) / s.OutAnimation.DurationMS);
+			return Math.Max(a, 0);
 		}
 
 		/// <summary>The frame's Bitmap attribute as a picture (files and resources: urls).</summary>
@@ -56,7 +89,8 @@ namespace TELTATRO.MoviePlayerKit
 
 	/// <summary>
 	/// Plays a small Movie in a dialog: its frames in turn, each for its TimeLength, with the
-	/// shapes showing during their time spans when animations are enabled.
+	/// shapes showing during their time spans (fading or revealed in and out with their Fade and Reveal animations)
+	/// and the frames' transitions when animations are enabled.
 	/// </summary>
 	public class MoviePreviewControl : Panel
 	{
@@ -125,7 +159,35 @@ namespace TELTATRO.MoviePlayerKit
 			e.Graphics.TranslateTransform((ClientSize.Width - s.Width * f) / 2, (ClientSize.Height - s.Height * f) / 2);
 			e.Graphics.ScaleTransform(f, f);
 			int index = Math.Min(mFrame, mMovie.Frames.Count - 1);
-			MovieRenderer.DrawFrame(e.Graphics, mMovie.Frames[index], mPictures[index], EnableAnimations ? mTime : -1);
+			FrameTransition tr = EnableAnimations && index > 0 ? mMovie.Frames[index].CreateTransition() : null;
+			if (tr == null || mTime >= tr.DurationMS)
+			{
+				MovieRenderer.DrawFrame(e.Graphics, mMovie.Frames[index], mPictures[index], EnableAnimations ? mTime : -1);
+				return;
+			}
+			// The transition into the frame: it fades in over the previous frame, slides in over
+			// it, or pushes it out, in the transition's Direction.
+			float p = (float)mTime / tr.DurationMS, push = tr is PushFrameTransition ? p : 0, k = tr is FadeFrameTransition ? 0 : 1 - p;
+			string dir = tr.Direction;
+			float ux = dir == "LeftToRight" ? 1 : dir == "RightToLeft" ? -1 : 0, uy = dir == "TopToBottom" ? 1 : dir == "BottomToTop" ? -1 : 0;
+			e.Graphics.SetClip(new Rectangle(Point.Empty, s), System.Drawing.Drawing2D.CombineMode.Intersect);
+			using (Bitmap from = Render(index - 1, mMovie.Frames[index - 1].TimeLength), to = Render(index, mTime))
+			using (ImageAttributes ia = new ImageAttributes())
+			{
+				if (tr is FadeFrameTransition)
+					ia.SetColorMatrix(new ColorMatrix { Matrix33 = p });
+				e.Graphics.DrawImage(from, ux * push * s.Width, uy * push * s.Height, s.Width, s.Height);
+				e.Graphics.DrawImage(to, new Rectangle((int)(-ux * k * s.Width), (int)(-uy * k * s.Height), s.Width, s.Height), 0, 0, s.Width, s.Height, GraphicsUnit.Pixel, ia);
+			}
+		}
+
+		Bitmap Render(int index, int time)
+		{
+			Size s = mMovie.InnerSize;
+			Bitmap bm = new Bitmap(Math.Max(s.Width, 1), Math.Max(s.Height, 1));
+			using (Graphics g = Graphics.FromImage(bm))
+				MovieRenderer.DrawFrame(g, mMovie.Frames[index], mPictures[index], time);
+			return bm;
 		}
 
 		protected override void Dispose(bool disposing)
@@ -203,7 +265,7 @@ namespace TELTATRO.MoviePlayerKit
 			XmlDocumentWrapper prepared = url.Tag as XmlDocumentWrapper;
 			XmlDocument doc = prepared != null ? prepared.Document : new XmlDocument();
 			if (prepared == null)
-				doc.Load(url.ToFileSystemPath());
+				LoadDocument(doc, url.ToFileSystemPath());
 			XmlNode root = doc.DocumentElement;
 			mMovie.SetRootProperties(root);
 			mMovie.SourceUrl = url;
@@ -226,6 +288,24 @@ namespace TELTATRO.MoviePlayerKit
 				if (composites.TryGetValue(Shape.GetAttr(f, "CompositeImage", "-"), out c))
 					picture = Compose(c, parts);
 				mPictures.Add(picture ?? MovieRenderer.LoadBitmap(frame));
+			}
+		}
+
+		/// <summary>A compressed movie (the compiler's default) is a zip archive that holds the movie file as its one entry.</summary>
+		static void LoadDocument(XmlDocument doc, string path)
+		{
+			using (FileStream fs = File.OpenRead(path))
+			{
+				bool zipped = fs.ReadByte() == 'P' && fs.ReadByte() == 'K';
+				fs.Position = 0;
+				if (!zipped)
+				{
+					doc.Load(fs);
+					return;
+				}
+				using (ZipArchive zip = new ZipArchive(fs, ZipArchiveMode.Read))
+				using (Stream s = zip.Entries[0].Open())
+					doc.Load(s);
 			}
 		}
 

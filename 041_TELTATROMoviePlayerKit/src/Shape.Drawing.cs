@@ -39,6 +39,16 @@ namespace TELTATRO.MoviePlayerKit
 				TrajectoryCurve.Draw(se.InnerContext.InnerGraphics, false);
 			if (se.DrawActionIndicators && ShapeState != ShapeState.Normal)
 				PaintStateIndicator(se.InnerContext.InnerGraphics);
+			// The shape a dragged connector tip would join.
+			if (se.HotTarget == this)
+				using (Pen pen = new Pen(SystemColors.Highlight, 3))
+					se.InnerContext.InnerGraphics.DrawPath(pen, GraphicsPath);
+			// Condition indicators: a square in each of the shape's condition tags' colours above its top left.
+			IConditionTagProvider tags = se.ConditionTagProvider as IConditionTagProvider;
+			StringList conditions = tags == null ? null : GetConditions();
+			for (int i = 0; conditions != null && i < conditions.Count; i++)
+				using (Brush b = new SolidBrush(tags.GetConditionTagBackgroundColor(conditions[i])))
+					se.InnerContext.InnerGraphics.FillRectangle(b, GetPathBounds().Left + i * 8, GetPathBounds().Top - 8, 8, 8);
 		}
 
 		/// <summary>The selection frame and the knobbies of a selected shape.</summary>
@@ -289,10 +299,80 @@ namespace TELTATRO.MoviePlayerKit
 			Font font = state == "Hover" || state == "Pressed" ? CreateStateFont(state == "Hover" ? CellState.Hover : CellState.Pressed) : st.Font;
 			using (Brush b = new SolidBrush(color))
 			using (StringFormat sf = st.CreateStringFormat())
-				g.DrawString(text, font, b, TextBounds, sf);
+			{
+				if (state != "Hover" && state != "Pressed" && RtfHasLocalFormatting)
+					DrawRuns(g, TextBounds, b);
+				else
+					g.DrawString(text, font, b, TextBounds, sf);
+			}
 			if (font != st.Font)
 				font.Dispose();
 			g.Restore(gs);
+		}
+
+		/// <summary>
+		/// Rich text that formats inside: each run in its own weight, slant, underline and size,
+		/// wrapped word by word in r, its lines aligned as the style says.
+		/// </summary>
+		void DrawRuns(Graphics g, RectangleF r, Brush b)
+		{
+			Style st = Style;
+			List<Font> fonts = new List<Font>();
+			List<string> words = new List<string>();
+			List<int> wordFont = new List<int>(), wordLine = new List<int>();
+			List<float> wordX = new List<float>(), widths = new List<float> { 0 }, heights = new List<float> { 0 };
+			using (StringFormat sf = (StringFormat)StringFormat.GenericTypographic.Clone())
+			{
+				sf.FormatFlags |= StringFormatFlags.MeasureTrailingSpaces;
+				foreach (RtfParser.Run run in RtfParser.Parse(Rtf))
+				{
+					string text = mShapes != null && mShapes.VariableFormatter != null && run.Text.Contains(VariableFormatter.Start) ? mShapes.VariableFormatter.Format(run.Text) : run.Text;
+					Font f = Style.CreateFont(st.FontFamily, run.Size > 0 ? run.Size : Style.ToSize(st.FontSize), run.Bold ? "Bold" : "Normal", run.Italic ? "Italic" : "Normal", run.Underline);
+					fonts.Add(f);
+					foreach (string w in System.Text.RegularExpressions.Regex.Split(text, "(?<=[ \n])"))
+					{
+						if (w.Length == 0)
+							continue;
+						string t = w.TrimEnd('\n');
+						float width = g.MeasureString(t, f, PointF.Empty, sf).Width;
+						int line = widths.Count - 1;
+						if (widths[line] > 0 && widths[line] + width > r.Width)
+						{
+							widths.Add(0);
+							heights.Add(0);
+							line++;
+						}
+						words.Add(t);
+						wordFont.Add(fonts.Count - 1);
+						wordLine.Add(line);
+						wordX.Add(widths[line]);
+						widths[line] += width;
+						heights[line] = Math.Max(heights[line], f.GetHeight(g));
+						if (w.EndsWith("\n"))
+						{
+							widths.Add(0);
+							heights.Add(0);
+						}
+					}
+				}
+				float total = 0;
+				foreach (float h in heights)
+					total += h;
+				float[] top = new float[heights.Count];
+				top[0] = r.Y + (st.VerticalAlign == StringAlignment.Near ? 0 : st.VerticalAlign == StringAlignment.Center ? (r.Height - total) / 2 : r.Height - total);
+				for (int l = 1; l < top.Length; l++)
+					top[l] = top[l - 1] + heights[l - 1];
+				for (int i = 0; i < words.Count; i++)
+				{
+					int l = wordLine[i];
+					float free = r.Width - widths[l];
+					float x = r.X + wordX[i] + (st.TextAlign == StringAlignment.Near ? 0 : st.TextAlign == StringAlignment.Center ? free / 2 : free);
+					Font f = fonts[wordFont[i]];
+					g.DrawString(words[i], f, b, x, top[l] + heights[l] - f.GetHeight(g), sf);
+				}
+			}
+			foreach (Font f in fonts)
+				f.Dispose();
 		}
 
 		/// <summary>The plain text with the collection's variables filled in.</summary>
@@ -368,7 +448,12 @@ namespace TELTATRO.MoviePlayerKit
 				}
 				Color c = state == CellState.Hover ? st.HoverColor : state == CellState.Pressed ? st.PressedColor : st.Color;
 				using (Brush b = new SolidBrush(c))
-					g.DrawString(DisplayText ?? "", font, b, new RectangleF(0, 0, bm.Width, bm.Height), sf);
+				{
+					if (!own && RtfHasLocalFormatting)
+						DrawRuns(g, new RectangleF(0, 0, bm.Width, bm.Height), b);
+					else
+						g.DrawString(DisplayText ?? "", font, b, new RectangleF(0, 0, bm.Width, bm.Height), sf);
+				}
 				if (own)
 					font.Dispose();
 			}

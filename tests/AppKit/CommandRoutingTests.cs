@@ -217,5 +217,38 @@ namespace Tests
 			Assert.All(build.ControlDataCollection, d => Assert.IsType<MenuItemData>(d));
 			Assert.NotNull(build.ControlDataCollection[0].Command);
 		}
+
+		class NamedHandlers : ResponderController
+		{
+			public List<string> Ran = new List<string>();
+			public NamedHandlers() : base(null) { }
+
+			protected bool OnSaveCommand(CommandContext cc)
+			{
+				if (!cc.InUpdate)
+					Ran.Add("save");
+				return true;
+			}
+		}
+
+		class OwnOnCommand : ResponderController
+		{
+			public OwnOnCommand() : base(null) { }
+			public new bool OnCommand(CommandContext cc) { throw new OperationAppKitException("Nothing to paste"); }
+		}
+
+		[Fact]
+		public void ControllerRunsItsNamedHandlerOrItsOwnOnCommand()
+		{
+			NamedHandlers named = new NamedHandlers();
+			IResponderController controller = named;
+			Assert.True(controller.OnCommand(new CommandContext(new SaveCommand(), null, null, false)));
+			Assert.False(controller.OnCommand(new CommandContext(new OtherCommand(), null, null, false)));
+			Assert.Equal(new[] { "save" }, named.Ran);
+
+			// A subclass's own OnCommand runs; what it throws reaches the caller as it was thrown.
+			IResponderController own = new OwnOnCommand();
+			Assert.Throws<OperationAppKitException>(() => own.OnCommand(new CommandContext(new SaveCommand(), null, null, false)));
+		}
 	}
 }

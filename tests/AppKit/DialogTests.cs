@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
@@ -303,6 +304,42 @@ namespace Tests
 			}
 		}
 
+		private class RememberPage : Dialog
+		{
+			public ComboBox mName = new ComboBox();
+
+			public RememberPage()
+			{
+				mName.Name = "mName";
+				Controls.Add(mName);
+				SetControlProperty(mName, "SaveValue", true);
+				SetControlProperty(mName, "SaveItems", true);
+			}
+		}
+
+		// A name box marked to keep its value and entries shows them again the next time.
+		[Fact]
+		public void AcceptedNameComesBackNextTime()
+		{
+			string name = "Movie " + Guid.NewGuid().ToString("N");
+			using (RememberPage first = new RememberPage())
+			{
+				first.Show();
+				System.Windows.Forms.Application.DoEvents();
+				first.mName.Text = name;
+				Assert.True(first.TryAcceptInput());
+				first.Close();
+			}
+			using (RememberPage next = new RememberPage())
+			{
+				next.Show();
+				System.Windows.Forms.Application.DoEvents();
+				Assert.Equal(name, next.mName.Text);
+				Assert.Contains(name, next.mName.Items.Cast<object>().Select(o => o.ToString()));
+				next.Close();
+			}
+		}
+
 		private class StepPage : Dialog
 		{
 			public TextBox sync_attribute_Name = new TextBox();
@@ -380,6 +417,28 @@ namespace Tests
 				Assert.Equal(new[] { "activated One", "validate One", "validate One", "activated Two", "validate Two",
 					"activated Four", "back from Four", "activated Two", "back from Two", "activated One" }, log);
 				wizard.Close();
+			}
+		}
+
+		// A properties editor's live edits are operations: undoing them leaves the document as it
+		// was and no longer modified.
+		[Fact]
+		public void PropertiesEditorUndoPutsBackTheDocumentUnmodified()
+		{
+			using (PropertiesEditor editor = new PropertiesEditor())
+			{
+				System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+				doc.LoadXml("<skin Title=\"Old\"/>");
+				editor.Document = doc;
+				PropertyBag bag = new PropertyBag(DialogPropertyPath.Delimiter);
+				bag[new DialogPropertyPath("attribute_Title")] = "New";
+				editor.RunApplyPropertyBagOperation(bag, "Title");
+				Assert.Equal("New", doc.DocumentElement.GetAttribute("Title"));
+				Assert.Equal(1, editor.Modified);
+
+				editor.OperationManager.Undo();
+				Assert.Equal("Old", doc.DocumentElement.GetAttribute("Title"));
+				Assert.Equal(0, editor.Modified);
 			}
 		}
 	}

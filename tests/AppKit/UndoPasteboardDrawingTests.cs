@@ -253,6 +253,27 @@ namespace Tests
 			Assert.True(second.Lost);
 			Assert.Null(pb.GetData("text"));
 		}
+
+		[Fact]
+		public void TheCopyPasteboardStandsOnTheSystemClipboard()
+		{
+			Pasteboard pb = Pasteboard.Shared;
+			Owner owner = new Owner();
+			pb.Clear();
+			pb.Declare(owner, "text");
+			pb.Declare(owner, "MimicFrame");
+			// Other programs get the text at once, as it was when copied.
+			owner.Data = "two";
+			Assert.Equal("one", System.Windows.Forms.Clipboard.GetText());
+			Assert.Equal("one", pb.GetData("text"));
+			Assert.True(pb.Contains("MimicFrame"));
+
+			// A copy made in another program replaces this one.
+			System.Windows.Forms.Clipboard.SetText("other");
+			Assert.False(pb.Contains("MimicFrame"));
+			Assert.True(owner.Lost);
+			Assert.Equal("other", pb.GetData("text"));
+		}
 	}
 
 	// Drawing through a DrawContext into a bitmap.

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
+using TELTATRO.CaptureCompilerKit;
 using TELTATRO.CaptureControllerKit;
 using TELTATRO.CaptureEditorApi;
 using TELTATRO.CoreKit;
@@ -142,6 +143,47 @@ namespace Tests
 			Assert.Contains("button", errors[1].Suggestions);
 			errors.Remove("Clik");
 			Assert.Single(errors);
+		}
+
+		class SolidRenderer : TELTATRO.AppKit.IDrawContextRenderable
+		{
+			public Size DrawingSize { get { return new Size(200, 100); } }
+			public void DrawInto(TELTATRO.AppKit.DrawContext g) { }
+			public Bitmap CreateBitmap()
+			{
+				Bitmap b = new Bitmap(200, 100);
+				using (Graphics g = Graphics.FromImage(b))
+					g.Clear(Color.Blue);
+				return b;
+			}
+		}
+
+		// A capture sent to a web page is its picture, in the profile's export format, and a page
+		// showing it with an image map area for each visible shape that links somewhere.
+		[Fact]
+		public void CaptureCompiledToAWebPage()
+		{
+			string folder = NewFolder();
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<ImageOverlay><Shapes><Shape Type=\"Rectangle\" X=\"10\" Y=\"20\" Width=\"30\" Height=\"40\" href=\"a.htm?x=1&amp;y=2\" alt=\"Go\"/>"
+				+ "<Shape Type=\"Oval\" X=\"50\" Y=\"5\" Width=\"9\" Height=\"9\"/></Shapes>"
+				+ "<Shapes Hidden=\"True\"><Shape Type=\"Rectangle\" X=\"1\" Y=\"1\" Width=\"5\" Height=\"5\" href=\"hidden.htm\"/></Shapes></ImageOverlay>");
+			LayerCollection layers = new LayerCollection(null);
+			layers.Load(doc.DocumentElement);
+			ProfileFile profile = new ProfileFile();
+			((XmlElement)profile.Root).SetAttribute("ExportFormat", "gif");
+			CaptureCompiler cc = new HtmlCaptureCompiler { TargetFolder = new Url(folder).AddFolder("web"), TargetName = "Shot", Layers = layers, Renderer = new SolidRenderer(), Profile = profile };
+			Assert.Equal(new[] { "Shot.htm", "Shot.gif" }, cc.ComputeFilesToGenerate().ConvertAll(u => u.Name).ToArray());
+			cc.Compile();
+
+			using (Image image = Image.FromFile(Path.Combine(folder, "web", "Shot.gif")))
+				Assert.Equal(new Size(200, 100), image.Size);
+			string page = File.ReadAllText(Path.Combine(folder, "web", "Shot.htm"));
+			Assert.Contains("<img src=\"Shot.gif\" width=\"200\" height=\"100\"", page);
+			Assert.Contains("<area shape=\"rect\" coords=\"10,20,40,60\" href=\"a.htm?x=1&amp;y=2\" alt=\"Go\">", page);
+			Assert.DoesNotContain("hidden.htm", page);
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(page, "<area"));
+			Directory.Delete(folder, true);
 		}
 
 		// A screen region is copied into a bitmap of its size with the pixels on the screen there

@@ -261,6 +261,36 @@ namespace Tests
 			}
 		}
 
+		// A skin saved through the save-skin dialog (its preview compiled on opening) and picked
+		// back through the pick-skin dialog, as the skin editor's Export and Import run them.
+		[Fact]
+		public void SaveSkinDialogWritesTheSkinThatPickSkinDialogReadsBack()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				MimicSkinFile skin = new MimicSkinFile(MimicProject.SharedTemporaryProject);
+				skin.LoadXml("<MimicSkin ToolbarAtBottom=\"true\"><ToolbarBottom Buttons=\"Pause|Home\"/></MimicSkin>");
+				using (TELTATRO.MimicControlsKit.SaveSkinDialog save = new TELTATRO.MimicControlsKit.SaveSkinDialog())
+				{
+					save.SkinFileToExport = skin;
+					save.Show();
+					save.Controls.Find("mTarget", true).Single().Text = dir.File("Mine.miskn");
+					Assert.True(save.TryAcceptInput());
+					save.Close();
+				}
+				using (TELTATRO.MimicControlsKit.PickSkinDialog pick = new TELTATRO.MimicControlsKit.PickSkinDialog())
+				{
+					pick.Show();
+					pick.Controls.Find("mSource", true).Single().Text = dir.File("Mine.miskn");
+					Assert.True(pick.TryAcceptInput());
+					MimicSkinFile picked = pick.AquireSkinFile();
+					Assert.True(picked.LookupAttributeBool("ToolbarAtBottom"));
+					Assert.Equal("Pause|Home", picked.Root["ToolbarBottom"].GetAttribute("Buttons"));
+					pick.Close();
+				}
+			}
+		}
+
 		// Import a movie: its folder is copied into the collection under the new name, and the
 		// collection lists it.
 		[Fact]

@@ -1,8 +1,12 @@
 using System;
 using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using System.Linq;
 using System.Xml;
 using TELTATRO.AppKit;
+using TELTATRO.CompressionKit;
 using TELTATRO.CoreKit;
 using TELTATRO.MoviePlayerKit;
 using Xunit;
@@ -199,6 +203,162 @@ namespace Tests
 			Assert.Equal("RightToLeft", a.Direction);
 			Assert.Null(Animation.Create("none"));
 			Assert.IsType<SlideFrameTransition>(FrameTransition.Create(null, "Slide(Direction=TopToBottom;Duration=1)"));
+		}
+
+		// Rich text that formats inside is drawn run by run: a large run stands taller than the
+		// shape's own font (the HTML5 compiler's text picture is drawn the same way).
+		[Fact]
+		public void RichTextRunsKeepTheirSize()
+		{
+			Shape s = Shape.CreateShape(Node("<Shape Type=\"Rectangle\" Width=\"200\" Height=\"80\" LineWidth=\"0\" BackgroundType=\"None\" FontSize=\"8\"><Rtf>{\\rtf1 a {\\fs96 M}}</Rtf></Shape>"));
+			Assert.Equal("a M", s.Text);
+			using (Bitmap bm = new Bitmap(200, 80))
+			{
+				using (Graphics g = Graphics.FromImage(bm))
+				{
+					g.Clear(Color.White);
+					s.Draw(new DrawContext(g), null);
+				}
+				int top = 80, bottom = 0;
+				for (int y = 0; y < 80; y++)
+					for (int x = 0; x < 200; x++)
+						if (bm.GetPixel(x, y).GetBrightness() < 0.5f)
+						{
+							top = Math.Min(top, y);
+							bottom = Math.Max(bottom, y);
+						}
+				Assert.True(bottom - top > 25, "ink " + top + ".." + bottom);
+			}
+		}
+
+		// A line whose head is joined to a shape ends on that shape's edge, and follows it when
+		// the shape moves (the capture editor's connectors).
+		[Fact]
+		public void ConnectorFollowsItsTarget()
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<Shapes><Shape Type=\"Rectangle\" Name=\"box\" X=\"100\" Y=\"0\" Width=\"40\" Height=\"20\"/><Shape Type=\"Polyline\" Coordinates=\"0,10,50,10\" HeadTarget=\"box\"/></Shapes>");
+			ShapeCollection sc = new ShapeCollection(null, doc.DocumentElement, true);
+			PolygonShape line = (PolygonShape)sc[1];
+			line.Route();
+			Assert.Equal(new PointF(100, 10), line.Points[1]);
+			PropertyBag bag = new PropertyBag();
+			bag["attribute", "X"] = "200";
+			sc[0].ReadBag(bag);
+			sc[0].UpdateOutgoingConnectors();
+			Assert.Equal(new PointF(200, 10), ((PolygonShape)sc[1]).Points[1]);
+		}
+
+		// The animation preview fades a shape in: at the start of its Fade it is not seen yet;
+		// without animations it shows at once. Halfway through a reveal from the left, the left
+		// half shows.
+		[Fact]
+		public void PreviewFadesAShapeIn()
+		{
+			Movie movie = new Movie();
+			movie.SetRootProperties(Node("<Movie Width=\"40\" Height=\"30\"/>"));
+			movie.AddFrame(Node("<Frame TimeSpan=\"1000\"><Shapes><Shapes><Shape Type=\"Rectangle\" Width=\"40\" Height=\"30\"" +
+				" LineWidth=\"0\" BackgroundType=\"Solid\" BackgroundColor=\"#ff0000\" InAnimation=\"Fade(Duration=0.5)\"/></Shapes></Shapes></Frame>"));
+			foreach (bool animate in new[] { true, false })
+			{
+				using (MoviePreviewControl preview = new MoviePreviewControl { Size = new Size(40, 30), EnableAnimations = animate })
+				using (Bitmap shot = new Bitmap(40, 30))
+				{
+					preview.Load(movie);
+					using (Graphics g = Graphics.FromImage(shot))
+						typeof(MoviePreviewControl).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preview, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+					Assert.Equal(!animate, shot.GetPixel(20, 15).ToArgb() == Color.Red.ToArgb());
+				}
+			}
+			movie.Frames[0].Shapes[0].SetSourceAttribute("InAnimation", "Reveal(Direction=LeftToRight;Duration=1)");
+			movie.Frames[0].ReloadNow();
+			using (MoviePreviewControl preview = new MoviePreviewControl { Size = new Size(40, 30), EnableAnimations = true })
+			using (Bitmap shot = new Bitmap(40, 30))
+			{
+				preview.Load(movie);
+				typeof(MoviePreviewControl).GetField("mTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, 500);
+				using (Graphics g = Graphics.FromImage(shot))
+					typeof(MoviePreviewControl).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preview, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(10, 15).ToArgb());
+				Assert.NotEqual(Color.Red.ToArgb(), shot.GetPixel(30, 15).ToArgb());
+			}
+		}
+
+		// A click in the gradient editor's preview moves the gradient's centre there and tells the
+		// dialog, which reads the centre back.
+		[Fact]
+		public void PreviewClickMovesTheGradientCentre()
+		{
+			using (GradientPreviewControl preview = new GradientPreviewControl { Size = new Size(116, 116) })
+			{
+				GradientFile gradient = new GradientFile();
+				preview.LoadPreview(gradient);
+				bool told = false;
+				preview.ValueChanged += delegate { told = true; };
+				typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preview, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 33, 83, 0) });
+				Assert.True(told);
+				Assert.Equal(0.25f, preview.GradientFile.SourceCenterX);
+				Assert.Equal(0.75f, preview.GradientFile.SourceCenterY);
+			}
+		}
+
+		// The transition preview: halfway through a slide from the left, the new frame covers the
+		// left half and the previous frame still shows on the right.
+		[Fact]
+		public void PreviewSlidesTheNextFrameIn()
+		{
+			Movie movie = new Movie();
+			movie.SetRootProperties(Node("<Movie Width=\"40\" Height=\"30\"/>"));
+			movie.AddFrame(Node("<Frame TimeSpan=\"200\" BackgroundType=\"Solid\" BackgroundColor=\"#ff0000\"/>"));
+			movie.AddFrame(Node("<Frame BackgroundType=\"Solid\" BackgroundColor=\"#0000ff\" Transition=\"Slide(Direction=LeftToRight;Duration=1)\"/>"));
+			using (MoviePreviewControl preview = new MoviePreviewControl { Size = new Size(40, 30), EnableAnimations = true })
+			using (Bitmap shot = new Bitmap(40, 30))
+			{
+				preview.Load(movie);
+				typeof(MoviePreviewControl).GetField("mFrame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, 1);
+				typeof(MoviePreviewControl).GetField("mTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, 500);
+				using (Graphics g = Graphics.FromImage(shot))
+					typeof(MoviePreviewControl).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preview, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+				Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(10, 15).ToArgb());
+				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(30, 15).ToArgb());
+			}
+		}
+
+		// A compiled movie, compressed as the compiler writes it by default, plays: the player
+		// unzips it and rebuilds the frame's picture from its parts.
+		[Fact]
+		public void PlayerShowsACompressedCompiledMovie()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(dir);
+			try
+			{
+				IUrl url = new Url(Path.Combine(dir, "M.mcmovie"));
+				using (Movie movie = new Movie())
+				using (Bitmap bm = new Bitmap(40, 30))
+				{
+					using (Graphics g = Graphics.FromImage(bm))
+						g.Clear(Color.Red);
+					movie.SetRootProperties(Node("<Movie Width=\"40\" Height=\"30\"/>"));
+					movie.AddFrame(Node("<Frame/>")).CompositeImage = movie.CompositeImageManager.SplitImage(bm, 90, 1);
+					movie.Save(url, true, null);
+				}
+				new CompressionHelper().DoCompressFile(url, url.ToExtension("mcmoviez"), true);
+				File.Move(Path.Combine(dir, "M.mcmoviez"), url.ToFileSystemPath());
+				using (MoviePlayer player = new MoviePlayer())
+				using (Bitmap shot = new Bitmap(40, 30))
+				{
+					Assert.True(player.Open(url));
+					using (Graphics g = Graphics.FromImage(shot))
+						typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(player.Controls.Cast<Control>().Single(c => c.GetType().Name == "PlayerView"), new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+					Color c = shot.GetPixel(20, 15);
+					Assert.True(c.R > 200 && c.G < 60, c.ToString());
+				}
+			}
+			finally
+			{
+				Directory.Delete(dir, true);
+			}
 		}
 	}
 }

@@ -358,5 +358,43 @@ namespace Tests
 				Assert.Equal(0, Count(bracket, new Rectangle(97, 70, 6, 6), blue));
 			}
 		}
+
+		class Tags : TELTATRO.IConditionTagProvider
+		{
+			public TELTATRO.CoreKit.StringList GetConditionTags() { return new TELTATRO.CoreKit.StringList(); }
+			public Color GetConditionTagBackgroundColor(string longname) { return longname == "Web.Yes" ? Blue : Color.Black; }
+			public bool GetConditionTagDefaultState(string longname) { return true; }
+		}
+
+		// The capture view's own looks: in the trajectory and preview modes the picture is drawn
+		// half transparent, the shape a dragged connector tip would join is outlined, and the
+		// condition indicators show each condition tag's colour.
+		[Fact]
+		public void ViewFadesThePictureAndOutlinesTheConnectorTarget()
+		{
+			using (Bitmap red = Solid(20, 20, Red))
+			{
+				XmlDocument doc = new XmlDocument();
+				doc.LoadXml("<Shapes><Shape Type=\"Image\" X=\"0\" Y=\"0\" Width=\"20\" Height=\"20\">" + Base64(red) + "</Shape><Shape Type=\"Rectangle\" X=\"30\" Y=\"12\" Width=\"20\" Height=\"10\" LineWidth=\"0\" BackgroundType=\"None\" ConditionTagExpression=\"Web.Yes\"/></Shapes>");
+				ShapeCollection sc = new ShapeCollection(null, doc.DocumentElement, true);
+				using (Bitmap bm = new Bitmap(60, 30))
+				{
+					using (Graphics g = Graphics.FromImage(bm))
+					{
+						g.Clear(Color.White);
+						ShapePaintEventArgs se = new ShapePaintEventArgs(new DrawContext(g));
+						se.ImageTransparency = 0.5f;
+						se.HotTarget = sc[1];
+						se.ConditionTagProvider = new Tags();
+						sc[0].OnPaint(se);
+						sc[1].OnPaint(se);
+					}
+					Color c = bm.GetPixel(10, 10);
+					Assert.True(c.R > 200 && c.G > 100 && c.G < 160, c.ToString());
+					Assert.False(Is(bm, 30, 17, Color.White));
+					Assert.True(Is(bm, 34, 7, Blue));
+				}
+			}
+		}
 	}
 }

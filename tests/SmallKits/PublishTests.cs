@@ -65,5 +65,36 @@ namespace Tests
 			Assert.Equal(2, third.UploadedFiles.Count);
 			Assert.Empty(third.RemovedFiles);
 		}
+
+		/// <summary>
+		/// The login kept for a host and folder comes back from the registry for the FTP publisher;
+		/// a new login replaces it, and the password is not kept as plain text.
+		/// </summary>
+		[Fact]
+		public void PasswordSafeKeepsOneLoginPerHostAndFolder()
+		{
+			Directory.CreateDirectory(mFolder);
+			using (Registry folder = Registry.SharedTorbeTra.GetSubRegistry("PublishingKitTests\\" + Guid.NewGuid().ToString("N")))
+			{
+				PasswordSafe safe = new PasswordSafe(folder);
+				safe.Load();
+				safe.AddCredential("ftp.example.com", "/site", "bob", "first");
+				safe.AddCredential("ftp.example.com", "/site", "ann", "s3cret!");
+				safe.Save();
+
+				PasswordSafe loaded = new PasswordSafe(folder);
+				loaded.Load();
+				string user, password;
+				Assert.True(loaded.TryGetCredential("ftp.example.com", "/site", out user, out password));
+				Assert.Equal("ann", user);
+				Assert.Equal("s3cret!", password);
+				Assert.False(loaded.TryGetCredential("ftp.example.com", "/other", out user, out password));
+				StringList kept = folder.GetStringList();
+				Assert.Single(kept);
+				Assert.DoesNotContain("s3cret!", kept[0]);
+				Assert.DoesNotContain(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("s3cret!")), kept[0]);
+			}
+			Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(@"Software\TorbeTra Software\PublishingKitTests");
+		}
 	}
 }

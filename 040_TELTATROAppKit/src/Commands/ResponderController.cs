@@ -30,9 +30,18 @@ namespace TELTATRO.AppKit
 		public bool OnCommand(CommandContext cc)
 		{
 			MethodInfo own = GetType().GetMethod("OnCommand", BindingFlags.Instance | BindingFlags.Public, null, new[] { typeof(CommandContext) }, null);
-			if (own != null && own.DeclaringType != typeof(ResponderController))
+			if (own == null || own.DeclaringType == typeof(ResponderController))
+				return CommandHandlers.TryInvoke(this, cc);
+			try
+			{
 				return (bool)own.Invoke(this, new object[] { cc });
-			return CommandHandlers.TryInvoke(this, cc);
+			}
+			catch (TargetInvocationException e)
+			{
+				// The handler's own exception goes on, as from a direct call.
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				throw;
+			}
 		}
 	}
 }

@@ -22,6 +22,11 @@ namespace TELTATRO.AppKit
 		// keeps its old document.
 		public bool Open(IUrl url)
 		{
+			// An MDI window opens a document in an editor of its own.
+			if (IsMdiEditor)
+			{
+				return OpenContainedEditor(url);
+			}
 			IUrl old = mCurrentUrl;
 			mCurrentUrl = url;
 			try

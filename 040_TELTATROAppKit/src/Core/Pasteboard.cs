@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 
@@ -14,7 +15,9 @@ namespace TELTATRO.AppKit
 
 	// Copy and paste (Shared) and drag and drop (SharedDragboard). An owner declares the formats it
 	// can give; the data is asked from it only when someone reads it, or when the owner tells that
-	// its data is about to change.
+	// its data is about to change. The copy pasteboard stands on the system clipboard: other
+	// programs get its text and image at once (as the owner shows them when copied), and a copy
+	// made in another program replaces it.
 	public class Pasteboard
 	{
 		private static Pasteboard smShared = new Pasteboard(true);
@@ -25,6 +28,9 @@ namespace TELTATRO.AppKit
 		private List<string> mFormats = new List<string>();
 		private Dictionary<string, object> mData = new Dictionary<string, object>();
 		private PasteboardDataObject mDataObject;
+		private DataObject mClipboardData;
+		private string mMark;
+		private const string MarkFormat = "TELTATRO.Pasteboard";
 
 		private Pasteboard(bool usesClipboard)
 		{
@@ -59,6 +65,8 @@ namespace TELTATRO.AppKit
 			mOwner = null;
 			mFormats.Clear();
 			mData.Clear();
+			mClipboardData = null;
+			mMark = null;
 			if (old != null)
 			{
 				old.OnLostPasteboard(this);
@@ -76,6 +84,63 @@ namespace TELTATRO.AppKit
 			{
 				mFormats.Add(format);
 			}
+			if (mUsesClipboard)
+			{
+				Publish(owner, format);
+			}
+		}
+
+		private void Publish(IPasteboardOwner owner, string format)
+		{
+			if (mClipboardData == null)
+			{
+				mClipboardData = new DataObject();
+				mClipboardData.SetData(MarkFormat, Guid.NewGuid().ToString());
+			}
+			if (format == "text" || format == "image")
+			{
+				object data = owner.ProvideData(format);
+				mData[format] = data is Image ? new Bitmap((Image)data) : data;
+				if (data is string)
+				{
+					mClipboardData.SetData(DataFormats.UnicodeText, data);
+				}
+				else if (data is Image)
+				{
+					mClipboardData.SetData(DataFormats.Bitmap, new Bitmap((Image)data));
+				}
+			}
+			try
+			{
+				Clipboard.SetDataObject(mClipboardData, true);
+				mMark = (string)mClipboardData.GetData(MarkFormat);
+			}
+			catch (Exception)
+			{
+				// Without a system clipboard the copy stays within the program.
+				mMark = null;
+			}
+		}
+
+		// Drops the copy when another program has put its own on the system clipboard.
+		private void DropIfReplaced()
+		{
+			if (mMark == null)
+			{
+				return;
+			}
+			try
+			{
+				if (mMark.Equals(Clipboard.GetData(MarkFormat)))
+				{
+					return;
+				}
+			}
+			catch (Exception)
+			{
+				return;
+			}
+			Clear();
 		}
 
 		// The owner's data is about to change: take its data now and let the owner go.
@@ -97,6 +162,7 @@ namespace TELTATRO.AppKit
 
 		public bool Contains(string format)
 		{
+			DropIfReplaced();
 			if (mFormats.Contains(format))
 			{
 				return true;
@@ -124,12 +190,14 @@ namespace TELTATRO.AppKit
 		// on the system clipboard; null when there is none.
 		public object GetData(string format)
 		{
+			DropIfReplaced();
 			if (mFormats.Contains(format))
 			{
 				object data;
 				if (mData.TryGetValue(format, out data))
 				{
-					return data;
+					// Each reader gets an image of its own (readers dispose theirs).
+					return data is Image ? new Bitmap((Image)data) : data;
 				}
 				return mOwner != null ? mOwner.ProvideData(format) : null;
 			}

@@ -289,11 +289,12 @@ namespace TELTATRO.AppKit
 
 		#region Control properties
 
+		// Names in any case: pages write both "savevalue" and "SaveValue".
 		public void SetControlProperty(Control c, string name, object value)
 		{
 			Dictionary<string, object> d;
 			if (!mControlProperties.TryGetValue(c, out d))
-				mControlProperties[c] = d = new Dictionary<string, object>();
+				mControlProperties[c] = d = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 			d[name] = value;
 		}
 
@@ -504,7 +505,8 @@ namespace TELTATRO.AppKit
 			if (c is ComboBox)
 			{
 				ComboBox box = (ComboBox)c;
-				if (box.SelectedIndex >= 0)
+				// In a box the user types in, a text other than the chosen entry's is the value.
+				if (box.SelectedIndex >= 0 && (box.DropDownStyle == ComboBoxStyle.DropDownList || box.Text == box.GetItemText(box.SelectedItem)))
 					return ItemValue(box.SelectedItem);
 				return box.DropDownStyle == ComboBoxStyle.DropDownList ? null : EmptyToNull(c, box.Text);
 			}

@@ -97,7 +97,6 @@ namespace TELTATRO.AppKit
 					else
 						e.SetAttribute(path.Last, s);
 				}
-				Modified++;
 			}
 			PropertiesDialog.SetControl(path, value);
 		}

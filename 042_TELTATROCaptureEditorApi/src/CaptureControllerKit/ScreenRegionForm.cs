@@ -114,6 +114,9 @@ namespace TELTATRO.CaptureControllerKit
 			ShowDialog();
 			if (mControlWindow != null && (HideButtonOnOk || !mAccepted))
 				mControlWindow.Hide();
+			// Callers read the screen pixels next: the form must be gone from the screen first.
+			System.Windows.Forms.Application.DoEvents();
+			System.Threading.Thread.Sleep(300);
 			return mAccepted && mRectangle.Width > 0 && mRectangle.Height > 0;
 		}
 
