@@ -639,6 +639,17 @@ namespace TELTATRO.MimicCompilerKit {
             SetProgress2(0, 1);
             ExecContext.ThrowOnAborted();
             RemoveStaleOutputAndTempFiles();
+            // The log is taken before merging, so a merged build keeps the project's log, which
+            // IsUpToDate reads.
+            MimicTargetOutputFile file;
+            if (CompilingMovie) {
+                file = mMovie.GetEmptyOutputLog(mOutputType);
+                file.InsertMOTW = mMovie.InsertMOTW;
+            }
+            else {
+                file = mProject.GetEmptyOutputLog(mOutputType);
+                file.InsertMOTW = mProject.InsertMOTW;
+            }
             ExecContext.SetStatus("Merging movies...");
             ExecContext.SetStatus2(string.Empty);
             IncProgress(2);
@@ -678,15 +689,6 @@ namespace TELTATRO.MimicCompilerKit {
             ExecContext.ThrowOnAborted();
             Cleanup();
             IncProgress(2);
-            MimicTargetOutputFile file;
-            if (CompilingMovie) {
-                file = mMovie.GetEmptyOutputLog(mOutputType);
-                file.InsertMOTW = mMovie.InsertMOTW;
-            }
-            else {
-                file = mProject.GetEmptyOutputLog(mOutputType);
-                file.InsertMOTW = mProject.InsertMOTW;
-            }
             if (mExternalVariables != null) {
                 file.VariableSet = mExternalVariables.Root;
             }
@@ -777,8 +779,9 @@ namespace TELTATRO.MimicCompilerKit {
             }
             var isUpToDate = true;
             foreach (MimicMovieFile movie in mMoviesToProcess) {
-                IUrl outputMovie = GetOutputMovie(movie);
-                if (!outputMovie.DoesFileExist()) {
+                // A merged build writes one movie in place of the sections' own; its log names it.
+                IUrl outputMovie = mMergeMovies && !CompilingMovie ? file.GeneratedTarget : GetOutputMovie(movie);
+                if (outputMovie == null || !outputMovie.DoesFileExist()) {
                     isUpToDate = false;
                     break;
                 }
@@ -786,6 +789,9 @@ namespace TELTATRO.MimicCompilerKit {
                     isUpToDate = false;
                     break;
                 }
+            }
+            if (isUpToDate && mMergeMovies && !CompilingMovie) {
+                mFinalUrl = file.GeneratedTarget;
             }
             return isUpToDate;
         }

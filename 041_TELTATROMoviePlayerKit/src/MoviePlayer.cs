@@ -26,12 +26,16 @@ namespace TELTATRO.MoviePlayerKit
 			ShapePaintEventArgs se = new ShapePaintEventArgs(dc);
 			se.Image = picture;
 			se.BitmapDrawing = true;
+			System.Drawing.Drawing2D.Matrix m = g.Transform;
 			foreach (Shape s in frame.Shapes)
 			{
 				if (s.Hidden || s.ConditionallyHidden)
 					continue;
 				if (shapeTimeMS >= 0 && s.TimeSpanned && (shapeTimeMS < s.ComputedStartTime || shapeTimeMS > s.ComputedEndTime))
 					continue;
+				PointF off = shapeTimeMS < 0 ? PointF.Empty : Offset(s, shapeTimeMS);
+				g.Transform = m;
+				g.TranslateTransform(off.X, off.Y);
 				float alpha = shapeTimeMS < 0 ? 1 : Share(s, shapeTimeMS, typeof(FadeAnimation));
 				float reveal = shapeTimeMS < 0 ? 1 : Share(s, shapeTimeMS, typeof(RevealAnimation));
 				if (alpha >= 1 && reveal >= 1)
@@ -54,6 +58,24 @@ namespace TELTATRO.MoviePlayerKit
 					g.DrawImage(bm, new Rectangle(d.X + part.X, d.Y + part.Y, part.Width, part.Height), part.X, part.Y, part.Width, part.Height, GraphicsUnit.Pixel, ia);
 				}
 			}
+			g.Transform = m;
+		}
+
+		/// <summary>How far a Move (along its trajectory over the shape's time) or a Shake (by DeltaX, DeltaY and back, a leg each duration) has taken the shape.</summary>
+		static PointF Offset(Shape s, int time)
+		{
+			int t = Math.Max(time - s.ComputedStartTime, 0), span = s.ComputedEndTime - s.ComputedStartTime;
+			ShakeAnimation shake = s.Animation as ShakeAnimation;
+			if (shake != null && shake.DurationMS > 0)
+			{
+				shake.StartIn();
+				float leg = 1 - Math.Abs((float)(t % (2 * shake.DurationMS)) / shake.DurationMS - 1);
+				return new PointF(shake.DeltaX * leg, shake.DeltaY * leg);
+			}
+			if (!(s.Animation is MoveAnimation) || s.TrajectoryCurve == null)
+				return PointF.Empty;
+			PointF p = s.TrajectoryCurve.GetPoint(span > 0 ? Math.Min((float)t / span, 1) : 1);
+			return new PointF(p.X - s.TrajectoryCurve.Start.X, p.Y - s.TrajectoryCurve.Start.Y);
 		}
 
 		/// <summary>How much of a Fade (Reveal) in or out animation has shown: its duration after the shape's start and before its end, 0..1.</summary>
@@ -89,7 +111,8 @@ namespace TELTATRO.MoviePlayerKit
 
 	/// <summary>
 	/// Plays a small Movie in a dialog: its frames in turn, each for its TimeLength, with the
-	/// shapes showing during their time spans (fading or revealed in and out with their Fade and Reveal animations)
+	/// shapes showing during their time spans (fading or revealed in and out with their Fade and Reveal animations,
+	/// moving or shaking with their Move and Shake animations)
 	/// and the frames' transitions when animations are enabled.
 	/// </summary>
 	public class MoviePreviewControl : Panel

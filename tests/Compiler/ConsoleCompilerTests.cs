@@ -305,6 +305,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void MergedCollectionIsUpToDateUntilAMovieChanges()
+		{
+			string project = Collection();
+			File.WriteAllText(project, File.ReadAllText(project).Replace("<MimicProject ", "<MimicProject MergeMovies=\"true\" "));
+			Run first = Compile("-file", project, "-output-type", "mcmovie");
+			Assert.True(first.ExitCode == 0, first.Error);
+			string final = F("Output/mcmovie/Course.mcmoviesysf/Data/Course.mcmovief/Course.mcmovie");
+			DateTime built = File.GetLastWriteTimeUtc(final);
+
+			Run again = Compile("-file", project, "-output-type", "mcmovie");
+			Assert.Equal(first.Line("final:"), again.Line("final:"));
+			Assert.Equal(built, File.GetLastWriteTimeUtc(final));
+
+			File.SetLastWriteTimeUtc(F("B.mimovf/B.mimov"), built.AddSeconds(10));
+			Assert.Equal(0, Compile("-file", project, "-output-type", "mcmovie").ExitCode);
+			Assert.NotEqual(built, File.GetLastWriteTimeUtc(final));
+		}
+
+		[Fact]
 		public void TargetSetBuildsEachNamedTargetIntoItsFolder()
 		{
 			string project = Collection();

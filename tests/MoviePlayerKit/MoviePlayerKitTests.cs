@@ -284,6 +284,27 @@ namespace Tests
 			}
 		}
 
+		// A shape that moves to its trajectory's end over its time is drawn halfway there at half
+		// its time.
+		[Fact]
+		public void PreviewMovesAShape()
+		{
+			Movie movie = new Movie();
+			movie.SetRootProperties(Node("<Movie Width=\"40\" Height=\"30\"/>"));
+			movie.AddFrame(Node("<Frame TimeSpan=\"1000\"><Shapes><Shapes><Shape Type=\"Rectangle\" Width=\"10\" Height=\"10\" LineWidth=\"0\"" +
+				" BackgroundType=\"Solid\" BackgroundColor=\"#ff0000\" Animation=\"Move\" AnimationEndX=\"20\" AnimationEndY=\"0\"/></Shapes></Shapes></Frame>"));
+			using (MoviePreviewControl preview = new MoviePreviewControl { Size = new Size(40, 30), EnableAnimations = true })
+			using (Bitmap shot = new Bitmap(40, 30))
+			{
+				preview.Load(movie);
+				typeof(MoviePreviewControl).GetField("mTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, 500);
+				using (Graphics g = Graphics.FromImage(shot))
+					typeof(MoviePreviewControl).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preview, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(15, 5).ToArgb());
+				Assert.NotEqual(Color.Red.ToArgb(), shot.GetPixel(5, 5).ToArgb());
+			}
+		}
+
 		// A click in the gradient editor's preview moves the gradient's centre there and tells the
 		// dialog, which reads the centre back.
 		[Fact]
