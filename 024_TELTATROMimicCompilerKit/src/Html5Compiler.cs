@@ -1969,8 +1969,10 @@ $(document).ready(function(){
 				}
 			}
 
+			// The frame's own length: the background shape stands on the frame node, whose
+			// TimeSpan its computed times (read from the nodes above) miss.
 			backgroundShape.Append(SetShapeClickAction(bShape) + @"
-          duration: " + (bShape.ComputedEndTime - bShape.ComputedStartTime));
+          duration: " + frame.TimeLength);
 
 			return backgroundShape.ToString();
 		}
@@ -2291,7 +2293,7 @@ $(document).ready(function(){
           height: " + region.Height + @",
           rotation: " + shape.Rotation + @",
           offset: [" + (region.Width / 2) + ", " + (region.Height / 2) + @"],
-          fill: " + GenerateShapeFill(shape.Style, region, "path") + @",
+          fill: " + (shape is ArrowShape ? "{type: \"solid\", color1: \"" + ColorTranslator.ToHtml(shape.Style.ArrowHeadColor) + "\"}" : GenerateShapeFill(shape.Style, region, "path")) + @",
           opacity: " + (1.0f - shape.Style.Transparency) + @",
           stroke: """ + ColorTranslator.ToHtml(shape.Style.LineColor) + @""",
           strokeWidth: " + shape.Style.LineWidth + @",

@@ -73,13 +73,13 @@ namespace dbAutoTrack.PDFWriter
 			return file == null ? null : new FontResolverInfo(file, bold, italic);
 		}
 
-		/// <summary>Asks fontconfig for the file; styles that the file lacks are simulated.</summary>
+		/// <summary>Asks fontconfig for a TrueType file (PDFsharp embeds no CFF outlines); styles that the file lacks are simulated.</summary>
 		private static FontResolverInfo FcMatch(string familyName, bool bold, bool italic)
 		{
 			try
 			{
 				ProcessStartInfo start = new ProcessStartInfo("fc-match");
-				start.Arguments = "-f \"%{file}|%{weight}|%{slant}\" \"" + familyName.Replace("\"", "") + (bold ? ":bold" : "") + (italic ? ":italic" : "") + "\"";
+				start.Arguments = "-f \"%{file}|%{weight}|%{slant}\" \"" + familyName.Replace("\"", "") + (bold ? ":bold" : "") + (italic ? ":italic" : "") + ":fontformat=TrueType\"";
 				start.UseShellExecute = false;
 				start.RedirectStandardOutput = true;
 				start.CreateNoWindow = true;

@@ -82,7 +82,8 @@ namespace Tests
 				"<Shape Type=\"InputBox\" X=\"20\" Y=\"40\" Width=\"150\" Height=\"24\" InputCorrectEntries=\"mimic\"/>" +
 				"<Shape Type=\"Cursor\" X=\"300\" Y=\"120\" Width=\"32\" Height=\"32\" BackgroundType=\"None\" EndAction=\"GotoNext\"/>" +
 				"<Shape Type=\"Button\" Name=\"b\" X=\"150\" Y=\"230\" Width=\"100\" Height=\"30\" Action=\"GotoFrame(Two)\">Next</Shape>" +
-				"<Shape Type=\"RolloverCaption\" Target=\"b\" X=\"150\" Y=\"180\" Width=\"100\" Height=\"30\">Go on</Shape></Shapes></Shapes>",
+				"<Shape Type=\"RolloverCaption\" Target=\"b\" X=\"150\" Y=\"180\" Width=\"100\" Height=\"30\">Go on</Shape>" +
+				"<Shape Type=\"Arrow\" Coordinates=\"20,280,120,280\" LineColor=\"#c00000\"/></Shapes></Shapes>",
 				"Name=\"Two\" Transition=\"Fade(Duration=1)\">");
 			Compile(movie, "html5");
 			string folder = F("M.mimovf/Output/html5/M.mcmvf");
@@ -92,6 +93,7 @@ namespace Tests
 			Assert.DoesNotContain("fill: ,", script);
 			Assert.Contains("clickAction: {action: \"GotoFrame\", actionArg: \"2\"", script);
 			Assert.Contains("transitionEffect : \"fade\"", script);
+			Assert.Contains("fill: {type: \"solid\", color1: \"#C00000\"}", script);	// the arrow's head is filled
 			string page = File.ReadAllText(Path.Combine(folder, "M.htm"));
 			foreach (string key in new[] { "typedText", "inputInfo", "hover", "rollover", "endAction" })
 			{
@@ -117,7 +119,7 @@ namespace Tests
 		}
 
 		// The html5 page plays the shapes' in, out and over-time animations, draws the frame's
-		// border, and a cursor's sound goes into the movie's sound track.
+		// border and picture for the frame's length, and a cursor's sound goes into the movie's sound track.
 		[Fact]
 		public void Html5PagePlaysAnimationsBorderAndShapeSounds()
 		{
@@ -133,6 +135,8 @@ namespace Tests
 			Assert.Contains("strokeType: \"groove\"", script);
 			foreach (string key in new[] { "inAnim", "outAnim", "animation", "strokeType", "xAlpha", "data3" })
 				Assert.Contains("." + key, page);
+			// the frame's picture shows for the frame's whole length (3 s), not a default one
+			Assert.Equal("3000", System.Text.RegularExpressions.Regex.Match(script, "shape: \"background\"(?:(?!shape:)[\\s\\S])*?duration: (\\d+)").Groups[1].Value);
 			// the track has sound only from the cursor
 			string track = File.ReadAllText(Path.Combine(folder, "videos/M/interactive/M.webm"), System.Text.Encoding.ASCII);
 			Assert.True(track.Contains("A_OPUS") || track.Contains("A_VORBIS"), "the track has no sound");

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using dbAutoTrack.PDFWriter;
 using dbAutoTrack.PDFWriter.Graphics;
 using PdfSharp.Pdf;
@@ -31,7 +32,7 @@ namespace Tests
 			document.Bookmarks.Add(folder);
 
 			first.Graphics.SetScaleTransform(1, 1, 0.75f, 0.75f);
-			PDFFont font = new PDFFont(new Font(FontFamily.GenericSansSerif, 12), true);
+			PDFFont font = new PDFFont(new Font("Arial", 12), true);	// fontconfig may give a CFF face for Arial
 			first.Graphics.DrawString(40, 60, "Page one", new RGBColor(Color.Black), font, 16);
 			first.Graphics.DrawString(40, 90, new float[] { 12, 12 }, "12", new RGBColor(Color.Red), font, 16);
 			first.Graphics.DrawRectangle(10, 10, 100, 50, LineStyle.Empty, PDFColor.Black, new RGBColor(Color.Green), GraphicsMode.Fill);
@@ -53,6 +54,9 @@ namespace Tests
 				Assert.Equal(2, read.Pages[0].Annotations.Count);
 				Assert.Equal("Bookmarks", read.Outlines[0].Title);
 				Assert.Equal("Frame 2", read.Outlines[0].Outlines[0].Title);
+				// the embedded font is TrueType, as /FontFile2 says (a CFF file there breaks the PDF rules)
+				foreach (PdfDictionary descriptor in read.Internals.GetAllObjects().OfType<PdfDictionary>().Where(d => d.Elements.GetName("/Type") == "/FontDescriptor"))
+					Assert.NotEqual("OTTO", System.Text.Encoding.ASCII.GetString(descriptor.Elements.GetDictionary("/FontFile2").Stream.UnfilteredValue, 0, 4));
 			}
 			string text = File.ReadAllText(path, System.Text.Encoding.GetEncoding(28591));
 			Assert.Contains("/FontFile2", text);

@@ -209,14 +209,15 @@ var Movie = {
 	},
 
 	// How a shape shows at a frame time: "" when hidden, else a key of its look (a typing box's
-	// count of typed letters). Callouts that answer the viewer show only while shown.
+	// count of typed letters, each typed at the start of its share, so all show at the end).
+	// Callouts that answer the viewer show only while shown.
 	State: function (s, local) {
 		if (/^bubble-(rollover|hint|success|failure)$/.test(s.pathType))
 			return this.shown[s.id] ? "1" : "";
 		if (s.start !== undefined && (local < s.start || (s.duration > 0 && local >= s.start + s.duration)))
 			return "";
 		var typed = s.typedText && s.typedText.typedText;
-		return typed ? "t" + Math.min(typed.length, Math.floor(typed.length * (local - s.start) / Math.max(s.typedText.duration, 1))) : "1";
+		return typed ? "t" + Math.min(typed.length, Math.ceil(typed.length * (local - s.start) / Math.max(s.typedText.duration, 1))) : "1";
 	},
 
 	// Draws the frame playing at time t with the shapes shown then.
