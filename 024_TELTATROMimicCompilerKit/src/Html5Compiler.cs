@@ -1969,10 +1969,8 @@ $(document).ready(function(){
 				}
 			}
 
-			// The frame's own length: the background shape stands on the frame node, whose
-			// TimeSpan its computed times (read from the nodes above) miss.
 			backgroundShape.Append(SetShapeClickAction(bShape) + @"
-          duration: " + frame.TimeLength);
+          duration: " + (bShape.ComputedEndTime - bShape.ComputedStartTime));
 
 			return backgroundShape.ToString();
 		}

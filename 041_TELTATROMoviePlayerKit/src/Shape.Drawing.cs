@@ -479,12 +479,12 @@ namespace TELTATRO.MoviePlayerKit
 
 		#region Timing and animation
 
-		/// <summary>The frame's length in milliseconds, from TimeSpan (ms) on the frame (or movie) above the shape.</summary>
+		/// <summary>The frame's length in milliseconds, from TimeSpan (ms) on the frame (or movie) above the shape, or on the frame node that a background shape stands on.</summary>
 		public int FrameTimeLength
 		{
 			get
 			{
-				for (XmlNode n = mSource == null ? null : mSource.ParentNode; n != null && n.NodeType == XmlNodeType.Element; n = n.ParentNode)
+				for (XmlNode n = mSource; n != null && n.NodeType == XmlNodeType.Element; n = n.ParentNode)
 				{
 					string s = GetAttr(n, "TimeSpan", null);
 					if (s != null)
