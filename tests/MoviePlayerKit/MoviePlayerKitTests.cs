@@ -265,8 +265,7 @@ namespace Tests
 				using (Bitmap shot = new Bitmap(40, 30))
 				{
 					preview.Load(movie);
-					using (Graphics g = Graphics.FromImage(shot))
-						typeof(MoviePreviewControl).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preview, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+					Paint(preview, shot);
 					Assert.Equal(!animate, shot.GetPixel(20, 15).ToArgb() == Color.Red.ToArgb());
 				}
 			}
@@ -277,11 +276,17 @@ namespace Tests
 			{
 				preview.Load(movie);
 				typeof(MoviePreviewControl).GetField("mTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, 500);
-				using (Graphics g = Graphics.FromImage(shot))
-					typeof(MoviePreviewControl).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preview, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+				Paint(preview, shot);
 				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(10, 15).ToArgb());
 				Assert.NotEqual(Color.Red.ToArgb(), shot.GetPixel(30, 15).ToArgb());
 			}
+		}
+
+		// Draws the preview as it shows at its current time.
+		static void Paint(MoviePreviewControl preview, Bitmap shot)
+		{
+			using (Graphics g = Graphics.FromImage(shot))
+				typeof(MoviePreviewControl).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preview, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, shot.Width, shot.Height)) });
 		}
 
 		// A shape that moves to its trajectory's end over its time is drawn halfway there at half
@@ -298,8 +303,7 @@ namespace Tests
 			{
 				preview.Load(movie);
 				typeof(MoviePreviewControl).GetField("mTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, 500);
-				using (Graphics g = Graphics.FromImage(shot))
-					typeof(MoviePreviewControl).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preview, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+				Paint(preview, shot);
 				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(15, 5).ToArgb());
 				Assert.NotEqual(Color.Red.ToArgb(), shot.GetPixel(5, 5).ToArgb());
 			}
@@ -338,8 +342,7 @@ namespace Tests
 				preview.Load(movie);
 				typeof(MoviePreviewControl).GetField("mFrame", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, 1);
 				typeof(MoviePreviewControl).GetField("mTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(preview, 500);
-				using (Graphics g = Graphics.FromImage(shot))
-					typeof(MoviePreviewControl).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(preview, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+				Paint(preview, shot);
 				Assert.Equal(Color.Blue.ToArgb(), shot.GetPixel(10, 15).ToArgb());
 				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(30, 15).ToArgb());
 			}
