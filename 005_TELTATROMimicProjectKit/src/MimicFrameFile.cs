@@ -541,6 +541,9 @@ namespace TELTATRO.MimicProjectKit
 				if(prop == "shapes")
 				{
 					Shapes.InnerXml = Value.GetStringValue( value, "" );
+					// A new node in its place, so a view showing the old one (the movie editor's
+					// CheckCurrentFrame compares it) loads the new shapes.
+					mShapes = XmlNodeWrapper.ReplaceChildWithClone( mShapes, mShapes );
 					// Both counters are bumped so they no longer match the movie's. The next
 					// AquireShapesCollection then discards the collection built from the old XML.
 					mShapeCollectionChangeCount ++;

@@ -241,7 +241,8 @@ namespace TELTATRO.MimicProjectKit {
         IMimicMovieEditor mEditor;
         public IMimicMovieEditor Editor {
             get { return mEditor; }
-            set { mEditor = value; }
+            // The old version's commands go to the same editor.
+            set { mEditor = value; if (mOldVersion != null) mOldVersion.Editor = value; }
         }
 
 

@@ -639,9 +639,9 @@ namespace TELTATRO.MimicMovieSyncMdiEditorKit
                 return true;
             }
 
-            // The copy runs inside an operation started on the root editor so it lands on the
-            // shared undo stack and can be undone and redone as one step.
-            Operation op = RootEditor.StartOperation(cc.Command.OperationName);
+            // The copy runs inside an operation started on the movie's editor, so it lands on
+            // that editor's undo stack as one step and marks the movie modified.
+            Operation op = ((Editor)CurrentVersion.Editor).StartOperation(cc.Command.OperationName);
 
             // The whole child markup of the old frame's Shapes node is copied as one string, so
             // every shape moves across in a single property change rather than one change per

@@ -151,7 +151,8 @@ namespace TELTATRO.MimicMovieSyncMdiEditorKit {
 							}
 						}
 					}
-				else if (mShowMovieProperties) {
+				// Movie rows reload on movie changes also while frame rows are shown.
+				if (mShowMovieProperties) {
 					if (mNewMovie.AquireOldVersion().ChangeCount != mCurrentOldChangeCount || mNewMovie.ChangeCount != mCurrentNewChangeCount) {
 						Open(newMovie);
 						}

@@ -3,7 +3,9 @@ using System.Linq;
 using System.Xml;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
+using TELTATRO.MimicMovieEditorKit;
 using TELTATRO.MimicMovieSyncExplorerKit;
+using TELTATRO.MimicMovieSyncMdiEditorApi;
 using TELTATRO.MimicMovieSyncMdiEditorKit;
 using TELTATRO.MimicProjectKit;
 using TELTATRO.XmlKit;
@@ -130,29 +132,75 @@ namespace Tests
 			}
 		}
 
-		// Copy objects (MimicMovieSyncMdiEditor.OnEditCopyShapesToNewCommand's operation): the old
-		// frame's shapes replace the new frame's in one step, the frame's shapes are built anew,
-		// and undo gives the new frame its own shapes back.
+		// The new movie (its old version beside it) open in its editor, as MovieSync opens it.
+		static MimicMovieEditor OpenPair(MimicFolder dir, string oldXml, string newXml)
+		{
+			string oldFile = dir.Write("Old.mimov", "<MimicMovie Width=\"40\" Height=\"30\"" + oldXml + "</MimicMovie>");
+			MimicMovieEditor editor = new MimicMovieEditor(MimicProject.SharedTemporaryProject);
+			editor.Open(Load(dir.Write("New.mimov", "<MimicMovie Width=\"40\" Height=\"30\" OldVersion=\"" + oldFile + "\"" + newXml + "</MimicMovie>")));
+			return editor;
+		}
+
+		// Edit > Copy Objects To New: the old frame's shapes replace the new frame's as a step of
+		// the movie's editor, in a new Shapes node (which the editor's view loads); undo there
+		// gives the new frame its own shapes back.
 		[Fact]
 		public void OldFramesObjectsAreCopiedToTheNewFrameAndUndone()
 		{
 			using (MimicFolder dir = new MimicFolder())
+			using (MimicMovieSyncMdiEditor mdi = new MimicMovieSyncMdiEditor())
+			using (MimicMovieEditor editor = OpenPair(dir, "><Frames><Frame Name=\"a\"><Shapes><Shapes><Shape Type=\"Rectangle\">Old</Shape></Shapes></Shapes></Frame></Frames>", "><Frames><Frame Name=\"a\"><Shapes><Shapes><Shape Type=\"Ellipse\">New</Shape></Shapes></Shapes></Frame></Frames>"))
 			{
-				string oldFile = dir.Write("Old.mimov", "<MimicMovie Width=\"40\" Height=\"30\"><Frames><Frame Name=\"a\"><Shapes><Shapes><Shape Type=\"Rectangle\">Old</Shape></Shapes></Shapes></Frame></Frames></MimicMovie>");
-				string newFile = dir.Write("New.mimov", "<MimicMovie Width=\"40\" Height=\"30\" OldVersion=\"" + oldFile + "\"><Frames><Frame Name=\"a\"><Shapes><Shapes><Shape Type=\"Ellipse\">New</Shape></Shapes></Shapes></Frame></Frames></MimicMovie>");
-				MimicMovieFile movie = Load(newFile);
-				MimicFrameFile frame = movie.CurrentFrameElement;
-				object shown = frame.AquireShapesCollection();
-				PropertyBag shapes = new PropertyBag();
-				shapes["prop", "shapes"] = movie.AquireOldVersion().CurrentFrameElement.Shapes.InnerXml;
-				OperationManager manager = new OperationManager();
-				Run(manager, new PropertyChange(frame, shapes));
+				MimicFrameFile frame = editor.Movie.CurrentFrameElement;
+				XmlNode shown = frame.Shapes;
+				object collection = frame.AquireShapesCollection();
+				Assert.True(CommandRouter.TryInvoke(mdi, null, new EditCopyShapesToNewCommand()));
 				Assert.Contains(">Old<", frame.Shapes.InnerXml);
 				Assert.DoesNotContain(">New<", frame.Shapes.InnerXml);
-				Assert.NotSame(shown, frame.AquireShapesCollection());
-				manager.Undo();
+				Assert.NotSame(shown, frame.Shapes);
+				Assert.NotSame(collection, frame.AquireShapesCollection());
+				Assert.Equal(1, editor.Modified);
+				editor.OperationManager.Undo();
 				Assert.Contains(">New<", frame.Shapes.InnerXml);
 				Assert.DoesNotContain(">Old<", frame.Shapes.InnerXml);
+				Assert.Equal(0, editor.Modified);
+			}
+		}
+
+		// With frame rows shown, the Properties pane reloads on a movie-level copy too: no row
+		// then differs, so Copy To New has nothing left to copy.
+		[Fact]
+		public void ThePropertiesPaneReloadsAfterACopyOfMovieRows()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			using (MimicMovieSyncMdiEditor mdi = new MimicMovieSyncMdiEditor())
+			using (MimicMovieEditor editor = OpenPair(dir, " Title=\"Old\"><Frames><Frame Name=\"a\"/></Frames>", " Title=\"New\"><Frames><Frame Name=\"a\"/></Frames>"))
+			{
+				mdi.Init();
+				mdi.Run();
+				PropertiesPaneView view = (PropertiesPaneView)mdi.PaneDock.FindPane("MovieSyncProperties").View;
+				view.InitiateUpdate();
+				Assert.Equal(1, view.GetSelectedDifferentCount());
+				Assert.True(CommandRouter.TryInvoke(view, null, new EditCopyToNewCommand()));
+				Assert.Equal("Old", editor.Movie.LookupAttributeString("Title", null));
+				view.InitiateUpdate();
+				Assert.Equal(0, view.GetSelectedDifferentCount());
+			}
+		}
+
+		// A movie closed and opened again: its old version's commands go to the new editor.
+		[Fact]
+		public void AReopenedMoviesOldVersionGoesToItsNewEditor()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			using (MimicMovieEditor first = OpenPair(dir, "><Frames><Frame Name=\"a\"/></Frames>", "><Frames><Frame Name=\"a\"/></Frames>"))
+			using (MimicMovieEditor second = new MimicMovieEditor(MimicProject.SharedTemporaryProject))
+			{
+				MimicMovieFile old = first.Movie.AquireOldVersion();
+				Assert.Same(first, old.Editor);
+				first.PerformCloseWithoutPrompt();
+				second.Open(first.Movie);
+				Assert.Same(second, old.Editor);
 			}
 		}
 

@@ -11,9 +11,10 @@ namespace TELTATRO.AppKit
 	// (On<CommandClassName>). Each reports the command's state when cc.InUpdate is set.
 	public partial class Editor
 	{
+		// A document of an MDI window leaves it to the window's open.
 		protected virtual bool OnFileOpenCommand(CommandContext cc)
 		{
-			if (!CanOpenFiles)
+			if (!CanOpenFiles || (RootEditor != this && RootEditor.IsMdiEditor))
 			{
 				return false;
 			}

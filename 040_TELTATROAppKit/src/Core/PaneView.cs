@@ -121,9 +121,13 @@ namespace TELTATRO.AppKit
 			return this;
 		}
 
+		// A view in a pane of an MDI window passes on to the document in front, whose chain ends
+		// in the window.
 		public virtual IResponder GetNextResponder()
 		{
-			return Parent != null ? CommandRouter.FindResponder(Parent) : null;
+			IResponder next = Parent != null ? CommandRouter.FindResponder(Parent) : null;
+			MdiEditor mdi = next as MdiEditor;
+			return mdi != null && mdi.ActiveContainedEditor != null ? mdi.ActiveContainedEditor : next;
 		}
 
 		public virtual bool OnCommand(CommandContext cc)
