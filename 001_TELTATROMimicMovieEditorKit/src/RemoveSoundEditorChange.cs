@@ -37,7 +37,8 @@ namespace TELTATRO.MimicMovieEditorKit
 			}
 
 			// Only references using the "movie" scheme whose name matches a removed sound are
-			// cleared, on the movie, frame, shape and frame sound elements of the whole tree.
+			// cleared, on the movie, frame and shape elements of the whole tree; a sound placed in a
+			// frame keeps its name and shows as missing.
 			mUsers.Clear();
 			SaveUsers(editor.Movie.Root);
 		}
@@ -45,7 +46,7 @@ namespace TELTATRO.MimicMovieEditorKit
 		private void SaveUsers(XmlNode root) {
 			if (root.Name == "MimicMovie" ||
 				root.Name == "Frame" ||
-				root.Name == "Shape" || root.Name == "Sound") {
+				root.Name == "Shape") {
 				string val = XmlNodeWrapper.GetAttributeString(root, "SoundEffect", null);
 				if (val != null) {
 					IUrl url = new Url(val);

@@ -71,7 +71,7 @@ namespace TELTATRO.MimicTimeLineKit {
         public SoundTimeLineNode(MimicSoundObject soundObject, TimeLineView view) {
             this.mView = view;
             this.mSoundObject = soundObject;
-            // A missing file (or a movie sound the movie lacks, which has no path) gets a fixed
+            // A missing file (as of a movie sound the movie lacks) gets a fixed
             // 2000 ms length so the clip still shows as a clickable bar.
             if (soundObject.FilePath != null && soundObject.FilePath.DoesFileExist()) {
                 SoundFileMetadata md = SoundFileMetadata.Get(soundObject.FilePath);

@@ -49,8 +49,9 @@ namespace TELTATRO.SoundEditorKit
             if (format == "audio")
             {
                 // Built from the selection when the pasteboard asks for it; CopyTo has it asked at
-                // once, before clicks and edits change the selection.
-                return SoundFile.WaveFile.ExtractSelection(mSelection).SaveToMemory();
+                // once, before clicks and edits change the selection. As bytes, so each paste reads
+                // a stream of its own.
+                return SoundFile.WaveFile.ExtractSelection(mSelection).SaveToMemory().ToArray();
             }
             return "<nothing to copy>";
         }

@@ -182,13 +182,13 @@ namespace TELTATRO.MoviePlayerKit
 			mSounds.Add(new Sound(newName, s.SoundData));
 		}
 
-		/// <summary>"movie:name" urls play from the sound's file; others are files already.</summary>
+		/// <summary>"movie:name" urls play from the sound's file (a sound the movie lacks stays a url of no file); others are files already.</summary>
 		public IUrl GetPlayUrl(IUrl url)
 		{
 			if (url == null || url.Scheme != "movie")
 				return url;
 			Sound s = FindSound(url.Name);
-			return s == null ? null : s.GetPlayUrl();
+			return s == null ? url : s.GetPlayUrl();
 		}
 
 		/// <summary>
@@ -269,12 +269,13 @@ namespace TELTATRO.MoviePlayerKit
 	}
 
 	/// <summary>
-	/// Plays sound effects for previews. Stand-in: this build has no sound device, so a sound
-	/// "plays" by being checked and finishes at once (Finished is raised, Stopped is true again).
+	/// Plays sound effects for previews on the sound device, through 037's player; a device error
+	/// (as with no sound device) is reported and the sound is stopped.
 	/// </summary>
 	public class SoundPlayer
 	{
 		static readonly SoundPlayer sShared = new SoundPlayer();
+		SoundKit.SoundPlayer mDevice;
 
 		public static SoundPlayer Shared { get { return sShared; } }
 
@@ -282,14 +283,14 @@ namespace TELTATRO.MoviePlayerKit
 
 		public bool Stopped { get; private set; } = true;
 
-		/// <summary>"system:name" sounds are files of the application's Sounds folder; other paths are urls as they are.</summary>
+		/// <summary>"system:name" sounds are the factory sounds (resources:Sounds/MoviePlayer); other paths are urls as they are.</summary>
 		public static IUrl ResolveSoundUrl(string shortPath)
 		{
 			if (string.IsNullOrEmpty(shortPath))
 				return null;
 			IUrl url = new Url(shortPath);
 			if (url.Scheme == "system")
-				return Url.StartupPath.AddFolder("Sounds").AddFile(url.Name);
+				return new Url("resources:Sounds/MoviePlayer/" + url.Name);
 			return url;
 		}
 
@@ -309,7 +310,37 @@ namespace TELTATRO.MoviePlayerKit
 				return;
 			}
 			Stopped = false;
-			Stop();
+			try
+			{
+				PlayOnDevice(file, loop);
+			}
+			catch (Exception e)
+			{
+				Stop();
+				if (ua != null)
+					ua.ReportException(e.Message);
+			}
+		}
+
+		// The device's player ends with Finished: a looped sound starts again on a new one.
+		void PlayOnDevice(IUrl file, bool loop)
+		{
+			SoundKit.SoundFile sound = new SoundKit.SoundFile();
+			sound.Load(file);
+			SoundKit.SoundPlayer device = new SoundKit.SoundPlayer();
+			mDevice = device;
+			device.FinishedEvent += delegate
+			{
+				if (device != mDevice)
+					return;
+				mDevice = null;
+				if (loop)
+					PlayOnDevice(file, loop);
+				else
+					Stop();
+			};
+			using (MemoryStream ms = sound.WaveFile.SaveToMemory())
+				device.Play(ms);
 		}
 
 		public void Stop()
@@ -317,6 +348,10 @@ namespace TELTATRO.MoviePlayerKit
 			if (Stopped)
 				return;
 			Stopped = true;
+			SoundKit.SoundPlayer device = mDevice;
+			mDevice = null;
+			if (device != null)
+				device.Stop();
 			if (Finished != null)
 				Finished();
 		}

@@ -300,8 +300,12 @@ namespace Tests
 			Run(editor, new RemoveSoundEditorChange(gone));
 			Assert.Null(movie.SoundManager.FindSound("Click.wav"));
 			Assert.Null(frame.Root.GetAttributeString("SoundEffect"));
-			Assert.Null(clip.GetAttributeString("SoundEffect"));
 			Assert.Equal("system:Click.wav", other.GetAttributeString("SoundEffect"));
+			// Read again, the frame keeps both placed sounds; the removed one is missing.
+			Assert.True(editor.SaveTo(movie.SourceUrl));
+			MimicSoundObject[] placed = Load(movie.SourceUrl.ToFileSystemPath()).NormalFrames[0].SoundCollection.ToArray();
+			Assert.False(placed[0].FilePath.DoesFileExist());
+			Assert.Equal(new Url("resources:Sounds/MoviePlayer/Click.wav").ToFileSystemPath(), placed[1].FilePath.ToFileSystemPath());
 			editor.OperationManager.Undo();
 			Assert.Equal(new byte[] { 1 }, movie.SoundManager.FindSound("Click.wav").SoundData);
 			Assert.Equal("movie:Click.wav", frame.Root.GetAttributeString("SoundEffect"));

@@ -127,6 +127,9 @@ namespace Tests
 
 			mManager.Undo();
 			Assert.Equal(new short[] { -1, -2, -3, -4 }, Samples(target));
+			// The same copy pastes again.
+			target.Paste();
+			Assert.Equal(7, target.SoundFile.WaveFile.NumFrames);
 		}
 
 		[Fact]
