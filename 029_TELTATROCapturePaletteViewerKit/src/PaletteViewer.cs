@@ -68,9 +68,8 @@ namespace TELTATRO.CapturePaletteViewerKit
 
 	protected void Open(PaletteFile file)
 	{
-		// A file is added to the recent list only when CanOpenFiles is false.
-		if (!CanOpenFiles)
-			AddRecentFile(file.SourceUrl);
+		// Every palette opened goes in the recent files, so the last one opens again.
+		AddRecentFile(file.SourceUrl);
 
 		// Remembers every palette opened in this session so that CollectPalettes can list it
 		// later; AddUnique keeps a file opened twice from appearing twice.
@@ -678,7 +677,7 @@ namespace TELTATRO.CapturePaletteViewerKit
 
 		// Reopens the last palette only when the caller gave no explicit start-up URL.
 		if (StartUpUrl == null)
-			StartUpUrl = CapturePaletteInterchange.GetLastPalette();
+			StartUpUrl = CapturePaletteInterchange.GetLastPalette(this);
 
 		mFactoryPalettes = CapturePaletteInterchange.GetFactoryPalettes();
 		mOpenedPalettes  = CapturePaletteInterchange.GetUserPalettes();

@@ -107,6 +107,12 @@ namespace TELTATRO.CoreKit
 			return Value.GetIntValue(KeyOf(ref name).GetValue(name), defValue);
 		}
 
+		/// <summary>The names of the values kept in this key.</summary>
+		public string[] GetValueNames()
+		{
+			return Key.GetValueNames();
+		}
+
 		/// <summary>The list kept in this key as the values "0", "1" ….</summary>
 		public StringList GetStringList()
 		{

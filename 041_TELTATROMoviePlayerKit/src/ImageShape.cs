@@ -121,7 +121,17 @@ namespace TELTATRO.MoviePlayerKit
 					{
 						try
 						{
-							mImage = new Bitmap(new MemoryStream(Convert.FromBase64String(text.Trim())));
+							byte[] data = Convert.FromBase64String(text.Trim());
+							// A cursor file is an icon file (type 2 in place of 1) whose entries hold
+							// hot spots, which neither Bitmap nor Icon takes: read as an icon.
+							if (string.Equals(GetAttr(mSource, "Format", null), "cur", StringComparison.OrdinalIgnoreCase))
+							{
+								data[2] = 1;
+								using (Icon icon = new Icon(new MemoryStream(data)))
+									mImage = icon.ToBitmap();
+							}
+							else
+								mImage = new Bitmap(new MemoryStream(data));
 							mOwnsImage = true;
 						}
 						catch (FormatException) { }

@@ -37,6 +37,9 @@ namespace TELTATRO.MoviePlayerKit
 		public float Width { get; set; }
 		public Color FillColor { get; set; }
 		public Color LineColor { get; set; }
+		/// <summary>The bend of the sides from the tip to the barbs, left and right of the way: × the side's length, outwards when positive.</summary>
+		public float TopSideCurve { get; set; }
+		public float BottomSideCurve { get; set; }
 
 		/// <summary>The direction from a to b in degrees.</summary>
 		public double LineSlope(PointF a, PointF b)
@@ -56,7 +59,16 @@ namespace TELTATRO.MoviePlayerKit
 				float cos = (float)Math.Cos(a), sin = (float)Math.Sin(a);
 				Func<float, float, PointF> at = (back, side) => new PointF(tip.X - cos * back - sin * side, tip.Y - sin * back + cos * side);
 				GraphicsPath p = new GraphicsPath();
-				p.AddPolygon(new[] { tip, at(Length, Width / 2), at(CenterLength, 0), at(Length, -Width / 2) });
+				PointF bottom = at(Length, Width / 2), top = at(Length, -Width / 2);
+				if (TopSideCurve == 0 && BottomSideCurve == 0)
+					p.AddPolygon(new[] { tip, bottom, at(CenterLength, 0), top });
+				else
+				{
+					Curves.AddBentLine(p, tip, bottom, BottomSideCurve);
+					p.AddLines(new[] { bottom, at(CenterLength, 0), top });
+					Curves.AddBentLine(p, top, tip, TopSideCurve);
+					p.CloseFigure();
+				}
 				return p;
 			}
 		}
@@ -422,7 +434,7 @@ namespace TELTATRO.MoviePlayerKit
 		/// The line drawn with its symbol in place of the stroke: Wave, ZigZag and Spiral bend it,
 		/// a period LineSymbolWidth long and LineSymbolHeight across; a row symbol (a shape kind)
 		/// is set along it at that size, LineSymbolGap apart (pixels or a percentage of the width),
-		/// filled like the shape and outlined with its line.
+		/// filled like the shape and outlined with its line (or in its Inner* fill, line colour and width).
 		/// </summary>
 		void PaintSymbols(Graphics g, string state)
 		{
@@ -440,6 +452,13 @@ namespace TELTATRO.MoviePlayerKit
 				Shape kind = SymbolKind(LineSymbol, mSource);
 				if (kind != null)
 				{
+					// The symbol options' Inner Appearance: the symbols' own fill, line colour and width.
+					Color fill = Style.ParseColor(GetAttr(mSource, "InnerBackgroundColor", null), Color.Empty);
+					string innerLine = GetAttr(mSource, "InnerLineColor", null);
+					if (innerLine != null)
+						pen.Color = st.Alpha(Style.ParseColor(innerLine, pen.Color));
+					pen.Width = GetFloat(mSource, "InnerLineWidth", pen.Width);
+					bool outlined = GetFloat(mSource, "InnerLineWidth", st.LineWidth) > 0;
 					float gap = Math.Max(st.GetLength("LineSymbolGap", w, 0), 0);
 					for (float s = w / 2; s <= Math.Max(total - w / 2, w / 2) + 0.01f; s += w + gap)
 					{
@@ -451,10 +470,13 @@ namespace TELTATRO.MoviePlayerKit
 							m.Translate(p.X, p.Y);
 							m.Rotate((float)(Math.Atan2(dir.Y, dir.X) * 180 / Math.PI));
 							sp.Transform(m);
-							if (st.PaintsBackground)
+							if (!fill.IsEmpty)
+								using (Brush b = new SolidBrush(st.Alpha(fill)))
+									g.FillPath(b, sp);
+							else if (st.PaintsBackground)
 								using (Brush b = st.CreateBrush(sp.GetBounds(), state))
 									g.FillPath(b, sp);
-							if (st.LineWidth > 0)
+							if (outlined)
 								g.DrawPath(pen, sp);
 						}
 					}
@@ -639,6 +661,11 @@ namespace TELTATRO.MoviePlayerKit
 				{
 					SetAttr(mSource, "ArrowHeads", "end");
 					c = base.ArrowHeads;
+				}
+				foreach (ArrowHead h in c)
+				{
+					h.TopSideCurve = GetFloat(mSource, "TopSideCurveFactor", 0);
+					h.BottomSideCurve = GetFloat(mSource, "BottomSideCurveFactor", 0);
 				}
 				// HeadRotation turns the head about its tip, in degrees clockwise.
 				double turn = GetFloat(mSource, "HeadRotation", 0) * Math.PI / 180;

@@ -47,6 +47,33 @@ namespace Tests
 			Assert.Equal("False", Attr(view.Shapes[0], "EnableShadow"));
 		}
 
+		// A shape drawn next takes the look set for its kind (Set Default Look's writes; the
+		// command asks first) and the fill colour chosen last.
+		[Fact]
+		public void NewShapeTakesTheDefaultLook()
+		{
+			CaptureEditorPaneView view = OpenDrawing(TwoShapes).CaptureEditorPaneView;
+			view.SetSelection(view.Shapes[1]);
+			using (Registry look = Shape.GetDefaultsRegistry(view.Shapes[1].XmlSource))
+				look.Set("LineColor", "#00ff00");
+			Invoke(view, new FormatBackColorCommand(), "#123456");
+			try
+			{
+				Assert.True(view.OnCommand(new CommandContext(new EditNewOvalCommand(), null, null, false)));
+				Mouse(view, "Down", 40, 50);
+				Mouse(view, "Move", 80, 90);
+				Mouse(view, "Up", 80, 90);
+				Assert.Equal("#00ff00", Attr(view.Shapes[2], "LineColor"));
+				Assert.Equal("#123456", Attr(view.Shapes[2], "BackgroundColor"));
+			}
+			finally
+			{
+				using (Registry look = Shape.GetDefaultsRegistry(view.Shapes[1].XmlSource))
+					look.Set("LineColor", "");
+				Registry.Shared.Set("Default/BackColor", "");
+			}
+		}
+
 		// A copied shape pastes as that shape (not as a picture of it), even after another shape
 		// was selected; ungrouping puts the shapes back in their stacking order.
 		[Fact]

@@ -74,8 +74,7 @@ namespace Tests
 		}
 
 		// Palettes are the .capal files of a folder under the user's documents, the user palette
-		// one of them; the last palette is the newest existing entry of the viewer's recent files,
-		// else the user palette.
+		// one of them.
 		[Fact]
 		public void PaletteFoldersFromTheInterchange()
 		{
@@ -88,9 +87,6 @@ namespace Tests
 			string a = Path.Combine(folder.ToFileSystemPath(), id + "a.capal");
 			string b = Path.Combine(folder.ToFileSystemPath(), id + "b.capal");
 			string c = Path.Combine(folder.ToFileSystemPath(), id + "c.txt");
-			StringList recent;
-			using (Registry r = new Registry(Registry.Shared, "PaletteViewer/RecentFiles"))
-				recent = r.GetStringList();
 			try
 			{
 				foreach (string f in new[] { a, b, c })
@@ -99,18 +95,9 @@ namespace Tests
 				Assert.Contains(palettes, u => u.ToFileSystemPath() == a);
 				Assert.Contains(palettes, u => u.ToFileSystemPath() == b);
 				Assert.DoesNotContain(palettes, u => u.ToFileSystemPath() == c);
-
-				using (Registry r = new Registry(Registry.Shared, "PaletteViewer/RecentFiles"))
-					r.SetList(new StringList(new[] { b, a }));
-				Assert.Equal(a, CapturePaletteInterchange.GetLastPalette().ToFileSystemPath());
-				using (Registry r = new Registry(Registry.Shared, "PaletteViewer/RecentFiles"))
-					r.SetList(new StringList(new[] { a, a + ".gone" }));
-				Assert.Equal(CapturePaletteInterchange.GetUserPalette().ToFileSystemPath(), CapturePaletteInterchange.GetLastPalette().ToFileSystemPath());
 			}
 			finally
 			{
-				using (Registry r = new Registry(Registry.Shared, "PaletteViewer/RecentFiles"))
-					r.SetList(recent);
 				foreach (string f in new[] { a, b, c })
 					File.Delete(f);
 				if (!existed)

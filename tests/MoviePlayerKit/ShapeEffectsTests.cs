@@ -254,6 +254,25 @@ namespace Tests
 			}
 		}
 
+		// The arrow page's side curves bend its head's sides (out when positive); the symbol options'
+		// Inner Appearance fills and outlines a line's symbols.
+		[Fact]
+		public void ArrowSideCurvesAndInnerAppearanceDraw()
+		{
+			string arrow = "<Shape Type=\"Arrow\" Coordinates=\"10,50,150,50\" LineWidth=\"2\" LineColor=\"#ff0000\" ArrowHeadLength=\"30\" ArrowHeadWidth=\"30\"";
+			using (Bitmap bm = Render(arrow + " TopSideCurveFactor=\"0.3\" BottomSideCurveFactor=\"-0.3\"/>", 180, 80))
+			{
+				Assert.True(Is(bm, 137, 37, Red));
+				Assert.True(Is(bm, 135, 54, Color.White));
+			}
+			using (Bitmap bm = Render("<Shape Type=\"Polyline\" Coordinates=\"10,30,190,30\" LineWidth=\"1\" LineColor=\"#ff0000\" BackgroundType=\"Solid\" BackgroundColor=\"#0000ff\""
+				+ " LineSymbol=\"Rectangle\" LineSymbolWidth=\"20\" LineSymbolHeight=\"20\" InnerBackgroundColor=\"#00ff00\" InnerLineColor=\"#000000\" InnerLineWidth=\"4\"/>", 200, 60))
+			{
+				Assert.True(Is(bm, 20, 30, Color.Lime));
+				Assert.True(Is(bm, 11, 30, Color.Black));
+			}
+		}
+
 		// BackgroundTextureWrapMode Clamp shows the texture once from the shape's corner; the hover
 		// look draws the text with HoverUnderline.
 		[Fact]
@@ -299,6 +318,25 @@ namespace Tests
 					Assert.True(Is(shadow, 40, 30, Color.Lime));
 				}
 			}
+		}
+
+		// A cursor inserted from a .cur file (its bytes kept, Format "cur") draws its picture.
+		[Fact]
+		public void CursorFromAFileDraws()
+		{
+			byte[] cur;
+			using (Bitmap red = Solid(16, 16, Red))
+			using (MemoryStream ms = new MemoryStream())
+			{
+				Icon.FromHandle(red.GetHicon()).Save(ms);
+				cur = ms.ToArray();
+			}
+			// A cursor file is an icon file of type 2 with the hot spot (3, 5) in its entry.
+			cur[2] = 2;
+			cur[10] = 3;
+			cur[12] = 5;
+			using (Bitmap bm = Render("<Shape Type=\"Image\" Format=\"cur\" X=\"0\" Y=\"0\" Width=\"16\" Height=\"16\" LineWidth=\"0\">" + Convert.ToBase64String(cur) + "</Shape>", 20, 20))
+				Assert.True(Is(bm, 8, 8, Red));
 		}
 
 		// Corner and dip positions are read as the shape pages write them: percentages (and lengths)

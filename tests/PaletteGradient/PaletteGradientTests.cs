@@ -493,6 +493,39 @@ namespace Tests
 			}
 		}
 
+		// Add to Palette, with no Palettes pane open, opens the palette opened last in the pane (the
+		// newest palette of the main window's recent files), not the user palette.
+		[Fact]
+		public void AddToPaletteOpensTheLastPalette()
+		{
+			string folder = NewFolder();
+			StringList recent = null;
+			try
+			{
+				using (PaletteHost host = new PaletteHost())
+				{
+					host.Init();
+					host.Run();
+					using (Registry r = new Registry(host.Registry, "RecentFiles"))
+						recent = r.GetStringList();
+					Assert.True(host.Palettes.Open(new Url(WritePalette(folder, "A"))));
+				}
+				using (PaletteHost host = new PaletteHost())
+				{
+					host.Init();
+					host.Run();
+					CapturePaletteInterchange.OpenLastPalette(host);
+					Assert.Equal("A", Names(((PaletteViewer)host.PaneDock.FindPane("PaletteViewer").View).PaletteView));
+				}
+			}
+			finally
+			{
+				using (Registry r = new Registry(Registry.Shared, "PaletteHost/RecentFiles"))
+					r.SetList(recent ?? new StringList());
+				Directory.Delete(folder, true);
+			}
+		}
+
 		static IEnumerable<System.Windows.Forms.ToolStrip> Strips(System.Windows.Forms.Control c)
 		{
 			foreach (System.Windows.Forms.Control child in c.Controls)

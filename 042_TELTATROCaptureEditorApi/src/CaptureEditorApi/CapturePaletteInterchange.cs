@@ -37,19 +37,15 @@ namespace TELTATRO.CaptureEditorApi
 		}
 
 		/// <summary>
-		/// The last entry of the palette viewer's recent files when that file still exists;
-		/// otherwise the user palette.
+		/// The palette opened last: the newest palette of the recent files (which the palette viewer
+		/// adds to those of its root editor) that still exists; otherwise the user palette.
 		/// </summary>
-		public static IUrl GetLastPalette()
+		public static IUrl GetLastPalette(Editor editor)
 		{
-			using (Registry registry = new Registry(Registry.Shared, "PaletteViewer/RecentFiles")) {
-				StringList files = registry.GetStringList();
-				if (files.Count > 0) {
-					IUrl last = new Url(files[files.Count - 1]);
-					if (last.DoesFileExist())
-						return last;
-				}
-			}
+			using (Registry registry = new Registry(editor.RootEditor.Registry, "RecentFiles"))
+				foreach (string s in registry.GetStringList())
+					if (new Url(s).HasExtensionIn("capal") && new Url(s).DoesFileExist())
+						return new Url(s);
 			return GetUserPalette();
 		}
 
@@ -58,7 +54,7 @@ namespace TELTATRO.CaptureEditorApi
 		/// </summary>
 		public static void OpenLastPalette(Editor editor)
 		{
-			CommandRouter.TryInvoke(editor, editor, new ViewOpenPaletteViewerCommand(GetLastPalette()));
+			CommandRouter.TryInvoke(editor, editor, new ViewOpenPaletteViewerCommand(GetLastPalette(editor)));
 		}
 	}
 }
