@@ -261,12 +261,16 @@ namespace TELTATRO.MimicMovieSyncMdiEditorKit
             Modified = 0;
         }
 
-        public override void CloseAllContainedEditors(Editor except)
+        public override bool CloseAllContainedEditors(Editor except)
         {
-            base.CloseAllContainedEditors(except);
+            if (!base.CloseAllContainedEditors(except))
+            {
+                return false;
+            }
             // Closing all contained editors also closes the project, even when one editor is kept
             // open by the except argument.
             CloseProject();
+            return true;
         }
 
         public override bool EnableSaveCommand()

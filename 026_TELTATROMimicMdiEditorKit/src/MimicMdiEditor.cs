@@ -930,8 +930,8 @@ namespace TELTATRO.MimicMdiEditorKit
           return base.OpenContainedEditor (url);
           }
 
-        // First open of a collection file. The steps run in order: save the dirty editors, take
-        // the lock, close the editors, load, attach the Rfs, then notify the tools. Any earlier
+        // First open of a collection file. The steps run in order: save the dirty editors, close
+        // the editors, take the lock, load, attach the Rfs, then notify the tools. Any earlier
         // step that fails returns false before the current project is touched.
         if (url.HasExtensionIn(mProjectFileExtensions))
           {
@@ -940,7 +940,7 @@ namespace TELTATRO.MimicMdiEditorKit
             return true;
             }
 
-          if (!SaveDirtyContainedEditors())
+          if (!SaveDirtyContainedEditors() || !this.CloseAllContainedEditors(null))
             {
             return false;
             }
@@ -953,8 +953,6 @@ namespace TELTATRO.MimicMdiEditorKit
             UA.ReportException();
             return false;
             }
-
-          this.CloseAllContainedEditors(null);
 
           MimicProject newProject=new MimicProject();
 
@@ -1021,11 +1019,10 @@ namespace TELTATRO.MimicMdiEditorKit
           {
           return true;
           }
-        else if (!SaveDirtyContainedEditors())
+        else if (!SaveDirtyContainedEditors() || !this.CloseAllContainedEditors(null))
           {
           return false;
           }
-        this.CloseAllContainedEditors(null);
         CloseProject();
         return true;
         }
@@ -1881,17 +1878,18 @@ namespace TELTATRO.MimicMdiEditorKit
         return;
         }
 
-      base.OnFileSystemChangedOutside(e);
       Url url=new Url(e.FullPath);
 
       // A movie file changing on disk rereads the project's file list before the caches are
-      // flushed and the tools are told, so the tools see the current movie set.
+      // flushed and the documents (the collection editor's Sections page) and tools are told, so
+      // they see the current movie set.
       if (url.HasExtensionIn(MimicMovieFile.Extension))
         {
         mProject.ReadFileSystem();
         }
 
       this.Project.FlushCaches(url);
+      base.OnFileSystemChangedOutside(e);
 
       foreach (IMimicProjectTool tool in this.mTools)
         {
@@ -1989,7 +1987,7 @@ namespace TELTATRO.MimicMdiEditorKit
 
     /// <summary>
     /// Resources resolve against the folder that holds the project file, and are null while no
-    /// project is open.
+    /// collection is open (the temporary project of loose movies has no file).
     /// </summary>
     public override IUrl ResourcesRoot
       {
@@ -1999,7 +1997,7 @@ namespace TELTATRO.MimicMdiEditorKit
           {
           return null;
           }
-        return mProject.SourceUrl.ToFolder();
+        return mProject.BaseUrl;
         }
       }
     #endregion

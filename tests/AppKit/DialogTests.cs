@@ -254,7 +254,7 @@ namespace Tests
 		}
 
 		// Closes the message boxes the validation shows, and counts them.
-		private static int CloseMessageBoxes(Func<bool> action, out bool result)
+		internal static int CloseMessageBoxes(Func<bool> action, out bool result)
 		{
 			int shown = 0;
 			using (Timer timer = new Timer())

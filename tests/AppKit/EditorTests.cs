@@ -1,5 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
 using Xunit;
@@ -8,13 +12,19 @@ namespace Tests
 {
 	public class EditorTests
 	{
+		static string NewXml()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+			File.WriteAllText(path, "<doc/>");
+			return path;
+		}
+
 		// The getting-started pages open their files with the root editor's Open: in an MDI
 		// window that is a document editor of its own, not the window's document.
 		[Fact]
 		public void MdiWindowOpensAFileInAContainedEditor()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
-			File.WriteAllText(path, "<doc/>");
+			string path = NewXml();
 			try
 			{
 				using (MdiEditor mdi = new MdiEditor())
@@ -28,6 +38,119 @@ namespace Tests
 					Assert.Null(mdi.CurrentUrl);
 					Assert.Equal("doc", doc.Document.DocumentElement.Name);
 					Assert.Same(mdi, doc.RootEditor);
+				}
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		// A later start hands its files to the program running (here MovieSync's: Mimic's window
+		// can't load under Mono); a relative path goes as the absolute one where it was given.
+		[Fact]
+		public void LaterStartHandsOverRelativePathsMadeAbsolute()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			try
+			{
+				// The running instance's port, where the program looks for it (TMPDIR).
+				File.WriteAllText(Path.Combine(folder, "b3-is-torbetra-mimic-sync.instance"), ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+				ProcessStartInfo info = new ProcessStartInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MovieSync.exe"), "New.mimov");
+				info.UseShellExecute = false;
+				info.WorkingDirectory = folder;
+				info.EnvironmentVariables["TMPDIR"] = folder;
+				using (Process p = Process.Start(info))
+				{
+					var accepted = listener.AcceptTcpClientAsync();
+					if (!accepted.Wait(60000))
+						p.Kill();
+					Assert.True(accepted.IsCompleted, "MovieSync handed nothing over");
+					using (TcpClient client = accepted.Result)
+					using (StreamReader reader = new StreamReader(client.GetStream()))
+						Assert.Equal(Path.Combine(folder, "New.mimov") + "\n", reader.ReadToEnd());
+					Assert.True(p.WaitForExit(60000));
+				}
+			}
+			finally
+			{
+				listener.Stop();
+				Directory.Delete(folder, true);
+			}
+		}
+
+		// Save hands SaveTo a copy of the url that carries the command; the document's own url
+		// keeps its Tag (the collection editor's MimicProject, say).
+		[Fact]
+		public void SaveKeepsTheTagOfTheDocumentsUrl()
+		{
+			string path = NewXml();
+			try
+			{
+				using (Editor editor = new Editor())
+				{
+					Url url = new Url(path);
+					url.Tag = path;
+					Assert.True(editor.Open(url));
+					Assert.True(CommandRouter.TryInvoke(editor, editor, new FileSaveCommand()));
+					Assert.Same(path, editor.CurrentUrl.Tag);
+				}
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		// File > Save All saves the changed documents without asking.
+		[Fact]
+		public void SaveAllSavesTheDocumentsWithoutAsking()
+		{
+			string path = NewXml();
+			try
+			{
+				using (MdiEditor mdi = new MdiEditor())
+				{
+					mdi.Init();
+					mdi.Run();
+					Editor doc = new Editor();
+					Url url = new Url(path);
+					url.Tag = doc;
+					Assert.True(mdi.Open(url));
+					doc.Document.DocumentElement.SetAttribute("saved", "yes");
+					doc.Modified = 1;
+					bool saved;
+					Assert.Equal(0, DialogTests.CloseMessageBoxes(() => CommandRouter.TryInvoke(mdi, mdi, new FileSaveAllCommand()), out saved));
+					Assert.True(saved);
+					Assert.Contains("saved=\"yes\"", File.ReadAllText(path));
+				}
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		// The Send To button of a tool strip lists where the file can go as it opens.
+		[Fact]
+		public void SendToButtonListsTheProgramsAsItOpens()
+		{
+			string path = NewXml();
+			try
+			{
+				using (Editor editor = new Editor())
+				using (ToolStrip strip = new ToolStrip())
+				{
+					Assert.True(editor.Open(new Url(path)));
+					ToolStripDropDownButton button = Assert.IsType<ToolStripDropDownButton>(new MenuSendToCommand().AddTo(editor, strip));
+					editor.Controls.Add(strip);
+					editor.Show();
+					button.ShowDropDown();
+					Assert.NotEmpty(button.DropDownItems);
+					button.HideDropDown();
 				}
 			}
 			finally

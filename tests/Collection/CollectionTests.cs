@@ -108,6 +108,81 @@ namespace Tests
 			}
 		}
 
+		// A failing command (here a paste of a copy that can't be read) is reported once, and fails.
+		[Fact]
+		public void MoviesPaneReportsAFailedPasteOnce()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			using (MovieListView view = new MovieListView())
+			{
+				view.Open(Collection(dir, "A"));
+				view.SelectedNode = view.Nodes[0];
+				view.Nodes[0].Tag = "<Section";
+				Assert.True(CommandRouter.TryInvoke(view, view, new EditCopyCommand()));
+				bool pasted;
+				Assert.Equal(1, DialogTests.CloseMessageBoxes(() => CommandRouter.TryInvoke(view, view, new EditPasteCommand()), out pasted));
+				Assert.False(pasted);
+			}
+		}
+
+		// The Movies pane saves nothing of its own: File > Save goes on to the window.
+		[Fact]
+		public void MoviesPaneLeavesSaveToTheWindow()
+		{
+			using (MimicProjectExplorer pane = new MimicProjectExplorer(null))
+			{
+				pane.PreInitAsComponent();
+				Assert.False(CommandRouter.Route(pane, new CommandContext(new FileSaveCommand(), null, null, true)));
+			}
+		}
+
+		// Closing the collection closes its editor with the documents, without the editor's own
+		// "close the collection?" prompt.
+		[Fact]
+		public void ClosingTheCollectionClosesItsEditorWithoutItsPrompt()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			using (MdiEditor mdi = new MdiEditor())
+			{
+				Collection(dir, "A");
+				mdi.Init();
+				mdi.Run();
+				// A window, as the program's (not shown: that would open the runner's arguments).
+				Assert.NotEqual(System.IntPtr.Zero, mdi.Handle);
+				MimicProjectEditor editor = new MimicProjectEditor(null);
+				// Its tool strip's commands are WPF's (LargeImage), which Mono can't load.
+				editor.CanUseToolStrips = false;
+				Url url = dir.Url("Course.miprj");
+				url.Tag = editor;
+				Assert.True(mdi.Open(url));
+				bool closed;
+				Assert.Equal(0, DialogTests.CloseMessageBoxes(mdi.CloseCurrentProject, out closed));
+				Assert.True(closed);
+				Assert.True(editor.IsDisposed);
+			}
+		}
+
+		// A movie deleted on disk leaves the collection editor's Sections page.
+		[Fact]
+		public void SectionsPageFollowsAMovieDeletedOnDisk()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				Collection(dir, "A", "B");
+				using (MimicProjectEditor editor = new MimicProjectEditor(null))
+				{
+					Assert.True(editor.Open(dir.Url("Course.miprj")));
+					DataGridView table = (DataGridView)editor.PropertiesDialog.FindPageOfType(typeof(SectionsDialogPage)).Controls.Find("mTable", true).Single();
+					int rows = table.Rows.Count;
+					System.IO.Directory.Delete(dir.File("B.mimovf"), true);
+					// The main window reads the folder again, then tells its documents.
+					editor.Project.ReadFileSystem();
+					editor.OnFileSystemChangedOutside(new System.IO.FileSystemEventArgs(System.IO.WatcherChangeTypes.Deleted, dir.Path, "B.mimovf/B.mimov"));
+					Assert.Equal(rows - 1, table.Rows.Count);
+				}
+			}
+		}
+
 		[Fact]
 		public void CollectionEditorWritesThePagesValuesIntoTheCollectionFile()
 		{

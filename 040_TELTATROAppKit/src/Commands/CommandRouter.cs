@@ -67,10 +67,24 @@ namespace TELTATRO.AppKit
 			if (start == null)
 				return false;
 			HashSet<IResponder> seen = new HashSet<IResponder>();
-			if (Walk(start.GetFirstResponder() ?? start, cc, seen))
+			try
+			{
+				if (Walk(start.GetFirstResponder() ?? start, cc, seen))
+					return true;
+				// A first responder whose chain does not lead back to start (not yet parented, say).
+				return !seen.Contains(start) && Walk(start, cc, seen);
+			}
+			catch (Exception e) when (!cc.InUpdate)
+			{
+				// What a handler throws (the code's own messages, say) is told to the user here, once,
+				// and the command has failed.
+				Editor editor = FindEditor(cc.Handler);
+				if (editor != null)
+					editor.ExecContext.LastException = e;
+				(editor != null ? editor.UA : new UserAssistent()).ReportException(e.Message);
+				cc.Failed = true;
 				return true;
-			// A first responder whose chain does not lead back to start (not yet parented, say).
-			return !seen.Contains(start) && Walk(start, cc, seen);
+			}
 		}
 
 		private static bool Walk(IResponder responder, CommandContext cc, HashSet<IResponder> seen)

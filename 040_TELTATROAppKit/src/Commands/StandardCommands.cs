@@ -462,6 +462,16 @@ namespace TELTATRO.AppKit
 	{
 		public override string MenuTitle => "Sen&d To";
 		public override string ToolTipText => "Send the file to another program";
+		public override CommandControlType PrimaryControlType => CommandControlType.DropDownButton;
+
+		// A tool strip's button asks for the programs as it opens (a menu item: as its menu opens).
+		public override void PostInit(ToolStripItem item)
+		{
+			base.PostInit(item);
+			CommandRouter router = Router;
+			if (item is ToolStripDropDownButton)
+				((ToolStripDropDownButton)item).DropDownOpening += delegate { router.UpdateItem(true); };
+		}
 	}
 
 	[MenuCommandGroup]

@@ -158,6 +158,10 @@ namespace TELTATRO.AppKit
 
 		protected bool OnFileSaveCommand(CommandContext cc)
 		{
+			if (!CanSave)
+			{
+				return false;
+			}
 			if (cc.InUpdate)
 			{
 				cc.Enabled = EnableSaveCommand() || (CanSave && NeedsSaveAs() && mCurrentUrl != null);
@@ -223,7 +227,16 @@ namespace TELTATRO.AppKit
 				return true;
 			}
 			ClearUI();
-			if (!root.SaveDirtyContainedEditors() || (root.EnableSaveCommand() && !root.Save()))
+			// Saves without asking (SaveDirtyContainedEditors of an MDI window asks for each).
+			foreach (Editor e in root.mSubEditors.ToArray())
+			{
+				if (e.EnableSaveCommand() && !e.Save())
+				{
+					cc.Failed = true;
+					return true;
+				}
+			}
+			if (root.EnableSaveCommand() && !root.Save())
 			{
 				cc.Failed = true;
 			}
@@ -297,8 +310,9 @@ namespace TELTATRO.AppKit
 			if (cc.InUpdate)
 			{
 				cc.Enabled = mCurrentUrl != null && mCurrentUrl.DoesFileExist();
+				// A tool strip's button is filled as it opens, not on the strip's timer.
 				ToolStripDropDownItem item = cc.SenderItem as ToolStripDropDownItem;
-				if (cc.Enabled && item != null)
+				if (cc.Enabled && item != null && (cc.LoadNewItems || item is ToolStripMenuItem))
 				{
 					BuildSendToMenu(item);
 				}

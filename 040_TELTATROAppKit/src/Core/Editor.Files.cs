@@ -207,14 +207,15 @@ namespace TELTATRO.AppKit
 			}
 		}
 
-		// The url handed to SaveTo carries the save command that asked for it (as its Tag).
+		// The url handed to SaveTo carries the save command that asked for it (as its Tag); a copy,
+		// so the document's own url keeps its Tag.
 		private IUrl TaggedUrl(IUrl url)
 		{
 			if (mSaveCommand == null)
 			{
 				return url;
 			}
-			Url tagged = url.ToUrl();
+			Url tagged = new Url(url);
 			tagged.Tag = mSaveCommand;
 			return tagged;
 		}

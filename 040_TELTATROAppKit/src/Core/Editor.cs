@@ -22,7 +22,7 @@ namespace TELTATRO.AppKit
 		private bool mReadOnly;
 		private bool mModal;
 		private bool mAborted;
-		private int mWithinClosing;
+		internal int mWithinClosing;
 		private bool mIsComponent;
 		private bool mRunning;
 		private Editor mOwnerEditor;

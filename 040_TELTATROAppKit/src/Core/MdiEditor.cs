@@ -86,10 +86,11 @@ namespace TELTATRO.AppKit
 			List<string> files = new List<string>();
 			for (int n = 1; n < args.Length; ++n)
 			{
-				// A switch starts with - or / (an absolute path on Unix starts with / too).
+				// A switch starts with - or / (an absolute path on Unix starts with / too). A relative
+				// path is made absolute here, in the folder it was given in (not the running one's).
 				if (!args[n].StartsWith("-") && (!args[n].StartsWith("/") || File.Exists(args[n])))
 				{
-					files.Add(args[n]);
+					files.Add(Path.GetFullPath(args[n]));
 				}
 			}
 			return files.ToArray();
@@ -324,15 +325,26 @@ namespace TELTATRO.AppKit
 			}
 		}
 
-		public virtual void CloseAllContainedEditors(Editor except)
+		// Closes the documents as part of a larger close (the project's): a document does not ask
+		// on its own whether to close (WithinClosing); false when one was kept open.
+		public virtual bool CloseAllContainedEditors(Editor except)
 		{
-			foreach (Editor e in mContained.ToArray())
+			mWithinClosing++;
+			try
 			{
-				if (e != except)
+				foreach (Editor e in mContained.ToArray())
 				{
-					e.TryClose();
+					if (e != except && !e.TryClose())
+					{
+						return false;
+					}
 				}
 			}
+			finally
+			{
+				mWithinClosing--;
+			}
+			return true;
 		}
 
 		// Asks for each changed document whether to save it; false on Cancel or a failed save.
@@ -428,11 +440,10 @@ namespace TELTATRO.AppKit
 
 		public override bool CloseCurrentProject()
 		{
-			if (!SaveDirtyContainedEditors())
+			if (!SaveDirtyContainedEditors() || !CloseAllContainedEditors(null))
 			{
 				return false;
 			}
-			CloseAllContainedEditors(null);
 			CloseProject();
 			return true;
 		}

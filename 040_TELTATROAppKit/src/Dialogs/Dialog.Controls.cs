@@ -149,9 +149,23 @@ namespace TELTATRO.AppKit
 				((TabControl)c).SelectedIndexChanged += delegate { ControlChanged(c, Change.Selection); };
 		}
 
+		// What the page's handlers throw (a device's failure, say) is told to the user here, once.
+		private void ControlChanged(Control c, Change change)
+		{
+			try
+			{
+				ControlChanged1(c, change);
+			}
+			catch (Exception e)
+			{
+				ExecContext.LastException = e;
+				UA.ReportException(e.Message);
+			}
+		}
+
 		// A user change: marks the control, mirrors its autosync partner, runs the page's event,
 		// applies it at once in a live (editor) dialog, then updates the UI.
-		private void ControlChanged(Control c, Change change)
+		private void ControlChanged1(Control c, Change change)
 		{
 			if (!mHasInit || mInSetControl > 0 || RootDialog.mInSetControl > 0 || mDisposing || RootDialog.mDisposing)
 				return;

@@ -54,6 +54,14 @@ namespace TELTATRO.AppKit
 				ShowPropertyPages();
 		}
 
+		// The pages hear of the files changed on disk under the editor (a list of the folder's files).
+		public override void OnFileSystemChangedOutside(System.IO.FileSystemEventArgs e)
+		{
+			base.OnFileSystemChangedOutside(e);
+			if (mPropertiesDialog != null)
+				mPropertiesDialog.OnFileSystemChangedOutside(e);
+		}
+
 		private void ShowPropertyPages()
 		{
 			if (mPagesShown)
