@@ -22,9 +22,9 @@ namespace TELTATRO.MimicMovieEditorKit
 				return;
 			TELTATRO.MoviePlayerKit.Shape shape = PreviewMovie.Frames[0].Shapes[0];
 			shape.SetProperty(mPropertyPath, call);
-			// The shape shows for two seconds, so the effect has time to run.
+			// The shape shows for two seconds, so the effect has time to run (times are fractions of the frame).
 			shape.SetSourceAttribute("StartTime", play ? "0" : null);
-			shape.SetSourceAttribute("EndTime", play ? "2000" : null);
+			shape.SetSourceAttribute("EndTime", play ? (2000f / shape.FrameTimeLength).ToString(System.Globalization.CultureInfo.InvariantCulture) : null);
 			PreviewMovie.Frames[0].ReloadNow();
 			Play(play);
 		}

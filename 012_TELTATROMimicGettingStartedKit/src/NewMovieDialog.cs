@@ -84,6 +84,8 @@ namespace TELTATRO.MimicGettingStartedKit
 				{
 					movie.InnerWidth = (int)mWidth.Value;
 					movie.InnerHeight = (int)mHeight.Value;
+					// One blank frame, as the movie editor keeps at least one.
+					movie.AddFrame((Bitmap)null);
 					movie.SaveAs(mNewFile);
 				}
 				if (InCollection)

@@ -1,3 +1,6 @@
+// Holds the stand-in for e-mail (MapiWrapper, below): it hands the file to Simple MAPI (MAPI32.DLL,
+// through which Windows reaches the user's mail program); where there is none, as under Mono,
+// EmailFile returns false.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,3 +1,5 @@
+// Stand-in part: the Windows host's global mouse and keyboard hooks. The recorder (below) sees the
+// input of this program's own windows only, through a message filter.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

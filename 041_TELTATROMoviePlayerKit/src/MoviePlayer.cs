@@ -1,3 +1,5 @@
+// Holds the stand-in for the movie player window (MoviePlayer, below): a renderer that shows a
+// movie's frames in order, with no sounds, videos, actions or transitions of the real player.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -98,8 +100,9 @@ namespace TELTATRO.MoviePlayerKit
 			IUrl url = new Url(frame.Movie.SourceUrl == null ? null : frame.Movie.SourceUrl.ToFolder(), b);
 			try
 			{
+				// A copy: the shared picture stays when the frame's picture is disposed.
 				if (url.Scheme == "resources")
-					return ExternalImageManager.Shared.GetImage(url);
+					return new Bitmap(ExternalImageManager.Shared.GetImage(url));
 				return url.DoesFileExist() ? Image.FromFile(url.ToFileSystemPath()) : null;
 			}
 			catch (Exception)
@@ -251,7 +254,8 @@ namespace TELTATRO.MoviePlayerKit
 		{
 			mView = new PlayerView(this);
 			mView.Dock = DockStyle.Fill;
-			Controls.Add(mView);
+			CanUsePanes = false;
+			EditorBody.Controls.Add(mView);
 			mTimer.Tick += delegate { Next(); };
 			PlayFrameCount = -1;
 		}
@@ -277,7 +281,7 @@ namespace TELTATRO.MoviePlayerKit
 			LoadMovie(url);
 			mFrame = Math.Min(Math.Max(StartFrameIndex, 0), Math.Max(mMovie.Frames.Count - 1, 0));
 			Text = mMovie.Title;
-			ClientSize = mMovie.InnerSize;
+			ClientSize += mMovie.InnerSize - mView.Size;
 			ShowFrame();
 		}
 
@@ -310,6 +314,8 @@ namespace TELTATRO.MoviePlayerKit
 				Image picture = null;
 				if (composites.TryGetValue(Shape.GetAttr(f, "CompositeImage", "-"), out c))
 					picture = Compose(c, parts);
+				if (picture == null && frame.UsePreviousBitmap && mPictures.Count > 0)
+					picture = mPictures[mPictures.Count - 1];
 				mPictures.Add(picture ?? MovieRenderer.LoadBitmap(frame));
 			}
 		}

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using System.Xml;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
+using TELTATRO.MimicGettingStartedKit;
 using TELTATRO.MimicMovieEditorKit;
 using TELTATRO.MimicProjectKit;
 using TELTATRO.MoviePlayerKit;
@@ -113,6 +114,23 @@ namespace Tests
 			Assert.Equal(new[] { "A", "B", "C" }, Names(movie.NormalFrames));
 			editor.OperationManager.Redo();
 			Assert.Equal(new[] { "A", "B", null, "C" }, Names(movie.NormalFrames));
+		}
+
+		// File > New > Blank Movie makes a movie with a blank frame for the editor to show (the
+		// editor edits the frame's and the movie's properties through the frame it shows).
+		[Fact]
+		public void ANewBlankMovieOpensOnAFrame()
+		{
+			using (NewMovieDialog dialog = new NewMovieDialog())
+			{
+				dialog.Controls.OfType<TextBox>().Single().Text = Path.GetFileName(mDir);
+				typeof(NewMovieDialog).GetMethod("OnValidateInput", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { new System.ComponentModel.CancelEventArgs() });
+				typeof(NewMovieDialog).GetMethod("OnAcceptInput", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { EventArgs.Empty });
+				IUrl file = (IUrl)typeof(NewMovieDialog).GetField("mNewFile", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+				MimicMovieFile movie = Load(file.ToFileSystemPath());
+				Directory.Delete(Path.GetDirectoryName(file.ToFileSystemPath()), true);
+				Assert.NotNull(movie.CurrentFrameElement);
+			}
 		}
 
 		[Fact]
@@ -398,6 +416,47 @@ namespace Tests
 			Assert.Equal(4, doc.FrameIndex);
 		}
 
+		// A video frame prints with its badge, a picture of the program's resources.
+		[Fact]
+		public void AVideoFramePrintsWithItsBadge()
+		{
+			MimicMovieFile movie = Movie("M", "V Video=\"v.mp4\"");
+			MimicMovieEditorPrintDocument doc = new MimicMovieEditorPrintDocument(movie.NormalFrames, 0, new PrinterSettings());
+			using (Bitmap page = new Bitmap(100, 100))
+			using (Graphics g = Graphics.FromImage(page))
+				Assert.False(Editor(movie).PrintNextFrame(doc, g, new Rectangle(0, 0, 100, 100)));
+		}
+
+		// The in and out effect dialog's preview shows the shape for two seconds of the animation
+		// page's five-second frame.
+		[Fact]
+		public void TheEffectPreviewShowsTheShapeForTwoSeconds()
+		{
+			XmlDocument xml = new XmlDocument();
+			xml.LoadXml("<Frame TimeSpan=\"5000\"><Shapes><Shapes><Shape Type=\"Rectangle\"/></Shapes></Shapes></Frame>");
+			Movie preview = new Movie();
+			preview.AddFrame(xml.DocumentElement);
+			using (InOutAnimationEffectsDialog dialog = new InOutAnimationEffectsDialog { PropertyPath = new PropertyPath("attribute/InAnimation"), PreviewMovie = preview })
+			{
+				typeof(InOutAnimationEffectsDialog).GetMethod("ShowEffect", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { "Fade(Duration=0.5)", true });
+				Assert.Equal(2000, preview.Frames[0].Shapes[0].ComputedEndTime);
+			}
+		}
+
+		// The movie's transition preview plays again with the same sample pictures.
+		[Fact]
+		public void TheTransitionPreviewPlaysAgain()
+		{
+			using (MovieTransitionDialogPage page = new MovieTransitionDialogPage(false))
+			{
+				MethodInfo play = typeof(MovieTransitionDialogPage).GetMethod("UpdatePreview", BindingFlags.NonPublic | BindingFlags.Instance);
+				play.Invoke(page, null);
+				play.Invoke(page, null);
+				Control preview = (Control)typeof(MovieTransitionDialogPage).GetField("mPreview", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+				Assert.Equal(Color.White.ToArgb(), MoviePlayerKitTests.ShownAt(preview, new Point(preview.Width / 2, preview.Height / 2)).ToArgb());
+			}
+		}
+
 		[Fact]
 		public void FrameSelectionsTellNormalFramesFromMastersAndVideos()
 		{
@@ -417,24 +476,22 @@ namespace Tests
 			Assert.False(new Selection(Shape.CreateShape(masterShape)).ContainsOnlyNormalFrameShapes());
 		}
 
-		// Quick preview and the old version's frame play a .mimov in the movie player.
+		// Quick preview and the old version's frame play a .mimov in the movie player; a frame
+		// made by Insert Same Bitmap shows the picture before it.
 		[Fact]
 		public void TheMoviePlayerShowsAMimovFrameWithItsPicture()
 		{
-			MimicMovieFile movie = Movie("M", "A Bitmap=\"a.png\"");
+			MimicMovieFile movie = Movie("M", "A Bitmap=\"a.png\"", "B UsePreviousBitmap=\"True\"");
 			using (Bitmap bm = new Bitmap(40, 30))
 			{
 				using (Graphics g = Graphics.FromImage(bm))
 					g.Clear(Color.Red);
 				bm.Save(Path.Combine(mDir, "M.mimovf", "a.png"));
 			}
-			using (MoviePlayer player = new MoviePlayer())
-			using (Bitmap shot = new Bitmap(40, 30))
+			using (MoviePlayer player = new MoviePlayer { StartFrameIndex = 1 })
 			{
 				Assert.True(player.Open(movie.SourceUrl));
-				using (Graphics g = Graphics.FromImage(shot))
-					typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(player.Controls.Cast<Control>().Single(c => c.GetType().Name == "PlayerView"), new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
-				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(20, 15).ToArgb());
+				Assert.Equal(Color.Red.ToArgb(), MoviePlayerKitTests.ShownAt(player, new Point(20, 15)).ToArgb());
 			}
 		}
 }

@@ -348,8 +348,23 @@ namespace Tests
 			}
 		}
 
+		// What the window shows at a point: the innermost control there, painted.
+		internal static Color ShownAt(Control window, Point p)
+		{
+			Control c = window;
+			for (Control inner; (inner = c.GetChildAtPoint(p)) != null; c = inner)
+				p.Offset(-inner.Left, -inner.Top);
+			using (Bitmap shot = new Bitmap(Math.Max(c.Width, 1), Math.Max(c.Height, 1)))
+			{
+				using (Graphics g = Graphics.FromImage(shot))
+					typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new PaintEventArgs(g, new Rectangle(Point.Empty, shot.Size)) });
+				return shot.GetPixel(p.X, p.Y);
+			}
+		}
+
 		// A compiled movie, compressed as the compiler writes it by default, plays: the player
-		// unzips it and rebuilds the frame's picture from its parts.
+		// unzips it and rebuilds the frame's picture from its parts, which fills its window below
+		// the menus and tool strips.
 		[Fact]
 		public void PlayerShowsACompressedCompiledMovie()
 		{
@@ -359,23 +374,21 @@ namespace Tests
 			{
 				IUrl url = new Url(Path.Combine(dir, "M.mcmovie"));
 				using (Movie movie = new Movie())
-				using (Bitmap bm = new Bitmap(40, 30))
+				using (Bitmap bm = new Bitmap(200, 150))
 				{
 					using (Graphics g = Graphics.FromImage(bm))
 						g.Clear(Color.Red);
-					movie.SetRootProperties(Node("<Movie Width=\"40\" Height=\"30\"/>"));
+					movie.SetRootProperties(Node("<Movie Width=\"200\" Height=\"150\"/>"));
 					movie.AddFrame(Node("<Frame/>")).CompositeImage = movie.CompositeImageManager.SplitImage(bm, 90, 1);
 					movie.Save(url, true, null);
 				}
 				new CompressionHelper().DoCompressFile(url, url.ToExtension("mcmoviez"), true);
 				File.Move(Path.Combine(dir, "M.mcmoviez"), url.ToFileSystemPath());
-				using (MoviePlayer player = new MoviePlayer())
-				using (Bitmap shot = new Bitmap(40, 30))
+				using (MoviePlayer player = new MoviePlayer { StartUpUrl = url })
 				{
-					Assert.True(player.Open(url));
-					using (Graphics g = Graphics.FromImage(shot))
-						typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(player.Controls.Cast<Control>().Single(c => c.GetType().Name == "PlayerView"), new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
-					Color c = shot.GetPixel(20, 15);
+					player.Init();
+					player.Run();
+					Color c = ShownAt(player, new Point(player.ClientSize.Width / 2, player.ClientSize.Height / 2));
 					Assert.True(c.R > 200 && c.G < 60, c.ToString());
 				}
 			}
