@@ -1,5 +1,3 @@
-// Holds the stand-in for the sound device (SoundPlayer, below): this build has no sound device, so
-// nothing is heard.
 using System;
 using System.Collections.Generic;
 using System.IO;
