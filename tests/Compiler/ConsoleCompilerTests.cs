@@ -260,6 +260,21 @@ namespace Tests
 			Assert.Contains("Movie is up-to-date", Compile("-file", movie, "-output-type", "pdf", "-conditions", all).Out);
 		}
 
+		// A frame's video track plays in the Silverlight page, unstretched when its size (read from
+		// the file) is the movie's.
+		[Fact]
+		public void VideoTrackCompilesToSilverlight()
+		{
+			string movie = Movie("Clip", "", Color.Red);
+			Assert.Equal(0, Start("ffmpeg", "-v", "error", "-f", "lavfi", "-i", "testsrc=s=160x120:d=1", "-c:v", "wmv2", F("Clip.mimovf/clip.wmv")).ExitCode);
+			File.WriteAllText(movie, File.ReadAllText(movie).Replace("Bitmap=\"Frame1.png\"", "Bitmap=\"Frame1.png\" Video=\"clip.wmv\""));
+			Run run = Compile("-file", movie, "-output-type", "silverlight");
+			Assert.True(run.ExitCode == 0, run.Error);
+			string folder = F("Clip.mimovf/Output/silverlight/Clip.mcmvf/");
+			Assert.Contains("Stretch=\\\"None\\\" Source=\\\"Data/Videos/Frame_1.wmv\\\"", File.ReadAllText(folder + "Data/Js/Frame_1.js"));
+			Assert.True(File.Exists(folder + "Data/Videos/Frame_1.wmv"));
+		}
+
 		[Fact]
 		public void WithoutAnMp3CodecTheSoundIsSkippedPointingToTheCodecPage()
 		{

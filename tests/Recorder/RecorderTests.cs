@@ -145,9 +145,14 @@ namespace Tests
 			Assert.Equal(12, transcript.Count);
 
 			// Typing as the recording starts is a run too; outside an edit field it becomes a video
-			// clip, which needs the Windows Media Format runtime.
+			// clip of the screenshots around it, a Windows Media (ASF) file.
 			Assert.Equal("Bitmap TypingStart TypingEnd Bitmap RecordingEnd", Kinds(Process(new IRecordedEvent[] { Shot(0), new KeyUpEvent(At(100), Keys.A, Edit("x")), Shot(400), new RecordingEndEvent(At(500)) }, true)));
-			Assert.Throws<NotSupportedException>(() => Process(new IRecordedEvent[] { Shot(0), new KeyUpEvent(At(100), Keys.A, Button("x")), Shot(400), new RecordingEndEvent(At(500)) }, true));
+			transcript = Process(new IRecordedEvent[] { Shot(0), new KeyUpEvent(At(100), Keys.A, Button("x")), Shot(400), new RecordingEndEvent(At(500)) }, true);
+			Assert.Equal("Bitmap VideoEnd Bitmap RecordingEnd", Kinds(transcript));
+			VideoEndEvent clip = transcript.OfType<VideoEndEvent>().Single();
+			Assert.Equal(400, clip.Duration);
+			Assert.Equal(new byte[] { 0x30, 0x26, 0xB2, 0x75, 0x8E, 0x66, 0xCF, 0x11 }, System.IO.File.ReadAllBytes(clip.VideoFilePath).Take(8));
+			System.IO.File.Delete(clip.VideoFilePath);
 		}
 
 		[Fact]
