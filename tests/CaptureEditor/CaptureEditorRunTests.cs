@@ -219,8 +219,13 @@ namespace Tests
 			{
 				view.SetSelection(view.Shapes[handle is AnchorTipControl ? 2 : 3]);
 				using (Bitmap bm = new Bitmap(22, 22))
-				using (Graphics g = Graphics.FromImage(bm))
-					paint.Invoke(handle, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 22, 22)) });
+				{
+					using (Graphics g = Graphics.FromImage(bm))
+						paint.Invoke(handle, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 22, 22)) });
+					// The gradient, and over it the picture (pixels unlike the gradient's row 1).
+					Assert.Equal(Color.DarkGray.ToArgb(), bm.GetPixel(0, 0).ToArgb());
+					Assert.Contains(Enumerable.Range(22, 22 * 18), i => bm.GetPixel(i % 22, i / 22) != bm.GetPixel(i % 22, 1));
+				}
 			}
 		}
 

@@ -141,6 +141,10 @@ namespace Tests
 			Assert.True(pdf.ExitCode == 0, pdf.Error);
 			Assert.Equal("final:" + F("Demo.mimovf/Output/pdf/Demo.pdf"), pdf.Line("final:"));
 			Assert.Equal(2, PdfPages(F("Demo.mimovf/Output/pdf/Demo.pdf")));
+			// the text's font is embedded as TrueType, as /FontFile2 says (a CFF file there breaks the PDF rules)
+			using (PdfSharp.Pdf.PdfDocument read = PdfSharp.Pdf.IO.PdfReader.Open(F("Demo.mimovf/Output/pdf/Demo.pdf"), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+				Assert.All(read.Internals.GetAllObjects().OfType<PdfSharp.Pdf.PdfDictionary>().Where(d => d.Elements.GetName("/Type") == "/FontDescriptor").DefaultIfEmpty(),
+					d => Assert.NotEqual("OTTO", System.Text.Encoding.ASCII.GetString(d.Elements.GetDictionary("/FontFile2").Stream.UnfilteredValue, 0, 4)));
 		}
 
 		[Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using TELTATRO.AppKit;
@@ -59,47 +61,45 @@ namespace Tests
 			}
 		}
 
-		// Tools > Options as the window fills it (LoadOptionsDialog adds the Mimic page).
-		class OptionsHost : TELTATRO.AppKit.Editor
+		// Runs Tools > Options of the window (taken without its constructor, as above): AppKit's
+		// dialog with the pages 026's LoadOptionsDialog adds. Reads the option's state, then ticks
+		// it and accepts, or cancels; the page must take input (Mono disables other forms while
+		// one is modal).
+		static bool Options(bool tick)
 		{
-			protected override void LoadOptionsDialog(PropertiesDialog dialog)
+			bool shown = false, enabled = false;
+			using (Timer timer = new Timer())
 			{
-				base.LoadOptionsDialog(dialog);
-				dialog.AddPage(new MimicOptionsDialogPage(), "Mimic");
-			}
-
-			// Runs the dialog: shows the option's state, then ticks it and accepts, or cancels.
-			public bool Options(bool tick)
-			{
-				bool shown = false;
-				using (Timer timer = new Timer())
+				timer.Interval = 50;
+				timer.Tick += delegate
 				{
-					timer.Interval = 50;
-					timer.Tick += delegate
+					foreach (Form f in System.Windows.Forms.Application.OpenForms)
 					{
-						foreach (Form f in System.Windows.Forms.Application.OpenForms)
+						// Other tests' dialogs run on their own threads, or are not modal.
+						PropertiesDialog dialog = f as PropertiesDialog;
+						if (dialog == null || dialog.InvokeRequired || !dialog.Modal)
+							continue;
+						timer.Stop();
+						CheckBox box = dialog.Controls.Find("sync_rootregistry_KeepShapeTimeSpanRatio", true).FirstOrDefault() as CheckBox;
+						if (box != null)
 						{
-							// Other tests' dialogs run on their own threads.
-							PropertiesDialog dialog = f as PropertiesDialog;
-							Control[] found = dialog == null || dialog.InvokeRequired ? new Control[0] : dialog.Controls.Find("sync_rootregistry_KeepShapeTimeSpanRatio", true);
-							if (found.Length == 0)
-								continue;
-							timer.Stop();
-							CheckBox box = (CheckBox)found[0];
 							shown = box.Checked;
+							enabled = box.Enabled;
 							box.Checked = tick;
-							if (tick && dialog.TryAcceptInput())
-								dialog.CloseDialog(DialogResult.OK);
-							else
-								dialog.CloseDialog(DialogResult.Cancel);
-							return;
 						}
-					};
-					timer.Start();
-					ShowOptionsDialog();
-				}
-				return shown;
+						if (box != null && tick && dialog.TryAcceptInput())
+							dialog.CloseDialog(DialogResult.OK);
+						else
+							dialog.CloseDialog(DialogResult.Cancel);
+						return;
+					}
+				};
+				timer.Start();
+				MimicMdiEditor editor = (MimicMdiEditor)FormatterServices.GetUninitializedObject(typeof(MimicMdiEditor));
+				typeof(TELTATRO.AppKit.Editor).GetMethod("ShowOptionsDialog", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, null);
 			}
+			Assert.True(enabled);
+			return shown;
 		}
 
 		// The Mimic option is the setting the frames read when their time span changes.
@@ -110,13 +110,10 @@ namespace Tests
 			try
 			{
 				MimicFrameFile.KeepShapeTimeSpanRatio = false;
-				using (OptionsHost host = new OptionsHost())
-				{
-					Assert.False(host.Options(true));
-					Assert.True(MimicFrameFile.KeepShapeTimeSpanRatio);
-					Assert.True(host.Options(false));
-					Assert.True(MimicFrameFile.KeepShapeTimeSpanRatio);
-				}
+				Assert.False(Options(true));
+				Assert.True(MimicFrameFile.KeepShapeTimeSpanRatio);
+				Assert.True(Options(false));
+				Assert.True(MimicFrameFile.KeepShapeTimeSpanRatio);
 			}
 			finally
 			{

@@ -417,25 +417,40 @@ namespace Tests
 			Assert.False(new Selection(Shape.CreateShape(masterShape)).ContainsOnlyNormalFrameShapes());
 		}
 
-		// Quick preview and the old version's frame play a .mimov in the movie player.
+		// View > Old Version Frame plays the old version's current frame in the movie player: its
+		// picture shows. The handler is called as the command would (Mono can't load the command).
 		[Fact]
-		public void TheMoviePlayerShowsAMimovFrameWithItsPicture()
+		public void TheOldVersionsCurrentFramePlaysInTheMoviePlayer()
 		{
-			MimicMovieFile movie = Movie("M", "A Bitmap=\"a.png\"");
+			MimicMovieFile movie = NewVersion("Width=\"40\" Height=\"30\"", "<Frames><Frame Name=\"A\" OldIndex=\"0\"/></Frames>");
+			Write("Old.mimovf/Old.mimov", File.ReadAllText(Path.Combine(mDir, "Old.mimovf/Old.mimov")).Replace("<Frame Name=\"B\"/>", "<Frame Name=\"B\" Bitmap=\"b.png\"/>"));
 			using (Bitmap bm = new Bitmap(40, 30))
 			{
 				using (Graphics g = Graphics.FromImage(bm))
 					g.Clear(Color.Red);
-				bm.Save(Path.Combine(mDir, "M.mimovf", "a.png"));
+				bm.Save(Path.Combine(mDir, "Old.mimovf", "b.png"));
 			}
-			using (MoviePlayer player = new MoviePlayer())
+			MimicMovieEditor editor = Editor(movie);
+			movie.AquireOldVersion().CurrentFrame = 1;
+			Color shown = Color.Empty;
+			using (Timer timer = new Timer { Interval = 50 })
 			using (Bitmap shot = new Bitmap(40, 30))
 			{
-				Assert.True(player.Open(movie.SourceUrl));
-				using (Graphics g = Graphics.FromImage(shot))
-					typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(player.Controls.Cast<Control>().Single(c => c.GetType().Name == "PlayerView"), new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
-				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(20, 15).ToArgb());
+				timer.Tick += delegate
+				{
+					MoviePlayer player = System.Windows.Forms.Application.OpenForms.OfType<MoviePlayer>().FirstOrDefault(f => f.Modal);
+					if (player == null)
+						return;
+					timer.Stop();
+					using (Graphics g = Graphics.FromImage(shot))
+						typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(player.Controls.Cast<Control>().Single(c => c.GetType().Name == "PlayerView"), new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
+					shown = shot.GetPixel(20, 15);
+					player.Close();
+				};
+				timer.Start();
+				typeof(MimicMovieEditor).GetMethod("OnViewOldVersionFrameCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { new CommandContext(null, null, null, false) });
 			}
+			Assert.Equal(Color.Red.ToArgb(), shown.ToArgb());
 		}
 }
 }

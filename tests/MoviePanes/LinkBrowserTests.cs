@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -6,6 +6,7 @@ using System.Xml;
 using TELTATRO.AppKit;
 using TELTATRO.CoreKit;
 using TELTATRO.MimicLinkBrowserKit;
+using TELTATRO.MimicMovieEditorKit;
 using TELTATRO.MimicProjectKit;
 using TELTATRO.XmlKit;
 using Xunit;
@@ -13,7 +14,7 @@ using Xunit;
 namespace Tests
 {
 	// The link browser's view (019) on a test-made movie: the arrows its shapes' actions make, the
-	// node changes, and frames dropped on it going to the movie editor.
+	// node changes, and frames dropped on it going to 001's movie editor.
 	public class LinkBrowserTests
 	{
 		class Links : LinkView
@@ -38,31 +39,6 @@ namespace Tests
 				typeof(LinkView).GetField("mDropFormat", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(this, target.ClipboardFormat);
 				OnDragDrop(new DragEventArgs(Pasteboard.SharedDragboard.DataObject, 0, 0, 0, DragDropEffects.All, effect));
 			}
-		}
-
-		// What the link browser asks of the movie editor.
-		class MovieEditor : IMimicMovieEditor
-		{
-			public List<string> Calls = new List<string>();
-			public MimicMovieFile Movie { get; set; }
-
-			public void RunMoveFrameOperation(MimicFrameFile file, int newIndex, bool alignWithOldMovie) { Calls.Add("move " + file.Name + " " + newIndex); }
-			public void RunAddFrameOperation(string xml, MimicFrameFileType destination) { Calls.Add("add " + xml + " after " + Movie.CurrentFrameElement.Name); }
-			public int Modified { get; set; }
-			public OperationManager OperationManager { get { return null; } }
-			public IMimicTimeLine CurrentTimeLine { get; set; }
-			public XmlNode SelectedNode { get { return null; } }
-			public IResponder EditorView { get { return null; } }
-			public void SetSelection(CustomXmlNodeList xsel) { }
-			public CustomXmlNodeList GetSelection() { return null; }
-			public void Open(MimicMovieFile doc) { }
-			public void PerformCloseWithoutPrompt() { }
-			public void RunFramePropertiesDialog(IList<MimicFrameFile> files, Control refw) { }
-			public void RunRemoveFramesOperation(IList<MimicFrameFile> files) { }
-			public void RunRemoveFramesOperation(IList<MimicFrameFile> files, bool realign) { }
-			public void CopyFrames(IList<MimicFrameFile> frames, Pasteboard pboard) { }
-			public bool OnCommand(CommandContext cc) { return false; }
-			public void BringEditorToFront() { }
 		}
 
 		static string Shape(string action, string value)
@@ -145,15 +121,22 @@ namespace Tests
 			{
 				MimicMovieFile movie;
 				Links view = Open(dir, out movie, "<Frame Name=\"A\"/>", "<Frame Name=\"B\"/>", "<Frame Name=\"C\"/>", "<Frame Name=\"D\"/>");
-				MovieEditor editor = new MovieEditor { Movie = movie };
-				movie.Editor = editor;
+				using (MimicMovieEditor editor = new MimicMovieEditor(movie.Project))
+				{
+					editor.Open(movie);
+					Func<string> frames = () => string.Join(",", movie.NormalFrames.Select(f => f.Name));
 
-				// The index is where the frame lands once taken out of the list.
-				view.Drop(view.Nodes[0], view.Nodes[2], DragDropEffects.Move);
-				view.Drop(view.Nodes[3], view.Nodes[0], DragDropEffects.Move);
-				view.Drop(view.Nodes[1], view.Nodes[2], DragDropEffects.Copy);
-
-				Assert.Equal(new[] { "move A 2", "move D 1", "add " + movie.NormalFrames[1].Root.OuterXml + " after C" }, editor.Calls);
+					// A frame dropped after another lands after it in the movie; a copy goes in after it.
+					view.Drop(view.Nodes[0], view.Nodes[2], DragDropEffects.Move);
+					Assert.Equal("B,C,A,D", frames());
+					view.Drop(view.Nodes[3], view.Nodes[0], DragDropEffects.Move);
+					Assert.Equal("B,D,C,A", frames());
+					view.Drop(view.Nodes[1], view.Nodes[2], DragDropEffects.Copy);
+					Assert.Equal("B,D,C,D,A", frames());
+					Assert.Equal("B,D,C,D,A", Names(view));
+					editor.OperationManager.Undo();
+					Assert.Equal("B,D,C,A", frames());
+				}
 			}
 		}
 	}

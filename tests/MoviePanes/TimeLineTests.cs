@@ -21,15 +21,6 @@ namespace Tests
 			public override string RegistryRoot { get { return "MoviePanesTests"; } }
 		}
 
-		// The row nodes without their command icons (which Mono can't load).
-		class TimeLine : TimeLineView
-		{
-			public override TimeLineNode CreateTimeLineNode1(Shape s)
-			{
-				return new GenericTimeLineNode(s);
-			}
-		}
-
 		const string Frame = "<Frames><Frame Name=\"F\" TimeSpan=\"4000\"><Shapes><Shapes>" +
 			"<Shape Type=\"Rectangle\" Name=\"R\" StartTime=\"0\" EndTime=\"0.5\"/>" +
 			"<Shape Type=\"Bubble\" Name=\"B\"/>" +
@@ -38,12 +29,12 @@ namespace Tests
 
 		readonly OperationManager mManager = new OperationManager();
 
-		static TimeLine Open(MimicMovieFile movie)
+		static TimeLineView Open(MimicMovieFile movie)
 		{
 			Host host = new Host();
 			TimeLinePaneView pane = new TimeLinePaneView();
 			host.EditorBody.Controls.Add(pane);
-			TimeLine view = new TimeLine();
+			TimeLineView view = new TimeLineView();
 			pane.Controls.Add(view);
 			view.Open(movie);
 			return view;
@@ -67,7 +58,7 @@ namespace Tests
 		{
 			using (MimicFolder dir = new MimicFolder())
 			{
-				TimeLine view = Open(MovieExplorerTests.Movie(dir, Frame));
+				TimeLineView view = Open(MovieExplorerTests.Movie(dir, Frame));
 
 				Assert.Equal("I,B,R", Rows(view));
 				Assert.Equal(new[] { 0, 1, 2 }, view.ShapeNodes.Select(n => n.NodeIndex));
@@ -79,10 +70,9 @@ namespace Tests
 				Assert.Equal(4000, view.TimeLength);
 
 				// Each kind of shape gets its own row node, kinds before the kinds they derive from.
-				TimeLineView plain = new TimeLineView();
-				Assert.IsType<RectangleTimeLineNode>(plain.CreateTimeLineNode1(r.Shape()));
-				Assert.IsType<BubbleTimeLineNode>(plain.CreateTimeLineNode1(view.ShapeNodes[1].Shape()));
-				Assert.IsType<InputBoxTimeLineNode>(plain.CreateTimeLineNode1(view.ShapeNodes[0].Shape()));
+				Assert.IsType<InputBoxTimeLineNode>(view.ShapeNodes[0]);
+				Assert.IsType<BubbleTimeLineNode>(view.ShapeNodes[1]);
+				Assert.IsType<RectangleTimeLineNode>(r);
 			}
 		}
 
@@ -92,7 +82,7 @@ namespace Tests
 			using (MimicFolder dir = new MimicFolder())
 			{
 				MimicMovieFile movie = MovieExplorerTests.Movie(dir, Frame);
-				TimeLine view = Open(movie);
+				TimeLineView view = Open(movie);
 				TimeLineNode r = view.ShapeNodes[2];
 
 				Run(view, new PropertyChange(r, "attribute/EndTime", "0.75"));
@@ -140,7 +130,7 @@ namespace Tests
 			{
 				MimicMovieFile movie = MovieExplorerTests.Movie(dir, Frame);
 				MimicFrameFile frame = movie.CurrentFrameElement;
-				TimeLine view = Open(movie);
+				TimeLineView view = Open(movie);
 
 				Run(view, new RemoveSoundObjectEditorChange(frame, view.SoundNodes[0].Source()));
 				Assert.Empty(frame.SoundCollection);
@@ -154,7 +144,7 @@ namespace Tests
 		{
 			using (MimicFolder dir = new MimicFolder())
 			{
-				TimeLine view = Open(MovieExplorerTests.Movie(dir, Frame));
+				TimeLineView view = Open(MovieExplorerTests.Movie(dir, Frame));
 				TimeLineNode i = view.ShapeNodes[0], b = view.ShapeNodes[1], r = view.ShapeNodes[2];
 
 				// Undo puts a moved row back at its own place.
@@ -182,12 +172,7 @@ namespace Tests
 
 	static class TimeLineTestAccess
 	{
-		// The row's shape and a sound row's node, which the kit keeps to itself.
-		public static Shape Shape(this TimeLineNode node)
-		{
-			return (Shape)typeof(TimeLineNode).GetField("mShape", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(node);
-		}
-
+		// A sound row's node, which the kit keeps to itself.
 		public static XmlNode Source(this SoundTimeLineNode node)
 		{
 			return (XmlNode)typeof(SoundTimeLineNode).GetProperty("Source", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(node);

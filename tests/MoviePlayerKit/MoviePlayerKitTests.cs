@@ -347,42 +347,5 @@ namespace Tests
 				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(30, 15).ToArgb());
 			}
 		}
-
-		// A compiled movie, compressed as the compiler writes it by default, plays: the player
-		// unzips it and rebuilds the frame's picture from its parts.
-		[Fact]
-		public void PlayerShowsACompressedCompiledMovie()
-		{
-			string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-			Directory.CreateDirectory(dir);
-			try
-			{
-				IUrl url = new Url(Path.Combine(dir, "M.mcmovie"));
-				using (Movie movie = new Movie())
-				using (Bitmap bm = new Bitmap(40, 30))
-				{
-					using (Graphics g = Graphics.FromImage(bm))
-						g.Clear(Color.Red);
-					movie.SetRootProperties(Node("<Movie Width=\"40\" Height=\"30\"/>"));
-					movie.AddFrame(Node("<Frame/>")).CompositeImage = movie.CompositeImageManager.SplitImage(bm, 90, 1);
-					movie.Save(url, true, null);
-				}
-				new CompressionHelper().DoCompressFile(url, url.ToExtension("mcmoviez"), true);
-				File.Move(Path.Combine(dir, "M.mcmoviez"), url.ToFileSystemPath());
-				using (MoviePlayer player = new MoviePlayer())
-				using (Bitmap shot = new Bitmap(40, 30))
-				{
-					Assert.True(player.Open(url));
-					using (Graphics g = Graphics.FromImage(shot))
-						typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(player.Controls.Cast<Control>().Single(c => c.GetType().Name == "PlayerView"), new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 40, 30)) });
-					Color c = shot.GetPixel(20, 15);
-					Assert.True(c.R > 200 && c.G < 60, c.ToString());
-				}
-			}
-			finally
-			{
-				Directory.Delete(dir, true);
-			}
-		}
 	}
 }

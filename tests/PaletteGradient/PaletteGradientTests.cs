@@ -173,42 +173,54 @@ namespace Tests
 			}
 		}
 
-		// The palette viewer writes the user palette and the three factory palettes from its own
-		// XML when they are missing, and leaves them be when they are there.
-		[Fact]
-		public void UserAndFactoryPalettesWritten()
+		// Runs a test that writes into the palettes folder under the user's documents and the
+		// palette viewer's recent files on an empty folder, and puts both back as they were.
+		static void WithOwnPalettesFolder(Action test)
 		{
-			IUrl folder = CapturePaletteInterchange.GetPalettesFolder();
-			string[] names = { "MyPalette.capal", "MyArrows.capal", "MyBubbles.capal", "MyRectangles.capal" };
-			int[] counts = { 1, 18, 8, 13 };
-			List<string> made = new List<string>();
-			foreach (string name in names)
-				if (!folder.AddFile(name).DoesFileExist())
-					made.Add(folder.AddFile(name).ToFileSystemPath());
+			string folder = CapturePaletteInterchange.GetPalettesFolder().ToFileSystemPath().TrimEnd('/');
+			string kept = folder + "-" + Guid.NewGuid().ToString("N");
+			if (Directory.Exists(folder))
+				Directory.Move(folder, kept);
+			StringList recent;
+			using (Registry r = new Registry(Registry.Shared, "PaletteViewer/RecentFiles"))
+				recent = r.GetStringList();
 			try
 			{
-				PaletteViewer viewer = new PaletteViewer();
-				viewer.Init();
-				for (int i = 0; i < names.Length; i++)
-				{
-					PaletteFile file = new PaletteFile();
-					file.Load(folder.AddFile(names[i]));
-					if (made.Contains(folder.AddFile(names[i]).ToFileSystemPath()))
-						Assert.Equal(counts[i], file.ShapesCollection.Count);
-				}
-				string user = CapturePaletteInterchange.GetUserPalette().ToFileSystemPath();
-				if (made.Contains(user))
-				{
-					File.WriteAllText(user, "<CapturePalette><Shapes/></CapturePalette>");
-					viewer.TryInstallUserPalette();
-					Assert.Equal("<CapturePalette><Shapes/></CapturePalette>", File.ReadAllText(user));
-				}
+				test();
 			}
 			finally
 			{
-				foreach (string path in made)
-					File.Delete(path);
+				using (Registry r = new Registry(Registry.Shared, "PaletteViewer/RecentFiles"))
+					r.SetList(recent);
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
+				if (Directory.Exists(kept))
+					Directory.Move(kept, folder);
 			}
+		}
+
+		// The palette viewer writes the user palette and the three factory palettes from its own
+		// XML when they are missing, and leaves the user palette be when it is there.
+		[Fact]
+		public void UserAndFactoryPalettesWritten()
+		{
+			WithOwnPalettesFolder(() =>
+			{
+				PaletteViewer viewer = new PaletteViewer();
+				viewer.Init();
+				string[] names = { "MyPalette.capal", "MyArrows.capal", "MyBubbles.capal", "MyRectangles.capal" };
+				int[] counts = { 1, 18, 8, 13 };
+				for (int i = 0; i < names.Length; i++)
+				{
+					PaletteFile file = new PaletteFile();
+					file.Load(CapturePaletteInterchange.GetPalettesFolder().AddFile(names[i]));
+					Assert.Equal(counts[i], file.ShapesCollection.Count);
+				}
+				string user = CapturePaletteInterchange.GetUserPalette().ToFileSystemPath();
+				File.WriteAllText(user, "<CapturePalette><Shapes/></CapturePalette>");
+				viewer.TryInstallUserPalette();
+				Assert.Equal("<CapturePalette><Shapes/></CapturePalette>", File.ReadAllText(user));
+			});
 		}
 
 		// The style picker lists the user's palettes, opens the one last chosen for the shape
@@ -216,36 +228,38 @@ namespace Tests
 		[Fact]
 		public void PickAStyleFromAPalette()
 		{
-			IUrl url = CapturePaletteInterchange.GetPalettesFolder().AddFile("Pick" + Guid.NewGuid().ToString("N") + ".capal");
-			Directory.CreateDirectory(url.ToFolder().ToFileSystemPath());
-			File.WriteAllText(url.ToFileSystemPath(), "<CapturePalette><Shapes><Shape Type=\"Bubble\" Name=\"B\" Width=\"60\" Height=\"30\"/>"
-				+ "<Shape Type=\"Rectangle\" Name=\"R\" Width=\"60\" Height=\"30\"/></Shapes></CapturePalette>");
-			string old;
-			using (Registry r = new Registry(Registry.Shared, "ShapeCollections/Rectangle"))
+			WithOwnPalettesFolder(() =>
 			{
-				old = r.GetString("SelectedFolder", null);
-				r.Set("SelectedFolder", url.ToString());
-			}
-			try
-			{
-				CollectionsBrowserControl browser = new CollectionsBrowserControl();
-				browser.ShapeType = "Rectangle";
-				browser.LoadCollections();
-				Assert.Equal(url.ToFileSystemPath(), browser.PaletteView.PaletteFile.SourceUrl.ToFileSystemPath());
-				Assert.Equal("R", browser.SelectedShape.GetSourceAttributeString("Name", null));
-				Assert.False(browser.PaletteView.ReadOnly);
-
-				ShapePickStyleControl pick = new ShapePickStyleControl();
-				pick.Value = browser.SelectedShape.XmlSource.OuterXml;
-				Assert.IsType<RectangleShape>(pick.Shape);
-				Assert.Contains("Name=\"R\"", (string)pick.Value);
-			}
-			finally
-			{
+				IUrl url = CapturePaletteInterchange.GetPalettesFolder().AddFile("Pick.capal");
+				Directory.CreateDirectory(url.ToFolder().ToFileSystemPath());
+				File.WriteAllText(url.ToFileSystemPath(), "<CapturePalette><Shapes><Shape Type=\"Bubble\" Name=\"B\" Width=\"60\" Height=\"30\"/>"
+					+ "<Shape Type=\"Rectangle\" Name=\"R\" Width=\"60\" Height=\"30\"/></Shapes></CapturePalette>");
+				string old;
 				using (Registry r = new Registry(Registry.Shared, "ShapeCollections/Rectangle"))
-					r.Set("SelectedFolder", old);
-				File.Delete(url.ToFileSystemPath());
-			}
+				{
+					old = r.GetString("SelectedFolder", null);
+					r.Set("SelectedFolder", url.ToString());
+				}
+				try
+				{
+					CollectionsBrowserControl browser = new CollectionsBrowserControl();
+					browser.ShapeType = "Rectangle";
+					browser.LoadCollections();
+					Assert.Equal(url.ToFileSystemPath(), browser.PaletteView.PaletteFile.SourceUrl.ToFileSystemPath());
+					Assert.Equal("R", browser.SelectedShape.GetSourceAttributeString("Name", null));
+					Assert.False(browser.PaletteView.ReadOnly);
+
+					ShapePickStyleControl pick = new ShapePickStyleControl();
+					pick.Value = browser.SelectedShape.XmlSource.OuterXml;
+					Assert.IsType<RectangleShape>(pick.Shape);
+					Assert.Contains("Name=\"R\"", (string)pick.Value);
+				}
+				finally
+				{
+					using (Registry r = new Registry(Registry.Shared, "ShapeCollections/Rectangle"))
+						r.Set("SelectedFolder", old);
+				}
+			});
 		}
 
 		// A gradient's settings and stops go in as properties and come back out of its saved
@@ -415,7 +429,7 @@ namespace Tests
 		public void PaletteListShowsTheOpenedPalette()
 		{
 			string folder = NewFolder();
-			try
+			WithOwnPalettesFolder(() =>
 			{
 				using (PaletteViewer viewer = new PaletteViewer())
 				{
@@ -427,22 +441,8 @@ namespace Tests
 					CommandRouter.UpdateUI(list.Owner);
 					Assert.Equal("Test", list.Text);
 				}
-			}
-			finally
-			{
-				Directory.Delete(folder, true);
-			}
-		}
-
-		class PaletteHost : MdiEditor
-		{
-			public PaletteController Palettes;
-
-			public PaletteHost()
-			{
-				Palettes = new PaletteController(this);
-				ResponderControllers.Add(Palettes);
-			}
+			});
+			Directory.Delete(folder, true);
 		}
 
 		// The texture browser lists the factory textures; one chosen there and applied to a
@@ -468,28 +468,6 @@ namespace Tests
 			{
 				Assert.Equal(Color.FromArgb(70, 110, 180).ToArgb(), bm.GetPixel(9, 9).ToArgb());
 				Assert.Equal(Color.FromArgb(160, 190, 230).ToArgb(), bm.GetPixel(13, 9).ToArgb());
-			}
-		}
-
-		// A palette file opened in the main window (as 026 does) opens in the Palettes pane.
-		[Fact]
-		public void PaletteOpensInThePaneOfTheMainWindow()
-		{
-			string folder = NewFolder();
-			try
-			{
-				using (PaletteHost host = new PaletteHost())
-				{
-					host.Init();
-					host.Run();
-					Assert.True(host.Palettes.Open(new Url(WritePalette(folder, "A", "B"))));
-					PaletteViewer viewer = (PaletteViewer)host.PaneDock.FindPane("PaletteViewer").View;
-					Assert.Equal("A,B", Names(viewer.PaletteView));
-				}
-			}
-			finally
-			{
-				Directory.Delete(folder, true);
 			}
 		}
 

@@ -503,9 +503,7 @@ namespace Tests
 		public void PageSettingsComeFromThePrintAttributes()
 		{
 			// PageSettings reads its values only where a printer is installed (Mono and .NET
-			// alike); this machine has none, so the test can only run elsewhere.
-			if (!new PrinterSettings().IsValid)
-				return;
+			// alike): build-and-test.sh sets up CUPS's PDF printer.
 			using (MimicFolder dir = new MimicFolder())
 			{
 				MimicMovieFile movie = LoadMovie(new Url(dir.Write("M.mimovf/M.mimov",
