@@ -457,7 +457,7 @@ namespace Tests
 				play.Invoke(page, null);
 				play.Invoke(page, null);
 				Control preview = (Control)typeof(MovieTransitionDialogPage).GetField("mPreview", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
-				Assert.Equal(Color.White.ToArgb(), MoviePlayerKitTests.ShownAt(preview, new Point(preview.Width / 2, preview.Height / 2)).ToArgb());
+				Assert.Equal(Color.White.ToArgb(), ShownAt(preview, new Point(preview.Width / 2, preview.Height / 2)).ToArgb());
 			}
 		}
 
@@ -480,22 +480,51 @@ namespace Tests
 			Assert.False(new Selection(Shape.CreateShape(masterShape)).ContainsOnlyNormalFrameShapes());
 		}
 
-		// Quick preview and the old version's frame play a .mimov in the movie player; a frame
-		// made by Insert Same Bitmap shows the picture before it.
+		// View > Old Version Frame plays the old version's current frame in the movie player: the
+		// window shows its picture, which for a frame made by Insert Same Bitmap is the one before.
+		// The handler is called as the command would (Mono can't load the command).
 		[Fact]
-		public void TheMoviePlayerShowsAMimovFrameWithItsPicture()
+		public void TheOldVersionsCurrentFramePlaysInTheMoviePlayer()
 		{
-			MimicMovieFile movie = Movie("M", "A Bitmap=\"a.png\"", "B UsePreviousBitmap=\"True\"");
-			using (Bitmap bm = new Bitmap(40, 30))
+			MimicMovieFile movie = NewVersion("Width=\"40\" Height=\"30\"", "<Frames><Frame Name=\"A\" OldIndex=\"0\"/></Frames>");
+			Write("Old.mimovf/Old.mimov", File.ReadAllText(Path.Combine(mDir, "Old.mimovf/Old.mimov")).Replace("Width=\"40\" Height=\"30\">", "Width=\"200\" Height=\"150\">").Replace("Title=\"old A\">", "Title=\"old A\" Bitmap=\"b.png\">").Replace("<Frame Name=\"B\"/>", "<Frame Name=\"B\" UsePreviousBitmap=\"True\"/>"));
+			using (Bitmap bm = new Bitmap(200, 150))
 			{
 				using (Graphics g = Graphics.FromImage(bm))
 					g.Clear(Color.Red);
-				bm.Save(Path.Combine(mDir, "M.mimovf", "a.png"));
+				bm.Save(Path.Combine(mDir, "Old.mimovf", "b.png"));
 			}
-			using (MoviePlayer player = new MoviePlayer { StartFrameIndex = 1 })
+			MimicMovieEditor editor = Editor(movie);
+			movie.AquireOldVersion().CurrentFrame = 1;
+			Color shown = Color.Empty;
+			using (Timer timer = new Timer { Interval = 50 })
 			{
-				Assert.True(player.Open(movie.SourceUrl));
-				Assert.Equal(Color.Red.ToArgb(), MoviePlayerKitTests.ShownAt(player, new Point(20, 15)).ToArgb());
+				timer.Tick += delegate
+				{
+					MoviePlayer player = System.Windows.Forms.Application.OpenForms.OfType<MoviePlayer>().FirstOrDefault(f => f.Modal);
+					if (player == null)
+						return;
+					timer.Stop();
+					shown = ShownAt(player, new Point(player.ClientSize.Width / 2, player.ClientSize.Height / 2));
+					player.Close();
+				};
+				timer.Start();
+				typeof(MimicMovieEditor).GetMethod("OnViewOldVersionFrameCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, new object[] { new CommandContext(null, null, null, false) });
+			}
+			Assert.Equal(Color.Red.ToArgb(), shown.ToArgb());
+		}
+
+		// What the window shows at a point: the innermost control there, painted.
+		static Color ShownAt(Control window, Point p)
+		{
+			Control c = window;
+			for (Control inner; (inner = c.GetChildAtPoint(p)) != null; c = inner)
+				p.Offset(-inner.Left, -inner.Top);
+			using (Bitmap shot = new Bitmap(Math.Max(c.Width, 1), Math.Max(c.Height, 1)))
+			{
+				using (Graphics g = Graphics.FromImage(shot))
+					typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new PaintEventArgs(g, new Rectangle(Point.Empty, shot.Size)) });
+				return shot.GetPixel(p.X, p.Y);
 			}
 		}
 }

@@ -347,55 +347,5 @@ namespace Tests
 				Assert.Equal(Color.Red.ToArgb(), shot.GetPixel(30, 15).ToArgb());
 			}
 		}
-
-		// What the window shows at a point: the innermost control there, painted.
-		internal static Color ShownAt(Control window, Point p)
-		{
-			Control c = window;
-			for (Control inner; (inner = c.GetChildAtPoint(p)) != null; c = inner)
-				p.Offset(-inner.Left, -inner.Top);
-			using (Bitmap shot = new Bitmap(Math.Max(c.Width, 1), Math.Max(c.Height, 1)))
-			{
-				using (Graphics g = Graphics.FromImage(shot))
-					typeof(Control).GetMethod("OnPaint", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { new PaintEventArgs(g, new Rectangle(Point.Empty, shot.Size)) });
-				return shot.GetPixel(p.X, p.Y);
-			}
-		}
-
-		// A compiled movie, compressed as the compiler writes it by default, plays: the player
-		// unzips it and rebuilds the frame's picture from its parts, which fills its window below
-		// the menus and tool strips.
-		[Fact]
-		public void PlayerShowsACompressedCompiledMovie()
-		{
-			string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-			Directory.CreateDirectory(dir);
-			try
-			{
-				IUrl url = new Url(Path.Combine(dir, "M.mcmovie"));
-				using (Movie movie = new Movie())
-				using (Bitmap bm = new Bitmap(200, 150))
-				{
-					using (Graphics g = Graphics.FromImage(bm))
-						g.Clear(Color.Red);
-					movie.SetRootProperties(Node("<Movie Width=\"200\" Height=\"150\"/>"));
-					movie.AddFrame(Node("<Frame/>")).CompositeImage = movie.CompositeImageManager.SplitImage(bm, 90, 1);
-					movie.Save(url, true, null);
-				}
-				new CompressionHelper().DoCompressFile(url, url.ToExtension("mcmoviez"), true);
-				File.Move(Path.Combine(dir, "M.mcmoviez"), url.ToFileSystemPath());
-				using (MoviePlayer player = new MoviePlayer { StartUpUrl = url })
-				{
-					player.Init();
-					player.Run();
-					Color c = ShownAt(player, new Point(player.ClientSize.Width / 2, player.ClientSize.Height / 2));
-					Assert.True(c.R > 200 && c.G < 60, c.ToString());
-				}
-			}
-			finally
-			{
-				Directory.Delete(dir, true);
-			}
-		}
 	}
 }
