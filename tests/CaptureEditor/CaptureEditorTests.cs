@@ -560,5 +560,34 @@ namespace Tests
 			Assert.False(view.ImageShape.Style.ImageScaleCropEnabled);
 			Assert.Equal(new RectangleF(30, 20, 20, 10), view.Shapes[0].DefiningRectangle);
 		}
+	
+
+		// The results of Save to Targets show the first picture saved.
+		[Fact]
+		public void SaveTargetsResultsShowTheFirstPicture()
+		{
+			string png = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+			using (Bitmap bm = new Bitmap(10, 10))
+				bm.Save(png);
+			IUrl opened = null;
+			using (SaveTargetsResultDialog dialog = new SaveTargetsResultDialog(new Dictionary<IUrl, IUrl> { { new Url("/Web.target"), new Url(png) } }))
+			using (Timer timer = new Timer { Interval = 50 })
+			{
+				timer.Tick += delegate
+				{
+					Editor viewer = (Editor)typeof(SaveTargetsResultDialog).GetField("mImageViewer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+					if (!dialog.Visible || viewer == null)
+						return;
+					timer.Stop();
+					opened = viewer.CurrentUrl;
+					dialog.CloseDialog(DialogResult.Cancel);
+				};
+				timer.Start();
+				bool ran;
+				Assert.Equal(0, DialogTests.CloseMessageBoxes(() => { dialog.Run(this); return true; }, out ran));
+			}
+			File.Delete(png);
+			Assert.Equal(png, opened.ToFileSystemPath());
+		}
 	}
 }

@@ -34,9 +34,9 @@ namespace TELTATRO.ImageViewerKit
 			Init();
 		}
 
+		// A picture, not an xml document: the base's Open1 is not called.
 		protected override void Open1(IUrl url)
 		{
-			base.Open1(url);
 			// The file is read into memory so that it stays free to be overwritten or deleted.
 			Image image = Image.FromStream(new MemoryStream(File.ReadAllBytes(url.ToFileSystemPath())));
 			Image old = mPicture.Image;
