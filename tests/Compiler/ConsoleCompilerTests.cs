@@ -309,28 +309,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void MergedCollectionBuildsOneMovieThatIsTheFinalTarget()
-		{
-			string project = Collection();
-			File.WriteAllText(project, File.ReadAllText(project).Replace("<MimicProject ", "<MimicProject MergeMovies=\"true\" "));
-
-			Run run = Compile("-file", project, "-output-type", "mcmovie");
-			Assert.True(run.ExitCode == 0, run.Error);
-			string final = F("Output/mcmovie/Course.mcmoviesysf/Data/Course.mcmovief/Course.mcmovie");
-			Assert.Equal("final:" + final, run.Line("final:"));
-			using (var zip = System.IO.Compression.ZipFile.OpenRead(final))
-			using (var reader = new StreamReader(zip.Entries[0].Open()))
-				Assert.Equal(3, Regex.Matches(reader.ReadToEnd(), "<Frame[ >]").Count);
-		}
-
-		[Fact]
-		public void MergedCollectionIsUpToDateUntilAMovieChanges()
+		public void MergedCollectionBuildsOneFinalMovieUpToDateUntilAMovieChanges()
 		{
 			string project = Collection();
 			File.WriteAllText(project, File.ReadAllText(project).Replace("<MimicProject ", "<MimicProject MergeMovies=\"true\" "));
 			Run first = Compile("-file", project, "-output-type", "mcmovie");
 			Assert.True(first.ExitCode == 0, first.Error);
+			// One movie of all the frames, which is the final target.
 			string final = F("Output/mcmovie/Course.mcmoviesysf/Data/Course.mcmovief/Course.mcmovie");
+			Assert.Equal("final:" + final, first.Line("final:"));
+			using (var zip = System.IO.Compression.ZipFile.OpenRead(final))
+			using (var reader = new StreamReader(zip.Entries[0].Open()))
+				Assert.Equal(3, Regex.Matches(reader.ReadToEnd(), "<Frame[ >]").Count);
 			DateTime built = File.GetLastWriteTimeUtc(final);
 
 			Run again = Compile("-file", project, "-output-type", "mcmovie");
