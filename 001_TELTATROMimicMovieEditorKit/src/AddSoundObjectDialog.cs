@@ -352,6 +352,7 @@ namespace TELTATRO.MimicMovieEditorKit
                      {
                         // If saving fails in both formats, the sound is not added, but the click
                         // still counts as handled.
+                        UA.ReportException("The recorded sound could not be saved.");
                         return true;
                      }
 
