@@ -136,14 +136,15 @@ namespace TELTATRO.MimicMovieEditorKit
 				return;
 
 			// Each action below also needs a selected item, because inserts go in at the selected
-			// index and removal and opening act on the selection.
+			// index and removal and opening act on the selection; an empty list still allows inserts.
 			bool isSelected = this.mBitmaps.SelectedItem != null;
+			bool canInsert = isSelected || this.mBitmaps.Items.Count == 0;
 
 			MimicMovieEditorPaneView mmev = (MimicMovieEditorPaneView) RootDialog.Caller;
 			mBottomLabel.Visible = mmev.Movie.BaseUrl == null;
 			mOpen.Enabled = isSelected && mmev.Movie.BaseUrl != null;
-			mPick.Enabled = isSelected && mmev.Movie.BaseUrl != null;
-			mCapture.Enabled = isSelected && mmev.Movie.BaseUrl != null;
+			mPick.Enabled = canInsert && mmev.Movie.BaseUrl != null;
+			mCapture.Enabled = canInsert && mmev.Movie.BaseUrl != null;
 			mReset.Enabled = isSelected && mmev.Movie.BaseUrl != null;
 		}
 
@@ -213,10 +214,14 @@ namespace TELTATRO.MimicMovieEditorKit
 			using (MemoryStream stream = FileSystem.Shared.MapFile(url))
 			{
 				// The bitmap keeps its source URL in Tag; saving and opening read that Tag back.
-				Bitmap bitmap = (Bitmap) Image.FromStream(stream);
+				Bitmap bitmap;
+				using (Image source = Image.FromStream(stream))
+				{
+					bitmap = new Bitmap(source);
+				}
 				bitmap.Tag = url;
 				// The new image goes in before the current selection, not at the end of the list.
-				this.mBitmaps.Items.Insert(this.mBitmaps.SelectedIndex, new ImageListBoxItem(bitmap));
+				this.mBitmaps.Items.Insert(Math.Max(0, this.mBitmaps.SelectedIndex), new ImageListBoxItem(bitmap));
 				// The list does not dispose the bitmap itself; it is registered here so it is
 				// released with the dialog.
 				AutoDisposable.Add(bitmap);
