@@ -90,8 +90,9 @@ namespace TELTATRO.MimicMovieEditorKit
 
 			// When the frame reuses the previous frame's image, its own image cannot be changed.
 			bool use = sync_attribute_UsePreviousBitmap.Checked;
+			bool hasBase = PreviewMode || ((MimicMovieEditorPaneView)RootDialog.Caller).Movie.BaseUrl != null;
 			mPick.Enabled = !use;
-			mCapture.Enabled = !use;
+			mCapture.Enabled = !use && hasBase;
 			mReset.Enabled = !use;
 		}
 
