@@ -259,8 +259,8 @@ namespace TELTATRO.MimicMovieEditorKit
 
 
 		/// <summary>
-		/// The flag is stored before InitializeComponent and is read only in OnDialogInit, so it
-		/// cannot change while the page is open.
+		/// The flag is stored before InitializeComponent and is read only in OnDialogInit and
+		/// OnUpdateUI, so it cannot change while the page is open.
 		/// </summary>
 		public FrameTransitionDialogPage(bool selectionContainsVideo)
 		{
@@ -367,7 +367,7 @@ namespace TELTATRO.MimicMovieEditorKit
 			string transition = GetControlString( mTransition );
 			// Only a concrete effect has settings to edit; none, "(as is)" and an empty selection
 			// leave the button disabled.
-			mProperties.Enabled = transition != null && transition != "none" && transition != "(as is)";
+			mProperties.Enabled = !SelectionContainsVideo && transition != null && transition != "none" && transition != "(as is)";
 		}
 
 		protected override void LoadFromPropertyBag(PropertyBag bag)

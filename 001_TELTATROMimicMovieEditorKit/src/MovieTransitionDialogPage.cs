@@ -128,8 +128,8 @@ namespace TELTATRO.MimicMovieEditorKit
 
 			string transKey = GetControlString(mTransition);
 			// Only a real effect has properties to edit, so the button is disabled for no
-			// selection and for "none".
-			mProperties.Enabled = (transKey == null || transKey == "none") ? false : true;
+			// selection and for "none"; with video it stays disabled as in OnDialogInit.
+			mProperties.Enabled = (SelectionContainsVideo || transKey == null || transKey == "none") ? false : true;
 		}
 
 		protected override void LoadFromPropertyBag(PropertyBag bag)
