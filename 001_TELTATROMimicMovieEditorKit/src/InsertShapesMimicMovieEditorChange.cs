@@ -48,14 +48,15 @@ public class InsertShapesMimicMovieEditorChange : MimicMovieEditorChange {
         bool infusionDone = false;
         foreach ( Shape shape in mFragment ) {
             XmlNodeWrapper.Insert( mTargetXml, mWhere, shape.XmlSource );
+            Shape toInsert = shape;
             if ( mFrame == currentFrame ) {
                 // A shape disposed by an earlier Undo is rebuilt from its XML before it is
                 // inserted again.
-                Shape toInsert = shape.Disposed ? Shape.CreateShape( shape.XmlSource ) : shape;
+                toInsert = shape.Disposed ? Shape.CreateShape( shape.XmlSource ) : shape;
                 infusionDone = pane.Shapes.TryInsert( mTargetNode, mWhere, toInsert );
             }
             if ( infusionDone ) {
-                Operation.SelectionAfterDo = new Selection( shape );
+                Operation.SelectionAfterDo = new Selection( toInsert );
             }
         }
 
