@@ -372,6 +372,10 @@ namespace TELTATRO.MimicMovieEditorKit
          if (RootDialog.InSetControl > 0)
             return;
 
+         // Only the sound name column holds an editable name.
+         if (mTable.Columns[e.ColumnIndex].Name != "Sound")
+            return;
+
          string name = e.FormattedValue as string;
 
          DataGridViewRow row = mTable.Rows[e.RowIndex];
