@@ -40,6 +40,7 @@ namespace TELTATRO.MimicMovieEditorKit
                     // for it.
                     throw new NotImplementedException("Printing a selection of frames is not yet implemented in Mimic.");
             }
+            mFromFrame = mFrameIndex;
         }
 
         #region Properties
@@ -72,8 +73,8 @@ namespace TELTATRO.MimicMovieEditorKit
 
         public void ResetFrameIndex()
         {
-            // Goes back to frame 0, not to the first frame of the requested range.
-            mFrameIndex = 0;
+            // Goes back to the first frame of the requested range.
+            mFrameIndex = mFromFrame;
         }
 
         public void IncrementFrameIndex()
@@ -88,6 +89,7 @@ namespace TELTATRO.MimicMovieEditorKit
         private IList<MimicFrameFile> mFrameFiles;
         private int mToFrame;
         private int mFrameIndex;
+        private int mFromFrame;
 
         #endregion
     }
