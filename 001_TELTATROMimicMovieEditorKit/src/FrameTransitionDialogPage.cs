@@ -329,7 +329,7 @@ namespace TELTATRO.MimicMovieEditorKit
 					}
 					dialog.PreviewMovie = GetPreviewMovie();
 					DialogResult result = dialog.Run( this );
-					if( result == DialogResult.OK )
+					if( result == DialogResult.OK && transition1 != null )
 					{
 						PropertyBag sum = new PropertyBag();
 						sum.Include( dialog.PropertyBag );

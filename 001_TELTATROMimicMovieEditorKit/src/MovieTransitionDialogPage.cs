@@ -98,7 +98,7 @@ namespace TELTATRO.MimicMovieEditorKit
 
 					dlg.PreviewMovie = GetPreviewMovie();
 					DialogResult r = dlg.Run(this);
-					if (r == DialogResult.OK) {
+					if (r == DialogResult.OK && trans != null) {
 						// The edited properties are turned back into a function-call string keyed
 						// by the effect name, so the list item keeps its parameters.
 						SetTransition(dlg.NewPropertyBag.ToStringDictionary().ToFunctionCall(trans.Name));
