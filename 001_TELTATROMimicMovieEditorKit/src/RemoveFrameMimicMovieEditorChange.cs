@@ -48,7 +48,7 @@ public class RemoveFrameMimicMovieEditorChange : MimicMovieEditorChange {
         }
         // The current frame is clamped when the removed index is past the end of the shortened
         // list.
-        if ( index > mRemoveFrames[ 0 ].FrameList.Count ) { index = mRemoveFrames[ 0 ].FrameList.Count - 1; }
+        if ( index >= mRemoveFrames[ 0 ].FrameList.Count ) { index = System.Math.Max( 0, mRemoveFrames[ 0 ].FrameList.Count - 1 ); }
         mimicMovieFile.CurrentFrame = index;
     }
 
