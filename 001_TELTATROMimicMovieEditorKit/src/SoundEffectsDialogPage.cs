@@ -500,7 +500,7 @@ namespace TELTATRO.MimicMovieEditorKit
 				}
 				AddList(sync_nattribute_SoundEffect, j);
 			}
-			if ( !found ) {
+			if ( !found && cur != null && cur.StartsWith("movie:") ) {
 				// Clears a selection that no longer names a library sound, e.g. after it was
 				// removed.
 				sync_nattribute_SoundEffect.Text = null;

@@ -332,6 +332,31 @@ namespace Tests
 			Assert.Null(movie.SoundManager.FindSound("Click.wav"));
 		}
 
+		// A built-in sound stays the item's sound when the movie's sound library is closed.
+		[Fact]
+		public void ABuiltInSoundOutlastsTheSoundLibrary()
+		{
+			MimicMovieFile movie = Movie("M", "A");
+			movie.SoundManager.AddSound(new byte[] { 1 }, new Url("movie:Click.wav"));
+			using (SoundEffectsDialogPage page = new SoundEffectsDialogPage { Caller = Editor(movie) })
+			using (Timer timer = new Timer { Interval = 50 })
+			{
+				Control sounds = (Control)typeof(SoundEffectsDialogPage).GetField("sync_nattribute_SoundEffect", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+				page.SetControl(sounds, "system:Click.wav");
+				timer.Tick += delegate
+				{
+					ManageSoundsDialog library = System.Windows.Forms.Application.OpenForms.OfType<ManageSoundsDialog>().FirstOrDefault(f => f.Modal);
+					if (library == null)
+						return;
+					timer.Stop();
+					library.Close();
+				};
+				timer.Start();
+				typeof(SoundEffectsDialogPage).GetMethod("OnControlClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { typeof(SoundEffectsDialogPage).GetField("mLibrary", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page) });
+				Assert.Equal("system:Click.wav", page.GetControlString(sounds));
+			}
+		}
+
 		// A movie New.mimov whose old version Old.mimov has frames A and B.
 		MimicMovieFile NewVersion(string newRoot, string newFrames)
 		{
