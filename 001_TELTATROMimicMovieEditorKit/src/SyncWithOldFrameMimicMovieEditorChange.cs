@@ -91,6 +91,8 @@ namespace TELTATRO.MimicMovieEditorKit
 					return;
 				}
 				MimicFrameFile oldFrame = oldVersion.NormalFrames[mFrame.OldFrameIndex];
+				// Creating the saved node here marks that Undo has a snapshot to restore from.
+				XmlNode savedNode = SavedFrameNode.Node;
 				XmlNode thisSoundsNode = mFrame.AquireSounds();
 				XmlNode oldSoundsNode = oldFrame.AquireSounds();
 				if (oldSoundsNode.InnerXml != thisSoundsNode.InnerXml)
@@ -186,7 +188,7 @@ namespace TELTATRO.MimicMovieEditorKit
 				for (int i = mFrame.Root.Attributes.Count - 1; i >= 0; i--)
 				{
 					string name = mFrame.Root.Attributes[i].Name;
-					if (!MimicFrameFile.UnsyncableAttributes.Contains(name))
+					if (mSavedFrameNode != null && !MimicFrameFile.UnsyncableAttributes.Contains(name))
 					{
 						wrapper.RemoveAttribute(name);
 					}

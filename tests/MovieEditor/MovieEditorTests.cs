@@ -397,6 +397,18 @@ namespace Tests
 			Assert.Equal("6", movie.Root.GetAttributeString("Y"));
 		}
 
+		// A frame past the old version's frames has nothing to sync with; undo leaves it as it was.
+		[Fact]
+		public void AFrameWithNoOldCounterpartKeepsItsAttributesOnUndo()
+		{
+			MimicMovieFile movie = NewVersion("Width=\"40\" Height=\"30\"", "<Frames><Frame Name=\"A\" OldIndex=\"0\"/><Frame Name=\"B\"/><Frame Name=\"C\" Title=\"new C\"/></Frames>");
+			MimicMovieEditor editor = Editor(movie);
+			editor.GotoFrame(2);
+			editor.RunSyncWithOldFrameOperation("Sync Frame");
+			editor.OperationManager.Undo();
+			Assert.Equal("new C", movie.NormalFrames[2].Root.GetAttributeString("Title"));
+		}
+
 		[Fact]
 		public void OldFramesAreMarkedRemovedAndNewFramesNew()
 		{
