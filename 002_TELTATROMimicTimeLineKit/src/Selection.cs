@@ -313,9 +313,9 @@ namespace TELTATRO.MimicTimeLineKit
             foreach (TimeLineNode n in mNodes)
             {
                 object ret = n.TryGetProperty(path, null);
-                // Values are compared by reference, so equal boxed or string values from separate
-                // objects count as different and give the shared multiple-value marker.
-                if (index > 0 && prev != ret) {
+                // Values are compared by value, so differing values give the shared multiple-value
+                // marker.
+                if (index > 0 && !object.Equals(prev, ret)) {
                     return MultiplePropertyValue.Shared;
                 }
                 prev = ret;

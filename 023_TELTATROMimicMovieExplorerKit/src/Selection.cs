@@ -21,9 +21,9 @@ namespace TELTATRO.MimicMovieExplorerKit
 			}
 		}
 		/// <summary>
-		/// Returns the shared value when every node agrees. Values are compared by reference, so
-		/// equal boxed values count as different and give MultiplePropertyValue.Shared. A null from
-		/// every node gives defaultValue.
+		/// Returns the shared value when every node agrees. Values are compared by value, so
+		/// differing values give MultiplePropertyValue.Shared. A null from every node gives
+		/// defaultValue.
 		/// </summary>
 		public Object TryGetProperty(PropertyPath path, Object defaultValue)
 		{
@@ -32,7 +32,7 @@ namespace TELTATRO.MimicMovieExplorerKit
 			foreach (FrameNode node in mNodes)
 			{
 				Object ov = node.TryGetProperty(path, null);
-				if (cnt > 0 && val != ov)
+				if (cnt > 0 && !object.Equals(val, ov))
 				{
 					return MultiplePropertyValue.Shared;
 				}

@@ -467,10 +467,10 @@ namespace TELTATRO.GradientEditorKit
 
 				if (entry.Gradient.OnGetProperty(path, defValue, out temp))
 				{
-					// Values are compared by reference, so equal boxed values from different
-					// gradients count as different and give MultiplePropertyValue. Gradients that
-					// do not define the property are ignored.
-					if (value != null && temp != value)
+					// Values are compared by value, so only differing values from different
+					// gradients give MultiplePropertyValue. Gradients that do not define the
+					// property are ignored.
+					if (value != null && !object.Equals(temp, value))
 					{
 						return MultiplePropertyValue.Shared;
 					}

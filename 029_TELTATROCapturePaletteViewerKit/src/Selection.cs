@@ -57,9 +57,9 @@ namespace TELTATRO.CapturePaletteViewerKit
 			foreach(ShapeNode node in mNodes)
 			{
 				object test = node.TryGetProperty(path, null);
-				// Values are compared by reference, so two boxed values or strings that are equal
-				// but distinct objects count as different.
-				if(i > 0 && val != test)
+				// Values are compared by value, so two boxed values or strings that are equal
+				// but distinct objects count as the same.
+				if(i > 0 && !object.Equals(val, test))
 				{
 					return MultiplePropertyValue.Shared;
 				}

@@ -28,11 +28,11 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 			foreach (var n in mNodes)
 			{
 				var v2 = n.TryGetProperty(path, null);
-				// The values are compared by reference, so equal boxed values still give
+				// The values are compared by value, so only differing values give
 				// MultiplePropertyValue.
 				if (index > 0)
 				{
-					if (v1 != v2)
+					if (!object.Equals(v1, v2))
 						return MultiplePropertyValue.Shared;
 				}
 				else

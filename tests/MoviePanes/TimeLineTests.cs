@@ -102,6 +102,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void RowsThatStartAtTheSameTimeShowThatTime()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				TimeLineView view = Open(MovieExplorerTests.Movie(dir, Frame));
+				// I and B both start at the frame's start.
+				view.SelectedNode = view.ShapeNodes[0];
+				view.Selection.Add(view.ShapeNodes[1]);
+				Assert.Equal(0.0, view.Selection.LookupAttribute("StartTimeSeconds"));
+			}
+		}
+
+		[Fact]
 		public void DepthIsTheShapesPlaceAndIsUndone()
 		{
 			using (MimicFolder dir = new MimicFolder())
