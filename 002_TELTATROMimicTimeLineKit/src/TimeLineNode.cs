@@ -1262,9 +1262,12 @@ namespace TELTATRO.MimicTimeLineKit
 
       int y2 = 3;
 
-      Point bpt = ShapeButtonBounds.Location;
-      bpt.Offset(e, y2);
-      g.DrawImage(Image, bpt);
+      if (Image != null)
+      {
+        Point bpt = ShapeButtonBounds.Location;
+        bpt.Offset(e, y2);
+        g.DrawImage(Image, bpt);
+      }
     }
 
     public Image Image
