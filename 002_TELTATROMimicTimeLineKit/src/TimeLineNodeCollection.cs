@@ -27,7 +27,20 @@ namespace TELTATRO.MimicTimeLineKit
 		public TimeLineNode this[int index]
 		{
 			get { return mNodes[index]; }
-			set { mNodes[index] = value; }
+			set
+			{
+				int existing = IndexOf(value);
+				if (existing >= 0 && existing != index)
+				{
+					throw new System.Exception("Set: Node already in sequence");
+				}
+				mNodes[index] = value;
+
+				value.TimeLineView = mView;
+				value.Init();
+
+				mView.PerformUpdate();
+			}
 		}
 
 		public void Add(TimeLineNode node)

@@ -37,7 +37,16 @@ namespace TELTATRO.MimicMovieExplorerKit
 		this[ int index ]
 		{ 
 			get { return mNodes[index]; }
-			set { mNodes[index] = value; }
+			set
+			{
+				int existing = IndexOf( value );
+				if	( existing >= 0 && existing != index )	{ throw new Exception("Set: Node already in sequence"); }
+
+				mNodes[index] = value;
+				value.FrameListView = mView;
+				value.Init();
+				mView.PerformUpdate();
+			}
 		}
 
 		public void

@@ -23,7 +23,17 @@ namespace TELTATRO.CapturePaletteViewerKit
         public ShapeNode this[int index]
         {
             get { return mNodes[index]; }
-            set { mNodes[index] = value; }
+            set
+            {
+                int existing = IndexOf(value);
+                if (existing >= 0 && existing != index)
+                    throw new Exception("Set: Node already in sequence");
+
+                mNodes[index] = value;
+                value.PaletteView = mView;
+                value.Init();
+                mView.PerformUpdate();
+            }
         }
 
         /// <summary>

@@ -25,7 +25,14 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 			}
 			set
 			{
+				int existing = IndexOf(value);
+				if (existing >= 0 && existing != index)
+					throw new Exception("Set: Node already in sequence");
+
 				mNodes[index] = value;
+				value.FrameListView = mView;
+				value.Init();
+				mView.PerformUpdate();
 			}
 		}
 

@@ -38,7 +38,15 @@ namespace TELTATRO.MimicProjectExplorerKit
 			}
 			set
 			{
+				int existing = IndexOf(value);
+				if ((existing >= 0) && (existing != index))
+				{
+					throw new Exception ("Set: Node already in sequence");
+				}
 				mNodes[index] = value;
+				value.MovieListView = mView;
+				value.Init();
+				mView.PerformUpdate();
 			}
 		}
 		public void Add(MovieNode node)
