@@ -231,7 +231,7 @@ namespace TELTATRO.MimicProjectKit
 			}
 
 			// An in-memory image with no file is written out as a PNG in the movie folder.
-			if(mOrigBitmap != null && this.BitmapUrl == null)
+			if((mOrigBitmap != null || mTemporaryBackend != null) && this.BitmapUrl == null)
 			{
 				IUrl imgUrl = null;
 				MimicFrameFileType type = (this.Type != null) ? ((MimicFrameFileType)this.Type) : failsafeType;
@@ -264,6 +264,13 @@ namespace TELTATRO.MimicProjectKit
 				}
 				imgUrl = FileSystem.Shared.GenerateUniqueUrl(imgUrl);
 				
+				if(this.OrigBitmap == null && mTemporaryBackend != null)
+				{
+					using(System.IO.MemoryStream ms = FileSystem.Shared.MapFile(mTemporaryBackend))
+					{
+						mOrigBitmap = CustomBitmap.FromStream(ms);
+					}
+				}
 				using(Bitmap bm = AssureMemoryImage(this.OrigBitmap))
 				{
 					bm.Save(imgUrl.ToFileSystemPath(), System.Drawing.Imaging.ImageFormat.Png);
@@ -955,7 +962,7 @@ namespace TELTATRO.MimicProjectKit
 		{
 			if(this.BitmapUrl != null)
 			{
-				IUrl bmUrl = GetBitmapUrl();
+				IUrl bmUrl = this.BitmapUrl;
 				XmlNodeWrapper.SetAttribute(root, "Bitmap", bmUrl.ToString());
 			}
 			if(mAFrames != null)
@@ -1636,14 +1643,14 @@ namespace TELTATRO.MimicProjectKit
 			{
 				XmlNode node = XmlNodeWrapper.AddChild(mAFrames, "AFrame");
 				IUrl innerUrl = url;
-				if(!mMovie.BaseUrl.IsPrefixOf(innerUrl))
+				if(mMovie.BaseUrl != null && !mMovie.BaseUrl.IsPrefixOf(innerUrl))
 				{
 					IUrl localUrl = mMovie.BaseUrl.AddFile(innerUrl.Name);
 					localUrl = FileSystem.Shared.GenerateUniqueUrl(localUrl);
 					FileSystem.Shared.CopyFile(innerUrl, localUrl, DeleteOldAction.DontDelete, ReadOnlyAction.DontReset);
 					innerUrl = localUrl;
 				}
-				IUrl innerUrl2 = innerUrl.ToRelative(mMovie.BaseUrl);
+				IUrl innerUrl2 = (mMovie.BaseUrl != null) ? innerUrl.ToRelative(mMovie.BaseUrl) : innerUrl;
 				XmlNodeWrapper.SetAttribute(node, "Bitmap", innerUrl2.ToString());
 			}
 		}

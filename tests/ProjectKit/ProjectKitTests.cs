@@ -210,6 +210,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SaveWritesTheImageOfAFrameAddedFromAFile()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				Url file = new Url(dir.Movie("M"));
+				MimicMovieFile movie = LoadMovie(file);
+				using (Bitmap bm = Filled(Color.Green))
+					bm.Save(dir.File("capture.png"));
+				movie.AddFrame(dir.Url("capture.png"));
+				movie.Save();
+				Assert.Equal(Color.Green.ToArgb(), LoadMovie(file).NormalFrames[0].AquireOriginalImage().GetPixel(1, 1).ToArgb());
+			}
+		}
+
+		[Fact]
 		public void FrameListEditsKeepTheXmlAndTheListInStep()
 		{
 			using (MimicFolder dir = new MimicFolder())
