@@ -1089,11 +1089,13 @@ namespace TELTATRO.MimicProjectKit {
             // reloads it whenever Root belongs to a different document than the cached set.
             LoadLinkedProjectConditionTagSetFiles ();
 
+            bool oldFormat = movieNode.LookupChild ("Frames") == null;
             XmlNode framesNode = movieNode.AquireChild ("Frames");
             XmlNode frameNode = movieNode.LookupChild ("Frame");
             
-            // Fallback to old Frame elements
-            if (frameNode != null) {
+            // Fallback to old Frame elements, only for a file without a Frames element. The old
+            // elements stay; once Frames is saved they are not copied again.
+            if (frameNode != null && oldFormat) {
                 XmlNodeList framenodes = movieNode.LookupChildren ("Frame");
                 foreach (XmlNode node in framenodes) {
                     XmlNodeWrapper.AppendChildren (framesNode, node.OuterXml);
@@ -1171,11 +1173,9 @@ namespace TELTATRO.MimicProjectKit {
                                     child.InnerText = value;
                                 break;
                             }
-                            // The end marker is searched from the start of the remaining text, not
-                            // from startVarIndex. A stray "%]" that comes before the next "[%="
-                            // makes endVarIndex smaller than startVarIndex, and the Substring
-                            // length below then becomes negative.
-                            int endVarIndex = transformed.IndexOf ("%]");
+                            // The end marker is searched after the opening marker, so a stray "%]"
+                            // that comes before the next "[%=" is skipped.
+                            int endVarIndex = transformed.IndexOf ("%]", startVarIndex + 3);
                             if (endVarIndex == -1) {
                                 if (value != null && value != child.InnerText)
                                     child.InnerText = value;

@@ -225,6 +225,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AMovieOfTheOldFormatKeepsItsFramesOverASave()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				Url file = new Url(dir.Write("Old.mimovf/Old.mimov", "<MimicMovie><Frame Name=\"A\"/><Frame Name=\"B\"/></MimicMovie>"));
+				MimicMovieFile movie = LoadMovie(file);
+				Assert.Equal(new[] { "A", "B" }, Names(movie.NormalFrames));
+				movie.Save();
+				Assert.Equal(new[] { "A", "B" }, Names(LoadMovie(file).NormalFrames));
+			}
+		}
+
+		[Fact]
 		public void FrameListEditsKeepTheXmlAndTheListInStep()
 		{
 			using (MimicFolder dir = new MimicFolder())
