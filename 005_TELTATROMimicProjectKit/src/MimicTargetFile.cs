@@ -57,6 +57,7 @@ namespace TELTATRO.MimicProjectKit {
 				mSkin.Dispose();
 				mSkin = null;
 			}
+			mVariables = null;
 		}
 		
 		/// <summary>
