@@ -105,7 +105,8 @@ namespace TELTATRO.MimicProjectKit
 			{
 				// Copies the inner xml of the given node, not the node itself; a null value would
 				// throw.
-				var variableSet = XmlNodeWrapper.AddChild(Root, "VariableSet");
+				var variableSet = XmlNodeWrapper.AquireChild(Root, "VariableSet");
+				variableSet.RemoveAll();
 				XmlNodeWrapper.AppendChildren(variableSet, value.InnerXml);
 			}
 		}
