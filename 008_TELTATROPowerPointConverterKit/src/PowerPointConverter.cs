@@ -812,6 +812,10 @@ public class PowerPointConverter : Controller, IPowerPointConverter
             else
             {
                 List<List<PptShape>> animationSequence = CreateCurrentSlideAnimationSequence();
+                if (animationSequence.Count == 0)
+                {
+                    animationSequence.Add(new List<PptShape>());
+                }
                 // Each animation step becomes its own frame. Frame j repeats, without animation,
                 // every shape from steps 0 to j-1, then adds the shapes of step j with animation.
                 for (int j = 0; j < animationSequence.Count; j++)
@@ -1076,8 +1080,7 @@ public class PowerPointConverter : Controller, IPowerPointConverter
     /// <summary>
     /// Groups the current slide's shapes into steps. Step 0 holds shapes without an animation plus
     /// on-time shapes; each other shape goes to the slide at its AnimationOrder. Empty steps are
-    /// removed and the rest are sorted by z-order, so a slide with no shapes yields an empty list
-    /// and no frames.
+    /// removed and the rest are sorted by z-order, so a slide with no shapes yields an empty list.
     /// </summary>
     private List<List<PptShape>> CreateCurrentSlideAnimationSequence()
     {
