@@ -112,15 +112,15 @@ namespace TELTATRO.PdfKit
 
         /// <summary>
         /// Returns null when no Asian font is available. Otherwise it returns a cached font with
-        /// the original size and style. The cache key leaves out the size, so every size after the
-        /// first gets the first cached size back.
+        /// the original size and style. The cache key includes the size, so each size gets its
+        /// own cached font.
         /// </summary>
         public static Font GetAsianFont(Font originalFont)
         {
             if (AsianFontName == null)
                 return null;
 
-            string name = AsianFontName;
+            string name = AsianFontName + " " + originalFont.Size;
             if (originalFont.Bold)
                 name += " ,Bold";
             if (originalFont.Italic)
