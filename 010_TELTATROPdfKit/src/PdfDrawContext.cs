@@ -46,6 +46,7 @@ namespace TELTATRO.PdfKit
 
 		public void DrawImage(Image image, Rectangle destRect, Rectangle srcRect, GraphicsUnit srcUnit, ImageAttributes imageAttr)
 		{
+			int srcW = image.Width, srcH = image.Height;
 			OpenVisual(); image = ProcessImage(image, destRect); 
 			if (srcUnit != GraphicsUnit.Pixel)
 			{
@@ -56,6 +57,16 @@ namespace TELTATRO.PdfKit
 				throw new NotImplementedException();
 			}
 			mPage.Graphics.PrepareImageForAutoRelease(image);
+			if (srcRect.Width > 0 && srcRect.Height > 0 && srcRect != new Rectangle(0, 0, srcW, srcH))
+			{
+				float sx = (float)destRect.Width / srcRect.Width;
+				float sy = (float)destRect.Height / srcRect.Height;
+				mPage.Graphics.SaveState();
+				mPage.Graphics.ClipRectangle(destRect.X, destRect.Y, destRect.Width, destRect.Height);
+				mPage.Graphics.DrawImage(image, destRect.X - srcRect.X * sx, destRect.Y - srcRect.Y * sy, srcW * sx, srcH * sy);
+				mPage.Graphics.RestoreState();
+			}
+			else
             mPage.Graphics.DrawImage(image, destRect.X, destRect.Y, destRect.Width, destRect.Height);
 			CloseVisual();
 		}
@@ -786,6 +797,7 @@ namespace TELTATRO.PdfKit
 			Wrapper.ThingsToDispose.Add(imageToRender);
 			using (Graphics internalDrawingSurface = Graphics.FromImage(imageToRender))
 			{
+				internalDrawingSurface.TranslateTransform(-r.X, -r.Y);
 				internalDrawingSurface.FillRectangle(linearGradientBrush, r);
 				Rectangle relSrcRect = new Rectangle(0, 0, r.Width, r.Height);
 				DrawImage(imageToRender, r, relSrcRect, GraphicsUnit.Pixel, null);
@@ -823,13 +835,14 @@ namespace TELTATRO.PdfKit
 			OpenVisual();
 			mPage.Graphics.SaveState();
 			ApplyClip();
+			mPage.Graphics.ClipRectangle(r.X, r.Y, r.Width, r.Height);
 			{
-				// Tiles are drawn until they reach past the rectangle, and the clip trims the
-				// overflow. For a height of 100 and tiles 40 high, rows start at 0, 40, 80 and
-				// 120.
-				for (int y = 0; y - imh < r.Height; y += imh)
+				// Tiles are drawn until they cover the rectangle, and the clip to the rectangle
+				// trims the overflow. For a height of 100 and tiles 40 high, rows start at 0, 40
+				// and 80.
+				for (int y = 0; y < r.Height; y += imh)
 				{
-					for (int x = 0; x - imw < r.Width; x += imw)
+					for (int x = 0; x < r.Width; x += imw)
 					{
 						mPage.Graphics.PrepareImageForAutoRelease(img);
 						mPage.Graphics.DrawImage(img, r.X + x, r.Y + y, imw, imh,
