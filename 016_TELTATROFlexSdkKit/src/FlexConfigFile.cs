@@ -34,16 +34,15 @@ namespace TELTATRO.FlexSdkKit
 
         public bool UseNetwork
         {
-            // The stored text is a string, so this cast to bool throws even when the element
-            // exists; an absent element gives null, which also throws on unboxing.
-            get { return (bool)TryGetProperty(new PropertyPath("use-network"), null); }
+            // The stored text is converted to bool; an absent element gives null, which reads as false.
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("use-network"), null)); }
             set { SetProperty(new PropertyPath("use-network"), value); }
         }
 
         public bool StaticLinkRuntimeSharedLibraries
         {
-            // Same unboxing as UseNetwork: a string or null value cannot be cast to bool.
-            get { return (bool)TryGetProperty(new PropertyPath("static-link-runtime-shared-libraries"), null); }
+            // Same conversion as UseNetwork.
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("static-link-runtime-shared-libraries"), null)); }
             set { SetProperty(new PropertyPath("static-link-runtime-shared-libraries"), value); }
         }
 
@@ -95,9 +94,8 @@ namespace TELTATRO.FlexSdkKit
 
         public bool Accessible
         {
-            // Every bool getter under compiler has this same cast from string or null and cannot
-            // yield a value.
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "accessible"), null); }
+            // Every bool getter under compiler converts the stored text the same way.
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "accessible"), null)); }
             set { SetProperty(new PropertyPath("compiler", "accessible"), value); }
         }
 
@@ -110,13 +108,13 @@ namespace TELTATRO.FlexSdkKit
 
         public bool AllowSourcePathOverlap
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "allow-source-path-overlap"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "allow-source-path-overlap"), null)); }
             set { SetProperty(new PropertyPath("compiler", "allow-source-path-overlap"), value); }
         }
 
         public bool ShowActionscriptWarnings
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "show-actionscript-warnings"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "show-actionscript-warnings"), null)); }
             set { SetProperty(new PropertyPath("compiler", "show-actionscript-warnings"), value); }
         }
 
@@ -130,7 +128,7 @@ namespace TELTATRO.FlexSdkKit
 
         public bool KeepGeneratedActionscript
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "keep-generated-actionscript"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "keep-generated-actionscript"), null)); }
             set { SetProperty(new PropertyPath("compiler", "keep-generated-actionscript"), value); }
         }
 
@@ -157,63 +155,62 @@ namespace TELTATRO.FlexSdkKit
 
         public bool Optimize
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "optimize"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "optimize"), null)); }
             set { SetProperty(new PropertyPath("compiler", "optimize"), value); }
         }
 
         public bool ShowBindingWarnings
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "show-binding-warnings"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "show-binding-warnings"), null)); }
             set { SetProperty(new PropertyPath("compiler", "show-binding-warnings"), value); }
         }
 
         public bool ShowUnusedTypeSelectorWarnings
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "show-unused-type-selector-warnings"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "show-unused-type-selector-warnings"), null)); }
             set { SetProperty(new PropertyPath("compiler", "show-unused-type-selector-warnings"), value); }
         }
 
         public bool Strict
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "strict"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "strict"), null)); }
             set { SetProperty(new PropertyPath("compiler", "strict"), value); }
         }
 
         public bool As3
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "as3"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "as3"), null)); }
             set { SetProperty(new PropertyPath("compiler", "as3"), value); }
         }
 
         public bool Es
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "es"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "es"), null)); }
             set { SetProperty(new PropertyPath("compiler", "es"), value); }
         }
 
         public bool VerboseStacktraces
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "verbose-stacktraces"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "verbose-stacktraces"), null)); }
             set { SetProperty(new PropertyPath("compiler", "verbose-stacktraces"), value); }
         }
 
         public bool AdvancedAntiAliasing
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "fonts", "advanced-anti-aliasing"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "fonts", "advanced-anti-aliasing"), null)); }
             set { SetProperty(new PropertyPath("compiler", "fonts", "advanced-anti-aliasing"), value); }
         }
 
         public int MaxCachedFonts
         {
-            // Int getters unbox the stored string as well, so they throw the same way as the bool
-            // getters.
-            get { return (int)TryGetProperty(new PropertyPath("compiler", "fonts", "max-cached-fonts"), null); }
+            // Int getters convert the stored string; an absent element reads as 0.
+            get { return Convert.ToInt32(TryGetProperty(new PropertyPath("compiler", "fonts", "max-cached-fonts"), null)); }
             set { SetProperty(new PropertyPath("compiler", "fonts", "max-cached-fonts"), value); }
         }
 
         public int MaxGlyphsPerFace
         {
-            get { return (int)TryGetProperty(new PropertyPath("compiler", "fonts", "max-glyphs-per-face"), null); }
+            get { return Convert.ToInt32(TryGetProperty(new PropertyPath("compiler", "fonts", "max-glyphs-per-face"), null)); }
             set { SetProperty(new PropertyPath("compiler", "fonts", "max-glyphs-per-face"), value); }
         }
 
@@ -232,217 +229,217 @@ namespace TELTATRO.FlexSdkKit
         /// </summary>
         public bool WarnArrayTostringChanges
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-array-tostring-changes"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-array-tostring-changes"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-array-tostring-changes"), value); }
         }
 
         public bool WarnAssignmentWithinConditional
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-assignment-within-conditional"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-assignment-within-conditional"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-assignment-within-conditional"), value); }
         }
 
         public bool WarnBadArrayCast
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-array-cast"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-bad-array-cast"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-bad-array-cast"), value); }
         }
 
         public bool WarnBadBoolAssignment
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-bool-assignment"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-bad-bool-assignment"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-bad-bool-assignment"), value); }
         }
 
         public bool WarnBadDateCast
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-date-cast"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-bad-date-cast"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-bad-date-cast"), value); }
         }
 
         public bool WarnBadEs3TypeMethod
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-es3-type-method"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-bad-es3-type-method"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-bad-es3-type-method"), value); }
         }
 
         public bool WarnBadEs3TypeProp
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-es3-type-prop"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-bad-es3-type-prop"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-bad-es3-type-prop"), value); }
         }
 
         public bool WarnBadNanComparison
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-nan-comparison"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-bad-nan-comparison"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-bad-nan-comparison"), value); }
         }
 
         public bool WarnBadNullAssignment
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-null-assignment"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-bad-null-assignment"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-bad-null-assignment"), value); }
         }
 
         public bool WarnBadNullComparison
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-null-comparison"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-bad-null-comparison"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-bad-null-comparison"), value); }
         }
 
         public bool WarnBadUndefinedComparison
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-bad-undefined-comparison"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-bad-undefined-comparison"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-bad-undefined-comparison"), value); }
         }
 
         public bool WarnBooleanConstructorWithNoArgs
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-boolean-constructor-with-no-args"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-boolean-constructor-with-no-args"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-boolean-constructor-with-no-args"), value); }
         }
 
         public bool WarnChangesInResolve
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-changes-in-resolve"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-changes-in-resolve"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-changes-in-resolve"), value); }
         }
 
         public bool WarnClassIsSealed
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-class-is-sealed"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-class-is-sealed"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-class-is-sealed"), value); }
         }
 
         public bool WarnConstNotInitialized
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-const-not-initialized"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-const-not-initialized"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-const-not-initialized"), value); }
         }
 
         public bool WarnConstructorReturnsValue
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-constructor-returns-value"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-constructor-returns-value"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-constructor-returns-value"), value); }
         }
 
         public bool WarnDeprecatedEventHandlerError
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-deprecated-event-handler-error"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-deprecated-event-handler-error"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-deprecated-event-handler-error"), value); }
         }
 
         public bool WarnDeprecatedFunctionError
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-deprecated-function-error"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-deprecated-function-error"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-deprecated-function-error"), value); }
         }
 
         public bool WarnDeprecatedPropertyError
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-deprecated-property-error"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-deprecated-property-error"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-deprecated-property-error"), value); }
         }
 
         public bool WarnDuplicateArgumentNames
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-duplicate-argument-names"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-duplicate-argument-names"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-duplicate-argument-names"), value); }
         }
 
         public bool WarnDuplicateVariableDef
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-duplicate-variable-def"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-duplicate-variable-def"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-duplicate-variable-def"), value); }
         }
 
         public bool WarnForVarInChanges
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-for-var-in-changes"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-for-var-in-changes"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-for-var-in-changes"), value); }
         }
 
         public bool WarnImportHidesClass
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-import-hides-class"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-import-hides-class"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-import-hides-class"), value); }
         }
 
         public bool WarnInstanceOfChanges
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-instance-of-changes"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-instance-of-changes"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-instance-of-changes"), value); }
         }
 
         public bool WarnInternalError
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-internal-error"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-internal-error"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-internal-error"), value); }
         }
 
         public bool WarnLevelNotSupported
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-level-not-supported"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-level-not-supported"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-level-not-supported"), value); }
         }
 
         public bool WarnMissingNamespaceDecl
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-missing-namespace-decl"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-missing-namespace-decl"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-missing-namespace-decl"), value); }
         }
 
         public bool WarnNegativeUintLiteral
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-negative-uint-literal"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-negative-uint-literal"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-negative-uint-literal"), value); }
         }
 
         public bool WarnNoConstructor
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-no-constructor"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-no-constructor"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-no-constructor"), value); }
         }
 
         public bool WarnNoExplicitSuperCallInConstructor
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-no-explicit-super-call-in-constructor"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-no-explicit-super-call-in-constructor"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-no-explicit-super-call-in-constructor"), value); }
         }
 
         public bool WarnNoTypeDecl
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-no-type-decl"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-no-type-decl"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-no-type-decl"), value); }
         }
 
         public bool WarnNumberFromStringChanges
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-number-from-string-changes"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-number-from-string-changes"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-number-from-string-changes"), value); }
         }
 
         public bool WarnScopingChangeInThis
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-scoping-change-in-this"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-scoping-change-in-this"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-scoping-change-in-this"), value); }
         }
 
         public bool WarnSlowTextFieldAddition
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-slow-text-field-addition"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-slow-text-field-addition"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-slow-text-field-addition"), value); }
         }
 
         public bool WarnUnlikelyFunctionValue
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-unlikely-function-value"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-unlikely-function-value"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-unlikely-function-value"), value); }
         }
 
         public bool WarnXmlClassHasChanged
         {
-            get { return (bool)TryGetProperty(new PropertyPath("compiler", "warn-xml-class-has-changed"), null); }
+            get { return Convert.ToBoolean(TryGetProperty(new PropertyPath("compiler", "warn-xml-class-has-changed"), null)); }
             set { SetProperty(new PropertyPath("compiler", "warn-xml-class-has-changed"), value); }
         }
 
