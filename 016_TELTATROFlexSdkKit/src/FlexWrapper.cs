@@ -214,6 +214,9 @@ namespace TELTATRO.FlexSdkKit
                     }
                 } while (!process.HasExited);
 
+                // The parameterless wait also lets the async output handlers finish before the flags are read.
+                process.WaitForExit();
+
                  process.Close();
             }
         }
