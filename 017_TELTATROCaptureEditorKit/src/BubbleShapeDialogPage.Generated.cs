@@ -84,8 +84,8 @@ namespace TELTATRO.CaptureEditorKit {
 		    }
 		
 		    // Min width is a pixel count (its label reads "pixels"), so it only applies when the
-		    // base width is in pixels; for percentages and other units it stays disabled.
-		    sync_attribute_BaseMinWidth.Enabled = new Value(sync_attribute_BaseWidth.Value).Unit == Unit.Pixel;
+		    // base width is a percentage; for pixel widths and other units it stays disabled.
+		    sync_attribute_BaseMinWidth.Enabled = new Value(sync_attribute_BaseWidth.Value).Unit == Unit.Percentage;
 		
 		    // In preview mode the preview is not refreshed from here.
 		    if (!PreviewMode) {
