@@ -357,7 +357,7 @@ namespace TELTATRO.CaptureEditorKit
 				mTable.ClearSelection();
 				string str = value.ToString();
 				// Only the part before the first "(" is compared, so "Open(file.png)" selects the
-				// row whose Tag starts with "Open"; the first such row wins.
+				// row whose Tag is "Open" or begins with "Open("; the first such row wins.
 				if (str.IndexOf("(") > 0)
 				{
 					str = str.Substring(0, str.IndexOf("("));
@@ -365,7 +365,7 @@ namespace TELTATRO.CaptureEditorKit
 				foreach (DataGridViewRow row in mTable.Rows)				    
 				{
 					string s = Value.GetStringValue(row.Tag, null);
-					if (s != null && s.ToString().StartsWith(str))
+					if (s != null && (s == str || s.StartsWith(str + "(")))
 					{
 						// The row keeps the full stored value, argument included, so it is shown
 						// and saved again.
