@@ -100,7 +100,7 @@ namespace TELTATRO.CaptureEditorKit
 			mCaptureEditorPaneView.Settings.Load (Registry);
 			// Relative project links in the shapes are resolved against BaseUrl before the view
 			// reads them.
-			XmlNodeWrapper.LoadSafeUrls (shapes, null, "ProjectLink", "AbsoluteProjectLink", BaseUrl);
+			XmlNodeWrapper.LoadSafeUrls (shapes, null, "LinkedProject", "AbsoluteLinkedProject", BaseUrl);
 			mCaptureEditorPaneView.CaptureEditor = this;
 			mCaptureEditorPaneView.BeginUpdate ();
 			
@@ -548,7 +548,7 @@ namespace TELTATRO.CaptureEditorKit
 
 			// The format defaults to the current extension. Any mismatch with the stored
 			// ExportFormat needs a Save As to change the file type.
-			string formatString = mCaptureEditorPaneView.BackgroundShape.GetSourceAttributeString ("ExportFormat", CurrentUrl.Extension);
+			string formatString = mCaptureEditorPaneView.BackgroundShape.GetSourceAttributeString ("ExportFormat", CanonicalExtension (CurrentUrl));
 			if (formatString != CanonicalExtension (CurrentUrl))
 				return true;
 
