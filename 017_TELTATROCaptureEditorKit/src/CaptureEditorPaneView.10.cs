@@ -712,6 +712,7 @@ namespace TELTATRO.CaptureEditorKit {
 			mImageSize = size; // Orginal image size
 
 			mImageShape = null;
+			mBackgroundShape = null;
 			if (image != null) {
 				// With an image, an OriginalImage child is created if missing. Without one, only
 				// an existing child is used, and el itself is used when there is none.

@@ -130,6 +130,16 @@ namespace Tests
 			Assert.Equal(Color.Red.ToArgb(), ((Bitmap)reopened.Image).GetPixel(15, 10).ToArgb());
 		}
 
+		// A picture opened into the editor of a drawing has the picture as its background shape.
+		[Fact]
+		public void PictureOpenedAfterADrawingIsTheBackground()
+		{
+			CaptureEditor editor = OpenDrawing(TwoShapes);
+			Assert.True(editor.Open(new Url(NewPicture(NewFolder(), Color.Red))));
+			CaptureEditorPaneView view = editor.CaptureEditorPaneView;
+			Assert.Same(view.ImageShape, view.BackgroundShape);
+		}
+
 		// Insert, remove and move change the shapes and the XML together, and undo and redo
 		// put both back; the moved shape's node returns to its layer.
 		[Fact]
