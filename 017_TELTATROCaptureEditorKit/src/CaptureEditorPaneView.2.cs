@@ -160,7 +160,7 @@ namespace TELTATRO.CaptureEditorKit
                     tipx = targetRect.Left + targetRect.Width / 2;
                     tipy = targetRect.Bottom + 10;
                 }
-                else if (newRectangle.Bottom > targetRect.Top)
+                else if (newRectangle.Bottom < targetRect.Top)
                 {
                     tipx = targetRect.Left + targetRect.Width / 2;
                     tipy = targetRect.Top - 10;
