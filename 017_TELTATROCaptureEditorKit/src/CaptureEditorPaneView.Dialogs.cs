@@ -67,7 +67,10 @@ namespace TELTATRO.CaptureEditorKit
             ImageFormatDialogPage f = new ImageFormatDialogPage(false);
             SetSourceImage(f);
             f.SourceScale = BackgroundShape.Style.ImageScaleFactor;
-            f.SourceUrl = this.CaptureEditor.CurrentUrl;
+            if (this.CaptureEditor != null)
+            {
+                f.SourceUrl = this.CaptureEditor.CurrentUrl;
+            }
             if (BackgroundShape.Style.ImageScaleCropEnabled)
             {
                 f.Crop = BackgroundShape.Style.ImageScaleCropRectangle;
