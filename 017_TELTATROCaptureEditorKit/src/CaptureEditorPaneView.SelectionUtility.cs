@@ -544,7 +544,7 @@ namespace TELTATRO.CaptureEditorKit {
 			}
 			// When the argument gives no value, "1" is used, and that width is both saved as the
 			// default and applied.
-			string widthStr = Value.GetStringValue(cc.Argument.ToString(), "1");
+			string widthStr = Value.GetStringValue(cc.Argument != null ? cc.Argument.ToString() : null, "1");
 			if (widthStr != null) {
 				Registry.Shared.Set("Default/LineWidth", widthStr);
 			}
