@@ -353,7 +353,7 @@ namespace TELTATRO.CaptureEditorKit
 				// target offset and jumps have something to show against.
 				if (mPreview.Shape == null)
 				{
-					mPreview.SetShapeType(paneView.DialogSelection.PrimaryShape.GetSourceAttributeString("Type", "Polyline"));
+					mPreview.SetShapeType(paneView.DialogSelection.PrimaryShape != null ? paneView.DialogSelection.PrimaryShape.GetSourceAttributeString("Type", "Polyline") : "Polyline");
 					mPreview.Shape.SetSourceAttribute("Coordinates", "10, 10, 100, 100");
 					
 					// Prepended so the crossing line sits before the edited shape.
