@@ -18,9 +18,12 @@ namespace TELTATRO.CaptureEditorKit {
       XmlNodeWrapper.RemoveAttribute(mImageOverlay, "Profile");
       XmlNodeWrapper.RemoveAttribute(mImageOverlay, "ProfileHash");
       // Descendants that carry Profile are collected before it is stripped. Undo gives each of
-      // them the overlay's profile value, not the value it had before.
+      // them back the value it had before.
       mUndoXmlNodeList = XmlNodeWrapper.LookupDescendantsWithAttribute(mImageOverlay, null, "Profile", null);
+      mUndoChildProfiles = new string[mUndoXmlNodeList.Count];
+      int index = 0;
       foreach (XmlNode child in mUndoXmlNodeList) {
+        mUndoChildProfiles[index++] = XmlNodeWrapper.GetAttributeString(child, "Profile", null);
         XmlNodeWrapper.RemoveAttribute(child, "Profile");
       }
     }
@@ -28,8 +31,9 @@ namespace TELTATRO.CaptureEditorKit {
     public override void Undo() {
       XmlNodeWrapper.SetAttribute(mImageOverlay, "Profile", mUndoProfile);
       XmlNodeWrapper.SetAttribute(mImageOverlay, "ProfileHash", mUndoProfileHash);
+      int index = 0;
       foreach (XmlNode child in mUndoXmlNodeList) {
-        XmlNodeWrapper.SetAttribute(child, "Profile", mUndoProfile);
+        XmlNodeWrapper.SetAttribute(child, "Profile", mUndoChildProfiles[index++]);
       }
     }
 
@@ -37,5 +41,6 @@ namespace TELTATRO.CaptureEditorKit {
     string mUndoProfile;
     string mUndoProfileHash;
     XmlNodeList mUndoXmlNodeList;
+    string[] mUndoChildProfiles;
   }
 }

@@ -325,6 +325,19 @@ namespace Tests
 			Assert.Equal(new[] { "A", "B" }, Names(view.Shapes.XmlSource));
 		}
 
+		// A layer brought in by an earlier profile keeps its own profile when a detach is undone.
+		[Fact]
+		public void DetachUndoGivesEachLayerItsOwnProfile()
+		{
+			CaptureEditor editor = OpenDrawing("<fileProperties><ImageOverlay Profile=\"New.capro\"><Shapes Profile=\"Old.capro\">"
+				+ "<Shape Type=\"Rectangle\" Name=\"A\" X=\"10\" Y=\"20\" Width=\"100\" Height=\"50\"/></Shapes></ImageOverlay></fileProperties>");
+			XmlNode layer = editor.Overlay.SelectSingleNode("Shapes");
+			Run(editor.CaptureEditorPaneView, new DetachProfileChange(editor.Overlay));
+			Assert.Null(XmlNodeWrapper.GetAttributeString(layer, "Profile", null));
+			editor.OperationManager.Undo();
+			Assert.Equal("Old.capro", XmlNodeWrapper.GetAttributeString(layer, "Profile", null));
+		}
+
 		// Ignoring a word (one, or a new list) drops it from the shapes' spelling errors and keeps
 		// the list in the overlay; adding it to the dictionary saves it there. Undo takes each
 		// back and has the shapes checked again.
