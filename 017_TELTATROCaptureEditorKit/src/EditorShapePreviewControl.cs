@@ -133,12 +133,15 @@ namespace TELTATRO.CaptureEditorKit
 			{
 				// Order matters: the root dialog's new bag goes first, then this dialog's current
 				// control values override it.
-				Shape.ReadBag(RootDialog.NewPropertyBag);
-				
-				// hack
-				PropertyBag newSettings = new PropertyBag();
-				Dialog.SaveAllToPropertyBag(newSettings);
-				Shape.ReadBag(newSettings);
+				if ( RootDialog != null )
+				{
+					Shape.ReadBag(RootDialog.NewPropertyBag);
+					
+					// hack
+					PropertyBag newSettings = new PropertyBag();
+					Dialog.SaveAllToPropertyBag(newSettings);
+					Shape.ReadBag(newSettings);
+				}
 				
 				Shape.Normalize(5, 5);
 				Shape.Reinit();
