@@ -151,6 +151,7 @@ namespace TELTATRO.CaptureEditorKit
             // 
             this.ClientSize = new System.Drawing.Size(496, 304);
             this.Controls.Add(this.mPick);
+            this.Controls.Add(this.sync_attribute_HyperlinkTarget);
             this.Controls.Add(this.label4);
             this.Controls.Add(this.sync_attribute_HyperlinkAlt);
             this.Controls.Add(this.label3);
