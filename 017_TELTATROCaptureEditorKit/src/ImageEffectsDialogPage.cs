@@ -369,10 +369,10 @@ namespace TELTATRO.CaptureEditorKit {
 			base.SaveToPropertyBag(bag);
 
 			if(mSameAsMovie.Checked) {
-				bag[new PropertyPath("attribute/ImageBlueEffect")] = null;
+				bag[new PropertyPath("attribute/ImageBlurFactor")] = null;
 			}
 			if(mShadeSameAsMovie.Checked) {
-				bag[new PropertyPath("attribute/ImageShadeEffect")] = null;
+				bag[new PropertyPath("attribute/ImageShadeFactor")] = null;
 			}
 		}
 	}
