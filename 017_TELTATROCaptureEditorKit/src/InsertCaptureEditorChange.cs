@@ -29,8 +29,10 @@ namespace TELTATRO.CaptureEditorKit
             // Insert each of the fragments; after a target, each goes after the one before it,
             // so they keep their order.
             Shape target = mTargetNode;
-            foreach (Shape fragment in mFragment)
+            for (int i = 0; i < mFragment.Count; i++)
             {
+                Shape fragment = mFragment[i];
+
                 // With no target, the XML goes at the end under the current shapes' node, whatever
                 // mWhere says.
                 if (target == null) {
@@ -46,6 +48,7 @@ namespace TELTATRO.CaptureEditorKit
                 // A disposed fragment is rebuilt from its XML; otherwise the same object goes into
                 // the collection.
                 Shape shape = fragment.Disposed ? Shape.CreateShape(fragment.XmlSource) : fragment;
+                mFragment[i] = shape;
 
                 CurrentShapes.Insert(target, mWhere, shape);
                 if (mWhere == InsertWhere.After)
