@@ -719,12 +719,12 @@ namespace TELTATRO.CaptureEditorKit
             0});
 			this.sync_attribute_Rotate.Location = new System.Drawing.Point(81, 29);
 			this.sync_attribute_Rotate.Maximum = new decimal(new int[] {
-            259,
+            359,
             0,
             0,
             0});
 			this.sync_attribute_Rotate.Minimum = new decimal(new int[] {
-            259,
+            359,
             0,
             0,
             -2147483648});
