@@ -222,6 +222,7 @@ namespace TELTATRO.CaptureEditorKit
 			mTable.RowHeadersVisible = false;
             mTable.BackgroundColor = Color.White;
             mTable.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            mTable.Columns.Clear();
 
             DataGridViewTextBoxColumn profileColumn = new DataGridViewTextBoxColumn();
             profileColumn.Name = "Title";
@@ -247,6 +248,7 @@ namespace TELTATRO.CaptureEditorKit
             saveColumn.Width = 50;
             mTable.Columns.Add(saveColumn);
 
+            mTable.CellClick -= new DataGridViewCellEventHandler(mTable_CellClick);
             mTable.CellClick += new DataGridViewCellEventHandler(mTable_CellClick);
 
             // In preview mode only the columns are built; the checks and the profile listing below
