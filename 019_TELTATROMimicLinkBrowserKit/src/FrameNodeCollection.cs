@@ -35,7 +35,15 @@ namespace TELTATRO.MimicLinkBrowserKit
             }
             set
             {
+                int existing = IndexOf (value);
+                if (existing >= 0 && existing != index)
+                {
+                    throw new Exception("Set: Node already in sequence");
+                }
                 mNodes [index] = value;
+                value.LinkView = mView;
+                value.Init ();
+                mView.PerformUpdate ();
             }
         }
         List <FrameNode> mNodes = new List <FrameNode>();
