@@ -1649,7 +1649,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
     bool isBefore;
     // A point in the left half of a node means before it. Except at the first node, this becomes
     // "after the previous node", so every gap between two frames has exactly one target.
-    isBefore = p.X <= node.Bounds.X + node.Bounds.Width / 2;
+    isBefore = PointToShape(p).X <= node.Bounds.X + node.Bounds.Width / 2;
 
     if (isBefore && node.PrevNode != null)
     {
