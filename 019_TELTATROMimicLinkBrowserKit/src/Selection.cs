@@ -33,7 +33,7 @@ namespace TELTATRO.MimicLinkBrowserKit
 		}
 
 		/// <summary>
-		/// Returns the shared value, MultiplePropertyValue when values differ by reference, or
+		/// Returns the shared value, MultiplePropertyValue when values differ, or
 		/// defaultValue when the list is empty or the value is null.
 		/// </summary>
 		public object TryGetProperty(CoreKit.PropertyPath path, object defaultValue)
@@ -47,9 +47,8 @@ namespace TELTATRO.MimicLinkBrowserKit
 			{
 				thisValue = node.TryGetProperty(path, null);
 
-				// Compares references, so equal boxed values from different nodes still count as
-				// different.
-				if (i > 0 && firstValue != thisValue)
+				// Compares by value, so equal boxed values from different nodes count as the same.
+				if (i > 0 && !object.Equals(firstValue, thisValue))
 				{
 					return CoreKit.MultiplePropertyValue.Shared;
 				}
