@@ -78,7 +78,7 @@ namespace TELTATRO.MimicLinkBrowserKit
         public virtual void OnGotCutNodeStatus()
         {
             mCut = true;
-            InvalidateImage ();
+            Invalidate ();
 
         }
 

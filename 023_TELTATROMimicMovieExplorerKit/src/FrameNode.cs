@@ -590,12 +590,12 @@ namespace TELTATRO.MimicMovieExplorerKit
 			}
 		}
 		/// <summary>
-		/// The cut state only changes the thumbnail area, so only that area is repainted.
+		/// The cut state changes the whole tile, so the whole tile is repainted.
 		/// </summary>
 		public virtual void OnGotCutNodeStatus()
 		{
 			mCut = true;
-			InvalidateImage();
+			Invalidate();
 		}
 		public virtual void OnGotDraggedNodeStatus()
 		{

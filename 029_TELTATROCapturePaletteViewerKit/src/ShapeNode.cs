@@ -425,11 +425,11 @@ namespace TELTATRO.CapturePaletteViewerKit
 		public virtual void OnGotCutNodeStatus()
 		{
 			mCut = true;
-			InvalidateImage();
+			Invalidate();
 		}
 
 		/// <summary>
-		/// Repaints the whole node, while getting cut or drop status repaints only the image area.
+		/// Repaints the whole node, as getting cut status does, while drop status repaints only the image area.
 		/// </summary>
 		public virtual void OnGotDraggedNodeStatus()
 		{

@@ -729,11 +729,12 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 		public virtual void OnGotCutNodeStatus()
 		{
 			mCut = true;
-			InvalidateImage();
+			Invalidate();
 		}
 
 		/// <summary>
-		/// A dragged node repaints its whole bounds, while cut and drop repaint only the image.
+		/// A dragged node repaints its whole bounds, like a cut one, while drop repaints only the
+		/// image.
 		/// </summary>
 		public virtual void OnGotDraggedNodeStatus()
 		{

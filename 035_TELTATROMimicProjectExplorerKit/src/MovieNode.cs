@@ -691,7 +691,7 @@ namespace TELTATRO.MimicProjectExplorerKit
 		public virtual void OnGotCutNodeStatus()
 		{
 			mCut = true;
-			InvalidateImage();
+			Invalidate();
 		}
 		public virtual void OnGotDraggedNodeStatus()
 		{
