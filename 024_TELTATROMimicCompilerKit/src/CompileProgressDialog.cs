@@ -263,6 +263,7 @@ namespace TELTATRO.MimicCompilerKit
 			MakeCancelButtonCloseButton();
 			SetProgress(0, 0);
 			SetProgress2(0, 0);
+			mSaveLog.Enabled = true;
 			
 			// After an abort the Cancel button is re-enabled so the dialog can still be closed;
 			// the output buttons stay disabled.
