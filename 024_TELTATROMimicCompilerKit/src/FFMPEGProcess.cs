@@ -246,11 +246,13 @@ namespace TELTATRO.MimicCompilerKit
                             {
                                 VideoInfo.Width = 0;
                                 VideoInfo.Height = 0;
-                                // If there is no second match, the groups are empty and
-                                // Convert.ToInt32 of an empty string throws.
+                                // If there is no second match, the size stays zero.
                                 matchInfo = matchInfo.NextMatch();
-                                VideoInfo.Width = Convert.ToInt32(matchInfo.Groups["width"].Value);
-                                VideoInfo.Height = Convert.ToInt32(matchInfo.Groups["height"].Value);
+                                if (matchInfo.Success)
+                                {
+                                    VideoInfo.Width = Convert.ToInt32(matchInfo.Groups["width"].Value);
+                                    VideoInfo.Height = Convert.ToInt32(matchInfo.Groups["height"].Value);
+                                }
                             }
                         }
                     }
@@ -263,8 +265,8 @@ namespace TELTATRO.MimicCompilerKit
                         VideoInfo.VideoBitrate = matchInfo.Groups["bitrate"].Value;
                     }
 
-                    // The codec is the word that directly precedes the first comma, for example
-                    // "h264" in "h264, yuv420p, ...".
+                    // The codec is the first word before the first comma, for example
+                    // "h264" in "h264 (High), yuv420p, ...".
                     matchInfo = _codecRegex.Match(videoQuality);
                     if (matchInfo.Success)
                     {
@@ -341,7 +343,7 @@ namespace TELTATRO.MimicCompilerKit
         /// </summary>
         private static Regex _bitRateRegex = new Regex(@"(?<bitrate>\d+(\.\d+)?(\s+)kb/s)");
 
-        private static Regex _codecRegex = new Regex(@"(?<codec>\w+)?,");
+        private static Regex _codecRegex = new Regex(@"(?<codec>\w+)[^,]*,");
 
         private static Regex _frameRateRegex = new Regex(@"(?<framerate>\d+(\.\d+)?(\s|)(tbr|fps))");
 
