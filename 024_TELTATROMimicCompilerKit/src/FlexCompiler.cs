@@ -1272,7 +1272,7 @@ namespace TELTATRO.MimicCompilerKit
 					// earlier shape that reports NeedsPrecompile lowers the index by one. For
 					// example, child 5 with two such shapes before it becomes 3.
 					int childIndex = hintShapes[i].ChildIndex;
-					for (int j = 0; j < childIndex; j++)
+					for (int j = 0; j < hintShapes[i].ChildIndex; j++)
 					{
 						if (shapes[j].NeedsPrecompile())
 						{
