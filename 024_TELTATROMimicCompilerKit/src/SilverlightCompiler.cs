@@ -647,8 +647,9 @@ namespace TELTATRO.MimicCompilerKit
                 foregroundCanvas.MouseLeave = "FMimicOnShapeForegroundMouseLeave";
             }
             // The input box text colour is appended to the tag of the input node for the script.
-            // This assumes GenerateText returned a node.
-            inputContainer.Tag += " " + Dialog.FormatColor(sourceShape.Style.Color);
+            // Rich-text boxes return no node, so no colour is appended for them.
+            if (inputContainer != null)
+                inputContainer.Tag += " " + Dialog.FormatColor(sourceShape.Style.Color);
         }
 
         protected void GeneratePathBasedShape(XamlXmlNodeWrapper frameCanvas, MoviePlayerKit.Shape sourceShape, out XamlXmlNodeWrapper containerCanvas, out XamlXmlNodeWrapper foregroundCanvas)

@@ -118,6 +118,16 @@ namespace Tests
 			Assert.DoesNotContain("GradientStop Color=\"#FFFFFFFF\"", frame);
 		}
 
+		// An input box whose rich text is formatted in places compiles to Silverlight, its text
+		// written as runs.
+		[Fact]
+		public void SilverlightCompilesAnInputBoxWithFormattedRichText()
+		{
+			Compile(Movie("Name=\"One\"><Shapes><Shapes>" +
+				"<Shape Type=\"InputBox\" X=\"20\" Y=\"40\" Width=\"150\" Height=\"24\" InputCorrectEntries=\"mimic\"><Rtf>{\\rtf1\\ansi {\\b Type} here}</Rtf></Shape></Shapes></Shapes>"), "silverlight");
+			Assert.Contains("<Run Text=\"Type\" FontWeight=\"Bold\"", File.ReadAllText(F("M.mimovf/Output/silverlight/M.mcmvf/Data/Js/Frame_1.js")).Replace("\\\"", "\"").Replace("\\u003c", "<"));
+		}
+
 		// The html5 page plays the shapes' in, out and over-time animations, draws the frame's
 		// border and picture for the frame's length, and a cursor's sound goes into the movie's sound track.
 		[Fact]
