@@ -956,8 +956,11 @@ namespace TELTATRO.MimicCompilerKit
 			get
 			{
 				if (this.SourceShape.InAnimation == null) { throw new InvalidOperationException(); }
-				// The In effect begins at the shape's start time within the frame. Example: 5000
-				// ms times 0.2 gives 1000.
+				// A caption bubble's storyboard is started on its own, so its In effect begins at
+				// the storyboard origin.
+				if (this.ShapeIsCaptionBubble) { return 0; }
+				// Other shapes begin the In effect at the shape's start time within the frame.
+				// Example: 5000 ms times 0.2 gives 1000.
 				return (int)Math.Round(this.SourceShape.FrameTimeLength * this.SourceShape.StartTimePercent);
 			}
 		}
