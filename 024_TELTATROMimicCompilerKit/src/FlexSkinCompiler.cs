@@ -80,7 +80,7 @@ namespace TELTATRO.MimicCompilerKit
 				"if (DetectFlashVer(10, 0, 0)) // the version meets the requirements for playback\r\n" +
 				"{\r\n" +
 				"	AC_FL_RunContent(\r\n" +
-				"			'src', '" + relativeMovieFilePath.NameWithoutExtension + "',\r\n" +
+				"			'src', '" + relativeMovieFilePath.NameWithoutExtension.Replace ("'", "\\'") + "',\r\n" +
 				"			'width', '" + objectWidth + "',\r\n" +
 				"			'height', '" + objectHeight + "',\r\n" +
 				"			'align', 'middle',\r\n" +

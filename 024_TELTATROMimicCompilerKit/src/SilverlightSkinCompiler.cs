@@ -148,9 +148,9 @@ namespace TELTATRO.MimicCompilerKit
                         {
                             filesToDownload.Append (",");
                         }
-                        // File names are inserted between single quotes without escaping, so a
-                        // name containing a quote breaks the script.
-                        filesToDownload.Append ("'").Append (file).Append ("'");
+                        // File names are inserted between single quotes, with backslashes and
+                        // quotes escaped so the literal stays intact.
+                        filesToDownload.Append ("'").Append (file.Replace ("\\", "\\\\").Replace ("'", "\\'")).Append ("'");
                     }
 
                     filesToDownload.Append ("]");
@@ -185,7 +185,7 @@ namespace TELTATRO.MimicCompilerKit
             StringBuilder scriptText = new StringBuilder ();
             scriptText.Append ("Silverlight.createObjectEx(")
                 .Append ("{")
-                .Append ("source: '").Append (relativeMovieFilePath.ToFileSystemPath ()).Append ("', ")
+                .Append ("source: '").Append (relativeMovieFilePath.ToFileSystemPath ().Replace ("\\", "\\\\").Replace ("'", "\\'")).Append ("', ")
                 .Append ("parentElement: document.getElementById('").Append (flashOrPlaceholderDiv).Append ("'), ")
                 .Append ("properties: {")
                     .Append ("width: '").Append (objectWidth).Append ("', ")

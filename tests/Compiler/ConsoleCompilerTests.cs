@@ -279,6 +279,15 @@ namespace Tests
 			Assert.True(File.Exists(folder + "Data/Videos/Frame_1.wmv"));
 		}
 
+		// The Silverlight page's script names the movie in a quoted literal that a quote in the name keeps whole.
+		[Fact]
+		public void SilverlightPageLoadsAMovieWhoseNameHasAQuote()
+		{
+			Run run = Compile("-file", Movie("Bob's", "", Color.Red), "-output-type", "silverlight");
+			Assert.True(run.ExitCode == 0, run.Error);
+			Assert.Contains("source: 'Bob\\'s.xaml'", File.ReadAllText(F("Bob's.mimovf/Output/silverlight/Bob's.mcmvf/Bob's.htm")));
+		}
+
 		[Fact]
 		public void WithoutAnMp3CodecTheSoundIsSkippedPointingToTheCodecPage()
 		{
