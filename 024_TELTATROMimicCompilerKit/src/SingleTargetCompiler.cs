@@ -1033,7 +1033,7 @@ namespace TELTATRO.MimicCompilerKit {
                 var frame = new XmlNodeWrapper(n);
                 // With a movie-wide sound, later frames must not stop it, so they keep playing the
                 // sound started by the first frame.
-                if (!string.IsNullOrEmpty(soundEffect)) {
+                if (!string.IsNullOrEmpty(soundEffect) && frame.Node != firstFrame.Node) {
                     frame.SetAttribute("StopPreviousSound", false);
                 }
                 int fileBlurFactor = frame.GetAttributeInt("ImageBlurFactor", 0);

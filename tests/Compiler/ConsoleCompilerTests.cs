@@ -341,6 +341,20 @@ namespace Tests
 			Assert.NotEqual(built, File.GetLastWriteTimeUtc(final));
 		}
 
+		// A section with a movie-wide sound still stops the previous section's sound at its first frame.
+		[Fact]
+		public void MergedSectionWithAMovieSoundStopsThePreviousSound()
+		{
+			string project = Collection();
+			File.WriteAllText(project, File.ReadAllText(project).Replace("<MimicProject ", "<MimicProject MergeMovies=\"true\" "));
+			File.WriteAllText(F("B.mimovf/B.mimov"), File.ReadAllText(F("B.mimovf/B.mimov")).Replace("<MimicMovie ", "<MimicMovie SoundEffect=\"click.wav\" "));
+			Run run = Compile("-file", project, "-output-type", "mcmovie");
+			Assert.True(run.ExitCode == 0, run.Error);
+			using (var zip = System.IO.Compression.ZipFile.OpenRead(F("Output/mcmovie/Course.mcmoviesysf/Data/Course.mcmovief/Course.mcmovie")))
+			using (var reader = new StreamReader(zip.Entries[0].Open()))
+				Assert.Matches("<Frame Name=\"_2\"[^>]* StopPreviousSound=\"true\"", reader.ReadToEnd());
+		}
+
 		[Fact]
 		public void TargetSetBuildsEachNamedTargetIntoItsFolder()
 		{
