@@ -501,23 +501,19 @@ namespace TELTATRO.MimicCompilerKit
                 }
             }
 
-            // The about page is shared by every section written into the same folder, so it is
-            // built only when the file is missing. When it already exists, GenerateAboutPage is
-            // skipped and mAboutWindowCommands keeps whatever value an earlier call on this
-            // instance left, which may be null.
-            if (!mOutputAboutFile.DoesFileExist())
+            // The about page is shared by every section written into the same folder. It is
+            // rebuilt on every call, so mAboutWindowCommands is always set and the page follows
+            // the current skin.
+            GenerateAboutPage();
+
+            if (mGeneratedAboutPage != null)
             {
-                GenerateAboutPage();
-
-                if (mGeneratedAboutPage != null)
+                if (mInsertMOTW)
                 {
-                    if (mInsertMOTW)
-                    {
-                        mGeneratedAboutPage.InsertMarkOfTheWeb();
-                    }
-
-                    mGeneratedAboutPage.SaveAsXhtml(mOutputAboutFile);
+                    mGeneratedAboutPage.InsertMarkOfTheWeb();
                 }
+
+                mGeneratedAboutPage.SaveAsXhtml(mOutputAboutFile);
             }
 
             // The main page is built after the about page so that the Logo button can read
@@ -1061,7 +1057,7 @@ namespace TELTATRO.MimicCompilerKit
             pbText.SetStyleProperty("font-style", fontStyle);
             pbText.SetStyleProperty("color", color);
 
-            pbText.InnerXml = label;
+            pbText.InnerText = label;
 
             GenerateProgressBarInner(pbTd);
         }

@@ -317,6 +317,17 @@ namespace Tests
 			Assert.Contains("<!-- saved from url=(0014)about:internet -->", File.ReadAllText(F("Var.mimovf/Output/silverlight/Var.mcmvf/Var.htm")));
 		}
 
+		// The skin's progress bar label is shown as written, an ampersand included.
+		[Fact]
+		public void SkinProgressBarLabelIsShownAsWritten()
+		{
+			string movie = Movie("Skin", "", Color.Red);
+			File.WriteAllText(movie, File.ReadAllText(movie).Replace("<Frames>", "<Skin><Stylesheet><Style Name=\"ToolbarItem\"><Class Name=\"ProgressBar\" Label=\"Loading &amp; playing\"/></Style></Stylesheet></Skin><Frames>"));
+			Run run = Compile("-file", movie, "-output-type", "silverlight");
+			Assert.True(run.ExitCode == 0, run.Error);
+			Assert.Contains(">Loading &amp; playing<", File.ReadAllText(F("Skin.mimovf/Output/silverlight/Skin.mcmvf/Skin.htm")));
+		}
+
 		[Fact]
 		public void MergedCollectionBuildsOneFinalMovieUpToDateUntilAMovieChanges()
 		{
