@@ -91,39 +91,44 @@ namespace TELTATRO.MimicCompilerKit
             wrap.OpenDocument();
             wrap.OpenFixedDocument();
 
-            for(int i = 0; i < movie.NormalFrames.Count; i++)
+            try
             {
-                // Cancel 처리
-                ExecContext.ThrowOnAborted();
-
-                // Each normal frame becomes one page of the full page size, with the image placed
-                // inside the margins.
-                xpsDC.OpenFixedPage(PageSize.Width, PageSize.Height);
-
-                using(Bitmap bitmap = movie.NormalFrames[i].CreatePreviewBitmap(PrintBounds))
+                for(int i = 0; i < movie.NormalFrames.Count; i++)
                 {
-                    dc.DrawImage(bitmap, PrintBounds.X, PrintBounds.Y);
+                    // Cancel 처리
+                    ExecContext.ThrowOnAborted();
+
+                    // Each normal frame becomes one page of the full page size, with the image placed
+                    // inside the margins.
+                    xpsDC.OpenFixedPage(PageSize.Width, PageSize.Height);
+
+                    using(Bitmap bitmap = movie.NormalFrames[i].CreatePreviewBitmap(PrintBounds))
+                    {
+                        dc.DrawImage(bitmap, PrintBounds.X, PrintBounds.Y);
+                    }
+                    // Page numbers start at 1 and sit 20 units inside the bottom right corner of the
+                    // printable area.
+                    string number = (i + 1).ToString();
+                    dc.DrawString(number,                   // string
+                                  PageNumberFont,           // font
+                                  Brushes.Black,            // brush
+                                  PrintBounds.Right - 20,   // x
+                                  PrintBounds.Bottom - 20); // y
+
+                    // The drawing is committed before the page is closed, otherwise the page would be
+                    // written empty.
+                    dc.Commit();
+                    xpsDC.CloseFixedPage();
+
+                    ExecContext.SetProgress(i, movie.NormalFrames.Count);
                 }
-                // Page numbers start at 1 and sit 20 units inside the bottom right corner of the
-                // printable area.
-                string number = (i + 1).ToString();
-                dc.DrawString(number,                   // string
-                              PageNumberFont,           // font
-                              Brushes.Black,            // brush
-                              PrintBounds.Right - 20,   // x
-                              PrintBounds.Bottom - 20); // y
-
-                // The drawing is committed before the page is closed, otherwise the page would be
-                // written empty.
-                dc.Commit();
-                xpsDC.CloseFixedPage();
-
-                ExecContext.SetProgress(i, movie.NormalFrames.Count);
             }
-
-            wrap.CloseFixedDocument();
-            wrap.CloseDocument();
-            wrap.ClosePackage();
+            finally
+            {
+                wrap.CloseFixedDocument();
+                wrap.CloseDocument();
+                wrap.ClosePackage();
+            }
 
             // Minus one for both values signals that progress for this movie is finished.
             ExecContext.SetProgress(-1, -1);
