@@ -142,8 +142,9 @@ namespace TELTATRO.GradientEditorKit
                 Value posValue = new Value(pos, mColorPositionField.DefaultUnit);
 
                 // The cast truncates fractional positions for the 0..100 slider, e.g. 37.5% shows
-                // as 37. The length field keeps the exact value.
-                mColorPosition.Value = (int)posValue.NumberValue;
+                // as 37, and a position outside 0..100 shows at the nearer end. The length field
+                // keeps the exact value.
+                mColorPosition.Value = (int)Math.Max(mColorPosition.Minimum, Math.Min(mColorPosition.Maximum, posValue.NumberValue));
                 mColorPositionField.Value = posValue;
 
                 int factor = (int)mColors.SelectedRows[0].Cells["Factor"].Value;
@@ -450,7 +451,7 @@ namespace TELTATRO.GradientEditorKit
         {
             var colorPositionField = mColorPositionField.Value;
             ++RootDialog.InSetControl;
-            mColorPosition.Value = (int)mColorPositionField.DecimalValue;
+            mColorPosition.Value = (int)Math.Max(mColorPosition.Minimum, Math.Min(mColorPosition.Maximum, mColorPositionField.DecimalValue));
             --RootDialog.InSetControl;
 
             foreach (DataGridViewRow row in mColors.SelectedRows)
