@@ -54,7 +54,7 @@ namespace TELTATRO.GradientEditorKit {
 		{
 			// Only the narrow drag-handle column starts a drag; every other column keeps the
 			// grid's normal mouse-down behaviour.
-			if (e.ColumnIndex != this.Columns ["DragSource"].Index) {
+			if (e.ColumnIndex != this.Columns ["DragSource"].Index || e.RowIndex < 0) {
 				base.OnCellMouseDown (e);
 				return;
 			}
