@@ -53,7 +53,7 @@ namespace TELTATRO.GradientEditorKit {
 		{
 			// Only the drag-handle column starts a drag; other columns keep the normal mouse-down
 			// behaviour.
-			if (e.ColumnIndex != this.Columns ["DragSource"].Index) {
+			if (e.ColumnIndex != this.Columns ["DragSource"].Index || e.RowIndex < 0) {
 				base.OnCellMouseDown (e);
 				return;
 			}
