@@ -367,8 +367,8 @@ namespace TELTATRO.MimicGettingStartedKit
                 cmd = new TELTATRO.AppKit.HelpBrowseVideoTutorialsCommand();
             }
 
-            // The wizard is hidden while the command runs. If the command is not handled, the
-            // wizard closes; if it is, the wizard shows again.
+            // The wizard is hidden while the command runs. If the command is handled, the
+            // wizard closes; if it is not, the wizard shows again.
             if (isOptionClicked && cmd != null)
             {
                 // Then do what the button wanted to do...
@@ -378,7 +378,7 @@ namespace TELTATRO.MimicGettingStartedKit
                 CommandRouter.TryInvoke( this, this, cmd, null, out isHandled );
 
                 // If the user goes and opens a file, or cancels...
-                if (!isHandled)
+                if (isHandled)
                     WizardDialog.Close();
                 else
                     WizardDialog.Show();

@@ -95,10 +95,10 @@ namespace TELTATRO.MimicMdiEditorKit
                 //Close this wizard and invoke the appropriate command
                 this.WizardDialog.Hide();
                 // The wizard is hidden first so it is not in view while the command runs; when the
-                // command reports it handled the click, the wizard is shown again, otherwise it is
-                // closed.
+                // command reports it handled the click, the wizard is closed, otherwise it is
+                // shown again.
                 CommandRouter.TryInvoke(this, this, command, null, ref handled);
-                if (! handled)
+                if (handled)
                     this.WizardDialog.Close();
                 else
                     this.WizardDialog.Show();
