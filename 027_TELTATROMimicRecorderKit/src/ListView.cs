@@ -114,8 +114,10 @@ namespace TELTATRO.MimicRecorderKit
                 // PtrToStringUni below.
                 Win32.SendMessage(handle, LVM_GETITEMTEXTW, (IntPtr)itemIndex, buffer1RemoteView);
                 buffer2LocalView = Marshal.AllocHGlobal(textBufferInBytes);
+                Marshal.WriteInt16(buffer2LocalView, 0, 0);
                 int read;
                 Win32.ReadProcessMemory(otherProcess, buffer2RemoteView, buffer2LocalView, textBufferInBytes, out read);
+                Marshal.WriteInt16(buffer2LocalView, textBufferInBytes - sizeof(char), 0);
                 // The string ends at the first null character. Write and read results go
                 // unchecked, so a failed copy shows up only in the text returned.
                 return Marshal.PtrToStringUni(buffer2LocalView);
