@@ -53,8 +53,8 @@ namespace TELTATRO.MimicRecorderKit
 
           public override int GetHashCode()
           {
-               // Throws on the default value, since its name is null.
-               return Name.GetHashCode() + SizeInPoints.GetHashCode() + Italic.GetHashCode() + Bold.GetHashCode();
+               // The default value's null name counts as zero.
+               return (Name == null ? 0 : Name.GetHashCode()) + SizeInPoints.GetHashCode() + Italic.GetHashCode() + Bold.GetHashCode();
           }
      }
 }

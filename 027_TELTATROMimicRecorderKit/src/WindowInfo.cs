@@ -76,16 +76,16 @@ namespace TELTATRO.MimicRecorderKit
         }
 
         /// <summary>
-        /// Sums the field hashes; throws on a null class name, text or hot item text, which the
-        /// default instance has.
+        /// Sums the field hashes; a null class name, text or hot item text, which the
+        /// default instance has, counts as zero.
         /// </summary>
         public override int GetHashCode() {
             return
-                ClassName.GetHashCode() +
+                (ClassName == null ? 0 : ClassName.GetHashCode()) +
                 Font.GetHashCode() +
-                Text.GetHashCode() +
+                (Text == null ? 0 : Text.GetHashCode()) +
                 ClientRectangle.GetHashCode() +
-                HotItemText.GetHashCode() +
+                (HotItemText == null ? 0 : HotItemText.GetHashCode()) +
                 HotItemRectangle.GetHashCode();
         }
     }
