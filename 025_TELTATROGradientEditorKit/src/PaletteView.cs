@@ -555,8 +555,7 @@ namespace TELTATRO.GradientEditorKit
 				}
 				else
 				{
-					// The pasteboard is declared before the rows are removed; the delete's
-					// operation makes it take their data first (PaletteViewer.OnBeforeDoOperation).
+					// The pasteboard is declared, and takes the rows' data, before they are removed.
 					CopyTo(TELTATRO.AppKit.Pasteboard.Shared);
 					Delete(cc.OperationName);
 				}
@@ -675,6 +674,7 @@ namespace TELTATRO.GradientEditorKit
 			pboard.Clear();
 			pboard.Declare(this, @"text");
 			pboard.Declare(this, this.ClipboardFormat);
+			pboard.PasteboardOwnerWillChange(this);	// taken now, before a click selects another row
 		}
 		#endregion
 

@@ -32,6 +32,7 @@ namespace TELTATRO.GradientEditorKit
 			pboard.Clear();
 			pboard.Declare(this, @"text");
 			pboard.Declare(this, this.ClipboardFormat);
+			pboard.PasteboardOwnerWillChange(this);	// taken now, before a click selects another row
 		}
 
 		public TELTATRO.AppKit.PreviewShapeType PreviewMode

@@ -31,12 +31,11 @@ namespace TELTATRO.CapturePaletteViewerKit
 
 				// A positive component scales the shape so its path bounds match that size; a zero
 				// component leaves that axis at 1. For example, bounds 40 wide and a target width
-				// of 20 give a factor of 0.5. A zero-width path divides by zero, which in float
-				// gives infinity.
-				if (mScaleToSize.Width > 0) {
+				// of 20 give a factor of 0.5. A zero-width path also leaves that axis at 1.
+				if (mScaleToSize.Width > 0 && shape.GraphicsPath.GetBounds().Width > 0) {
 					paletteScaleWidth = (float)mScaleToSize.Width / (float)shape.GraphicsPath.GetBounds().Width;
 				}
-				if (mScaleToSize.Height > 0) {
+				if (mScaleToSize.Height > 0 && shape.GraphicsPath.GetBounds().Height > 0) {
 					paletteScaleHeight = (float)mScaleToSize.Height / (float)shape.GraphicsPath.GetBounds().Height;
 				}
 				shape.Scale(paletteScaleWidth, paletteScaleHeight);
@@ -956,6 +955,7 @@ namespace TELTATRO.CapturePaletteViewerKit
 
 		public void SetSelection(Selection sel)
 		{
+			BroadcastWillChange();	// a copy keeps the node it was made from
 			if (mSelection != null) {
 				mSelection.Invalidate();
 			}
@@ -1176,12 +1176,12 @@ namespace TELTATRO.CapturePaletteViewerKit
 			if (cc.Command is EditPasteAfterCommand) {
 				return OnEditPasteAfterCommand(cc);
 			}
-			// Moving down uses the left handler and moving up uses the right handler.
+			// Moving down uses the right handler and moving up uses the left handler.
 			if (cc.Command is EditMoveDownCommand) {
-				return OnEditMoveLeftCommand(cc);
+				return OnEditMoveRightCommand(cc);
 			}
 			if (cc.Command is EditMoveUpCommand) {
-				return OnEditMoveRightCommand(cc);
+				return OnEditMoveLeftCommand(cc);
 			}
 			if (cc.Command is EditPasteCommand) {
 				return OnEditPasteCommand(cc);

@@ -157,6 +157,28 @@ namespace Tests
 			}
 		}
 
+		// A copy keeps the copied node when another node is selected before the paste.
+		[Fact]
+		public void PaletteCopyKeepsTheNodeWhenTheSelectionMoves()
+		{
+			string folder = NewFolder();
+			try
+			{
+				PaletteFile file = new PaletteFile();
+				file.Load(new Url(WritePalette(folder, "A", "B")));
+				TestPaletteView view = new TestPaletteView();
+				view.Open(file);
+				view.SetSelection(new TELTATRO.CapturePaletteViewerKit.Selection(view.Nodes[0]));
+				view.Copy();
+				view.SetSelection(new TELTATRO.CapturePaletteViewerKit.Selection(view.Nodes[1]));
+				Assert.Contains("Name=\"A\"", (string)Pasteboard.Shared.GetData("CapturePalette"));
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
 		static void Run(OperationManager om, PaletteView view, Change change)
 		{
 			Operation op = om.StartOperation("Test");
