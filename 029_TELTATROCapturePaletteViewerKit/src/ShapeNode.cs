@@ -245,10 +245,10 @@ namespace TELTATRO.CapturePaletteViewerKit
 				// above; it starts 15 pixels into the arrow gap.
 				if(ColIndex == 0 && NodeIndex > 0)
 				{
-					arrowStartX = Bounds.X - PaletteView.ArrowLength;
-					arrowStartX += 15;
-					arrowEndX = Bounds.X - 1;					
-					DrawArrow(lve, arrowStartX, arrowMiddleY, arrowEndX, arrowMiddleY);
+					int inStartX = Bounds.X - PaletteView.ArrowLength;
+					inStartX += 15;
+					int inEndX = Bounds.X - 1;
+					DrawArrow(lve, inStartX, arrowMiddleY, inEndX, arrowMiddleY);
 				}
 				
 				// File drops highlight only the image, so insertion markers are shown only for
