@@ -103,7 +103,6 @@ namespace TELTATRO.CapturePaletteViewerKit
         /// </summary>
         public Shape PrependShape(string type)
         {
-            mNodeFactory.SetAttribute("Type", type);
             XmlNode node = mNodeFactory.Node.OwnerDocument.CreateElement("Shape");
             node.SetAttribute("Type", type);
             Shape shape = Shape.CreateShape(node);
