@@ -462,17 +462,14 @@ namespace TELTATRO.MimicTimeLineKit
                 TimeLineNode firstNode = null;
                 int i;
                 // Finds whichever end of the range comes first in row order, then collects rows
-                // down to the other end. The first node is added twice, so this depends on how
-                // Selection handles a duplicate entry.
+                // from it down to the other end.
                 for(i=0;i<ShapeNodes.Count;i++) {
                     TimeLineNode tn = ShapeNodes[i];
                     if (tn == n) {
                         firstNode = SelectedNode;
-                        sel.Add(tn);
                         break;
                     } else if (tn == SelectedNode) {
                         firstNode = n;
-                        sel.Add(tn);
                         break;
                     }
                 }

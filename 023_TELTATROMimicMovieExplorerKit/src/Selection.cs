@@ -102,8 +102,8 @@ namespace TELTATRO.MimicMovieExplorerKit
 
 		/// <summary>
 		/// Adds every node from the primary one to node, walking toward node, so node ends up
-		/// primary. Duplicates are not checked. Example: primary index 2 and node index 5 add 3, 4,
-		/// 5.
+		/// primary. An already selected node is removed first and added again at the end. Example:
+		/// primary index 2 and node index 5 add 3, 4, 5.
 		/// </summary>
 		public void AddUpTo(FrameNode node)
 		{
@@ -119,6 +119,7 @@ namespace TELTATRO.MimicMovieExplorerKit
 			{
 				for (int ix = pni + 1; ix <= ni; ++ix)
 				{
+					Remove(node.FrameListView.Nodes[ix]);
 					Add(node.FrameListView.Nodes[ix]);
 				}
 			}
@@ -126,6 +127,7 @@ namespace TELTATRO.MimicMovieExplorerKit
 			{
 				for (int ix = pni - 1; ix >= ni; --ix)
 				{
+					Remove(node.FrameListView.Nodes[ix]);
 					Add(node.FrameListView.Nodes[ix]);
 				}
 			}

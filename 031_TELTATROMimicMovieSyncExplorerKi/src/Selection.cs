@@ -205,8 +205,9 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 			{
 				for (int i = ipanchor + 1; i <= ip; i++)
 				{
-					// Add does not check for duplicates, so nodes that are already selected get
-					// added a second time.
+					// Add does not check for duplicates, so nodes that are already selected are
+					// removed first and then added again at the end.
+					Remove(node.FrameListView.Nodes[i]);
 					Add(node.FrameListView.Nodes[i]);
 				}
 			}
@@ -214,6 +215,7 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 			{
 				for (int i = ipanchor - 1; i >= ip; i--)
 				{
+					Remove(node.FrameListView.Nodes[i]);
 					Add(node.FrameListView.Nodes[i]);
 				}
 			}

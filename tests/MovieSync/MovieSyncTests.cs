@@ -267,5 +267,21 @@ namespace Tests
 				Assert.Equal("b", pane[0].SelectedNode.Source.Name);
 			}
 		}
+
+		[Fact]
+		public void ShiftClickingBackOverSelectedFramesSelectsEachOnce()
+		{
+			using (MimicFolder dir = new MimicFolder())
+			{
+				FrameListView view = Pane(Load(dir.Movie("Old", "a", "b", "c")), Load(dir.Movie("New", "a", "b", "c", "d")))[1];
+
+				// b, then Shift+d gives b..d; Shift+a then runs back over c and b.
+				Selection sel = new Selection(view.Nodes[1]);
+				sel.AddUpTo(view.Nodes[3]);
+				sel.AddUpTo(view.Nodes[0]);
+				Assert.Equal(4, sel.Count);
+				Assert.Same(view.Nodes[0], sel.PrimaryNode);
+			}
+		}
 	}
 }
