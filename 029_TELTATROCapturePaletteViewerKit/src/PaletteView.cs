@@ -909,7 +909,7 @@ namespace TELTATRO.CapturePaletteViewerKit
 			// A drop left of the node's horizontal centre means before. It is turned into "after
 			// the previous node" where there is one, so every gap has one canonical target and the
 			// arrow does not flicker between two nodes.
-			bool after = p.X > node.Bounds.X + node.Bounds.Width / 2;
+			bool after = PointToShape(p).X > node.Bounds.X + node.Bounds.Width / 2;
 			if (!after && node.PrevNode != null) {
 				after = true;
 				node = node.PrevNode;

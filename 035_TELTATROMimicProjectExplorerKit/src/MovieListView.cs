@@ -488,7 +488,7 @@ namespace TELTATRO.MimicProjectExplorerKit
 
             // The pointer counts as "before" when it is on the left half of the node. For example,
             // with Bounds.X 300 and Width 150, any X up to 375 is "before".
-            bool dropBefore = (p.X <= (node.Bounds.X + (node.Bounds.Width / 2)));
+            bool dropBefore = (this.PointToShape(p).X <= (node.Bounds.X + (node.Bounds.Width / 2)));
             // A "before" position on any node except the first becomes "after" its previous node.
             // Each gap then has a single target node and direction, which keeps the drop arrow
             // from jumping between two nodes for one gap. For example, the left half of B in A,B,C
