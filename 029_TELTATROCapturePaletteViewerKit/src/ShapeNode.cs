@@ -60,7 +60,7 @@ namespace TELTATRO.CapturePaletteViewerKit
 		{
 			Graphics dc = lve.Inner.Graphics;	
 			Image img = PaletteView.DropNodeImage;
-			if(PaletteView.AltHotState)
+			if(PaletteView.AltHotState && PaletteView.DropNodeAltImage != null)
 			{
 				img = PaletteView.DropNodeAltImage;
 			}

@@ -445,8 +445,8 @@ namespace TELTATRO.MimicProjectExplorerKit
 					float s = ((float)Math.Min (t1.Width, t1.Height)) / (float) Math.Max (Source.OuterWidth, Source.OuterHeight);
 					int ww = (int)(Source.OuterWidth * s);
 					int hh = (int)(Source.OuterHeight * s);
-					ww = Math.Max (ww, t1.Width);
-					hh = Math.Max (hh, t1.Height);
+					ww = Math.Min (ww, t1.Width);
+					hh = Math.Min (hh, t1.Height);
 					// The thumbnail sits below the label row and this rectangle is what
 					// InvalidateImage repaints, so it is only refreshed when frames exist.
 					mImageBounds = new Rectangle (inner.X, inner.Y + h, ww, hh);
@@ -524,7 +524,7 @@ namespace TELTATRO.MimicProjectExplorerKit
 			Graphics g = lve.Inner.Graphics;
 			Color c = Color.DarkGray;
 			Image img = MovieListView.DropNodeImage;
-			if (MovieListView.AltHotState)
+			if (MovieListView.AltHotState && (MovieListView.DropNodeAltImage != null))
 			{
 				img = MovieListView.DropNodeAltImage;
 			}
