@@ -38,9 +38,9 @@ namespace TELTATRO.MimicProjectExplorerKit
             foreach ( MovieNode p in mNodes )
             {
                 object v = p.TryGetProperty( path, null );
-                // Values are compared by reference, so two equal but separately boxed values still
-                // count as different and yield the shared multiple-value marker.
-                if ( count > 0 && retval != v )
+                // Values are compared with Equals, so equal but separately boxed values count as the
+                // same; differing values yield the shared multiple-value marker.
+                if ( count > 0 && !object.Equals( retval, v ) )
                 {
                     return MultiplePropertyValue.Shared;
                 }
