@@ -172,15 +172,12 @@ namespace Dalretro.Audio
 			// A copy of MaxSizeFormat bytes is made whatever the real size of the format, so the
 			// source must be at least that large.
 			WinApi.CopyMemory(ptr, pafd.pwfx, Helper.MaxSizeFormat);
-			if (pafd.pwfx != System.IntPtr.Zero)
-			{
-				// The previous buffer is freed and the copy put in its place, so over the whole
-				// enumeration only one buffer is alive and EnumFormats frees the last one.
-				Marshal.FreeHGlobal(pafd.pwfx);
-			}
-			pafd.pwfx = ptr;
+			// The copy is reported in place of the enumeration buffer, which stays with the
+			// manager and is freed by EnumFormats.
+			WinApi.AcmFormatDetails details = pafd;
+			details.pwfx = ptr;
 			bool proceed = true ;
-			OnFormat(pafd.GetFormatDetails ( hadid ), ref proceed ) ;
+			OnFormat(details.GetFormatDetails ( hadid ), ref proceed ) ;
 			return proceed;
 		}
 
