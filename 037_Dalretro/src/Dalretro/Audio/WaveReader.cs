@@ -101,7 +101,7 @@ namespace Dalretro.Audio
                     head[2] = flag;
                 }
 
-                head[3] = (byte)(Format.nChannels == 1 ? 0x0C : 0x00);
+                head[3] = (byte)(Format.nChannels == 1 ? 0xC0 : 0x00);
 
                 BinaryWriter binaryWriter = new BinaryWriter(stream);
                 binaryWriter.Write(head);
