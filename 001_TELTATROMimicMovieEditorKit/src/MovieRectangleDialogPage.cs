@@ -318,25 +318,23 @@ namespace TELTATRO.MimicMovieEditorKit
 		{
             if (c == mPick)
             {
-                Rectangle rect1;
-                rect1 = new Rectangle();
+                Rectangle rectangle = new Rectangle();
                 // The current values seed the on-screen picker so it opens at the existing
                 // rectangle.
-                rect1.X = GetControlInt(sync_attribute_X, 0);
-                rect1.Y = GetControlInt(sync_attribute_Y, 0);
-                rect1.Width = GetControlInt(sync_attribute_Width, 0);
-                rect1.Height = GetControlInt(sync_attribute_Height, 0);
-                using (ScreenRegionForm form1 = RecorderController.CreateScreenRegionForm(false))
+                rectangle.X = GetControlInt(sync_attribute_X, 0);
+                rectangle.Y = GetControlInt(sync_attribute_Y, 0);
+                rectangle.Width = GetControlInt(sync_attribute_Width, 0);
+                rectangle.Height = GetControlInt(sync_attribute_Height, 0);
+                using (ScreenRegionForm form = RecorderController.CreateScreenRegionForm(false))
                 {
-                    bool flag1 = form1.Pick(rect1);
-                    if (flag1)
+                    if (form.Pick(rectangle))
                     {
                         // Values are written through Text and then RunOperation, so the base
                         // dialog treats them as user edits and commits them.
-                        sync_attribute_X.Text = form1.Rectangle.X.ToString();
-                        sync_attribute_Y.Text = form1.Rectangle.Y.ToString();
-                        sync_attribute_Width.Text = form1.Rectangle.Width.ToString();
-                        sync_attribute_Height.Text = form1.Rectangle.Height.ToString();
+                        sync_attribute_X.Text = form.Rectangle.X.ToString();
+                        sync_attribute_Y.Text = form.Rectangle.Y.ToString();
+                        sync_attribute_Width.Text = form.Rectangle.Width.ToString();
+                        sync_attribute_Height.Text = form.Rectangle.Height.ToString();
                         RunOperation(sync_attribute_X);
                         RunOperation(sync_attribute_Y);
                         RunOperation(sync_attribute_Width);

@@ -53,36 +53,36 @@ namespace TELTATRO.MimicFramesLibraryViewerKit
                 // In update mode the command shows the current file name and, on request, the list
                 // of libraries that can be picked; factory libraries under the startup path are
                 // marked read-only.
-                string str = "Read-only";
+                string readOnlyMark = "Read-only";
                 if (base.CurrentUrl != null)
                 {
                     string text = base.CurrentUrl.GetFileName();
                     if (base.ReadOnly)
                     {
-                        text = text + " (" + str + ")";
+                        text = text + " (" + readOnlyMark + ")";
                     }
                     cc.Value = text;
                 }
                 if (cc.LoadNewItems)
                 {
-                    UrlList list2 = this.CollectLibraries();
+                    UrlList libraries = this.CollectLibraries();
                     if (base.CurrentUrl != null)
                     {
                         // The current library is added even when it lies outside the collected
                         // set, so the dropdown always includes it.
-                        list2.AddUnique(base.CurrentUrl.ToUrl());
+                        libraries.AddUnique(base.CurrentUrl.ToUrl());
                     }
-                    DialogItemList list3 = new DialogItemList();
-                    foreach (IUrl url2 in list2)
+                    DialogItemList items = new DialogItemList();
+                    foreach (IUrl library in libraries)
                     {
-                        string displayString = url2.GetFileName();
-                        if (Url.StartupPath.IsPrefixOf(url2))
+                        string displayString = library.GetFileName();
+                        if (Url.StartupPath.IsPrefixOf(library))
                         {
-                            displayString = displayString + " (" + str + ")";
+                            displayString = displayString + " (" + readOnlyMark + ")";
                         }
-                        list3.Add(new DialogItem(url2, displayString));
+                        items.Add(new DialogItem(library, displayString));
                     }
-                    cc.Items = list3;
+                    cc.Items = items;
                 }
                 return true;
             }
@@ -162,16 +162,14 @@ namespace TELTATRO.MimicFramesLibraryViewerKit
                 return true;
             }
             base.UA.Format("Are you sure you want to send {0} to the Recycle Bin?", new object[] { base.CurrentUrl.ToFileSystemPath() });
-            bool flag = base.UA.ConfirmYesNo();
-            if (!flag)
+            if (!base.UA.ConfirmYesNo())
             {
                 cc.Aborted = true;
                 return true;
             }
             // Once the file has gone to the Recycle Bin the viewer switches to the user library,
             // so it never keeps a deleted file open.
-            bool flag2 = base.UA.TryRecycleFile(base.CurrentUrl);
-            if (flag2)
+            if (base.UA.TryRecycleFile(base.CurrentUrl))
             {
                 base.Open(MimicFramesLibraryInterchange.GetUserLibrary());
             }
@@ -344,18 +342,18 @@ namespace TELTATRO.MimicFramesLibraryViewerKit
             IUrl userLibrary = MimicFramesLibraryInterchange.GetUserLibrary();
             UrlList list = new UrlList();
             list.AddUnique(userLibrary.ToUrl());
-            foreach (Url url2 in this.mOpenedLibraries)
+            foreach (Url opened in this.mOpenedLibraries)
             {
-                if (url2.DoesFileExist())
+                if (opened.DoesFileExist())
                 {
-                    list.AddUnique(url2);
+                    list.AddUnique(opened);
                 }
             }
-            foreach (Url url3 in this.mFactoryLibraries)
+            foreach (Url factory in this.mFactoryLibraries)
             {
-                if (url3.DoesFileExist())
+                if (factory.DoesFileExist())
                 {
-                    list.AddUnique(url3);
+                    list.AddUnique(factory);
                 }
             }
             list.Sort();
