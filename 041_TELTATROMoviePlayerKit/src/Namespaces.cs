@@ -1,4 +1,4 @@
-// Parts of the first commit import these namespaces (capture editor files import .Commands,
+// Other parts import these namespaces (capture editor files import .Commands,
 // .Comments and .ShapeLayering, the movie editor's transition page .UserInterface and
 // .Providers.Gl, the palette viewer aliases .Services) but use no type from them; each holds
 // only this marker so that the imports resolve.

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-	// The shape attributes as the first commit's editor, recorder and dialogs write them.
+	// The shape attributes as the editor, recorder and dialogs write them.
 	public class AttributeAgreementTests
 	{
 		static XmlNode Node(string xml)

@@ -1,5 +1,5 @@
 // Stands in for the designer resources of the New dialog (MimicNewMovieWizardDialogPage), whose
-// images the first commit lacks: each is a blank placeholder of the size its 130-pixel button
+// images the source lacks: each is a blank placeholder of the size its 130-pixel button
 // shows.
 using System.Drawing;
 
