@@ -537,8 +537,7 @@ namespace TELTATRO.MimicMovieEditorKit
 			if (Movie.SourceUrl == null || !Movie.SourceUrl.DoesFileExist())
 			{
 				MimicMovieEditor.UA.Format("The movie needs to be saved before you can preview it.");
-				bool b = MimicMovieEditor.UA.ConfirmOKCancel();
-				if (!b) return false;
+				if (!MimicMovieEditor.UA.ConfirmOKCancel()) return false;
 				CommandRouter.TryInvoke(MimicMovieEditor, MimicMovieEditor, new FileSaveCommand());
 				if (Movie.SourceUrl == null || !Movie.SourceUrl.DoesFileExist()) return false;
 			}

@@ -819,8 +819,7 @@ namespace TELTATRO.MimicProjectKit
 			{
 				foreach(XmlNode n in nl)
 				{
-					bool b = XmlNodeWrapper.GetAttributeBool(n, "IsResourceLayer", false);
-					if(!b)
+					if(!XmlNodeWrapper.GetAttributeBool(n, "IsResourceLayer", false))
 						return n;
 				}
 			}
