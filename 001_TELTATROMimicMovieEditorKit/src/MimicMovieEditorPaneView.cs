@@ -908,7 +908,7 @@ namespace TELTATRO.MimicMovieEditorKit
 			PendingReload = 0;
 			// The inherited bitmap is loaded, so a frame with no image of its own shows its
 			// master's background.
-			Load((Image)Movie.CurrentFrameElement.GetInheritedBitmap(),
+			Load(Movie.CurrentFrameElement.GetInheritedBitmap(),
 				ImageSize, true, Root);
 
 			Invalidate();

@@ -690,7 +690,7 @@ namespace TELTATRO.MimicProjectKit {
 
 
         public void InsertPseudoFrameAt (int index) {
-            XmlNodeWrapper frameNode = new XmlNodeWrapper ((XmlNode)Document.CreateElement ("Frame"));
+            XmlNodeWrapper frameNode = new XmlNodeWrapper (Document.CreateElement ("Frame"));
             frameNode.SetAttribute ("DiffMark", "Pseudo");
             frameNode.SetAttribute ("BackgroundColor", "Silver");
             MimicFrameFile pseudoFrame = new MimicFrameFile (this);
@@ -1736,7 +1736,7 @@ namespace TELTATRO.MimicProjectKit {
             XmlDocument doc = new XmlDocument ();
             XmlDocumentWrapper.Load (doc, url);
             IUrl baseUrl = url.ToFolder ();
-            XmlNode frames = XmlNodeWrapper.LookupChild ((XmlNode)doc.DocumentElement, "Frames");
+            XmlNode frames = XmlNodeWrapper.LookupChild (doc.DocumentElement, "Frames");
             if (frames == null)
                 return result;
             foreach (XmlNode node in frames) {
