@@ -33,10 +33,9 @@ namespace TELTATRO.LibB3WaveUtilitiesKit
 		{
 			// Each call overwrites the path, so Dispose deletes only the latest temporary file.
 			mTemporaryUrl=Url.GenerateTemporary("wav");
-			int toret=Convert(inFile,mTemporaryUrl);
 			// A nonzero code from the native call means failure; the caller gets null and the
 			// partial file is still removed on Dispose.
-			if (toret!=0) return null;
+			if (Convert(inFile,mTemporaryUrl)!=0) return null;
 			return FileSystem.Shared.ReadBytesFromDisk(mTemporaryUrl);
 		}
 
