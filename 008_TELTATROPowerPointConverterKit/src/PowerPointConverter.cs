@@ -138,9 +138,8 @@ public class PowerPointConverter : Controller, IPowerPointConverter
         if (animate && mimicShapeNode != null)
         {
             AddAnimationAttributes(mimicShapeNode, pptShape, enableRevealAnimation);
-            const int info2 = 2;
             const string shapeConversionCompleteFormat = "{0} : {1}";
-            SetStatus(info2, shapeConversionCompleteFormat, pptShape.Name, "Shape Conversion Complete.");
+            SetStatus(info, shapeConversionCompleteFormat, pptShape.Name, "Shape Conversion Complete.");
         }
 
         return mimicShapeNode;
