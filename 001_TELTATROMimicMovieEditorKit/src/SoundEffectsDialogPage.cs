@@ -242,41 +242,41 @@ namespace TELTATRO.MimicMovieEditorKit
 			SoundPlayer.Shared.Stop();
 			
 			// sound being edited
-			Url url1 = new Url(sync_nattribute_SoundEffect.Text);
-			TELTATRO.MoviePlayerKit.Sound sound1 = Movie.SoundManager.FindSound(url1.Name);
+			Url soundUrl = new Url(sync_nattribute_SoundEffect.Text);
+			TELTATRO.MoviePlayerKit.Sound sound = Movie.SoundManager.FindSound(soundUrl.Name);
 			
 			// load sound
 			SoundFile soundfile = null;
 			// MP3 clips are decoded from their play URL and need a codec; other formats are built
 			// from the in-memory sound data instead.
-			if ( url1.HasExtensionIn("mp3") ) {
+			if ( soundUrl.HasExtensionIn("mp3") ) {
 				// allow MP3
 				if ( SoundFile.Mp3CodecMissing ) {
 					UA.ConfirmOK("An MP3 codec is needed to edit this sound.");
 					return;
 				}
 				soundfile = new SoundFile();
-				soundfile.Load(sound1.GetPlayUrl());
+				soundfile.Load(sound.GetPlayUrl());
 			}
 			if ( soundfile == null ) {
-				soundfile = new SoundFile(sound1.ToMemorySound().SoundData);
+				soundfile = new SoundFile(sound.ToMemorySound().SoundData);
 			}
 			// The editor receives the SoundFile through the URL's Tag and edits it in place, so
 			// soundfile holds the changes after it returns.
-			url1.Tag = soundfile;
+			soundUrl.Tag = soundfile;
 
 			// edit in sound editor
 			using ( SoundEditor ed = new SoundEditor() ) {
-				DialogResult rc = Application.Shared.RunModalEditor(ed, url1);
+				DialogResult rc = Application.Shared.RunModalEditor(ed, soundUrl);
 				if ( rc == DialogResult.Cancel ) {
 					return;
 				}
-				using ( System.IO.Stream stream = soundfile.SaveToMemory(url1) ) {
+				using ( System.IO.Stream stream = soundfile.SaveToMemory(soundUrl) ) {
 					byte[] mem = new byte[stream.Length];
 					// A single Read is assumed to fill the buffer, which holds for a memory
 					// stream; the cast limits clips to int.MaxValue bytes.
 					stream.Read(mem, 0, (int) stream.Length);
-					EditSoundEditorChange change = new EditSoundEditorChange(mem, url1);
+					EditSoundEditorChange change = new EditSoundEditorChange(mem, soundUrl);
 					Operation op = FindCallerEditor().StartOperation("Edit Sound");
 					op.AddChange(change);
 					op.TryRunWithUI();
@@ -299,7 +299,7 @@ namespace TELTATRO.MimicMovieEditorKit
 				filename = string.Format("{0}{1}.{2}", pat, i, ext);
 			}
 			string soundname = string.Format("{0}{1}", pat, i);
-			IUrl url1 = new Url(filename);
+			IUrl soundUrl = new Url(filename);
 			
 			// get media
 			using ( RecordingDialog dlg = new RecordingDialog() ) {
@@ -312,23 +312,23 @@ namespace TELTATRO.MimicMovieEditorKit
 				}
 				// prevent name clash
 				filename = string.Format("{0}.{1}", dlg.SoundName, ext);
-				url1 = new Url(filename);
-				if ( Movie.SoundManager.FindSound(url1.Name) != null ) {
-					url1 = PromptForNewName(url1);
-					if ( url1 == null ) {
+				soundUrl = new Url(filename);
+				if ( Movie.SoundManager.FindSound(soundUrl.Name) != null ) {
+					soundUrl = PromptForNewName(soundUrl);
+					if ( soundUrl == null ) {
 						return;
 					}
 				}
 				// save
 				SoundFile soundfile = dlg.SoundFile;
-				using ( System.IO.Stream stream = soundfile.SaveToMemory(url1) ) {
+				using ( System.IO.Stream stream = soundfile.SaveToMemory(soundUrl) ) {
 					mem = new byte[stream.Length];
 					stream.Read(mem, 0, (int) stream.Length);
 				}
 			}
 			
 			// do it
-			ImportSoundFileEditorChange change = new ImportSoundFileEditorChange(mem, url1);
+			ImportSoundFileEditorChange change = new ImportSoundFileEditorChange(mem, soundUrl);
 			Operation op = FindCallerEditor().StartOperation("Record New Sound");
 			op.AddChange(change);
 			op.TryRunWithUI();
@@ -337,12 +337,12 @@ namespace TELTATRO.MimicMovieEditorKit
 			SetSoundList();
 			
 			// use it
-			Url url2 = new Url("movie:" + url1.Name);
+			Url movieSoundUrl = new Url("movie:" + soundUrl.Name);
 			// Enable is set and run before the sound itself so the settings group is enabled when
 			// the selection is applied.
 			SetControl(sync_nattribute_EnableSoundEffect, "true");
 			RunOperation(sync_nattribute_EnableSoundEffect);
-			SetControl(sync_nattribute_SoundEffect, url2.ToString());
+			SetControl(sync_nattribute_SoundEffect, movieSoundUrl.ToString());
 			RunOperation(sync_nattribute_SoundEffect);
 			OnUpdateUI(sync_nattribute_SoundEffect);
 		}
@@ -350,38 +350,38 @@ namespace TELTATRO.MimicMovieEditorKit
 		protected void ImportSound()
 		{
 			using ( OpenFileDialog dlg = new OpenFileDialog() ) {
-				string pat1 = "Sound Files";
-				string pat2 = "*.mp3;*.wav";
+				string filterName = "Sound Files";
+				string filterPattern = "*.mp3;*.wav";
 				dlg.RestoreDirectory = true;
 				dlg.Filter = "";
 				// Produces "Sound Files (*.mp3;*.wav)|*.mp3;*.wav"; the third argument is unused
 				// by the format string.
-				dlg.Filter += string.Format("{0} ({1})|{1}", pat1, pat2, pat2);
+				dlg.Filter += string.Format("{0} ({1})|{1}", filterName, filterPattern, filterPattern);
 				RestoreFileDialog(dlg, "SelectSoundFile");
 				DialogResult rc = dlg.ShowDialog(this);
 				StoreFileDialog(dlg, "SelectSoundFile");
 				if ( rc != DialogResult.OK ) {
 					return;
 				}
-				IUrl url1 = new Url(dlg.FileName);
-				// url2 keeps the file on disk as the source; url1 may be replaced by a new name
-				// for the copy stored in the library.
-				IUrl url2 = new Url(dlg.FileName);
-				if ( Movie.SoundManager.FindSound(url1.Name) != null ) {
-					url1 = PromptForNewName(url1);
-					if ( url1 == null ) {
+				IUrl soundUrl = new Url(dlg.FileName);
+				// sourceUrl keeps the file on disk as the source; soundUrl may be replaced by a new
+				// name for the copy stored in the library.
+				IUrl sourceUrl = new Url(dlg.FileName);
+				if ( Movie.SoundManager.FindSound(soundUrl.Name) != null ) {
+					soundUrl = PromptForNewName(soundUrl);
+					if ( soundUrl == null ) {
 						return;
 					}
 				}
-				ImportSoundFileEditorChange change = new ImportSoundFileEditorChange(url2, url1);
+				ImportSoundFileEditorChange change = new ImportSoundFileEditorChange(sourceUrl, soundUrl);
 				Operation op = FindCallerEditor().StartOperation("Import Sound");
 				op.AddChange(change);
 				op.TryRunWithUI();
 				SetSoundList();
-				Url url3 = new Url("movie:" + url1.Name);
+				Url movieSoundUrl = new Url("movie:" + soundUrl.Name);
 				SetControl(sync_nattribute_EnableSoundEffect, "true");
 				RunOperation(sync_nattribute_EnableSoundEffect);
-				SetControl(sync_nattribute_SoundEffect, url3.ToString());
+				SetControl(sync_nattribute_SoundEffect, movieSoundUrl.ToString());
 				RunOperation(sync_nattribute_SoundEffect);
 				OnUpdateUI(sync_nattribute_SoundEffect);
 			}
@@ -450,9 +450,9 @@ namespace TELTATRO.MimicMovieEditorKit
 				EditSound();
 				return true;
 			} else if ( c == mPlay ) {
-				IUrl url1 = new Url(GetControlString(sync_nattribute_SoundEffect));
-				IUrl url2 = Movie.SoundManager.GetPlayUrl(url1);
-				SoundPlayer.Shared.Play(url2, sync_nattribute_LoopSoundEffect.Checked, UA);
+				IUrl soundUrl = new Url(GetControlString(sync_nattribute_SoundEffect));
+				IUrl playUrl = Movie.SoundManager.GetPlayUrl(soundUrl);
+				SoundPlayer.Shared.Play(playUrl, sync_nattribute_LoopSoundEffect.Checked, UA);
 				OnUpdateUI(mPlay);
 				return true;
 			} else if ( c == mStop ) {
@@ -479,11 +479,11 @@ namespace TELTATRO.MimicMovieEditorKit
 			bool ifFrame = Value.EqualNoCaseStringValue(tag, "Frame");
 			sync_nattribute_StopPreviousSound.Visible = ifFrame;
 			
-			Image srcimg = new TELTATRO.SoundEditorApi.ViewPlayCommand().Image;
-			mPlay.Image = ExternalImageManager.Shared.GetTransparentImage(srcimg);
+			Image playImage = new TELTATRO.SoundEditorApi.ViewPlayCommand().Image;
+			mPlay.Image = ExternalImageManager.Shared.GetTransparentImage(playImage);
 			mPlay.ImageAlign = ContentAlignment.MiddleCenter;
-			Image srcimg2 = new TELTATRO.SoundEditorApi.ViewStopPlayingCommand().Image;
-			mStop.Image = ExternalImageManager.Shared.GetTransparentImage(srcimg2);
+			Image stopImage = new TELTATRO.SoundEditorApi.ViewStopPlayingCommand().Image;
+			mStop.Image = ExternalImageManager.Shared.GetTransparentImage(stopImage);
 			mStop.ImageAlign = ContentAlignment.MiddleCenter;
 		}
 		
@@ -519,13 +519,13 @@ namespace TELTATRO.MimicMovieEditorKit
 				return;
 			}
 			
-			Url url1 = new Url(sync_nattribute_SoundEffect.Text);
-			TELTATRO.MoviePlayerKit.Sound sound1 = Movie.SoundManager.FindSound(url1.Name);
+			Url soundUrl = new Url(sync_nattribute_SoundEffect.Text);
+			TELTATRO.MoviePlayerKit.Sound sound = Movie.SoundManager.FindSound(soundUrl.Name);
 			mPlay.Enabled = sync_nattribute_SoundEffect.Text != "";
 			mStop.Enabled = !SoundPlayer.Shared.Stopped;
 			// Edit needs a WAV or MP3 that is in this movie's library; built-in sounds cannot be
 			// edited.
-			mEdit.Enabled = mPlay.Enabled && url1.HasExtensionIn("wav;mp3") && url1.Scheme == "movie" && sound1 != null;
+			mEdit.Enabled = mPlay.Enabled && soundUrl.HasExtensionIn("wav;mp3") && soundUrl.Scheme == "movie" && sound != null;
 			mSettings.Enabled = sync_nattribute_EnableSoundEffect.Checked;
 		}
 
