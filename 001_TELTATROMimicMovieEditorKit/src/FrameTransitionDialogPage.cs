@@ -321,15 +321,15 @@ namespace TELTATRO.MimicMovieEditorKit
 					string tname = GetControlString( mTransition );
 					if( tname == null )
 						tname = "none";
-					FrameTransition transition1 = FrameTransition.Create( null, tname );
-					if( transition1 != null )
+					FrameTransition transition = FrameTransition.Create( null, tname );
+					if( transition != null )
 					{
-						dialog.Function = transition1.Name;
-						dialog.PropertyBag = new LazyPropertyBag( transition1 );
+						dialog.Function = transition.Name;
+						dialog.PropertyBag = new LazyPropertyBag( transition );
 					}
 					dialog.PreviewMovie = GetPreviewMovie();
 					DialogResult result = dialog.Run( this );
-					if( result == DialogResult.OK && transition1 != null )
+					if( result == DialogResult.OK && transition != null )
 					{
 						PropertyBag sum = new PropertyBag();
 						sum.Include( dialog.PropertyBag );
@@ -337,7 +337,7 @@ namespace TELTATRO.MimicMovieEditorKit
 						// Settings from the effect dialog are merged over the original ones and
 						// written back as a call string on the effect's name, for example
 						// "Fade(...)".
-						string newstr = sum.ToStringDictionary().ToFunctionCall( transition1.Name );
+						string newstr = sum.ToStringDictionary().ToFunctionCall( transition.Name );
 						SetTransition( newstr );
 						// Applies the new value as if the user had picked it, then replays the
 						// preview only when it is already animating.
@@ -426,41 +426,40 @@ namespace TELTATRO.MimicMovieEditorKit
 			// attribute.
 			if( newstr == "(as is)" )
 				newstr = null;
-			CaptureEditorPaneView view1 = (CaptureEditorPaneView)RootDialog.Caller;
-			Movie movie1;
-			movie1 = new Movie();
-			movie1.InnerSize = new System.Drawing.Size(88, 79);
-			System.Xml.XmlNode node1 = movie1.Document.CreateElement( "Frame" );
-            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(node1, "TimeSpan", "200");
-            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(node1, "TimeSpanned", "True");
-            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(node1, "Transition", null);
-            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(node1, "Bitmap", new Url("resources:Images/CaptureEditor/PreviewSimonSad.bmp").ToString());
-			movie1.AddFrame( node1 );
-			System.Xml.XmlNode node2 = movie1.Document.CreateElement( "Frame" );
-            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(node2, "TimeSpanned", "True");
-            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(node2, "Transition", newstr);
-            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(node2, "Bitmap", new Url("resources:Images/CaptureEditor/PreviewSimon.bmp").ToString());
-			movie1.AddFrame(node2);
-			return movie1;
+			CaptureEditorPaneView view = (CaptureEditorPaneView)RootDialog.Caller;
+			Movie movie = new Movie();
+			movie.InnerSize = new System.Drawing.Size(88, 79);
+			System.Xml.XmlNode firstFrame = movie.Document.CreateElement( "Frame" );
+            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(firstFrame, "TimeSpan", "200");
+            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(firstFrame, "TimeSpanned", "True");
+            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(firstFrame, "Transition", null);
+            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(firstFrame, "Bitmap", new Url("resources:Images/CaptureEditor/PreviewSimonSad.bmp").ToString());
+			movie.AddFrame( firstFrame );
+			System.Xml.XmlNode secondFrame = movie.Document.CreateElement( "Frame" );
+            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(secondFrame, "TimeSpanned", "True");
+            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(secondFrame, "Transition", newstr);
+            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(secondFrame, "Bitmap", new Url("resources:Images/CaptureEditor/PreviewSimon.bmp").ToString());
+			movie.AddFrame(secondFrame);
+			return movie;
 		}
 
 		protected void UpdatePreview()
 		{
-			Movie movie1 = GetPreviewMovie();
+			Movie movie = GetPreviewMovie();
 			mPreview.EnableAnimations = true;
 			mPreview.ScaleToFit = false;
-			mPreview.Load( movie1 );
+			mPreview.Load( movie );
 		}
 
 		protected void StopPreview()
 		{
-			Movie movie1 = GetPreviewMovie();
+			Movie movie = GetPreviewMovie();
             // Frames[1] is the second sample frame. Its animation is switched off so the preview
             // shows a still frame.
-            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(movie1.Frames[1].Root, "Animation", "none");
+            TELTATRO.XmlKit.XmlNodeWrapper.SetAttribute(movie.Frames[1].Root, "Animation", "none");
 			mPreview.EnableAnimations = false;
 			mPreview.ScaleToFit = false;
-			mPreview.Load( movie1 );
+			mPreview.Load( movie );
 		}
 
 		protected void Replay()
