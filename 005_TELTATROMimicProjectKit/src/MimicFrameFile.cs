@@ -1893,37 +1893,37 @@ namespace TELTATRO.MimicProjectKit
 			MovieAlterEgoShape img = new MovieAlterEgoShape(this.Root);
 			img.Init();
 
-			MovieAlterEgoShape imgMaster = null;
+			MovieAlterEgoShape imgBottomMaster = null;
 			if(this.BottomMasterFrame != null)
 			{
-				imgMaster = new MovieAlterEgoShape(this.BottomMasterFrame.Root);
-				imgMaster.Init();
+				imgBottomMaster = new MovieAlterEgoShape(this.BottomMasterFrame.Root);
+				imgBottomMaster.Init();
 			}
 
-			MovieAlterEgoShape imgMaster2 = null;
+			MovieAlterEgoShape imgTopMaster = null;
 			if(this.TopMasterFrame != null)
 			{
-				imgMaster2 = new MovieAlterEgoShape(this.TopMasterFrame.Root);
-				imgMaster2.Init();
+				imgTopMaster = new MovieAlterEgoShape(this.TopMasterFrame.Root);
+				imgTopMaster.Init();
 			}
 
 			Style sty = img.Style;
 			// The background style comes from the top master when it sets BackgroundType.
 			// Otherwise it comes from the bottom master, but only when this frame sets none.
 			// Otherwise the frame's own style is used.
-			if(imgMaster2 != null && (XmlNodeWrapper.GetAttributeString(imgMaster2.XmlSource, "BackgroundType") != null))
-				sty = imgMaster2.Style;
-			else if(imgMaster != null && (XmlNodeWrapper.GetAttributeString(imgMaster.XmlSource, "BackgroundType") != null) && (XmlNodeWrapper.GetAttributeString(img.XmlSource, "BackgroundType") == null))
-				sty = imgMaster.Style;
+			if(imgTopMaster != null && (XmlNodeWrapper.GetAttributeString(imgTopMaster.XmlSource, "BackgroundType") != null))
+				sty = imgTopMaster.Style;
+			else if(imgBottomMaster != null && (XmlNodeWrapper.GetAttributeString(imgBottomMaster.XmlSource, "BackgroundType") != null) && (XmlNodeWrapper.GetAttributeString(img.XmlSource, "BackgroundType") == null))
+				sty = imgBottomMaster.Style;
 			
 			sty.DrawBackground(g, r, 0);
 
 			Border border = img.Style.ComputedBorder;
 			// The border follows the same order, keyed on whether the border has a left side.
-			if(imgMaster2 != null && imgMaster2.Style.ComputedBorder.Left != null)
-				border = imgMaster2.Style.ComputedBorder;
-			else if(imgMaster != null && imgMaster.Style.ComputedBorder.Left != null && img.Style.ComputedBorder.Left == null)
-				border = imgMaster.Style.ComputedBorder;
+			if(imgTopMaster != null && imgTopMaster.Style.ComputedBorder.Left != null)
+				border = imgTopMaster.Style.ComputedBorder;
+			else if(imgBottomMaster != null && imgBottomMaster.Style.ComputedBorder.Left != null && img.Style.ComputedBorder.Left == null)
+				border = imgBottomMaster.Style.ComputedBorder;
 			
 			border.Draw(g, r, (TELTATRO.CssKit.CssColor)System.Drawing.Color.Black);
 			// The border's inner rectangle becomes the area where images and shapes are drawn.

@@ -727,10 +727,10 @@ namespace TELTATRO.MimicProjectKit
                     string exclude = "";
                     ConditionApplyer.GetExpressions(expression, ref include, ref exclude);
 
-                    string include1 = UpgradeConditionTagExpression(include);
-                    string exclude1 = UpgradeConditionTagExpression(exclude);
-                    if (include1 != include || exclude1 != exclude)
-                        node.SetAttributeString("ConditionTagExpression", "include[" + include1 + "]" + " exclude[" + exclude1 + "]");
+                    string upgradedInclude = UpgradeConditionTagExpression(include);
+                    string upgradedExclude = UpgradeConditionTagExpression(exclude);
+                    if (upgradedInclude != include || upgradedExclude != exclude)
+                        node.SetAttributeString("ConditionTagExpression", "include[" + upgradedInclude + "]" + " exclude[" + upgradedExclude + "]");
                 }
             }
 
