@@ -110,23 +110,23 @@ namespace TELTATRO.MimicFramesLibraryViewerKit
         {
             if (!ReadOnly)
             {
-                XmlDocumentFragment localDoc = XmlDocumentWrapper.Parse(Movie.Document, xml);
+                XmlDocumentFragment fragment = XmlDocumentWrapper.Parse(Movie.Document, xml);
                 Operation op = this.StartOperation(operationName);
-                CustomXmlNodeList list = new CustomXmlNodeList();
-                foreach (XmlNode node in localDoc.ChildNodes)
+                CustomXmlNodeList frameNodes = new CustomXmlNodeList();
+                foreach (XmlNode node in fragment.ChildNodes)
                 {
                     if (node.Name == "Frame")
                     {
-                        list.Add(node);
+                        frameNodes.Add(node);
                     }
                 }
                 // The list is reversed, and each frame is inserted after the then-last normal
                 // frame with SetCurrentFrame set; all the changes run as one undoable operation.
-                list.Reverse();
-                foreach (XmlNode node2 in list)
+                frameNodes.Reverse();
+                foreach (XmlNode frameNode in frameNodes)
                 {
                     MimicFrameFile item = new MimicFrameFile(Movie);
-                    item.LoadNode(node2);
+                    item.LoadNode(frameNode);
                     List<MimicFrameFile> items = new List<MimicFrameFile>();
                     items.Add(item);
                     Movie.CurrentFrameListType = MimicFrameFileType.Normal;
