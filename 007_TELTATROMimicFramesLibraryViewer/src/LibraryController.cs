@@ -51,9 +51,8 @@ namespace TELTATRO.MimicFramesLibraryViewerKit
         {
             // This name must match the one FindPane and NewPaneView look for, or the pane would be
             // installed again on every open.
-            string name = "LibraryViewer";
             Pane pane = new Pane {
-                Name = name,
+                Name = "LibraryViewer",
                 PaneStyle = PaneStyle.Standard,
                 Dock = DockStyle.Left,
                 Width = 200
@@ -72,12 +71,7 @@ namespace TELTATRO.MimicFramesLibraryViewerKit
         {
             pane.Title = "Frame Libraries";
             pane.HelpSystemCSHID = "Frame_Libraries_Window_Pane";
-            Editor editor = null;
-            if (editor == null)
-            {
-                editor = new LibraryViewer();
-            }
-            return editor;
+            return new LibraryViewer();
         }
 
         public LibraryController(Editor e) : base(e)
