@@ -97,14 +97,14 @@ namespace TELTATRO.MimicMovieSyncMdiEditorKit {
 			if (mShowFrameProperties) {
 				// The target is the new movie's current frame, the same one whose values were
 				// loaded into the grid.
-				var oldTarget = mNewMovie.CurrentFrameElement;
+				var target = mNewMovie.CurrentFrameElement;
 				var pb = GetPropertiesToCopy(FramePropertyScope);
-				op.AddChange(new PropertyChange(oldTarget, pb));
+				op.AddChange(new PropertyChange(target, pb));
 				}
 			if (mShowMovieProperties) {
-				var oldTarget = mNewMovie;
+				var target = mNewMovie;
 				var pb = GetPropertiesToCopy(MoviePropertyScope);
-				op.AddChange(new PropertyChange(oldTarget, pb));
+				op.AddChange(new PropertyChange(target, pb));
 				}
 			op.Run();
 			}
