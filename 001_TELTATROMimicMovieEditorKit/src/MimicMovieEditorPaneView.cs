@@ -1266,8 +1266,8 @@ namespace TELTATRO.MimicMovieEditorKit
 		{
 			// The page set depends on whether every selected frame is a normal frame and whether
 			// any is a video frame. The transition page also gets the video flag.
-			bool mhasfr=mFrameSelection.ContainsOnlyNormalFrameShapes();
-			bool mhasvd=mFrameSelection.ContainsVideoFrames();
+			bool onlyNormalFrames=mFrameSelection.ContainsOnlyNormalFrameShapes();
+			bool hasVideoFrames=mFrameSelection.ContainsVideoFrames();
 			PropertiesDialog dialog = new PropertiesDialog();
 			dialog.InitLocalizedStrings();
 			dialog.PropertyBag = new LazyPropertyBag(mFrameSelection);
@@ -1278,7 +1278,7 @@ namespace TELTATRO.MimicMovieEditorKit
 			}
 			else
 			{
-				dialog.HelpSystemCSHID = mhasfr ? 
+				dialog.HelpSystemCSHID = onlyNormalFrames ? 
 					"Frame_Properties_Dialog"
 					: "Master_Frame_Properties_Dialog";
 				if (mFrameSelection.Count > 1)
@@ -1288,7 +1288,7 @@ namespace TELTATRO.MimicMovieEditorKit
 				else
 				{
 					string title =
-					mhasfr ?
+					onlyNormalFrames ?
 						"Frame Properties ({0})"
 						: "Master Frame Properties ({0})";
 
@@ -1310,11 +1310,11 @@ namespace TELTATRO.MimicMovieEditorKit
 				dialog.ButtonBar.ExtraButton.Click += new System.EventHandler(
 					ExtraButton_Click);
 				dialog.AddPage(new FrameDialogPage());
-				if (!mhasvd)
+				if (!hasVideoFrames)
 					dialog.AddPage(new FrameBackgroundDialogPage());
-				if (mhasfr)
+				if (onlyNormalFrames)
 				{
-					dialog.AddPage(new FrameTransitionDialogPage(mhasvd));
+					dialog.AddPage(new FrameTransitionDialogPage(hasVideoFrames));
 					dialog.AddPage(new SoundEffectsDialogPage());
 					ImageEffectsDialogPage imgPge=new ImageEffectsDialogPage();
 					imgPge.ForFrame = true;
@@ -1329,7 +1329,7 @@ namespace TELTATRO.MimicMovieEditorKit
 				}
 				dialog.AddPage(GetSelectConditionTagsDialogPage());
 			}
-			if (mhasfr)
+			if (onlyNormalFrames)
 			{
 				dialog.AddPage(new MasterFrameDialogPage(Movie.MasterFrames));
 			}

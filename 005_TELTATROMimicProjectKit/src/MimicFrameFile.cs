@@ -1873,9 +1873,9 @@ namespace TELTATRO.MimicProjectKit
 
 				var url = new Url (@"resources:Images/CaptureEditor/AnimationShapeImage.bmp");
 				var image = TELTATRO.AppKit.ExternalImageManager.Shared.GetImage (url);
-				int m_xis = (newtrans.Width/2)-(image.Width/2);
-				int m_yis = (newtrans.Height/2)-(image.Height/2);
-				TELTATRO.AppKit.GraphicsHelper.DrawTransparentImage (g, image, m_xis, m_yis);
+				int iconX = (newtrans.Width/2)-(image.Width/2);
+				int iconY = (newtrans.Height/2)-(image.Height/2);
+				TELTATRO.AppKit.GraphicsHelper.DrawTransparentImage (g, image, iconX, iconY);
 				
 				g.Restore(gsav);
 			}
