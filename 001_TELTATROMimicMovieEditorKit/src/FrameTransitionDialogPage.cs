@@ -373,8 +373,7 @@ namespace TELTATRO.MimicMovieEditorKit
 		protected override void LoadFromPropertyBag(PropertyBag bag)
 		{
 			base.LoadFromPropertyBag(bag);
-			object mtransition = bag[ "iattribute/Transition" ];
-			SetTransition( mtransition );
+			SetTransition( bag[ "iattribute/Transition" ] );
 		}
 
 		/// <summary>
