@@ -1516,12 +1516,12 @@ namespace TELTATRO.MimicMovieEditorKit
 				col = Color.FromArgb(100, 100, 100);
 			}
 
-			HLSColor c1 = new HLSColor(col);
-			c1.Lighter(0.2f);
+			HLSColor lighterColor = new HLSColor(col);
+			lighterColor.Lighter(0.2f);
 
 			using (Brush br = new LinearGradientBrush(ClientRectangle.Location,
 				new Point(ClientRectangle.Right, ClientRectangle.Bottom),
-				c1.ToColor(), col))
+				lighterColor.ToColor(), col))
 			{
 				e.Graphics.FillRectangle(br, ClientRectangle);
 			}
@@ -1540,15 +1540,15 @@ namespace TELTATRO.MimicMovieEditorKit
 				// sits at 5 + 24 - 8 = 21.
 				int x = 5;
 				int y = 5;
-				Rectangle r1 = new Rectangle(x, y, 48, 48);
-				g.FillEllipse(Brushes.Orange, r1);
-				g.DrawEllipse(Pens.Black, r1);
+				Rectangle badge = new Rectangle(x, y, 48, 48);
+				g.FillEllipse(Brushes.Orange, badge);
+				g.DrawEllipse(Pens.Black, badge);
 				
 				Image bmp =
 					ExternalImageManager.Shared.GetImage(
 					new Url("resources:Images/CaptureEditor/AnimationShapeImage.bmp"));
-				int ix = x + (r1.Width / 2 - bmp.Width / 2);
-				int iy = y + (r1.Height / 2 - bmp.Height / 2);
+				int ix = x + (badge.Width / 2 - bmp.Width / 2);
+				int iy = y + (badge.Height / 2 - bmp.Height / 2);
 				GraphicsHelper.DrawTransparentImage(g, bmp, ix, iy);
 			}
 		}

@@ -1718,9 +1718,9 @@ namespace TELTATRO.MimicTimeLineKit
             ClearUI();
             PropertyChange pc = op.Changes[0] as PropertyChange;
             PropertyBag pb = pc.PropertyBag;
-            Operation op1 = StartOperation(op.Name);
-            op1.AddChange(new PropertyChange(SelectionAsPropertyHolder,pb));
-            op1.Run();
+            Operation repeatOperation = StartOperation(op.Name);
+            repeatOperation.AddChange(new PropertyChange(SelectionAsPropertyHolder,pb));
+            repeatOperation.Run();
             return true;
         }
 
