@@ -616,16 +616,14 @@ namespace TELTATRO.MimicTimeLineKit
             {
                 // frame timespan line is active
                 if (this.FrameEndLine.State == System.Windows.Forms.VisualStyles.PushButtonState.Normal) {
-                    Rectangle r1 = this.FrameEndLine.Handle;
-                    if (r1.Contains(p)) {
+                    if (this.FrameEndLine.Handle.Contains(p)) {
                         this.FrameEndLine.State = System.Windows.Forms.VisualStyles.PushButtonState.Hot;
                         this.Cursor = System.Windows.Forms.Cursors.SizeWE;
                         Invalidate();
                         return;
                     }
                 } else if (this.FrameEndLine.State == System.Windows.Forms.VisualStyles.PushButtonState.Hot) {
-                    Rectangle r1 = this.FrameEndLine.Handle;
-                    if (r1.Contains(p)) {
+                    if (this.FrameEndLine.Handle.Contains(p)) {
                         // still in rect
                         ClearLastNode();
                         return;
