@@ -77,9 +77,9 @@ namespace TELTATRO.MimicTimeLineKit {
                 SoundFileMetadata md = SoundFileMetadata.Get(soundObject.FilePath);
                 this.mDurationMS = md.DurationInMS;
                 // Seconds rounded to one decimal for the label, e.g. 12345 ms gives 12.3 s.
-                Decimal ms = (decimal)(this.DurationMS / 1000.0);
-                Decimal ms2 = System.Math.Round(ms, 1);
-                this.mText = String.Format("Sound ({0}) {1}s", soundObject.DisplayPath, Value.GetStringValue(ms2));
+                Decimal seconds = (decimal)(this.DurationMS / 1000.0);
+                Decimal roundedSeconds = System.Math.Round(seconds, 1);
+                this.mText = String.Format("Sound ({0}) {1}s", soundObject.DisplayPath, Value.GetStringValue(roundedSeconds));
             } else {
                 this.mDurationMS = 2000.0;
                 this.mText = String.Format("Missing sound file: {0}", soundObject.DisplayPath);
@@ -170,11 +170,11 @@ namespace TELTATRO.MimicTimeLineKit {
                 }
                 using (Brush textBrush = new SolidBrush(textColor))
                 using (Font font = new Font(this.mView.Font, fs))
-                using (StringFormat f2 = (StringFormat)StringFormat.GenericDefault.Clone()) {
+                using (StringFormat format = (StringFormat)StringFormat.GenericDefault.Clone()) {
                     // NoWrap keeps the label on one line even when the bar is narrower than the
                     // text.
-                    f2.FormatFlags |= StringFormatFlags.NoWrap;
-                    cxt.DrawString(this.mText, font, textBrush, mTextRect, f2);
+                    format.FormatFlags |= StringFormatFlags.NoWrap;
+                    cxt.DrawString(this.mText, font, textBrush, mTextRect, format);
                 }
                 Rectangle smallerInner = this.mInner;
                 // One pixel narrower so the outline's right edge stays inside the bar.

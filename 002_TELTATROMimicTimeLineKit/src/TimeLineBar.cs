@@ -348,9 +348,9 @@ namespace TELTATRO.MimicTimeLineKit
 		/// Only the horizontal extent of the rectangle is used. It is shifted by the scroll offset
 		/// and stretched to the bar's full height. Zero-width spans are not drawn.
 		/// </summary>
-		public void DrawNode(Graphics g1, Rectangle nodeInnerRectangle)
+		public void DrawNode(Graphics graphics, Rectangle nodeInnerRectangle)
 		{
-			DrawContext g = new DrawContext(g1);
+			DrawContext g = new DrawContext(graphics);
 			if (nodeInnerRectangle.Width > 0) {
 				Rectangle r = nodeInnerRectangle;
 				r.X += TimeLineView.AutoScrollPosition.X;
