@@ -537,8 +537,7 @@ namespace TELTATRO.MimicMovieEditorKit
 			if (Movie.SourceUrl == null || !Movie.SourceUrl.DoesFileExist())
 			{
 				MimicMovieEditor.UA.Format("The movie needs to be saved before you can preview it.");
-				bool b = MimicMovieEditor.UA.ConfirmOKCancel();
-				if (!b) return false;
+				if (!MimicMovieEditor.UA.ConfirmOKCancel()) return false;
 				CommandRouter.TryInvoke(MimicMovieEditor, MimicMovieEditor, new FileSaveCommand());
 				if (Movie.SourceUrl == null || !Movie.SourceUrl.DoesFileExist()) return false;
 			}
@@ -909,7 +908,7 @@ namespace TELTATRO.MimicMovieEditorKit
 			PendingReload = 0;
 			// The inherited bitmap is loaded, so a frame with no image of its own shows its
 			// master's background.
-			Load((Image)Movie.CurrentFrameElement.GetInheritedBitmap(),
+			Load(Movie.CurrentFrameElement.GetInheritedBitmap(),
 				ImageSize, true, Root);
 
 			Invalidate();
@@ -1267,8 +1266,8 @@ namespace TELTATRO.MimicMovieEditorKit
 		{
 			// The page set depends on whether every selected frame is a normal frame and whether
 			// any is a video frame. The transition page also gets the video flag.
-			bool mhasfr=mFrameSelection.ContainsOnlyNormalFrameShapes();
-			bool mhasvd=mFrameSelection.ContainsVideoFrames();
+			bool onlyNormalFrames=mFrameSelection.ContainsOnlyNormalFrameShapes();
+			bool hasVideoFrames=mFrameSelection.ContainsVideoFrames();
 			PropertiesDialog dialog = new PropertiesDialog();
 			dialog.InitLocalizedStrings();
 			dialog.PropertyBag = new LazyPropertyBag(mFrameSelection);
@@ -1279,7 +1278,7 @@ namespace TELTATRO.MimicMovieEditorKit
 			}
 			else
 			{
-				dialog.HelpSystemCSHID = mhasfr ? 
+				dialog.HelpSystemCSHID = onlyNormalFrames ? 
 					"Frame_Properties_Dialog"
 					: "Master_Frame_Properties_Dialog";
 				if (mFrameSelection.Count > 1)
@@ -1289,7 +1288,7 @@ namespace TELTATRO.MimicMovieEditorKit
 				else
 				{
 					string title =
-					mhasfr ?
+					onlyNormalFrames ?
 						"Frame Properties ({0})"
 						: "Master Frame Properties ({0})";
 
@@ -1311,11 +1310,11 @@ namespace TELTATRO.MimicMovieEditorKit
 				dialog.ButtonBar.ExtraButton.Click += new System.EventHandler(
 					ExtraButton_Click);
 				dialog.AddPage(new FrameDialogPage());
-				if (!mhasvd)
+				if (!hasVideoFrames)
 					dialog.AddPage(new FrameBackgroundDialogPage());
-				if (mhasfr)
+				if (onlyNormalFrames)
 				{
-					dialog.AddPage(new FrameTransitionDialogPage(mhasvd));
+					dialog.AddPage(new FrameTransitionDialogPage(hasVideoFrames));
 					dialog.AddPage(new SoundEffectsDialogPage());
 					ImageEffectsDialogPage imgPge=new ImageEffectsDialogPage();
 					imgPge.ForFrame = true;
@@ -1330,7 +1329,7 @@ namespace TELTATRO.MimicMovieEditorKit
 				}
 				dialog.AddPage(GetSelectConditionTagsDialogPage());
 			}
-			if (mhasfr)
+			if (onlyNormalFrames)
 			{
 				dialog.AddPage(new MasterFrameDialogPage(Movie.MasterFrames));
 			}
@@ -1517,12 +1516,12 @@ namespace TELTATRO.MimicMovieEditorKit
 				col = Color.FromArgb(100, 100, 100);
 			}
 
-			HLSColor c1 = new HLSColor(col);
-			c1.Lighter(0.2f);
+			HLSColor lighterColor = new HLSColor(col);
+			lighterColor.Lighter(0.2f);
 
 			using (Brush br = new LinearGradientBrush(ClientRectangle.Location,
 				new Point(ClientRectangle.Right, ClientRectangle.Bottom),
-				c1.ToColor(), col))
+				lighterColor.ToColor(), col))
 			{
 				e.Graphics.FillRectangle(br, ClientRectangle);
 			}
@@ -1541,15 +1540,15 @@ namespace TELTATRO.MimicMovieEditorKit
 				// sits at 5 + 24 - 8 = 21.
 				int x = 5;
 				int y = 5;
-				Rectangle r1 = new Rectangle(x, y, 48, 48);
-				g.FillEllipse(Brushes.Orange, r1);
-				g.DrawEllipse(Pens.Black, r1);
+				Rectangle badge = new Rectangle(x, y, 48, 48);
+				g.FillEllipse(Brushes.Orange, badge);
+				g.DrawEllipse(Pens.Black, badge);
 				
 				Image bmp =
 					ExternalImageManager.Shared.GetImage(
 					new Url("resources:Images/CaptureEditor/AnimationShapeImage.bmp"));
-				int ix = x + (r1.Width / 2 - bmp.Width / 2);
-				int iy = y + (r1.Height / 2 - bmp.Height / 2);
+				int ix = x + (badge.Width / 2 - bmp.Width / 2);
+				int iy = y + (badge.Height / 2 - bmp.Height / 2);
 				GraphicsHelper.DrawTransparentImage(g, bmp, ix, iy);
 			}
 		}
