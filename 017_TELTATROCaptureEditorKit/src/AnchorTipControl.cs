@@ -106,8 +106,8 @@ namespace TELTATRO.CaptureEditorKit
 				return;
 			}
 			
-			Left = (int)left;
-			Top  = (int)top;
+			Left = left;
+			Top  = top;
 
 			Invalidate();
 			SetToolTip("Move object with tip anchored");

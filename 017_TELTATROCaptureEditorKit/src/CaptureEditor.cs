@@ -251,7 +251,7 @@ namespace TELTATRO.CaptureEditorKit
 				// Both the stream and the package are released even when loading throws. The image
 				// decoded from stream2 stays valid because stream2 is never disposed.
 				if (null != stream) stream.Dispose ();
-				if (null != fp) ((IDisposable) fp).Dispose ();
+				if (null != fp) fp.Dispose ();
 			}
 
 			// When there is no embedded original, the image file itself is loaded. If that load
@@ -293,7 +293,7 @@ namespace TELTATRO.CaptureEditorKit
 			cc.TargetFolder = url.ToFolder ();
 			cc.TargetName = url.NameWithoutExtension;
 			cc.Layers = CaptureEditorPaneView.Collections;
-			cc.Renderer = ((IDrawContextRenderable) mCaptureEditorPaneView);
+			cc.Renderer = mCaptureEditorPaneView;
 			cc.Profile = CaptureProfileInterchange.GetCurrentProfile ();
 
 			// Every file the compiler will write is checked out first. Cancelling aborts the save
@@ -734,7 +734,7 @@ namespace TELTATRO.CaptureEditorKit
 						}
 						finally {
 							if (fp != null)
-								((IDisposable) fp).Dispose ();
+								fp.Dispose ();
 						}
                     }
 				}

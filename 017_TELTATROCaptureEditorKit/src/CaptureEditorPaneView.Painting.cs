@@ -268,7 +268,7 @@ IResponder, IPasteboardOwner, IOperationOriginator, IDrawContextRenderable, IVar
                 {
                     // The curve is rebuilt from the trajectory polygon on each paint. The cast
                     // assumes mTrajectoryShape is a PolygonShape whenever this mode is active.
-                    mTrajectoryCurve = new BezierCurve(((PolygonShape)mTrajectoryShape).Points);
+                    mTrajectoryCurve = new BezierCurve(mTrajectoryShape.Points);
 
                     mTrajectoryCurve.TryDrawCode(se, SelectedShape, false, true);
                 }

@@ -552,7 +552,7 @@ namespace TELTATRO.CaptureEditorKit {
 		}
 
 		protected virtual void OnDragDropTexture(DragEventArgs e) {
-			ApplyTexture(TexturePaletteInterchange.SelectedTexture, (Selection)null);
+			ApplyTexture(TexturePaletteInterchange.SelectedTexture, null);
 		}
 
 		protected override void OnDragEnter(DragEventArgs e) {

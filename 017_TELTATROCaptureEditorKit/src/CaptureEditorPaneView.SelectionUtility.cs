@@ -197,7 +197,7 @@ namespace TELTATRO.CaptureEditorKit {
 		/// </summary>
 		public virtual void SaveOwnedEditor(TELTATRO.AppKit.Editor e) {
 			EmbeddedShapesCaptureEditor ed = (EmbeddedShapesCaptureEditor)e;
-			MoviePlayerKit.Shape shape = (MoviePlayerKit.Shape)((Control)e).Tag;
+			MoviePlayerKit.Shape shape = (MoviePlayerKit.Shape)e.Tag;
 			RunSetShapeInnerXmlOperation(shape, ed.Document.DocumentElement.InnerXml, new EditShapeEmbeddedShapesCommand().OperationName);
 		}
 		#endregion

@@ -303,7 +303,7 @@ namespace TELTATRO.CaptureEditorKit
                     return true;
                 }
 
-                string color = Dialog.FormatHtmlColor((System.Drawing.Color)dialog.Color);
+                string color = Dialog.FormatHtmlColor(dialog.Color);
                 TELTATRO.CoreKit.Registry.Shared.Set("Default/ForeColor", color);
                 RunShapeSelectionFontOperation("Color", color, cc.Command.OperationName);
             }

@@ -666,7 +666,7 @@ namespace TELTATRO.CaptureEditorKit
 
 				if (mNewPoints.Count == 2)
 				{
-					Point tmpPoint = (Point)mNewPoints[mNewPoints.Count - 1];
+					Point tmpPoint = mNewPoints[mNewPoints.Count - 1];
 					int x = tmpPoint.X;
 					int y = tmpPoint.Y;
 					int dx = System.Math.Abs(point.X - x);

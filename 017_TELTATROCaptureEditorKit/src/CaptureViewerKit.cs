@@ -261,7 +261,7 @@ namespace TELTATRO.CaptureEditorKit {
 				// Files are collected relative to the Basic folder, but each row's tag holds the
 				// path relative to the parent Texture folder, so the stored value keeps its
 				// subfolder name.
-				url = file.ToRelative( baseUrl) as Url;
+				url = file.ToRelative( baseUrl);
 				
         		row.Cells["Image"].Value	= TELTATRO.AppKit.ExternalImageManager.Shared.GetTexturePreview(file, size, PreviewShapeType.None);
         		row.Cells["Image"].Tag	 	= url.ToString();
@@ -373,7 +373,7 @@ namespace TELTATRO.CaptureEditorKit {
 			// chosen effect is never left applying to nothing. Choosing the blank default entry
 			// leaves the check boxes as they are. This branch returns early, so the base handler
 			// never sees changes from this combo box.
-			if (e==(Control)sync_attribute_EdgeEffect) {
+			if (e==sync_attribute_EdgeEffect) {
 		      	string edge=GetControlString(sync_attribute_EdgeEffect);
 		      	if (!(string.IsNullOrEmpty(edge) || sync_attribute_LeftEdgeEffect.Checked || sync_attribute_RightEdgeEffect.Checked || sync_attribute_TopEdgeEffect.Checked || sync_attribute_BottomEdgeEffect.Checked)) {
 		      		sync_attribute_LeftEdgeEffect.Checked=true;

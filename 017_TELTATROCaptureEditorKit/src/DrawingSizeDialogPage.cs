@@ -360,7 +360,7 @@ namespace TELTATRO.CaptureEditorKit
             Editor caller = FindCallerEditor();
             // The scale option is written back only on accept; the size fields are handled by the
             // base dialog through their sync_attribute_ names.
-            caller.ScaleToPage = (bool)mScaleToPage.Checked;
+            caller.ScaleToPage = mScaleToPage.Checked;
         }
 
 		protected override void OnValidateInput(System.ComponentModel.CancelEventArgs e)

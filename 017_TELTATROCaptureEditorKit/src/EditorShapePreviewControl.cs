@@ -120,7 +120,7 @@ namespace TELTATRO.CaptureEditorKit
 			{
 				// A deep clone, so changes made in the preview leave the selected shape's XML as
 				// it was.
-				Shape.XmlSource = (XmlNode) ed.DialogSelection.PrimaryShape.XmlSource.CloneNode(true);
+				Shape.XmlSource = ed.DialogSelection.PrimaryShape.XmlSource.CloneNode(true);
 				Shape.Shapes.VariableFormatter = ed.Shapes.VariableFormatter;
 			}
 			

@@ -441,7 +441,7 @@ namespace TELTATRO.CaptureEditorKit{
 				ImageShape imageshape=mPreview.Shape as ImageShape;
 				
 				PropertyPath p_backgroundcolor=new PropertyPath("attribute","BackgroundColor");
-				string bgcolor_string=(string)RootDialog.PropertyBag.GetString(p_backgroundcolor);
+				string bgcolor_string=RootDialog.PropertyBag.GetString(p_backgroundcolor);
 				// An unreadable background color falls back to Color.Empty rather than failing.
 				Color bgcolor=Dialog.ParseColor(bgcolor_string, Color.Empty);
 				imageshape.Style.BackgroundColor=bgcolor;
@@ -525,10 +525,10 @@ namespace TELTATRO.CaptureEditorKit{
 			// The pending value in NewPropertyBag wins; the stored PropertyBag is read only when
 			// no pending value exists.
 			if (RootDialog.NewPropertyBag!=null) {
-				bgcolor_string=(string)RootDialog.NewPropertyBag.GetString(p_backgroundcolor,null);
+				bgcolor_string=RootDialog.NewPropertyBag.GetString(p_backgroundcolor,null);
 			} 
 			if (bgcolor_string==null && RootDialog.PropertyBag!=null) {
-				bgcolor_string=(string)RootDialog.PropertyBag.GetString(p_backgroundcolor,null);
+				bgcolor_string=RootDialog.PropertyBag.GetString(p_backgroundcolor,null);
 			} 
 			
 			Color backgroundcolor=Dialog.ParseColor( bgcolor_string,Color.White);

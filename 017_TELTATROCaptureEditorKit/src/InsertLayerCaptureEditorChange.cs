@@ -36,7 +36,7 @@ namespace TELTATRO.CaptureEditorKit
 		{
 			CaptureEditorPaneView view = this.Operation.Originator as CaptureEditorPaneView;
 
-			((List<ShapeCollection>)view.Collections).Remove(mNewCollection);
+			view.Collections.Remove(mNewCollection);
 			mLayer.ParentNode.RemoveChild(mLayer);
 
 			// Undo disposes the inserted collection and clears the field, so Do has to run again

@@ -104,8 +104,8 @@ namespace TELTATRO.CaptureEditorKit
 				return;
 			}
 			
-			Left = (int)left;
-			Top  = (int)top;
+			Left = left;
+			Top  = top;
 
 			Invalidate();
 			SetToolTip("Set trajectory");
