@@ -85,7 +85,7 @@ namespace TELTATRO.MimicProjectEditorKit
 
 			string scnName = mName.Text.Trim();
 
-			IUrl movieDirectoryU = ((MimicProject)Movie.Project).BaseUrl;
+			IUrl movieDirectoryU = Movie.Project.BaseUrl;
 			
 			// A movie named "Intro" lives at "Intro.mimovf/Intro.mimov" under the project base.
 			IUrl scnDirectoryU = movieDirectoryU.AddFolder(scnName + ".mimovf");

@@ -1577,7 +1577,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
 
     // Bit 32 of KeyState is the Alt key, which asks for a link. When the link state changes, the
     // view is repainted so the drop indicator follows it.
-    bool isLink = ((int)e.KeyState & 32) == 32;
+    bool isLink = (e.KeyState & 32) == 32;
 
     bool tmpLink = isLink;
 
@@ -1658,7 +1658,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
     }
 
     // Bit 8 of KeyState is the Ctrl key. During a drag from this view it turns a move into a copy.
-    bool isMove = ((int)e.KeyState & 8) == 8;
+    bool isMove = (e.KeyState & 8) == 8;
 
     e.Effect = DragDropEffects.Copy;
 

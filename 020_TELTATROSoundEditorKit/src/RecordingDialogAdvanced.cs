@@ -416,7 +416,7 @@ namespace TELTATRO.SoundEditorKit
 		private void OnData(object sender, A.DataEventArgs e)
 		{
 			// Append to our wave file
-			byte[] data = e.Data as byte[];
+			byte[] data = e.Data;
 
 			// Each chunk is wrapped in its own WaveFile with a copy of the current format block so
 			// Insert sees matching formats; inserting at NumFrames appends to the end.

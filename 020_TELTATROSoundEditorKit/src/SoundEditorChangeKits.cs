@@ -73,7 +73,7 @@ namespace TELTATRO.SoundEditorKit
                 dialog.AssureLocalizedStrings();
                 dialog.Controller = this;
                 dialog.Text = S.Get(1, "Converting to MP3" );
-                DialogResult res = (DialogResult) dialog.Run( refW );
+                DialogResult res = dialog.Run( refW );
                 
                 if ( res == DialogResult.Cancel )
                     return null;

@@ -139,7 +139,7 @@ namespace TELTATRO.MimicMovieExplorerKit
 				int ix = ChildIndex;
 				int cnt = mView.Nodes.Count;
 				if (ix == cnt - 1) return null;
-				return mView.Nodes[ix + 1] as FrameNode;
+				return mView.Nodes[ix + 1];
 			}
 		}
 
@@ -158,7 +158,7 @@ namespace TELTATRO.MimicMovieExplorerKit
 			{
 				int ix = ChildIndex;
 				if (ix == 0) return null;
-				return mView.Nodes[ix - 1] as FrameNode;
+				return mView.Nodes[ix - 1];
 			}
 		}
 

@@ -90,7 +90,7 @@ namespace TELTATRO.MimicMovieExplorerKit
 			// leaks it; movies from the project are not ours to dispose.
 			if (mOwnsMovie && mMovie != null)
 			{
-				((MimicFile)mMovie).Dispose();
+				mMovie.Dispose();
 			}
 			mOwnsMovie = false;
 			
@@ -326,7 +326,7 @@ namespace TELTATRO.MimicMovieExplorerKit
 				}
 				if (this.mOwnsMovie && Movie != null)
 				{
-					((MimicFile)Movie).Dispose();
+					Movie.Dispose();
 				}
 			}
 			base.Dispose (disposing);

@@ -435,7 +435,7 @@ namespace TELTATRO.MimicCompilerKit
 			double angle = 0;
 			string data = string.Empty;
 
-			if(((List<ArrowHead>)headCollection).Count > 0)
+			if(headCollection.Count > 0)
 			{
 				sb.AppendLine("[");
 				foreach(ArrowHead arrowHead in headCollection)
@@ -707,7 +707,7 @@ namespace TELTATRO.MimicCompilerKit
 		{
 			// The cast assumes every normal frame is a MimicFrameFile; any other type throws
 			// InvalidCastException.
-			MimicFrameFile fileFrame = (MimicFrameFile)mMovie.NormalFrames[frame.FrameIndex];
+			MimicFrameFile fileFrame = mMovie.NormalFrames[frame.FrameIndex];
             
 			// write out the composite image
 			if(frame.CompositeImage != null)
@@ -1390,7 +1390,7 @@ $(document).ready(function(){
 			StringBuilder sb = new StringBuilder();
 			FrameTransition transition = frame.CreateTransition();
 
-			MimicFrameFile framefile = (MimicFrameFile)mMovie.NormalFrames[frame.FrameIndex];
+			MimicFrameFile framefile = mMovie.NormalFrames[frame.FrameIndex];
 
 			// A frame pauses unless it is time-spanned or some shape on it ends with GotoNext,
 			// which moves on by itself.
@@ -1601,7 +1601,7 @@ $(document).ready(function(){
 			IUrl vectorSourceUrl = AddSound(sound.ShortPath, out soundDuration, name);
 			// StartTimeMS / 1000 is computed before the cast to decimal; if StartTimeMS is an
 			// integer type, the value is truncated, e.g. 1500 gives 1 s.
-			decimal frontPad = (decimal)(sound.StartTimeMS / 1000) +  frameDelay;
+			decimal frontPad = (sound.StartTimeMS / 1000) +  frameDelay;
 
 			if(vectorSourceUrl == null)
 				return;

@@ -572,7 +572,7 @@ namespace TELTATRO.MimicCompilerKit
 
             shapeContainer = frameCanvas.AddChild("Canvas");
 
-            RectangleShape rectangleShape = sourceShape as RectangleShape;
+            RectangleShape rectangleShape = sourceShape;
             {
                 Rectangle bounds = rectangleShape.GetRectangle();
                 shapeContainer.SetPosition(bounds.X, bounds.Y);
