@@ -1307,8 +1307,8 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
 
     // With Ctrl held, a click toggles the node in a copy of the selection. Without it, the click
     // replaces the selection with that node alone.
-    bool shiftKeyPressed = Control.ModifierKeys == Keys.Control;
-    if (shiftKeyPressed)
+    bool controlKeyPressed = Control.ModifierKeys == Keys.Control;
+    if (controlKeyPressed)
     {
       Selection select = new Selection(Selection);
       if (Selection.Contains(node))
