@@ -260,12 +260,12 @@ namespace TELTATRO.FlexSdkKit
                 value = config.Substring(startPos, pos - startPos);
             }
 
-            string value2 = KEY + Value.GetStringValue(size + change);
+            string newValue = KEY + Value.GetStringValue(size + change);
 
             using (var sw = File.CreateText(javaConfigFilePath))
             {
                 // Replace swaps every occurrence of the matched text, not only the first one.
-                sw.Write(config.Replace(value, value2));
+                sw.Write(config.Replace(value, newValue));
             }
         }
     }

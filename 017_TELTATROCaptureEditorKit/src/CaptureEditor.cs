@@ -41,7 +41,7 @@ namespace TELTATRO.CaptureEditorKit
 		public override void ComputeCurrentWarning ()
 		{
 			base.ComputeCurrentWarning ();
-			int num = 0;
+			int misspelledShapes = 0;
 
 			foreach (Shape s in CaptureEditorPaneView.Shapes)
 			{
@@ -56,20 +56,20 @@ namespace TELTATRO.CaptureEditorKit
 				
 				s.AddErrorText ("Warning: Text contains spelling errors");
 				s.ShapeState = ShapeState.NewWarning;
-				++num;
+				++misspelledShapes;
 			}
 
-			if (num == 0)
+			if (misspelledShapes == 0)
 				return;
 			
 			ErrorCount = 0;
-			WarningCount = num;
+			WarningCount = misspelledShapes;
 			CurrentWarning = string.Format ("{0} Issue(s)", ErrorCount + WarningCount);
 
-            var s1 = new StringBuilder ();
-			s1.AppendLine ("Current Issues:");
-			s1.AppendLine (string.Format ("{0} Spelling error(s)", num));
-			CurrentLongWarning = s1.ToString ();
+            var longWarning = new StringBuilder ();
+			longWarning.AppendLine ("Current Issues:");
+			longWarning.AppendLine (string.Format ("{0} Spelling error(s)", misspelledShapes));
+			CurrentLongWarning = longWarning.ToString ();
 		}
 
 		protected override void InitOpenFileDialog (OpenFileDialog dlg)
@@ -235,8 +235,8 @@ namespace TELTATRO.CaptureEditorKit
 					XmlNode nodeImage = mOverlay.LookupChild ("OriginalImage");
 					if (nodeImage != null && nodeImage.InnerText.Length > 0) {
 						byte[] bytes = Convert.FromBase64String (nodeImage.InnerText);
-						MemoryStream stream2 = new MemoryStream (bytes);
-						image = Image.FromStream (stream2);
+						MemoryStream imageStream = new MemoryStream (bytes);
+						image = Image.FromStream (imageStream);
 					}
 				}
 				else
@@ -249,7 +249,7 @@ namespace TELTATRO.CaptureEditorKit
 			finally
 			{
 				// Both the stream and the package are released even when loading throws. The image
-				// decoded from stream2 stays valid because stream2 is never disposed.
+				// decoded from imageStream stays valid because imageStream is never disposed.
 				if (null != stream) stream.Dispose ();
 				if (null != fp) fp.Dispose ();
 			}

@@ -706,8 +706,8 @@ namespace TELTATRO.CaptureEditorKit
                 // without starting an edit. WM_CHAR never reaches the base either way.
                 char ch = (char)(int)m.WParam;
                 #region only auto-begin editing on letters and greater, not on <backspace> and other control keys
-                UnicodeCategory ch2 = Char.GetUnicodeCategory(ch);
-                if (ch2 == UnicodeCategory.Control)
+                UnicodeCategory category = Char.GetUnicodeCategory(ch);
+                if (category == UnicodeCategory.Control)
                 {
                     return;
                 }

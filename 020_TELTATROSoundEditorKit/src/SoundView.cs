@@ -1615,10 +1615,10 @@ namespace TELTATRO.SoundEditorKit
 
             // The region is shifted by the current offset and rescaled to fit the control width.
             mOffsetInSamples += (int)(startX * FramesPerPixel);
-            int num = ((int)((endX - startX) * (FramesPerPixel)));
-            if (num > 0)
+            int frameCount = ((int)((endX - startX) * (FramesPerPixel)));
+            if (frameCount > 0)
             {
-                FramesPerPixel = (double)num / Width;
+                FramesPerPixel = (double)frameCount / Width;
             }
         }
     }
