@@ -637,8 +637,7 @@ namespace TELTATRO.MimicProjectEditorKit
                 MimicProjectEditor mimicEditor = Editor;
                 if (mimicEditor == null)
                     return null;
-                MimicProject project = mimicEditor.Project;
-                return project;
+                return mimicEditor.Project;
             }
         }
 

@@ -121,8 +121,7 @@ namespace TELTATRO.CaptureEditorKit
 
                 protected bool OnEditNewImageCommand(CommandContext cc)
         {
-            bool ret =  this.HandleInsertNewImageCommand(cc);
-            return ret;
+            return this.HandleInsertNewImageCommand(cc);
         }
 
         protected bool OnEditNewCursorFromFileCommand(CommandContext cc)

@@ -1025,8 +1025,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
     }
 
     string link = sec.GetAttributeString("Link", "");
-    Url url = new Url(mMovie.BaseUrl, link);
-    return url;
+    return new Url(mMovie.BaseUrl, link);
   }
 
   public void CurrentFrameWasChanged()

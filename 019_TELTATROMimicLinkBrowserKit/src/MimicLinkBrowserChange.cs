@@ -19,8 +19,7 @@ namespace TELTATRO.MimicLinkBrowserKit
 		{
 			get
 			{
-				LinkView linkView = Operation.Originator as LinkView;
-				return linkView;
+				return Operation.Originator as LinkView;
 			}
 		}
 	}

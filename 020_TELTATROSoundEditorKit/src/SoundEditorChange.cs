@@ -36,8 +36,7 @@ namespace TELTATRO.SoundEditorKit
             {
                 // The view is taken from the operation's originator and is null when the
                 // originator is not a SoundView.
-                SoundView view = Operation.Originator as SoundView;
-                return view;
+                return Operation.Originator as SoundView;
             }
         }
 

@@ -198,8 +198,7 @@ namespace TELTATRO.MimicSkinEditorKit {
                 StoreNamedFileDialog(openFileDialog, "AboutBoxImage");
                 // Cancelling returns null and the caller then records no operation.
                 if (dialogResult != DialogResult.OK) return null;
-                Url url = new Url(openFileDialog.FileName);
-                return url;
+                return new Url(openFileDialog.FileName);
             }
         }
 

@@ -683,8 +683,7 @@ namespace TELTATRO.MimicCompilerKit
 
 		protected static string GetHash(System.Drawing.Image image)
 		{
-			var str = HashAlgorithmWrapper.ComputeHash(image);
-			return str;
+			return HashAlgorithmWrapper.ComputeHash(image);
 		}
 
 		public static RectangleF GetRelativeTextBounds(RectangleF absoluteTextBounds, double offsetX, double offsetY, float borderWidth)

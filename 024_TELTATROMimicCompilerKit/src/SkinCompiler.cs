@@ -199,8 +199,7 @@ namespace TELTATRO.MimicCompilerKit
         protected PropertyPath GetBarPath(string path, string bar)
         {           
             string stringpath = String.Format(path, bar);
-            PropertyPath newpath = new PropertyPath(stringpath);
-            return newpath;
+            return new PropertyPath(stringpath);
         }
 
         protected string GetStyleString(string itemclass, string item, string prop, string def)
