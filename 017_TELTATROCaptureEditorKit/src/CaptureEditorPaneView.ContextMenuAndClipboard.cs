@@ -503,8 +503,8 @@ namespace TELTATRO.CaptureEditorKit {
             try {
                 MoveNode (mDraggedSelection, mDroppedNode, mDropWhere);
                 CommandRouter.UpdateUI (this);
-            } catch (Exception xx) {
-                new UserAssistent ( ).ReportException (xx.Message);
+            } catch (Exception ex) {
+                new UserAssistent ( ).ReportException (ex.Message);
             }
         }
 

@@ -969,12 +969,12 @@ namespace TELTATRO.CaptureEditorKit {
 		public List<Shape> Parse(string xml) {
 			// The fragment belongs to the editor's document, so the parsed nodes can be inserted
 			// there. Only element children become shapes; text and comments are skipped.
-			XmlDocumentFragment foo = CaptureEditor.Document.CreateDocumentFragment();
-			foo.InnerXml = xml;
+			XmlDocumentFragment fragment = CaptureEditor.Document.CreateDocumentFragment();
+			fragment.InnerXml = xml;
 
 			List<Shape> shapes = new List<Shape>();
 
-			foreach (XmlNode child in foo.ChildNodes) {
+			foreach (XmlNode child in fragment.ChildNodes) {
 				if (child.NodeType == XmlNodeType.Element) {
 					Shape shape = Shape.CreateShape(child);
 

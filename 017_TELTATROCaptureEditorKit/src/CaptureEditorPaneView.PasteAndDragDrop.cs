@@ -341,12 +341,12 @@ namespace TELTATRO.CaptureEditorKit {
 						foreach (Shape node2 in Selection) {
 							// Hidden shapes are still copied. Hidden is cleared only for the draw
 							// and restored in the finally block, even if Draw throws.
-							bool tmp = node2.Hidden;
+							bool wasHidden = node2.Hidden;
 							try {
 								node2.Hidden = false;
 								node2.Draw(dc, mPasteboardData);
 							} finally {
-								node2.Hidden = tmp;
+								node2.Hidden = wasHidden;
 							}
 						}
 						// The view keeps ownership of the returned bitmap through mPasteboardData.

@@ -1360,9 +1360,9 @@ namespace TELTATRO.MimicMovieExplorerKit
 		{
 			// The cut selection is cleared before the move, so the nodes lose the cut look and the
 			// blink timer stops.
-			Selection tmp = this.CutSelection;
+			Selection cutSelection = this.CutSelection;
 			this.CutSelection = null;
-			this.MoveNode(tmp, this.SelectedNode, where);
+			this.MoveNode(cutSelection, this.SelectedNode, where);
 		}
 		protected void PasteFromPasteboard(InsertWhere where)
 		{

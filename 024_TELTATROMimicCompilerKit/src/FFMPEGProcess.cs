@@ -166,10 +166,10 @@ namespace TELTATRO.MimicCompilerKit
                 Match infoMatch = _infoRegex.Match(e.Data.Trim());
                 if (infoMatch.Success)
                 {
-                    TimeSpan temp;
-                    if (TimeSpan.TryParse(infoMatch.Groups["duration"].Value, out temp))
+                    TimeSpan duration;
+                    if (TimeSpan.TryParse(infoMatch.Groups["duration"].Value, out duration))
                     {
-                        VideoInfo.Duration = temp;
+                        VideoInfo.Duration = duration;
                     }
                     VideoInfo.Start = infoMatch.Groups["start"].Value;
                     VideoInfo.VideoBitrate = infoMatch.Groups["bitrate"].Value;

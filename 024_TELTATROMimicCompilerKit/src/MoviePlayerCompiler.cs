@@ -76,11 +76,11 @@ namespace TELTATRO.MimicCompilerKit
             }
             else
             {
-                IUrl temp = new Url(this.mOutputDataFolder, movie.SourceUrl.Name);
-                temp = temp.ToExtension("mcmovief");
-                temp = temp.AddFile(movie.SourceUrl.Name);
-                temp = temp.ToExtension("mcmovie");
-                return temp;
+                IUrl result = new Url(this.mOutputDataFolder, movie.SourceUrl.Name);
+                result = result.ToExtension("mcmovief");
+                result = result.AddFile(movie.SourceUrl.Name);
+                result = result.ToExtension("mcmovie");
+                return result;
             }
         }
 

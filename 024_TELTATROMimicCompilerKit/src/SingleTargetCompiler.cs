@@ -1098,12 +1098,12 @@ namespace TELTATRO.MimicCompilerKit {
             string function = StringHelpers.ExtractFunction(action, out target);
             switch (function) {
                 case "GotoFrame": {
-                        int num;
+                        int frameNumber;
                         // Only the movie's first frame is renamed to the bare prefix, so a jump to
                         // the old first-frame name or to frame number 1 must become the new name;
                         // other targets get the section prefix, matching the renaming done in
                         // PrepareMovieForMerging.
-                        if ((target == oldFirstFrameName) || (int.TryParse(target, out num) && (num == 1))) {
+                        if ((target == oldFirstFrameName) || (int.TryParse(target, out frameNumber) && (frameNumber == 1))) {
                             target = newFirstFrameName;
                         }
                         else {
