@@ -588,10 +588,10 @@ namespace TELTATRO.CaptureEditorKit
 				if (ext != null && urlExt != ext)
 					mCaptureEditorPaneView.BackgroundShape.SetSourceAttribute ("ExportFormat", urlExt);
 
-			// Despite its name, nativeSave is false for the native overlay extensions. Those save
+			// rendersBitmap is false for the native overlay extensions. Those save
 			// the XML document alone, with no bitmap rendered.
-			bool nativeSave = ! url.HasExtensionIn ("mcpic;mcpict;mcdraw;mcdrawt");
-            if (!nativeSave)
+			bool rendersBitmap = ! url.HasExtensionIn ("mcpic;mcpict;mcdraw;mcdrawt");
+            if (!rendersBitmap)
             {
                 XmlDocument doc = mOverlay.OwnerDocument;
 				XmlNodeWrapper.MakeSafeUrls (BaseUrl, mOverlay, null, "LinkedProject", "AbsoluteLinkedProject", url.ToFolder ());
