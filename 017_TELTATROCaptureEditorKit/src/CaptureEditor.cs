@@ -601,11 +601,11 @@ namespace TELTATRO.CaptureEditorKit
             }
 
 			Bitmap imageBitmap = null;
-			var com = (Bitmap) Image;
+			var editorImage = (Bitmap) Image;
 			MemoryStream ms = null;
 
 			try {
-				Bitmap image = com;
+				Bitmap image = editorImage;
 				// A new bitmap is rendered only when there is something to draw over the image.
 				// Otherwise the unchanged background is saved as it is.
 				if (mCaptureEditorPaneView.Shapes.Count > 0
@@ -688,7 +688,7 @@ namespace TELTATRO.CaptureEditorKit
 						else if (mCaptureEditorPaneView.ImageShape != null)
 						{
 							using (var imageStream = new MemoryStream ()) {
-								var b = mCaptureEditorPaneView.ImageShape.AssureMemoryImage (com);
+								var b = mCaptureEditorPaneView.ImageShape.AssureMemoryImage (editorImage);
 	
 								// We're always making a TIFF.
 								b.Save (imageStream, System.Drawing.Imaging.ImageFormat.Tiff);
@@ -746,7 +746,7 @@ namespace TELTATRO.CaptureEditorKit
 				}
 			}
 			finally {
-				// The rendered bitmap is a temporary copy and is always disposed. com is the
+				// The rendered bitmap is a temporary copy and is always disposed. editorImage is the
 				// editor's own Image and is never disposed here.
 				if (imageBitmap != null)
 					imageBitmap.Dispose ();
