@@ -41,7 +41,7 @@ namespace TELTATRO.CaptureEditorKit
 		public override void ComputeCurrentWarning ()
 		{
 			base.ComputeCurrentWarning ();
-			int num = 0;
+			int misspelledShapes = 0;
 
 			foreach (Shape s in CaptureEditorPaneView.Shapes)
 			{
@@ -56,20 +56,20 @@ namespace TELTATRO.CaptureEditorKit
 				
 				s.AddErrorText ("Warning: Text contains spelling errors");
 				s.ShapeState = ShapeState.NewWarning;
-				++num;
+				++misspelledShapes;
 			}
 
-			if (num == 0)
+			if (misspelledShapes == 0)
 				return;
 			
 			ErrorCount = 0;
-			WarningCount = num;
+			WarningCount = misspelledShapes;
 			CurrentWarning = string.Format ("{0} Issue(s)", ErrorCount + WarningCount);
 
-            var s1 = new StringBuilder ();
-			s1.AppendLine ("Current Issues:");
-			s1.AppendLine (string.Format ("{0} Spelling error(s)", num));
-			CurrentLongWarning = s1.ToString ();
+            var longWarning = new StringBuilder ();
+			longWarning.AppendLine ("Current Issues:");
+			longWarning.AppendLine (string.Format ("{0} Spelling error(s)", misspelledShapes));
+			CurrentLongWarning = longWarning.ToString ();
 		}
 
 		protected override void InitOpenFileDialog (OpenFileDialog dlg)
@@ -235,8 +235,8 @@ namespace TELTATRO.CaptureEditorKit
 					XmlNode nodeImage = mOverlay.LookupChild ("OriginalImage");
 					if (nodeImage != null && nodeImage.InnerText.Length > 0) {
 						byte[] bytes = Convert.FromBase64String (nodeImage.InnerText);
-						MemoryStream stream2 = new MemoryStream (bytes);
-						image = Image.FromStream (stream2);
+						MemoryStream imageStream = new MemoryStream (bytes);
+						image = Image.FromStream (imageStream);
 					}
 				}
 				else
@@ -249,9 +249,9 @@ namespace TELTATRO.CaptureEditorKit
 			finally
 			{
 				// Both the stream and the package are released even when loading throws. The image
-				// decoded from stream2 stays valid because stream2 is never disposed.
+				// decoded from imageStream stays valid because imageStream is never disposed.
 				if (null != stream) stream.Dispose ();
-				if (null != fp) ((IDisposable) fp).Dispose ();
+				if (null != fp) fp.Dispose ();
 			}
 
 			// When there is no embedded original, the image file itself is loaded. If that load
@@ -293,7 +293,7 @@ namespace TELTATRO.CaptureEditorKit
 			cc.TargetFolder = url.ToFolder ();
 			cc.TargetName = url.NameWithoutExtension;
 			cc.Layers = CaptureEditorPaneView.Collections;
-			cc.Renderer = ((IDrawContextRenderable) mCaptureEditorPaneView);
+			cc.Renderer = mCaptureEditorPaneView;
 			cc.Profile = CaptureProfileInterchange.GetCurrentProfile ();
 
 			// Every file the compiler will write is checked out first. Cancelling aborts the save
@@ -588,10 +588,10 @@ namespace TELTATRO.CaptureEditorKit
 				if (ext != null && urlExt != ext)
 					mCaptureEditorPaneView.BackgroundShape.SetSourceAttribute ("ExportFormat", urlExt);
 
-			// Despite its name, nativeSave is false for the native overlay extensions. Those save
+			// rendersBitmap is false for the native overlay extensions. Those save
 			// the XML document alone, with no bitmap rendered.
-			bool nativeSave = ! url.HasExtensionIn ("mcpic;mcpict;mcdraw;mcdrawt");
-            if (!nativeSave)
+			bool rendersBitmap = ! url.HasExtensionIn ("mcpic;mcpict;mcdraw;mcdrawt");
+            if (!rendersBitmap)
             {
                 XmlDocument doc = mOverlay.OwnerDocument;
 				XmlNodeWrapper.MakeSafeUrls (BaseUrl, mOverlay, null, "LinkedProject", "AbsoluteLinkedProject", url.ToFolder ());
@@ -601,11 +601,11 @@ namespace TELTATRO.CaptureEditorKit
             }
 
 			Bitmap imageBitmap = null;
-			var com = (Bitmap) Image;
+			var editorImage = (Bitmap) Image;
 			MemoryStream ms = null;
 
 			try {
-				Bitmap image = com;
+				Bitmap image = editorImage;
 				// A new bitmap is rendered only when there is something to draw over the image.
 				// Otherwise the unchanged background is saved as it is.
 				if (mCaptureEditorPaneView.Shapes.Count > 0
@@ -688,7 +688,7 @@ namespace TELTATRO.CaptureEditorKit
 						else if (mCaptureEditorPaneView.ImageShape != null)
 						{
 							using (var imageStream = new MemoryStream ()) {
-								var b = mCaptureEditorPaneView.ImageShape.AssureMemoryImage (com);
+								var b = mCaptureEditorPaneView.ImageShape.AssureMemoryImage (editorImage);
 	
 								// We're always making a TIFF.
 								b.Save (imageStream, System.Drawing.Imaging.ImageFormat.Tiff);
@@ -734,7 +734,7 @@ namespace TELTATRO.CaptureEditorKit
 						}
 						finally {
 							if (fp != null)
-								((IDisposable) fp).Dispose ();
+								fp.Dispose ();
 						}
                     }
 				}
@@ -746,7 +746,7 @@ namespace TELTATRO.CaptureEditorKit
 				}
 			}
 			finally {
-				// The rendered bitmap is a temporary copy and is always disposed. com is the
+				// The rendered bitmap is a temporary copy and is always disposed. editorImage is the
 				// editor's own Image and is never disposed here.
 				if (imageBitmap != null)
 					imageBitmap.Dispose ();

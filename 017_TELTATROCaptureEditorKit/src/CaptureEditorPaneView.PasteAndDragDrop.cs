@@ -341,12 +341,12 @@ namespace TELTATRO.CaptureEditorKit {
 						foreach (Shape node2 in Selection) {
 							// Hidden shapes are still copied. Hidden is cleared only for the draw
 							// and restored in the finally block, even if Draw throws.
-							bool tmp = node2.Hidden;
+							bool wasHidden = node2.Hidden;
 							try {
 								node2.Hidden = false;
 								node2.Draw(dc, mPasteboardData);
 							} finally {
-								node2.Hidden = tmp;
+								node2.Hidden = wasHidden;
 							}
 						}
 						// The view keeps ownership of the returned bitmap through mPasteboardData.
@@ -552,7 +552,7 @@ namespace TELTATRO.CaptureEditorKit {
 		}
 
 		protected virtual void OnDragDropTexture(DragEventArgs e) {
-			ApplyTexture(TexturePaletteInterchange.SelectedTexture, (Selection)null);
+			ApplyTexture(TexturePaletteInterchange.SelectedTexture, null);
 		}
 
 		protected override void OnDragEnter(DragEventArgs e) {

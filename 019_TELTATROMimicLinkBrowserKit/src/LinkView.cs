@@ -1025,8 +1025,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
     }
 
     string link = sec.GetAttributeString("Link", "");
-    Url url = new Url(mMovie.BaseUrl, link);
-    return url;
+    return new Url(mMovie.BaseUrl, link);
   }
 
   public void CurrentFrameWasChanged()
@@ -1307,8 +1306,8 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
 
     // With Ctrl held, a click toggles the node in a copy of the selection. Without it, the click
     // replaces the selection with that node alone.
-    bool shiftKeyPressed = Control.ModifierKeys == Keys.Control;
-    if (shiftKeyPressed)
+    bool controlKeyPressed = Control.ModifierKeys == Keys.Control;
+    if (controlKeyPressed)
     {
       Selection select = new Selection(Selection);
       if (Selection.Contains(node))
@@ -1577,7 +1576,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
 
     // Bit 32 of KeyState is the Alt key, which asks for a link. When the link state changes, the
     // view is repainted so the drop indicator follows it.
-    bool isLink = ((int)e.KeyState & 32) == 32;
+    bool isLink = (e.KeyState & 32) == 32;
 
     bool tmpLink = isLink;
 
@@ -1658,7 +1657,7 @@ public class LinkView : PaneView, IResponder, IPasteboardOwner, IOperationOrigin
     }
 
     // Bit 8 of KeyState is the Ctrl key. During a drag from this view it turns a move into a copy.
-    bool isMove = ((int)e.KeyState & 8) == 8;
+    bool isMove = (e.KeyState & 8) == 8;
 
     e.Effect = DragDropEffects.Copy;
 
