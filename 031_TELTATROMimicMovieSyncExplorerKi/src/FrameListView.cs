@@ -535,16 +535,16 @@ namespace TELTATRO.MimicMovieSyncExplorerKit {
             Focus();
 
             Point p = new Point(e.X, e.Y);
-            FrameNode dude = GetNodeAt(p);
+            FrameNode node = GetNodeAt(p);
             
-            if (dude == null) {
+            if (node == null) {
                 return;
             }
 
             // A right-click on an already selected node keeps a multi-selection intact for the
             // context menu.
             if (e.Button == MouseButtons.Right) {
-                if (Selection.Contains(dude)) {
+                if (Selection.Contains(node)) {
                     return; // do not change selection on right button click
                 }
             }
@@ -556,18 +556,18 @@ namespace TELTATRO.MimicMovieSyncExplorerKit {
 
             if (ctrlKeyDown) {
                 Selection sel = new Selection(Selection);
-                if (Selection.Contains(dude)) {
-                    sel.Remove(dude);
+                if (Selection.Contains(node)) {
+                    sel.Remove(node);
                 } else {
-                    sel.Add(dude);
+                    sel.Add(node);
                 }
                 SetSelection(sel);
             } else if (shiftKeyDown) {
                 Selection sel = new Selection(Selection);
-                sel.AddUpTo(dude);
+                sel.AddUpTo(node);
                 SetSelection(sel);
             } else {
-                SelectedNode = dude;
+                SelectedNode = node;
             }
 
             mAnchorPoint = e.Location;
@@ -658,13 +658,13 @@ namespace TELTATRO.MimicMovieSyncExplorerKit {
 
             }
 
-            FrameNode dude = GetNodeAt(p);
+            FrameNode node = GetNodeAt(p);
 
-            if (dude != mLastNode) {
+            if (node != mLastNode) {
                 if (mLastNode != null) {
                     mLastNode.Invalidate();
                 }
-                mLastNode = dude;
+                mLastNode = node;
                 if (mLastNode != null) {
                     mLastNode.Invalidate();
                 }
@@ -1585,8 +1585,8 @@ namespace TELTATRO.MimicMovieSyncExplorerKit {
             if (SelectedNode != null) {
                 // The selected node handles commands first, and a true result ends the routing
                 // here.
-                bool noMatch = SelectedNode.OnCommand(cc);
-                if (noMatch) {
+                bool handled = SelectedNode.OnCommand(cc);
+                if (handled) {
                     return true; // show "No" state in UI
                 }
             }
