@@ -1060,8 +1060,8 @@ namespace TELTATRO.MimicMdiEditorKit
 
         if (this.Registry.GetBool("ShowStartupWizard",false))
           {
-          MiscGettingStartedCommand command2 = new MiscGettingStartedCommand();
-          CommandRouter.TryInvoke(this,this,command2);
+          MiscGettingStartedCommand gettingStartedCommand = new MiscGettingStartedCommand();
+          CommandRouter.TryInvoke(this,this,gettingStartedCommand);
           }
         }
         SetTargetCommands();
@@ -1450,18 +1450,18 @@ namespace TELTATRO.MimicMdiEditorKit
       {
       base.BuildToolStrips1();
 
-      MimicFormatCustomToolStrip toolStrip = new MimicFormatCustomToolStrip(this);
+      MimicFormatCustomToolStrip formatToolStrip = new MimicFormatCustomToolStrip(this);
 
       // The custom tool strips start floating at the default point rather than docked to an edge.
-      this.DockTool(toolStrip, DockStyle.None, new Point());
+      this.DockTool(formatToolStrip, DockStyle.None, new Point());
 
-      MimicFramesCustomToolStrip toolStrip2 = new MimicFramesCustomToolStrip(this);
+      MimicFramesCustomToolStrip framesToolStrip = new MimicFramesCustomToolStrip(this);
 
-      this.DockTool(toolStrip2, DockStyle.None, new Point());
+      this.DockTool(framesToolStrip, DockStyle.None, new Point());
 
-      CaptureAlignCustomToolStrip toolStrip3 = new CaptureAlignCustomToolStrip(this);
+      CaptureAlignCustomToolStrip alignToolStrip = new CaptureAlignCustomToolStrip(this);
 
-      this.DockTool(toolStrip3, DockStyle.None, new Point());
+      this.DockTool(alignToolStrip, DockStyle.None, new Point());
       }
     protected override void BuildStandardToolStripItems(ToolStrip strip)
       {
