@@ -144,12 +144,10 @@ namespace Dalretro.Audio
         {
             BaseStream.Seek(0, SeekOrigin.Begin);
 
-            bool riffFlag = ReadString("RIFF");
-            if (riffFlag)
+            if (ReadString("RIFF"))
             {
                 this.ReadBytes(4);
-                bool wavaFlag = ReadString("WAVEfmt ");
-                if (wavaFlag)
+                if (ReadString("WAVEfmt "))
                 {
                     int formatSize = ReadInt32();
                     if (formatSize < 0 || formatSize > BaseStream.Length - BaseStream.Position)
@@ -195,11 +193,9 @@ namespace Dalretro.Audio
             byte[] hdr = Encoding.ASCII.GetBytes(header);
             int size = hdr.Length;
             byte[] result = new byte[size];
-            bool flag = SeekChunk(hdr, size, result);
-            if (flag)
+            if (SeekChunk(hdr, size, result))
             {
-                int length = this.ReadInt32();
-                return length;
+                return this.ReadInt32();
             }
             return -1;
         }
