@@ -98,11 +98,11 @@ namespace Dalretro.Audio
 			// The return code is ignored; if the call fails, result stays 0 and the floor below
 			// applies.
 			WinApi.acmMetrics(0,WinApi.ACM_METRIC_MAX_SIZE_FORMAT,ref result);
-			int temp = Marshal.SizeOf(typeof(WaveFormat));
+			int waveFormatSize = Marshal.SizeOf(typeof(WaveFormat));
 			// Never smaller than the managed WaveFormat struct, so format buffers always hold at
 			// least that struct.
-			if(result < temp)
-				result = temp;
+			if(result < waveFormatSize)
+				result = waveFormatSize;
 			return result;
 		}
 		#endregion
