@@ -315,7 +315,7 @@ namespace Dalretro.Audio
 			byte[] buffer;
 			// Format tag 1 is PCM, which is used as is; any other tag is first decompressed to PCM
 			// and fmt becomes the PCM format.
-			if (fmt.wFormatTag == 1)
+			if (fmt.wFormatTag == PcmFormatTag)
 			{
 				buffer = data;
 			}

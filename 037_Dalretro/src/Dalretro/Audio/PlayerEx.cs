@@ -176,7 +176,7 @@ namespace Dalretro.Audio
 			_oldFormat = format;
 			if (_Format != IntPtr.Zero)
 				System.Runtime.InteropServices.Marshal.FreeHGlobal(_Format);
-			_Format = AudioCompressionManager.GetCompatibleFormat(_oldFormat, 1);
+			_Format = AudioCompressionManager.GetCompatibleFormat(_oldFormat, AudioCompressionManager.PcmFormatTag);
 
 			// 0x10000 is CALLBACK_WINDOW, so completion messages go to the PlayerWindow. 0x4 adds
 			// WAVE_MAPPED, used when a specific device id is given.

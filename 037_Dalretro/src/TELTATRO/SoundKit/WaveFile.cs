@@ -399,7 +399,7 @@ namespace TELTATRO.SoundKit
                                     {
                                         Marshal.FreeHGlobal(convertorPtr2);
                                     }
-                                    convertorPtr2               = AudioCompressionManager.GetCompatibleFormat(ptr, 1);
+                                    convertorPtr2               = AudioCompressionManager.GetCompatibleFormat(ptr, AudioCompressionManager.PcmFormatTag);
                                     byte[] convertedBytes       = AudioCompressionManager.FormatBytes(convertorPtr2);
                                     mFmtBlock                  = new FmtBlock();
                                     mFmtBlock.ReadFromFormatBytes(convertedBytes);
