@@ -284,11 +284,11 @@ namespace TELTATRO.SoundKit
                 {
                     if (details != null)
                     {
-                        foreach (FormatDetails whatsThis in details)
+                        foreach (FormatDetails detail in details)
                         {
-                            if (whatsThis.FormatHandle != sourceFormatHandle)
+                            if (detail.FormatHandle != sourceFormatHandle)
                             {
-                                Marshal.FreeHGlobal(whatsThis.FormatHandle);
+                                Marshal.FreeHGlobal(detail.FormatHandle);
                             }
                         }
                     }
@@ -304,9 +304,9 @@ namespace TELTATRO.SoundKit
                 {
                     if (details != null)
                     {
-                        foreach (FormatDetails whatsThat in details)
+                        foreach (FormatDetails detail in details)
                         {
-                            IntPtr      ptr         = whatsThat.FormatHandle;
+                            IntPtr      ptr         = detail.FormatHandle;
                             if (ptr != destFormatHandle)
                             {
                                 Marshal.FreeHGlobal(ptr);
