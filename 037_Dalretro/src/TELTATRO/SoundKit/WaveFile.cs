@@ -365,8 +365,8 @@ namespace TELTATRO.SoundKit
                     mRiffBlock.Read(reader);
 
                     bool compressed = false;
-                    IntPtr ptr = IntPtr.Zero;
-                    IntPtr convertorPtr2 = IntPtr.Zero;
+                    IntPtr sourceFormatHandle = IntPtr.Zero;
+                    IntPtr destFormatHandle = IntPtr.Zero;
                     try
                     {
                         while (reader.PeekChar() > 0)
@@ -387,20 +387,20 @@ namespace TELTATRO.SoundKit
                                     byte[]          bytes       = new byte[size];
                                     fs.Read(bytes, 0, size);
 
-                                    if (ptr != IntPtr.Zero)
+                                    if (sourceFormatHandle != IntPtr.Zero)
                                     {
-                                        Marshal.FreeHGlobal(ptr);
+                                        Marshal.FreeHGlobal(sourceFormatHandle);
                                     }
 
-                                    ptr                         = Marshal.AllocHGlobal(size);
-                                    Marshal.Copy(bytes, 0, ptr, size);
+                                    sourceFormatHandle          = Marshal.AllocHGlobal(size);
+                                    Marshal.Copy(bytes, 0, sourceFormatHandle, size);
 
-                                    if (convertorPtr2           != IntPtr.Zero)
+                                    if (destFormatHandle        != IntPtr.Zero)
                                     {
-                                        Marshal.FreeHGlobal(convertorPtr2);
+                                        Marshal.FreeHGlobal(destFormatHandle);
                                     }
-                                    convertorPtr2               = AudioCompressionManager.GetCompatibleFormat(ptr, AudioCompressionManager.PcmFormatTag);
-                                    byte[] convertedBytes       = AudioCompressionManager.FormatBytes(convertorPtr2);
+                                    destFormatHandle            = AudioCompressionManager.GetCompatibleFormat(sourceFormatHandle, AudioCompressionManager.PcmFormatTag);
+                                    byte[] convertedBytes       = AudioCompressionManager.FormatBytes(destFormatHandle);
                                     mFmtBlock                  = new FmtBlock();
                                     mFmtBlock.ReadFromFormatBytes(convertedBytes);
 
@@ -416,7 +416,7 @@ namespace TELTATRO.SoundKit
                                 mDataBlock.Read(reader);
                                 if (compressed)
                                 {
-                                    byte[]  data                = AudioCompressionManager.Convert(ptr, convertorPtr2, mDataBlock.Data, false);
+                                    byte[]  data                = AudioCompressionManager.Convert(sourceFormatHandle, destFormatHandle, mDataBlock.Data, false);
                                     mDataBlock.ReadFromDataBytes(data);
                                 }
                                 break;
@@ -431,13 +431,13 @@ namespace TELTATRO.SoundKit
                     }
                     finally
                     {
-                        if (ptr != IntPtr.Zero)
+                        if (sourceFormatHandle != IntPtr.Zero)
                         {
-                            Marshal.FreeHGlobal(ptr);
+                            Marshal.FreeHGlobal(sourceFormatHandle);
                         }
-                        if (convertorPtr2 != IntPtr.Zero)
+                        if (destFormatHandle != IntPtr.Zero)
                         {
-                            Marshal.FreeHGlobal(convertorPtr2);
+                            Marshal.FreeHGlobal(destFormatHandle);
                         }
                     }
                 }
