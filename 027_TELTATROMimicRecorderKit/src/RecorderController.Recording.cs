@@ -25,8 +25,8 @@ namespace TELTATRO.MimicRecorderKit
 	{
 		private static void AddDefaultEmbeddedSkin(System.Xml.XmlNode node)
 		{
-			System.Xml.XmlNode mTargetNode = XmlNodeWrapper.AquireChild(node, "EmbeddedSkin");
-			XmlNodeWrapper skin = new XmlNodeWrapper(mTargetNode);
+			System.Xml.XmlNode skinNode = XmlNodeWrapper.AquireChild(node, "EmbeddedSkin");
+			XmlNodeWrapper skin = new XmlNodeWrapper(skinNode);
 
 			skin.SetAttribute("Enable", true);
 			skin.SetAttribute("BackgroundColor", "#f7f7f7");

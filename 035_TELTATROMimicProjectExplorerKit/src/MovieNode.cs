@@ -438,15 +438,15 @@ namespace TELTATRO.MimicProjectExplorerKit
 				int h = LabelHeight;
 				if (Source.NormalFrames.Count > 0)
 				{
-					Rectangle t1 = inner;
-					t1.Height -= h;
+					Rectangle thumbnailArea = inner;
+					thumbnailArea.Height -= h;
 					// Scales the movie's larger side to the smaller side of the thumbnail area,
 					// e.g. a 640x480 movie in a 100x80 area gives s=0.125 and 80x60.
-					float s = ((float)Math.Min (t1.Width, t1.Height)) / (float) Math.Max (Source.OuterWidth, Source.OuterHeight);
+					float s = ((float)Math.Min (thumbnailArea.Width, thumbnailArea.Height)) / (float) Math.Max (Source.OuterWidth, Source.OuterHeight);
 					int ww = (int)(Source.OuterWidth * s);
 					int hh = (int)(Source.OuterHeight * s);
-					ww = Math.Min (ww, t1.Width);
-					hh = Math.Min (hh, t1.Height);
+					ww = Math.Min (ww, thumbnailArea.Width);
+					hh = Math.Min (hh, thumbnailArea.Height);
 					// The thumbnail sits below the label row and this rectangle is what
 					// InvalidateImage repaints, so it is only refreshed when frames exist.
 					mImageBounds = new Rectangle (inner.X, inner.Y + h, ww, hh);
