@@ -410,8 +410,7 @@ namespace TELTATRO.MimicProjectExplorerKit
 
 			if (!r.IsEmpty)
 			{
-				LinearGradientMode m1 = LinearGradientMode.BackwardDiagonal;
-				using (Brush bk = new LinearGradientBrush (r,begin,end,m1))
+				using (Brush bk = new LinearGradientBrush (r,begin,end,LinearGradientMode.BackwardDiagonal))
 				{
 					GraphicsHelper.FillRoundRect (gc, bk, r, 4);
 				}
