@@ -12,7 +12,7 @@ namespace TELTATRO.GradientEditorKit
     {
         public PaletteViewer PaletteViewer
         {
-            get { return (PaletteViewer)(object)Operation.Originator; }
+            get { return (PaletteViewer)Operation.Originator; }
         }
 
         public PaletteView PaletteView

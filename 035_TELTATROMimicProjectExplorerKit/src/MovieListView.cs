@@ -990,7 +990,7 @@ namespace TELTATRO.MimicProjectExplorerKit
             }
             set
             {
-                Registry.Set("DrawConditionIndicators", (bool)value);
+                Registry.Set("DrawConditionIndicators", value);
                 mDrawConditionIndicators = value;
             }
         }
