@@ -293,19 +293,19 @@ namespace TELTATRO.GradientEditorKit
             Color color = Color.Black;
             if (mColors.SelectedRows.Count > 0)
             {
-                var tmp = mColors.SelectedRows[0];
-                index = tmp.Index;
+                var selectedRow = mColors.SelectedRows[0];
+                index = selectedRow.Index;
                 if (index == 0)
                 {
                     ++index;
                 }
-                color = (Color)tmp.Cells["Color"].Tag;
+                color = (Color)selectedRow.Cells["Color"].Tag;
             }
 
             string newStops = string.Format("{0}:{1}:{2}", "10%", FormatColor(color), 0);
 
-            var tmpStr = GetStringFromPropertyBag(new DialogPropertyPath("prop", "ComputedGradientColors"), "");
-            var stops = new StringList(tmpStr, ';');
+            var storedColors = GetStringFromPropertyBag(new DialogPropertyPath("prop", "ComputedGradientColors"), "");
+            var stops = new StringList(storedColors, ';');
             // If the index falls past the end of the stored list, the stop is appended instead, so
             // Insert never gets an index out of range.
             if (index >= stops.Count)
@@ -349,8 +349,8 @@ namespace TELTATRO.GradientEditorKit
             mColors.BeginLoad();
             mColors.Rows.Clear();
 
-            var tmp = GetStringFromPropertyBag(new DialogPropertyPath("prop", "ComputedGradientColors"), "");
-            var colors = new StringList(tmp, ';');
+            var storedColors = GetStringFromPropertyBag(new DialogPropertyPath("prop", "ComputedGradientColors"), "");
+            var colors = new StringList(storedColors, ';');
             foreach (string color in colors)
             {
                 var row = AddRow(mColors);
@@ -521,8 +521,8 @@ namespace TELTATRO.GradientEditorKit
         protected void UpdateColors()
         {
             mColors.BeginLoad();
-            var tmp = GetStringFromPropertyBag(new DialogPropertyPath("prop", "ComputedGradientColors"), "");
-            var colors = new StringList(tmp, ';');
+            var storedColors = GetStringFromPropertyBag(new DialogPropertyPath("prop", "ComputedGradientColors"), "");
+            var colors = new StringList(storedColors, ';');
             int index = 0;
             foreach (string color in colors)
             {

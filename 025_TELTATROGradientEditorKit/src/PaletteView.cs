@@ -455,7 +455,7 @@ namespace TELTATRO.GradientEditorKit
 
 		public object TryGetProperty(PropertyPath path, object defValue)
 		{
-			object temp = null;
+			object entryValue = null;
 			object value = null;
 			PaletteFileEntry  entry;
 
@@ -465,16 +465,16 @@ namespace TELTATRO.GradientEditorKit
 			{
 				entry = (PaletteFileEntry)row.Tag;
 
-				if (entry.Gradient.OnGetProperty(path, defValue, out temp))
+				if (entry.Gradient.OnGetProperty(path, defValue, out entryValue))
 				{
 					// Values are compared by value, so only differing values from different
 					// gradients give MultiplePropertyValue. Gradients that do not define the
 					// property are ignored.
-					if (value != null && !object.Equals(temp, value))
+					if (value != null && !object.Equals(entryValue, value))
 					{
 						return MultiplePropertyValue.Shared;
 					}
-					value = temp;
+					value = entryValue;
 				}
 			}
 			return value;
