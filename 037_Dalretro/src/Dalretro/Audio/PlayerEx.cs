@@ -51,7 +51,7 @@ namespace Dalretro.Audio
 		private IntPtr _oldFormat;
 
 		DateTime dt = DateTime.MinValue;
-		byte[] temp = new byte[0];
+		byte[] pending = new byte[0];
 
 		Queue _queue = new Queue();
 
@@ -248,32 +248,32 @@ namespace Dalretro.Audio
 		/// </summary>
 		private void WriteBuffer(int i)
 		{
-			if (temp.Length == 0)
+			if (pending.Length == 0)
 				if (_queue.Count > 0)
 				{
-					temp = (byte[])_queue.Dequeue();
-					if (temp.Length == 0)
+					pending = (byte[])_queue.Dequeue();
+					if (pending.Length == 0)
 						return;
 				}
 				else
 					return;
-			if (temp.Length <= _BufferSize)
+			if (pending.Length <= _BufferSize)
 			{
-				Marshal.Copy(temp, 0, hdrArr[i].lpData, temp.Length);
-				hdrArr[i].dwBufferLength = temp.Length;
-				temp = new byte[0];
+				Marshal.Copy(pending, 0, hdrArr[i].lpData, pending.Length);
+				hdrArr[i].dwBufferLength = pending.Length;
+				pending = new byte[0];
 			}
 			else
 			{
-				// A chunk larger than the buffer is split, and the rest is kept in temp. For
+				// A chunk larger than the buffer is split, and the rest is kept in pending. For
 				// example, with a 4000-byte buffer, a 10000-byte chunk plays as 4000, 4000 and
 				// 2000 bytes.
-				byte[] b = temp;
+				byte[] b = pending;
 				Marshal.Copy(b, 0, hdrArr[i].lpData, _BufferSize);
 				hdrArr[i].dwBufferLength = _BufferSize;
 				byte[] ba = new byte[b.Length - _BufferSize];
 				Buffer.BlockCopy(b, _BufferSize, ba, 0, b.Length - _BufferSize);
-				temp = ba;
+				pending = ba;
 			}
 			CheckOutError(WinApi.waveOutWrite(hwo, ref hdrArr[i], Helper.SizeOfWaveHdr));
 		}
@@ -360,7 +360,7 @@ namespace Dalretro.Audio
 			CheckOutError(WinApi.waveOutClose(hwo));
 			_state = DeviceState.Closed;
 			// Leftover bytes of a split chunk are dropped so a later open does not play them.
-			temp = new byte[0];
+			pending = new byte[0];
 			hwo = 0;
 		}
 
