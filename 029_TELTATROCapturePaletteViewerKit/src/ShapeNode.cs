@@ -85,30 +85,30 @@ namespace TELTATRO.CapturePaletteViewerKit
 		public virtual void OnPaint(PaletteViewPaintEventArgs lve)
 		{
 			Graphics dc = lve.Inner.Graphics;		
-			DrawContext mDC = new DrawContext(dc);		
+			DrawContext drawContext = new DrawContext(dc);		
 			Font font = PaletteView.Font;
 			bool isSelected = PaletteView.Selection.Contains(this);
 			bool isHot = PaletteView.HotNode == this;
 			ProfessionalColorTable tbl = ApplicationResources.Shared.ColorTable;
-			Color backBegin1 = tbl.ToolStripGradientBegin;
-			Color backEnd1 = tbl.ToolStripGradientEnd;						
+			Color backBegin = tbl.ToolStripGradientBegin;
+			Color backEnd = tbl.ToolStripGradientEnd;						
 			
 			if(mCut || mDragged)
 			{
-				backBegin1 = Color.Gray;
-				backEnd1 = Color.LightGray;
+				backBegin = Color.Gray;
+				backEnd = Color.LightGray;
 			}
 			else if (isSelected)
 			{
-				backBegin1 = tbl.ButtonSelectedGradientBegin;
-				backEnd1 = tbl.ButtonSelectedGradientEnd;
+				backBegin = tbl.ButtonSelectedGradientBegin;
+				backEnd = tbl.ButtonSelectedGradientEnd;
 			}
 			
 			// Hot state comes after cut and selected, so it overrides both colours.
 			if(isHot)
 			{
-				backBegin1 = tbl.ButtonPressedGradientBegin;
-				backEnd1 = tbl.ButtonPressedGradientEnd;
+				backBegin = tbl.ButtonPressedGradientBegin;
+				backEnd = tbl.ButtonPressedGradientEnd;
 			}
 			
 			int m = InnerMargin;
@@ -126,10 +126,10 @@ namespace TELTATRO.CapturePaletteViewerKit
 			
 			{
 				LinearGradientMode lgm = LinearGradientMode.BackwardDiagonal;
-				using(Brush brush1 = new LinearGradientBrush(bounds,
-					backBegin1, backEnd1, lgm))
+				using(Brush brush = new LinearGradientBrush(bounds,
+					backBegin, backEnd, lgm))
 				{
-					GraphicsHelper.FillRoundRect(mDC, brush1, bounds, 4);
+					GraphicsHelper.FillRoundRect(drawContext, brush, bounds, 4);
 				}
 			}
 			
@@ -149,7 +149,7 @@ namespace TELTATRO.CapturePaletteViewerKit
 				{
 					line = Pens.DarkGray;
 				}
-				GraphicsHelper.DrawRoundRect(mDC, line, bounds, 4);
+				GraphicsHelper.DrawRoundRect(drawContext, line, bounds, 4);
 			}
 		
 			// draw shape
@@ -166,23 +166,23 @@ namespace TELTATRO.CapturePaletteViewerKit
 				// translate after it is undone in reverse order, so the DrawContext ends up in its
 				// starting state.
 				RectangleF rectBounds = Source.GraphicsPath.GetBounds();
-				mDC.TranslateTransform(-rectBounds.X, -rectBounds.Y);
+				drawContext.TranslateTransform(-rectBounds.X, -rectBounds.Y);
 			
-				mDC.TranslateTransform(mBounds.X, mBounds.Y);
-				mDC.TranslateTransform(InnerMargin, InnerMargin);
-				mDC.TranslateTransform(ShapeMargin, ShapeMargin);
-				mDC.TranslateTransform(ShapeInnerMargin, ShapeInnerMargin);
+				drawContext.TranslateTransform(mBounds.X, mBounds.Y);
+				drawContext.TranslateTransform(InnerMargin, InnerMargin);
+				drawContext.TranslateTransform(ShapeMargin, ShapeMargin);
+				drawContext.TranslateTransform(ShapeInnerMargin, ShapeInnerMargin);
 		
-				mDC.TranslateTransform(0, mCaptionHeight);
-				Source.Draw(mDC, null);
-				mDC.TranslateTransform(0, -mCaptionHeight);
+				drawContext.TranslateTransform(0, mCaptionHeight);
+				Source.Draw(drawContext, null);
+				drawContext.TranslateTransform(0, -mCaptionHeight);
 				
-				mDC.TranslateTransform(-ShapeInnerMargin, -ShapeInnerMargin);
-				mDC.TranslateTransform(-ShapeMargin, -ShapeMargin);		
-				mDC.TranslateTransform(-InnerMargin, -InnerMargin);
-				mDC.TranslateTransform(-mBounds.X, -mBounds.Y);
+				drawContext.TranslateTransform(-ShapeInnerMargin, -ShapeInnerMargin);
+				drawContext.TranslateTransform(-ShapeMargin, -ShapeMargin);		
+				drawContext.TranslateTransform(-InnerMargin, -InnerMargin);
+				drawContext.TranslateTransform(-mBounds.X, -mBounds.Y);
 				
-				mDC.TranslateTransform(rectBounds.X, rectBounds.Y);
+				drawContext.TranslateTransform(rectBounds.X, rectBounds.Y);
 			}
 			
 			
@@ -208,7 +208,7 @@ namespace TELTATRO.CapturePaletteViewerKit
 						{
 							sf.Alignment = StringAlignment.Near;
 							sf.LineAlignment = StringAlignment.Center;			
-							mDC.DrawString(mText, font, textBrush, captionBounds, sf);
+							drawContext.DrawString(mText, font, textBrush, captionBounds, sf);
 						}
 					}
 				}
