@@ -53,15 +53,15 @@ namespace TELTATRO.GradientEditorKit
 			{
 				// The gradient comes from whichever editor opened the dialog; any other editor
 				// type yields null.
-				Editor dir = this.FindCallerEditor();
-				if (dir is GradientEditor)
+				Editor callerEditor = this.FindCallerEditor();
+				if (callerEditor is GradientEditor)
 				{
-					return ((GradientEditor)dir).GradientFile;
+					return ((GradientEditor)callerEditor).GradientFile;
 				}
-				else if (dir is PaletteViewer)
+				else if (callerEditor is PaletteViewer)
 				{
 					// From a palette viewer the page works on the palette's primary gradient.
-					return ((PaletteViewer)dir).PaletteView.PrimaryGradient;
+					return ((PaletteViewer)callerEditor).PaletteView.PrimaryGradient;
 				}
 				return null;
 			}

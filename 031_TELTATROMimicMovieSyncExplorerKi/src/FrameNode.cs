@@ -276,7 +276,7 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 
 
 			Pen p = null;
-			Pen p2 = null;
+			Pen selectionPen = null;
 
 			// Only the selection pen is created here and disposed below; the stock Pens instances
 			// are shared and must not be disposed.
@@ -286,8 +286,8 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 			}
 			else if (selected)
 			{
-				p2 = new Pen(Color.Black, 2);
-				p = p2;
+				selectionPen = new Pen(Color.Black, 2);
+				p = selectionPen;
 			}
 			else
 			{
@@ -300,8 +300,8 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 			}
 			finally
 			{
-				if (p2 != null)
-					p2.Dispose();
+				if (selectionPen != null)
+					selectionPen.Dispose();
 			}
 
 			Rectangle fb = frameBounds;
