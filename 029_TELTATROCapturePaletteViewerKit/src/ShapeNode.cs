@@ -125,9 +125,8 @@ namespace TELTATRO.CapturePaletteViewerKit
 			// fill background
 			
 			{
-				LinearGradientMode lgm = LinearGradientMode.BackwardDiagonal;
 				using(Brush brush = new LinearGradientBrush(bounds,
-					backBegin, backEnd, lgm))
+					backBegin, backEnd, LinearGradientMode.BackwardDiagonal))
 				{
 					GraphicsHelper.FillRoundRect(drawContext, brush, bounds, 4);
 				}

@@ -260,9 +260,8 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 				label = (mSource.Movie.NormalFrames.IndexOf(mSource) + 1).ToString();								
 
 			// Node background.
-			var m2 = LinearGradientMode.BackwardDiagonal;
 			// The brush is disposed in finally so a drawing failure does not leak a GDI object.
-			Brush b = new LinearGradientBrush(r, gb, ge, m2);
+			Brush b = new LinearGradientBrush(r, gb, ge, LinearGradientMode.BackwardDiagonal);
 			try
 			{
 				GraphicsHelper.FillRoundRect(dc, b, r, 4);
