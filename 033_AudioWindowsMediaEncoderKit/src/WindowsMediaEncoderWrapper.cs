@@ -19,24 +19,24 @@ namespace Audio.WindowsMediaEncoderKit
 		public static bool InstallWmeVistaHotfix(string reasonToInstall)
 		{
 			IUrl installerHotfixUrl = new Url("resources:Bin/WindowsMediaEncoder/InstallWMEVistaHotfix.exe");
-			bool install = true;
+			bool download = true;
 			if (installerHotfixUrl.DoesFileExist())
 			{
 				// The bundled hotfix installer is trusted only if its hash matches; a missing file
 				// or any mismatch leads to the download prompt instead of a local install.
-				install = Convert.ToBase64String(HashAlgorithmWrapper.ComputeHashInBytes(installerHotfixUrl)) != "TMQRE6//gcLIKLgGywt3UQ==";
-				if (!install)
+				download = Convert.ToBase64String(HashAlgorithmWrapper.ComputeHashInBytes(installerHotfixUrl)) != "TMQRE6//gcLIKLgGywt3UQ==";
+				if (!download)
 				{
 					// Both the wrapper script and the hotfix package it runs must be present and
 					// match, otherwise the download prompt is shown.
 					IUrl installerHotfixUrlUsed = new Url("resources:Bin/WindowsMediaEncoder/windowsmedia9-kb929182-intl.exe");
 					if (!installerHotfixUrlUsed.DoesFileExist())
 					{
-						install = true;
+						download = true;
 					}
 					else
 					{
-						install = Convert.ToBase64String(HashAlgorithmWrapper.ComputeHashInBytes(installerHotfixUrlUsed)) != "jpbzTEL/SuCr9RbkX1o0nA==";
+						download = Convert.ToBase64String(HashAlgorithmWrapper.ComputeHashInBytes(installerHotfixUrlUsed)) != "jpbzTEL/SuCr9RbkX1o0nA==";
 					}
 				}
 			}
@@ -52,7 +52,7 @@ namespace Audio.WindowsMediaEncoderKit
 				reasonToInstall += " ";
 			}
 			UserAssistent ua = new UserAssistent();
-			if (install)
+			if (download)
 			{
 				bool ok = ua.ConfirmOKCancel(reasonToInstall + "Click OK to download the Windows Media Encoder Hotfix.");
 				if (ok)
@@ -91,32 +91,32 @@ namespace Audio.WindowsMediaEncoderKit
 		{
 			IUrl installerUrl = new Url("resources:Bin/WindowsMediaEncoder/WMEncoder9.exe");
 			IUrl installerHotfixUrl = new Url("resources:Bin/WindowsMediaEncoder/InstallWMEVistaHotfix.exe");
-			bool install = true;
+			bool download = true;
 			if (installerUrl.DoesFileExist())
 			{
-				install = Convert.ToBase64String(HashAlgorithmWrapper.ComputeHashInBytes(installerUrl)) != "iKXWjRtm/nNqLoy5/zo50g==";
+				download = Convert.ToBase64String(HashAlgorithmWrapper.ComputeHashInBytes(installerUrl)) != "iKXWjRtm/nNqLoy5/zo50g==";
 			}
 			// The hotfix files matter only on Vista; elsewhere a valid encoder installer alone
 			// allows a local install.
-			if (!install && GlobalVariables.IsWindowsVista)
+			if (!download && GlobalVariables.IsWindowsVista)
 			{
 				if (!installerHotfixUrl.DoesFileExist())
 				{
-					install = true;
+					download = true;
 				}
 				else
 				{
-					install = Convert.ToBase64String(HashAlgorithmWrapper.ComputeHashInBytes(installerHotfixUrl)) != "TMQRE6//gcLIKLgGywt3UQ==";
-					if (!install)
+					download = Convert.ToBase64String(HashAlgorithmWrapper.ComputeHashInBytes(installerHotfixUrl)) != "TMQRE6//gcLIKLgGywt3UQ==";
+					if (!download)
 					{
 						IUrl installerHotfixUrlUsed = new Url("resources:Bin/WindowsMediaEncoder/windowsmedia9-kb929182-intl.exe");
 						if (!installerHotfixUrlUsed.DoesFileExist())
 						{
-							install = true;
+							download = true;
 						}
 						else
 						{
-							install = Convert.ToBase64String(HashAlgorithmWrapper.ComputeHashInBytes(installerHotfixUrlUsed)) != "jpbzTEL/SuCr9RbkX1o0nA==";
+							download = Convert.ToBase64String(HashAlgorithmWrapper.ComputeHashInBytes(installerHotfixUrlUsed)) != "jpbzTEL/SuCr9RbkX1o0nA==";
 						}
 					}
 				}
@@ -130,7 +130,7 @@ namespace Audio.WindowsMediaEncoderKit
 			{
 				reasonToInstall += " ";
 			}
-			if (install)
+			if (download)
 			{
 				if (GlobalVariables.IsWindowsVista)
 				{
