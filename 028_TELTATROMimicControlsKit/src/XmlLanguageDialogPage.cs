@@ -158,8 +158,7 @@ namespace TELTATRO.MimicControlsKit
 			cell.Value=SharedStrings.DefaultValue;
 			cell.Tag="$default$";
 			
-			XmlLanguageManager xh=XmlLanguageManager.Shared;
-			foreach(XmlLanguage l in xh) {
+			foreach(XmlLanguage l in XmlLanguageManager.Shared) {
 				
 				// languages without spell check dictionaries are left out 
 				// when the user asked to hide them. 
