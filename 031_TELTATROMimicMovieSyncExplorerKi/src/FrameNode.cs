@@ -260,9 +260,8 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 				label = (mSource.Movie.NormalFrames.IndexOf(mSource) + 1).ToString();								
 
 			// Node background.
-			var m2 = LinearGradientMode.BackwardDiagonal;
 			// The brush is disposed in finally so a drawing failure does not leak a GDI object.
-			Brush b = new LinearGradientBrush(r, gb, ge, m2);
+			Brush b = new LinearGradientBrush(r, gb, ge, LinearGradientMode.BackwardDiagonal);
 			try
 			{
 				GraphicsHelper.FillRoundRect(dc, b, r, 4);
@@ -276,7 +275,7 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 
 
 			Pen p = null;
-			Pen p2 = null;
+			Pen selectionPen = null;
 
 			// Only the selection pen is created here and disposed below; the stock Pens instances
 			// are shared and must not be disposed.
@@ -286,8 +285,8 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 			}
 			else if (selected)
 			{
-				p2 = new Pen(Color.Black, 2);
-				p = p2;
+				selectionPen = new Pen(Color.Black, 2);
+				p = selectionPen;
 			}
 			else
 			{
@@ -300,8 +299,8 @@ namespace TELTATRO.MimicMovieSyncExplorerKit
 			}
 			finally
 			{
-				if (p2 != null)
-					p2.Dispose();
+				if (selectionPen != null)
+					selectionPen.Dispose();
 			}
 
 			Rectangle fb = frameBounds;
