@@ -1,4 +1,4 @@
-// Namespaces that first-commit files import (or alias) without using anything from them. A
+// Namespaces that other parts import (or alias) without using anything from them. A
 // namespace exists only where a type is declared in it, so each holds one internal marker.
 namespace TELTATRO.CoreKit.ObjectModel { internal static class NamespaceMarker { } }
 namespace TELTATRO.CoreKit.Utilities { internal static class NamespaceMarker { } }

@@ -1,4 +1,4 @@
-// Namespaces that first-commit files import but take no type from here. A namespace is only seen
+// Namespaces that other parts import but take no type from here. A namespace is only seen
 // from another assembly through a type in it, so each holds one internal anchor.
 namespace TELTATRO.Xml { internal static class Anchor { } }
 namespace TELTATRO.Xml.Text { internal static class Anchor { } }

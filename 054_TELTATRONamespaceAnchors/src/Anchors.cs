@@ -1,4 +1,4 @@
-// First-commit files name these namespaces in using directives but take no type from them (015:
+// Other parts name these namespaces in using directives but take no type from them (015:
 // MetafileFramework in six command files, WpfKit and WpfKit.Controls in FileNewRecordMovieCommand;
 // 017: Editing, Formats, Formats.Video, Geometry, Graphs, MovieMaker, X.Drawing). A namespace is
 // only seen from another assembly through a type in it, so each holds one internal anchor.

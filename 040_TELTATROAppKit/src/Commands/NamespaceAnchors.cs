@@ -1,4 +1,4 @@
-// Namespaces that first-commit files import but take no type from (017's
+// Namespaces that other parts import but take no type from (017's
 // CaptureEditorPaneView.Designer.cs: NuMenus; 017's LineOptionsDialogPage, FileEditorImageShape and
 // EditorShapePreviewControl: Attributes; 015's FileExportMovieCommand, FileChangeOldVersionCommand
 // and MenuToolsManageRecentCollectionsCommand: DesignPatterns). A namespace is only seen from

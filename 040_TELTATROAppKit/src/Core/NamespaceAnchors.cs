@@ -1,4 +1,4 @@
-// Namespaces that first-commit files import but take no type from (015's MiscGettingStartedCommand,
+// Namespaces that other parts import but take no type from (015's MiscGettingStartedCommand,
 // MovieOpenOutputFolderCommand, ProjectOpenOutputFolderCommand, ToolsManageSkinLanguagesCommand:
 // WindowsKit; 029's PersistentSelection, MovePaletteViewerChange, ShapeNode, Selection: Help; 017's
 // CaptureViewController: Modifications; 017's CaptureEditorPaneView.Designer.cs: RichText). A

@@ -1,4 +1,4 @@
-// Namespaces of the dialog and controls kits that first-commit files import but take no type
+// Namespaces of the dialog and controls kits that other parts import but take no type
 // from (e.g. 015 CurrentBuildPrimaryTargetCommand.cs: AppKit.Dialogs; 015
 // ToolsManageSkinLanguagesCommand.cs: ControlsKit.Dialogs; 017's pages: CommonInterfacesKit,
 // ControlsKit.Structure …). A namespace is only seen from another assembly through a type in it,

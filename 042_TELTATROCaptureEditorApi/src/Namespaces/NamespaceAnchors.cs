@@ -1,4 +1,4 @@
-// Namespaces that first-commit files import but take no type from (PaletteViewer.cs imports
+// Namespaces that other parts import but take no type from (PaletteViewer.cs imports
 // CaptureEditorApi.Ids and .Html, 015's commands CaptureEditor.Model, 005 PictureKit, and so on).
 // A using directive needs the namespace to exist, so each holds one internal, empty type.
 // TELTATRO.ImageViewer and TELTATRO.CaptureCompiler are left out on purpose: as namespaces they
