@@ -263,8 +263,7 @@ namespace TELTATRO.CoreKit
 			get
 			{
 				Assembly a = Assembly.GetEntryAssembly();
-				string dir = a != null && !string.IsNullOrEmpty(a.Location) ? System.IO.Path.GetDirectoryName(a.Location) : AppDomain.CurrentDomain.BaseDirectory;
-				return dir;
+				return a != null && !string.IsNullOrEmpty(a.Location) ? System.IO.Path.GetDirectoryName(a.Location) : AppDomain.CurrentDomain.BaseDirectory;
 			}
 		}
 

@@ -103,8 +103,7 @@ namespace TELTATRO.MoviePlayerKit
 		{
 			XmlDocument doc = new XmlDocument();
 			doc.LoadXml("<Shapes><Shape Type=\"" + type + "\"/></Shapes>");
-			XmlNode node = doc.DocumentElement.FirstChild;
-			Shape shape = AllocShape(node);
+			Shape shape = AllocShape(doc.DocumentElement.FirstChild);
 			shape.SetInitialProperties();
 			shape.Init();
 			return shape;
@@ -319,8 +318,7 @@ namespace TELTATRO.MoviePlayerKit
 		/// <summary>A style attribute: the shape's own, else the collection's defaults.</summary>
 		public string GetStyleProperty(string name, string def)
 		{
-			string s = GetAttr(mSource, name, null);
-			return s ?? def;
+			return GetAttr(mSource, name, null) ?? def;
 		}
 
 		public bool GetStylePropertyBool(string name, bool def)
@@ -550,8 +548,7 @@ namespace TELTATRO.MoviePlayerKit
 		{
 			get
 			{
-				string p = GetAttr(mSource, "Profile", null);
-				return new Url(p ?? "");
+				return new Url(GetAttr(mSource, "Profile", null) ?? "");
 			}
 		}
 

@@ -385,8 +385,7 @@ namespace TELTATRO.MoviePlayerKit
 			Bitmap bm = new Bitmap(Math.Max(width, 1), Math.Max(height, 1));
 			using (Graphics g = Graphics.FromImage(bm))
 			{
-				DrawContext dc = new DrawContext(g);
-				InitGraphics(dc);
+				InitGraphics(new DrawContext(g));
 				Image img = background.ProcessedImage;
 				foreach (Shape s in mList)
 				{

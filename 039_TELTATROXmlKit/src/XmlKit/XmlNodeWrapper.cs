@@ -459,8 +459,7 @@ namespace TELTATRO.XmlKit
 
 		public static void SetUrlList(XmlNode node, UrlList list, string name, IUrl baseUrl)
 		{
-			XmlNode listNode = AquireChild(node, name);
-			listNode.RemoveAll();
+			AquireChild(node, name).RemoveAll();
 			AddUrlList(node, list, name, baseUrl);
 		}
 
