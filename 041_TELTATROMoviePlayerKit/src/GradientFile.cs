@@ -99,8 +99,8 @@ namespace TELTATRO.MoviePlayerKit
 		public static string GetComputedColors(XmlNode node)
 		{
 			StringList stops = new StringList(Shape.GetAttr(node, "GradientColors", null), ';');
-			string c1 = Shape.GetAttr(node, "BackgroundColor", null) ?? (string)sDefaults["BackgroundColor"];
-			string c2 = Shape.GetAttr(node, "BackgroundColorAlt", null) ?? (string)sDefaults["BackgroundColorAlt"];
+			string c1 = Shape.GetAttr(node, "BackgroundColor", null) ?? sDefaults["BackgroundColor"];
+			string c2 = Shape.GetAttr(node, "BackgroundColorAlt", null) ?? sDefaults["BackgroundColorAlt"];
 			if (stops.Count < 2)
 				return "0%:" + c1 + ":0;100%:" + c2 + ":1";
 			stops[0] = SetStopColor(stops[0], c1);

@@ -401,7 +401,7 @@ namespace TELTATRO.MoviePlayerKit
 			{
 				if (mShapes == null)
 				{
-					mShapes = new ShapeCollection((Control)null);
+					mShapes = new ShapeCollection(null);
 					mShapes.AddOwned(this);
 				}
 				return mShapes;

@@ -121,7 +121,7 @@ namespace Tests
 			{
 				MimicMovieFile movie = MovieExplorerTests.Movie(dir, Frame);
 				XmlNode shapes = movie.CurrentFrameElement.AquireInnerShapes();
-				ShapeCollection collection = new ShapeCollection((System.Windows.Forms.Control)null);
+				ShapeCollection collection = new ShapeCollection(null);
 				collection.Load(shapes);
 				Shape r = collection[0];
 

@@ -211,7 +211,7 @@ namespace Tests
 			exported.Load(url);
 			WaveFile half = exported.WaveFile;
 			Assert.Equal(22050u, half.FormatBlock.SamplesPerSec);
-			Assert.Equal(2, (int)half.FormatBlock.Channels);
+			Assert.Equal(2, half.FormatBlock.Channels);
 			Assert.InRange(half.NumFrames, 22040, 22060);
 			Assert.InRange(half.DurationInMS, 998, 1001);
 			// 1000 Hz at 22050 Hz: about 22 frames a period, so 2000 zero crossings a second.
@@ -241,8 +241,8 @@ namespace Tests
 
 			// Only whole blocks of 1017 samples are encoded; loading decodes them to 16-bit PCM.
 			SoundFile loaded = new SoundFile(adpcm);
-			Assert.Equal(1, (int)loaded.WaveFile.FormatBlock.FmtTag);
-			Assert.Equal(16, (int)loaded.WaveFile.FormatBlock.BitsPerSample);
+			Assert.Equal(1, loaded.WaveFile.FormatBlock.FmtTag);
+			Assert.Equal(16, loaded.WaveFile.FormatBlock.BitsPerSample);
 			Assert.Equal(4 * 1017, loaded.WaveFile.NumFrames);
 			short[] decoded = Samples(loaded);
 			double error = 0;
@@ -299,7 +299,7 @@ namespace Tests
 		public void PlayingAndRecordingEndInTheDeviceError()
 		{
 			SoundPlayer player = new SoundPlayer();
-			using (MemoryStream ms = Sound(new short[800]).SaveToMemory((IUrl)null))
+			using (MemoryStream ms = Sound(new short[800]).SaveToMemory(null))
 			{
 				Assert.Throws<WaveOutException>(() => player.Play(ms));
 			}

@@ -105,7 +105,7 @@ namespace Tests
 			Assert.Equal("a b c".Split(), Names(frames));
 			Assert.Equal(12, XmlNodeWrapper.GetAttributeInt(c, "Width", 0));
 			Assert.True(XmlNodeWrapper.GetAttributeBool(c, "Loop", false));
-			XmlNodeWrapper.SetAttribute(c, "Loop", (string)null);
+			XmlNodeWrapper.SetAttribute(c, "Loop", null);
 			Assert.Null(c.Attributes["Loop"]);
 
 			XmlNodeWrapper.ReplaceChildWithClone(b, Doc("<Frame Name='B'/>").DocumentElement);

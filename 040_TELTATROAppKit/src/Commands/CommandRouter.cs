@@ -132,7 +132,7 @@ namespace TELTATRO.AppKit
 			if (responder == null && target is Control)
 				responder = FindResponder((Control)target);
 			if (responder == null)
-				responder = FindEditor(target) as IResponder;
+				responder = FindEditor(target);
 			return responder;
 		}
 

@@ -155,7 +155,7 @@ namespace TELTATRO.ControlsKit
 				{
 					if (value == null || value is MultiplePropertyValue)
 					{
-						object key = value == null ? (object)Dialog.DefaultValueString : MultiplePropertyValue.Shared;
+						object key = value == null ? Dialog.DefaultValueString : MultiplePropertyValue.Shared;
 						int i = -1;
 						for (int n = 0; n < mUnit.Items.Count && i < 0; n++)
 							if (mUnit.Items[n] is DialogItem && Equals(((DialogItem)mUnit.Items[n]).Value, key))

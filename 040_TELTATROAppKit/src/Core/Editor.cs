@@ -297,7 +297,7 @@ namespace TELTATRO.AppKit
 				case "modified": return File.Exists(file) ? File.GetLastWriteTime(file).ToString() : defaultValue;
 				case "created": return File.Exists(file) ? File.GetCreationTime(file).ToString() : defaultValue;
 				case "readonly": return File.Exists(file) && (File.GetAttributes(file) & FileAttributes.ReadOnly) != 0;
-				case "size": return File.Exists(file) ? (object)new FileInfo(file).Length : defaultValue;
+				case "size": return File.Exists(file) ? new FileInfo(file).Length : defaultValue;
 			}
 			return defaultValue;
 		}
@@ -733,14 +733,14 @@ namespace TELTATRO.AppKit
 			if (c != null)
 			{
 				IResponder r = CommandRouter.FindResponder(c);
-				if (r != null && r != (IResponder)this)
+				if (r != null && r != this)
 				{
 					Editor e = r as Editor;
 					return e != null ? e.GetFirstResponder() : r;
 				}
 			}
 			IResponder main = FindMainView() as IResponder;
-			if (main != null && main != (IResponder)this)
+			if (main != null && main != this)
 			{
 				return main;
 			}

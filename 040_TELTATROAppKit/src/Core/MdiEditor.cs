@@ -230,7 +230,7 @@ namespace TELTATRO.AppKit
 		{
 			IResponder r = base.GetFirstResponder();
 			Editor active = ActiveContainedEditor;
-			return r == (IResponder)this && active != null ? active.GetFirstResponder() : r;
+			return r == this && active != null ? active.GetFirstResponder() : r;
 		}
 
 		public Editor FindActiveContainedEditor(Type type)

@@ -502,7 +502,7 @@ namespace TELTATRO.AppKit
 			if (c is CheckBox)
 			{
 				CheckBox box = (CheckBox)c;
-				return box.CheckState == CheckState.Indeterminate ? (object)MultiplePropertyValue.Shared : box.Checked;
+				return box.CheckState == CheckState.Indeterminate ? MultiplePropertyValue.Shared : box.Checked;
 			}
 			if (c is RadioButton)
 				return ((RadioButton)c).Checked;
@@ -657,7 +657,7 @@ namespace TELTATRO.AppKit
 
 		private static void SelectListValue(ListControl list, object value)
 		{
-			System.Collections.IList items = list is ComboBox ? (System.Collections.IList)((ComboBox)list).Items : ((ListBox)list).Items;
+			System.Collections.IList items = list is ComboBox ? ((ComboBox)list).Items : ((ListBox)list).Items;
 			int found = -1;
 			for (int n = 0; n < items.Count && found < 0; n++)
 				if (SameValue(ItemValue(items[n]), value))
@@ -791,7 +791,7 @@ namespace TELTATRO.AppKit
 			}
 			else if (c is ListBox || c is ComboBox)
 			{
-				System.Collections.IList items = c is ComboBox ? (System.Collections.IList)((ComboBox)c).Items : ((ListBox)c).Items;
+				System.Collections.IList items = c is ComboBox ? ((ComboBox)c).Items : ((ListBox)c).Items;
 				foreach (object o in items)
 					list.Add(Value.GetStringValue(ItemValue(o), ""));
 			}

@@ -47,7 +47,7 @@ namespace TELTATRO.AppKit
 		{
 			Caller = caller;
 			Control c = caller as Control;
-			IWin32Window owner = c != null ? (IWin32Window)(c.FindForm() ?? (Form)null) ?? c : caller as IWin32Window;
+			IWin32Window owner = c != null ? (IWin32Window)c.FindForm() ?? c : caller as IWin32Window;
 			if (owner != null && !(owner is Control && ((Control)owner).IsHandleCreated))
 				owner = null;
 			return ShowDialog(owner);
