@@ -154,7 +154,7 @@ namespace TELTATRO.AppKit
 		{
 			try
 			{
-				ControlChanged1(c, change);
+				ApplyControlChange(c, change);
 			}
 			catch (Exception e)
 			{
@@ -165,7 +165,7 @@ namespace TELTATRO.AppKit
 
 		// A user change: marks the control, mirrors its autosync partner, runs the page's event,
 		// applies it at once in a live (editor) dialog, then updates the UI.
-		private void ControlChanged1(Control c, Change change)
+		private void ApplyControlChange(Control c, Change change)
 		{
 			if (!mHasInit || mInSetControl > 0 || RootDialog.mInSetControl > 0 || mDisposing || RootDialog.mDisposing)
 				return;
