@@ -154,7 +154,7 @@ namespace TELTATRO.AppKit
 		{
 			try
 			{
-				ControlChanged1(c, change);
+				ApplyControlChange(c, change);
 			}
 			catch (Exception e)
 			{
@@ -165,7 +165,7 @@ namespace TELTATRO.AppKit
 
 		// A user change: marks the control, mirrors its autosync partner, runs the page's event,
 		// applies it at once in a live (editor) dialog, then updates the UI.
-		private void ControlChanged1(Control c, Change change)
+		private void ApplyControlChange(Control c, Change change)
 		{
 			if (!mHasInit || mInSetControl > 0 || RootDialog.mInSetControl > 0 || mDisposing || RootDialog.mDisposing)
 				return;
@@ -502,7 +502,7 @@ namespace TELTATRO.AppKit
 			if (c is CheckBox)
 			{
 				CheckBox box = (CheckBox)c;
-				return box.CheckState == CheckState.Indeterminate ? (object)MultiplePropertyValue.Shared : box.Checked;
+				return box.CheckState == CheckState.Indeterminate ? MultiplePropertyValue.Shared : box.Checked;
 			}
 			if (c is RadioButton)
 				return ((RadioButton)c).Checked;
@@ -657,7 +657,7 @@ namespace TELTATRO.AppKit
 
 		private static void SelectListValue(ListControl list, object value)
 		{
-			System.Collections.IList items = list is ComboBox ? (System.Collections.IList)((ComboBox)list).Items : ((ListBox)list).Items;
+			System.Collections.IList items = list is ComboBox ? ((ComboBox)list).Items : ((ListBox)list).Items;
 			int found = -1;
 			for (int n = 0; n < items.Count && found < 0; n++)
 				if (SameValue(ItemValue(items[n]), value))
@@ -791,7 +791,7 @@ namespace TELTATRO.AppKit
 			}
 			else if (c is ListBox || c is ComboBox)
 			{
-				System.Collections.IList items = c is ComboBox ? (System.Collections.IList)((ComboBox)c).Items : ((ListBox)c).Items;
+				System.Collections.IList items = c is ComboBox ? ((ComboBox)c).Items : ((ListBox)c).Items;
 				foreach (object o in items)
 					list.Add(Value.GetStringValue(ItemValue(o), ""));
 			}
