@@ -762,8 +762,7 @@ namespace TELTATRO.MimicProjectKit
         #region UpgradetConditionNode
         /// <summary>
         /// Renames tag references that start with "Project." to "Collection.". Replace changes
-        /// every occurrence in the token text, not just the prefix. Operands below a NOT node are
-        /// not visited.
+        /// every occurrence in the token text, not just the prefix.
         /// </summary>
         private void UpgradeConditionNode(Node node)
         {
@@ -772,9 +771,6 @@ namespace TELTATRO.MimicProjectKit
 
             if (node is TagReferenceNode && node.Token.Text.StartsWith("Project."))
                 node.Token.Text = node.Token.Text.Replace("Project.", "Collection.");
-
-            if (node is NotUnaryOperatorNode)
-                return;
 
             UnaryOperatorNode un = node as UnaryOperatorNode;
             if (un != null)

@@ -383,7 +383,7 @@ namespace Tests
 		{
 			using (MimicFolder dir = new MimicFolder())
 			{
-				dir.Write("Course.miprj", "<MimicProject LinkedProject=\"Linked/Linked.flprj\" ConditionTagExpression=\"include[Project.Advanced] exclude[]\">" +
+				dir.Write("Course.miprj", "<MimicProject LinkedProject=\"Linked/Linked.flprj\" ConditionTagExpression=\"include[Project.Advanced] exclude[not Project.Beginner]\">" +
 					"<Variables><Variable Name=\"Product\">Mimic</Variable></Variables></MimicProject>");
 				dir.Write("Linked/Linked.flprj", "<Project/>");
 				dir.Write("Linked/Project/ConditionTagSets/Audience.flcts", "<ConditionTagSet><ConditionTag Name=\"Expert\" BackgroundColor=\"#00ff00\"/></ConditionTagSet>");
@@ -395,7 +395,7 @@ namespace Tests
 				MimicFrameFile b = movie.NormalFrames[1];
 
 				// Old files name the collection "Project"; loading renames it.
-				Assert.Equal("include[Collection.Advanced] exclude[]", project.Root.GetAttributeString("ConditionTagExpression"));
+				Assert.Equal("include[Collection.Advanced] exclude[not Collection.Beginner]", project.Root.GetAttributeString("ConditionTagExpression"));
 				Assert.Equal("Movie.Demo,Collection.Advanced", b.Root.GetAttributeString("Conditions"));
 				Assert.Equal("[%=Collection.Title%] and [%=Movie.Audience%]", b.Root.SelectSingleNode("Shapes/Shapes/Shape").InnerText);
 
