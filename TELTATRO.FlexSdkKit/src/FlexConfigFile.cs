@@ -27,7 +27,7 @@ namespace TELTATRO.FlexSdkKit
 
         public string TargetPlayer
         {
-            // Getters return the element's raw inner XML, or null when the element is absent.
+            // Getters return the element's text, or null when the element is absent.
             get { return (string)TryGetProperty(new PropertyPath("target-player"), null); }
             set { SetProperty(new PropertyPath("target-player"), value); }
         }
@@ -215,7 +215,7 @@ namespace TELTATRO.FlexSdkKit
         }
 
         /// <summary>
-        /// Stored as one string; a list of managers would have to be pre-formatted by the caller.
+        /// Stored as one text value, not markup, so it cannot hold a list of manager elements.
         /// </summary>
         public string FontsManagers
         {
@@ -466,9 +466,9 @@ namespace TELTATRO.FlexSdkKit
         private void SetProperty(PropertyPath path, object value)
         {
             var propNode = XmlNodeWrapper.CreateSimplePath(Root, path);
-            // Assigning InnerXml parses the value as markup, so text containing < or & is read as
-            // XML rather than escaped; a null value throws here.
-            propNode.InnerXml = value.ToString();
+            // The value is stored as text (escaped on save, never parsed as markup); null stores an
+            // empty value.
+            propNode.InnerText = Convert.ToString(value);
         }
 
         private object TryGetProperty(PropertyPath path, object defValue)
@@ -476,7 +476,7 @@ namespace TELTATRO.FlexSdkKit
             XmlNode propNode = XmlNodeWrapper.LookupSimplePath(Root, path);
 
             if( propNode != null )
-                return propNode.InnerXml;
+                return propNode.InnerText;
 
             return defValue;
         }

@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Xml;
 using TELTATRO.CoreKit;
+using TELTATRO.FlexSdkKit;
 using TELTATRO.SwfKit;
 using Xunit;
 
@@ -35,6 +37,28 @@ namespace Tests
 			Assert.Equal(1.1, scanner.Info.Duration, 3);
 			File.WriteAllText(path, "not a movie");
 			Assert.False(new SwfScanner(new Url(path)).TryParse());
+			File.Delete(path);
+		}
+
+		/// <summary>
+		/// The flex-config file keeps a title with &amp; and &lt; as text, escaped in the saved XML, and
+		/// reads it back as set; a null string is stored as an empty element.
+		/// </summary>
+		[Fact]
+		public void FlexConfigKeepsValuesAsText()
+		{
+			string path = Path.Combine(Path.GetTempPath(), "flex-" + Guid.NewGuid().ToString("N") + "-config.xml");
+			FlexConfigFile config = new FlexConfigFile();
+			config.Title = "Tom & Jerry <1>";
+			config.Description = null;
+			config.SaveTo(new Url(path));
+
+			Assert.Contains("<title>Tom &amp; Jerry &lt;1&gt;</title>", File.ReadAllText(path));
+			XmlDocument saved = new XmlDocument();
+			saved.Load(path);
+			Assert.Equal("Tom & Jerry <1>", saved.SelectSingleNode("/flex-config/metadata/title").InnerText);
+			Assert.Equal("", saved.SelectSingleNode("/flex-config/metadata/description").InnerText);
+			Assert.Equal("Tom & Jerry <1>", config.Title);
 			File.Delete(path);
 		}
 	}
