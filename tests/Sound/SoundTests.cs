@@ -114,6 +114,22 @@ namespace Tests
 		}
 
 		[Fact]
+		public void WavFileCutOffInItsDataBlockFailsToLoad()
+		{
+			// Cut within the size of the data block: no half-loaded sound without data.
+			byte[] wav = MakeWav(8000, 1, Sine(8000, 1, 100, 440, 8000));
+			byte[] cut = new byte[42];
+			Array.Copy(wav, cut, cut.Length);
+			Assert.Throws<EndOfStreamException>(() => new SoundFile(cut));
+
+			// A cut-off chunk after a whole data block is still ignored.
+			byte[] junk = new byte[wav.Length + 6];
+			wav.CopyTo(junk, 0);
+			System.Text.Encoding.ASCII.GetBytes("note").CopyTo(junk, wav.Length);
+			Assert.Equal(100, new SoundFile(junk).WaveFile.NumFrames);
+		}
+
+		[Fact]
 		public void DeleteExtractAndInsertWorkOnInclusiveRanges()
 		{
 			short[] ramp = new short[100];

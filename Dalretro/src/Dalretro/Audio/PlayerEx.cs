@@ -356,6 +356,7 @@ namespace Dalretro.Audio
 			for (int i = 0; i < hdrArr.Length; i++)
 			{
 				CheckOutError(WinApi.waveOutUnprepareHeader(hwo, ref hdrArr[i], Helper.SizeOfWaveHdr));
+				dataPtr[i].Free();
 			}
 			CheckOutError(WinApi.waveOutClose(hwo));
 			_state = DeviceState.Closed;
@@ -403,6 +404,9 @@ namespace Dalretro.Audio
 			{
 				if (_Format != IntPtr.Zero)
 					System.Runtime.InteropServices.Marshal.FreeHGlobal(_Format);
+				for (int i = 0; i < hdlArr.Length; i++)
+					if (hdlArr[i].IsAllocated)
+						hdlArr[i].Free();
 			}
 		}
 	}

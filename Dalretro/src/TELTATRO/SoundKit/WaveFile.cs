@@ -412,13 +412,14 @@ namespace TELTATRO.SoundKit
                                 if (mFmtBlock                   == null)
                                     throw new System.Exception(S.Get(19, "Found data block before fmt block."));
 
-                                mDataBlock                      = new DataBlock(0);
-                                mDataBlock.Read(reader);
+                                DataBlock       dataBlock       = new DataBlock(0);
+                                dataBlock.Read(reader);
                                 if (compressed)
                                 {
-                                    byte[]  data                = AudioCompressionManager.Convert(sourceFormatHandle, destFormatHandle, mDataBlock.Data, false);
-                                    mDataBlock.ReadFromDataBytes(data);
+                                    byte[]  data                = AudioCompressionManager.Convert(sourceFormatHandle, destFormatHandle, dataBlock.Data, false);
+                                    dataBlock.ReadFromDataBytes(data);
                                 }
+                                mDataBlock                      = dataBlock;
                                 break;
 
                             default:
@@ -443,7 +444,8 @@ namespace TELTATRO.SoundKit
                 }
                 catch
                 {
-                    // Only a file that never reached its data (no WAVE file) fails to load.
+                    // mDataBlock is set only once the data block is read and decoded, so a file
+                    // fails to load unless that succeeded; trailing junk after it is ignored.
                     if (mDataBlock == null)
                         throw;
                 }
