@@ -120,7 +120,7 @@ namespace TELTATRO.SoundEditorKit
         {
             if (cc.InUpdate)
             {
-                cc.Enabled = mSoundFile.WaveFile.NumFrames > 0;
+                cc.Enabled = mSoundFile != null && mSoundFile.WaveFile.NumFrames > 0;
                 return true;
             }
             // Frame ranges are inclusive, so the last frame is NumFrames - 1.
@@ -810,12 +810,11 @@ namespace TELTATRO.SoundEditorKit
                 mExtendEnd = false;
                 if (Selection.PrimaryRange != null)
                 {
-                    // Ctrl+click moves the selection end to the clicked frame without the clamp
-                    // above.
+                    // Ctrl+click moves the selection end to the clicked frame, clamped above.
                     if (flgPressed)
                     {
                         InvalidateSelection();
-                        Selection.PrimaryRange.EndSample = PointToFrame(p.X);
+                        Selection.PrimaryRange.EndSample = frame;
                         InvalidateSelection();
                         return;
                     }
@@ -1196,7 +1195,7 @@ namespace TELTATRO.SoundEditorKit
         {
             if (cc.InUpdate)
             {
-                cc.Enabled = true;
+                cc.Enabled = mSoundFile != null;
                 return true;
             }
 
@@ -1261,7 +1260,7 @@ namespace TELTATRO.SoundEditorKit
         {
             if (cc.InUpdate)
             {
-                cc.Enabled = true;
+                cc.Enabled = mSoundFile != null;
                 return true;
             }
 

@@ -275,5 +275,26 @@ namespace Tests
 				File.Delete(path);
 			}
 		}
+
+		[Fact]
+		public void CommandsThatNeedASoundAreDisabledWhileTheEditorHasNone()
+		{
+			// As when no url is given or it fails to open: the editor is shown with an empty view.
+			using (SoundEditor editor = new SoundEditor())
+			{
+				editor.Init();
+				editor.Run();
+				editor.Show();
+				System.Windows.Forms.Application.DoEvents();
+				foreach (Command command in new Command[] { new EditSelectAllCommand(), new EditRecordCommand(), new EditInsertSilenceCommand() })
+				{
+					CommandContext cc = new CommandContext(command, null, null, true);
+					Assert.True(CommandRouter.Route(editor, cc));
+					Assert.IsType<SoundView>(cc.Handler);
+					Assert.False(cc.Enabled);
+				}
+				editor.Close();
+			}
+		}
 	}
 }
