@@ -1423,6 +1423,7 @@ $(document).ready(function(){
 		private Dictionary<string, string> ToTransitionJsDict(FrameTransition trans)
 		{
 			var effects = new Dictionary<string, string>();
+			effects["direction"] = effects["duration"] = "";
 
 			switch(trans.Name)
 			{
@@ -1436,15 +1437,14 @@ $(document).ready(function(){
 					effects["effect"] = "push";
 					break;
 				default:
-					// Unknown transition names return only "effect", so reading "direction" or
-					// "duration" from the result would throw KeyNotFoundException; the caller only
-					// gets here with a non-null transition.
+					// Unknown transition names return "none" with an empty direction and duration,
+					// which the page plays as no transition.
 					effects["effect"] = "none";
 					return effects;
 			}
 
-			// A direction outside these four leaves "direction" unset, and the caller's lookup of
-			// it would throw.
+			// A direction outside these four leaves "direction" empty, which the page plays as no
+			// movement.
 			switch(trans.Direction)
 			{
 				case "LeftToRight":
@@ -1661,7 +1661,7 @@ $(document).ready(function(){
 					repeatCount = Math.Ceiling(remainingTime * 1000 / soundDurationMS);
 				}
 				else
-					repeatCount = Math.Ceiling(mTotalDuration / soundDurationMS);
+					repeatCount = Math.Ceiling(mTotalDuration * 1000 / soundDurationMS);
 
 				loopCommand = " repeat " + repeatCount; //sox just fills the rest of the audio file with copied sounds.
 			}
@@ -1743,8 +1743,8 @@ $(document).ready(function(){
 
 		private IUrl AddSound(string source, out long soundDuration, string name = null)
 		{
-			// Int64.MinValue signals "duration unknown" when the method returns early; nothing in
-			// this method ever sets a real duration.
+			// Int64.MinValue signals "duration unknown" when no sound is returned; otherwise it is
+			// the length in ms of the converted wav, the file that gets repeated.
 			soundDuration = Int64.MinValue;
 			IUrl url = MoviePlayerKit.SoundPlayer.ResolveSoundUrl(source);
 			
@@ -1770,13 +1770,20 @@ $(document).ready(function(){
 			destUrl = destUrl.ToExtension("wav");
 			var soundURL = string.Format("sound/{0}/{1}", mSoundFolder.Name, destinationName);
 
+			SoundFile convertedFile = new SoundFile();
 			if(destUrl.DoesFileExist())
+			{
+				convertedFile.Load(destUrl);
+				soundDuration = convertedFile.DurationInMS;
 				return destUrl;
+			}
 
 			// Every sound is converted to 44.1 kHz stereo so SoX can mix the intermediates, since
 			// SoX mixing needs a matching rate and channel count.
 			string arguments = "-i \"" + url.ToFileSystemPath() + "\" -ar 44100 -ac 2 -y \"" + destUrl.ToFileSystemPath() + "\"";
 			FFMPEGProcess.Run(arguments);
+			convertedFile.Load(destUrl);
+			soundDuration = convertedFile.DurationInMS;
 
 			return destUrl;
 		}

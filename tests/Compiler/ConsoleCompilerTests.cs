@@ -301,6 +301,39 @@ namespace Tests
 			Assert.Contains("MP3 codec is needed to transcode sound file for Silverlight output. Visit TorbeTra's redistributables page for suggested codecs: http://www.vendor.example/downloads/mimiccodec.aspx", run.Error);
 		}
 
+		// A looped sound, on a frame or the whole movie, repeats to the end of the movie: the last
+		// of its four seconds still holds the half-second tone.
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void LoopedSoundRepeatsToTheEndOfTheHtml5Movie(bool movieWide)
+		{
+			string sound = "EnableSoundEffect=\"true\" SoundEffect=\"" + F("Loop.mimovf/tone.wav") + "\" LoopSoundEffect=\"true\"";
+			string movie = Movie("Loop", movieWide ? sound : "", Color.Red, Color.Blue);
+			File.WriteAllText(movie, File.ReadAllText(movie).Replace("<Frame ", "<Frame TimeSpan=\"2000\" ").Replace("Name=\"F1\"", "Name=\"F1\" " + (movieWide ? "" : sound)));
+			Assert.Equal(0, Start("ffmpeg", "-v", "error", "-f", "lavfi", "-i", "sine=frequency=440:duration=0.5", F("Loop.mimovf/tone.wav")).ExitCode);
+			Run run = Compile("-file", movie, "-output-type", "html5");
+			Assert.True(run.ExitCode == 0, run.Error);
+			Run volume = Start("ffmpeg", "-ss", "3", "-i", F("Loop.mimovf/Output/html5/Loop.mcmvf/videos/Loop/interactive/Loop.webm"), "-vn", "-af", "volumedetect", "-f", "null", "-");
+			Match max = Regex.Match(volume.Error, @"max_volume: (\S+) dB");
+			Assert.True(max.Success && max.Groups[1].Value != "-inf" && double.Parse(max.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) > -30, max.Value);
+		}
+
+		// A transition the html5 page has no effect for, or a direction it has no move for, is
+		// written as none or as no direction.
+		[Fact]
+		public void UnknownTransitionOrDirectionCompilesToHtml5()
+		{
+			string movie = Movie("Trans", "", Color.Red, Color.Blue, Color.Green);
+			File.WriteAllText(movie, File.ReadAllText(movie).Replace("<Frame Name=\"F2\" ", "<Frame Name=\"F2\" Transition=\"Reveal(Duration=1)\" ")
+				.Replace("<Frame Name=\"F3\" ", "<Frame Name=\"F3\" Transition=\"Slide(Direction=Diagonal;Duration=2)\" "));
+			Run run = Compile("-file", movie, "-output-type", "html5");
+			Assert.True(run.ExitCode == 0, run.Error);
+			string script = File.ReadAllText(F("Trans.mimovf/Output/html5/Trans.mcmvf/scripts/Trans.js"));
+			Assert.Contains("transitionEffect : \"none\", transitionDirection : \"\", transitionDuration : \"\"", script);
+			Assert.Contains("transitionEffect : \"slide\", transitionDirection : \"\", transitionDuration : \"2000\"", script);
+		}
+
 		[Fact]
 		public void VariablesFileFillsTheTextAndMotwMarksThePage()
 		{
